@@ -1,0 +1,12 @@
+namespace ApeCommon.Data
+{
+    /// <summary>
+    /// Undoable action; Unexecute reverses Execute.
+    /// </summary>
+    public interface ICommand
+    {
+        bool resultedFromPreviousAction { get; set; }
+        void Execute();
+        void Unexecute();
+    }
+}

@@ -1,0 +1,20 @@
+using Newtonsoft.Json.Serialization;
+using System;
+using System.Runtime.Serialization;
+
+namespace ApeCommon.Elements
+{
+	internal class ElementBaseContractResolver : DefaultContractResolver
+	{
+		protected override Newtonsoft.Json.Serialization.JsonContract CreateContract(Type objectType)
+		{
+			if (typeof(ISerializable).IsAssignableFrom(objectType))
+			{
+				return CreateISerializableContract(objectType);
+			}
+			var contract = base.CreateContract(objectType);
+
+			return contract;
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using System;
+
+namespace ApeCommon
+{
+    /// <summary>
+    /// Licensing queries that a plugin host answers.
+    /// </summary>
+    public interface ISoltavexPlugin
+    {
+        bool CanPermitFreeAccessElementBase();
+        Guid GetId();
+        FeatureBundle GetFeatureBundle();
+        bool HasDeveloperLicense();
+    }
+
+    /// <summary>
+    /// Licence tiers, declared from Free upwards.
+    /// </summary>
+    public enum FeatureBundle
+    {
+        Free,
+        Designer,
+        Creator,
+        Corporate
+    }
+}

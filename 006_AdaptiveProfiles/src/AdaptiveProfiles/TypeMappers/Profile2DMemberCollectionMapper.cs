@@ -1,0 +1,23 @@
+using ApeCommon.Elements;
+
+namespace AdaptiveProfiles.TypeMappers
+{
+    /// <summary>
+    /// Same renaming rule as Profile3DMapper, applied to the Profile2DMemberCollection type name
+    /// and its assembly.
+    /// </summary>
+    public class Profile2DMemberCollectionMapper : ITypeMapper
+    {
+        public string TypeName { get; set; } = "AdaptiveProfiles.Profile.Profile2DMemberCollection";
+
+        public string GetNewAssemblyName(string assemblyName)
+        {
+            return assemblyName.Replace("AdaptiveProfiles", "Profiles.Core");
+        }
+
+        public string GetNewTypeName()
+        {
+            return TypeName.Replace("AdaptiveProfiles", "Profiles.Core");
+        }
+    }
+}

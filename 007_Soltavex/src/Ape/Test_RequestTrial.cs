@@ -1,0 +1,51 @@
+using Eto.Forms;
+using Rhino;
+using Rhino.Commands;
+using Rhino.UI;
+
+
+using Soltavex.Ape;
+using Soltavex.Ape.UI;
+
+namespace Ape
+{
+    [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance",
+      "CA1812:AvoidUninstantiatedInternalClasses", Justification = "Instantiated by Rhino")]
+    [CommandStyle(Style.Hidden)]
+    public class Test_RequestTrial : Rhino.Commands.Command
+    {
+        /// <summary>
+        /// Holds the instance that Rhino constructs. Instance returns null until the plug-in has
+        /// loaded.
+        /// </summary>
+        private static Test_RequestTrial _instance;
+        public Test_RequestTrial()
+        {
+            _instance = this;
+        }
+
+        ///<summary>The only instance of this command.</summary>
+        public static Test_RequestTrial Instance
+        {
+            get { return _instance; }
+        }
+
+        ///<returns>The command name as it appears on the Rhino command line.</returns>
+        public override string EnglishName
+        {
+            get { return "Test_RequestTrial"; }
+        }
+
+        protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+        {
+
+            // Always returned as Cancel. ShowModal blocks until the dialog closes, and its result
+            // is not read.
+            Result ret = Result.Cancel;
+
+            ApeRequestTrial RT = new ApeRequestTrial();
+            RT.ShowModal(RhinoEtoApp.MainWindow);
+            return ret;
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using Eto.Forms;
+using Newtonsoft.Json;
+using Rhino;
+using Rhino.Commands;
+using Rhino.UI;
+using Serilog;
+
+
+using Soltavex.Ape;
+using Soltavex.Ape.UI;
+using Soltavex.Ape.Helpers;
+
+namespace Ape
+{
+    [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance",
+      "CA1812:AvoidUninstantiatedInternalClasses", Justification = "Instantiated by Rhino")]
+    [CommandStyle(Style.Hidden)]
+    public class apetoExpiredDialog : Rhino.Commands.Command
+    {
+        /// <summary>
+        /// Holds the instance that Rhino constructs. Instance returns null until the plug-in has
+        /// loaded.
+        /// </summary>
+        private static apetoExpiredDialog _instance;
+        public apetoExpiredDialog()
+        {
+            _instance = this;
+        }
+
+        ///<summary>The only instance of this command.</summary>
+        public static apetoExpiredDialog Instance
+        {
+            get { return _instance; }
+        }
+
+        ///<returns>The command name as it appears on the Rhino command line.</returns>
+        public override string EnglishName
+        {
+            get { return "apetoExpiredDialog"; }
+        }
+
+        protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+        {
+
+            RhinoApp.WriteLine("Testing Update dialog...");
+
+            // Always returned as Cancel. The dialog's result is not read.
+            Result ret = Result.Cancel;
+
+            // Passes a fixed test string as the only argument.
+            ExpiredVersionDialog EDG = new ExpiredVersionDialog("test");
+            EDG.ShowModal(RhinoEtoApp.MainWindow);
+
+            return ret;
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using Eto.Forms;
+using Newtonsoft.Json;
+using Rhino;
+using Rhino.Commands;
+using Rhino.UI;
+using Serilog;
+
+
+using Soltavex.Ape;
+using Soltavex.Ape.UI;
+
+namespace Ape
+{
+    [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance",
+      "CA1812:AvoidUninstantiatedInternalClasses", Justification = "Instantiated by Rhino")]
+    [CommandStyle(Style.Hidden)]
+    public class apetoRegistrationDialog_Remaining : Rhino.Commands.Command
+    {
+        /// <summary>
+        /// Holds the instance that Rhino constructs. Instance returns null until the plug-in has
+        /// loaded.
+        /// </summary>
+        private static apetoRegistrationDialog_Remaining _instance;
+        public apetoRegistrationDialog_Remaining()
+        {
+            _instance = this;
+        }
+
+        ///<summary>The only instance of this command.</summary>
+        public static apetoRegistrationDialog_Remaining Instance
+        {
+            get { return _instance; }
+        }
+
+        ///<returns>The command name as it appears on the Rhino command line.</returns>
+        public override string EnglishName
+        {
+            get { return "apetoRegistrationDialog_Remaining"; }
+        }
+
+        protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+        {
+
+            RhinoApp.WriteLine("Testing Update dialog...");
+
+            // Always returned as Cancel. The dialog's result is not read.
+            Result ret = Result.Cancel;
+
+            // Passes fixed test values. The constructor takes a string and an integer.
+            ExpiredVersionRemainingDialog EDG = new ExpiredVersionRemainingDialog("test", 20);
+            EDG.ShowModal(RhinoEtoApp.MainWindow);
+
+            return ret;
+        }
+    }
+}

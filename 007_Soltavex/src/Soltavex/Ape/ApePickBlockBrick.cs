@@ -1,0 +1,116 @@
+using Eto.Forms;
+using Grasshopper.GUI.Gradient;
+using Soltavex.Ape.Core.Elements.UIAdapters;
+using Soltavex.Ape.UI;
+using Rhino;
+using Rhino.DocObjects;
+using Rhino.Geometry;
+using Rhino.Input.Custom;
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace Soltavex.Ape
+{
+    /// <summary>
+    /// Editor panel row that lets the user pick block instances in the document and exposes the
+    /// result through BrickInstance.
+    /// </summary>
+    public class ApePickBlockBrick : EtoBrickBase<InstanceObject>
+    {
+        List<InstanceObject> tempInstance;
+        public List<InstanceObject> BrickInstance
+        {
+
+            get => tempInstance;
+            set
+            {
+                // A new list is taken only when it is not null and either side is empty or the
+                // first instances differ. A list that starts with the current first instance is
+                // ignored and raises no change.
+                if (value != null && (tempInstance == null || tempInstance.Count == 0 || value.Count == 0 || tempInstance[0] != value[0]))
+                {
+                    tempInstance = value;
+                    if (!suspendPropertyUpdate) OnPropertyChanged();
+                }
+            }
+        }
+
+        public BlockInstancePickerBinder Binder { get; set; }
+        private bool suspendPropertyUpdate { get; set; }
+
+
+        public ApePickBlockBrick(BlockInstancePickerBinder binder)
+        {
+            this.Binder = binder;
+            tempInstance = binder.Value;
+
+            Label label = new Label { Text = binder.Name };
+            label.Style = "ApeLabel";
+            Button viewButton = UIGeneralAssemblyMethods.GetButton(PromptMessages.etoPickBlock, false);
+            viewButton.Click += getObjectClick;
+            var header = UIGeneralAssemblyMethods.GetResponsiveHeader(label, viewButton);
+
+            Content = new EtoExpander(header, null);
+        }
+        /// <summary>
+        /// Clears the selection without raising PropertyChanged. An empty list always passes the
+        /// setter's check, so the clear always takes effect.
+        /// </summary>
+        public void RefreshProperties()
+        {
+            suspendPropertyUpdate = true;
+            BrickInstance = new List<InstanceObject>();
+            suspendPropertyUpdate = false;
+        }
+
+        private void getObjectClick(object sender, EventArgs e)
+        {
+
+            GetObject go = new GetObject();
+
+            go.GeometryFilter = Rhino.DocObjects.ObjectType.InstanceReference;
+            go.SetCommandPrompt("Please select Block(s)");
+            go.EnablePreSelect(false, true);
+            go.AcceptEnterWhenDone(true);
+            go.GetMultiple(0, 0);
+            go.SubObjectSelect = false;
+
+            if (go.Objects() != null)
+            {
+                List<InstanceObject> instances = new List<InstanceObject>();
+                foreach (var objRef in go.Objects())
+                {
+                    // Objects that are not instances are looked up by block id in ApeObjectTable.
+                    // Any failure in that lookup drops the object silently.
+                    InstanceObject instance = objRef.Object() as InstanceObject;
+                    if (instance != null) instances.Add(instance);
+                    else
+                    {
+                        try
+                        {
+                            var b = ApeCommon.Data.Tables.ApeObjectTable.GetFromBlockId(objRef.ObjectId);
+                            instances.Add(b.GetBlock());
+                            continue;
+                        }
+                        catch { }
+                    }
+
+                }
+                // Assigned through the property so the first-item check and change notification
+                // both apply.
+                BrickInstance = instances;
+            }
+        }
+        /// <summary>
+        /// Selection filter that accepts only instance objects with a record in ApeObjectTable.
+        /// </summary>
+        public static bool ApeBlockFilter(RhinoObject rhinoObject, GeometryBase geometryBase, ComponentIndex componentIndex)
+        {
+            var blk = rhinoObject as InstanceObject;
+            if (blk == null) return false;
+
+            return (ApeCommon.Data.Tables.ApeObjectTable.GetFromBlockId(blk.Id) != null);
+        }
+    }
+}

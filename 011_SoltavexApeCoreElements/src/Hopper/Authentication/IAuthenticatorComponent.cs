@@ -1,0 +1,7 @@
+namespace Soltavex.Ape.Core.Elements.Hopper.Authentication
+{
+    public interface IAuthenticatorComponent
+    {
+        bool Authenticate();
+    }
+}

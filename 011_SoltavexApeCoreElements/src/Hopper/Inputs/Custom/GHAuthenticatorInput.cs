@@ -1,0 +1,45 @@
+using ApeCommon.Adapters;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+using Soltavex.Ape.Core.Elements.Hopper.Authentication;
+using Soltavex.Ape.Core.Elements.Hopper.CustomParams;
+using Rhino.Geometry;
+using System;
+using System.Runtime.Serialization;
+
+namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Custom
+{
+    [Serializable]
+    public class GHAuthenticatorInput : GHInputBase, ISerializable
+    {
+        #region "Properties"
+        public IAuthenticatorComponent Component => GrasshopperComponent as IAuthenticatorComponent;
+        public bool Authenticated { get; private set; }
+        #endregion
+
+        #region "Constructors"
+        public GHAuthenticatorInput(IAuthenticatorComponent component) : base(component as GH_Component) { }
+
+        public GHAuthenticatorInput(SerializationInfo info, StreamingContext context) : base(info, context)
+        { }
+        #endregion
+
+        #region "Methods"
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+        }
+
+        protected override void GetInitialValue()
+        {
+            base.GetInitialValue();
+            CheckAuthentication();
+        }
+
+        public void CheckAuthentication()
+        {
+            Authenticated = Component.Authenticate();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,107 @@
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Parameters;
+using Grasshopper.Kernel.Types;
+using Soltavex.Ape.Core.CommandHandlers;
+using Soltavex.Ape.Core.Elements.Hopper.Hints;
+using Soltavex.Ape.Core.Elements.Hopper.Panels;
+using Soltavex.Ape.Core.Elements.Hopper.Panels.Controls;
+using Soltavex.Ape.Core.Elements.Hopper.Panels.Controls.Extensions;
+using Rhino;
+using Rhino.Commands;
+using Rhino.DocObjects;
+using Rhino.Geometry;
+using Rhino.Input;
+using Rhino.Input.Custom;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
+
+namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
+{
+    /// <summary>
+    /// Plane input; planes are structs, so each transform produces a modified copy.
+    /// </summary>
+    [Serializable]
+    public class GHPlaneParamInput : GHSimpleGeometryInput<Plane>
+    {
+        /// <summary>
+        /// Null unless Value is held as a nested list of planes.
+        /// </summary>
+        public List<List<Plane>> PlaneValue => Value as List<List<Plane>>;
+        public Param_Plane Param_Plane => GrasshopperComponent as Param_Plane;
+
+        public GHPlaneParamInput(Param_Plane param_Plane) : base(param_Plane)
+        {
+        }
+
+        protected GHPlaneParamInput(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+
+        public override ApeCommon.Adapters.IControlBinder GetControlBinder(int displayOrder, ApeCommon.Adapters.IUIAdapter owner)
+        {
+            var planePickerBinder = new ApeCommon.Adapters.PlanePickerBinder(
+                label: this.Name,
+                group: this.Group,
+                value: this.valueForBinder,
+                multiValues: this.ParamAccess == GH_ParamAccess.list,
+                displayOrder: displayOrder,
+                isGlobalParam: this.GlobalParameter,
+                parentInput: this,
+                isParent: this.IsParent,
+                propertyInfo: typeof(GHInputBase).GetProperty(nameof(this.Value)), // Can't use this.getPropertyInfo as 'set' is not accessible
+                owner: owner
+                );
+
+            return planePickerBinder;
+        }
+
+        /// <summary>
+        /// Transforms a copy; the Plane passed in is unchanged.
+        /// </summary>
+        protected override Plane GetTransformObject(Plane obj, Transform xForm)
+        {
+            var clone = obj;
+            clone.Transform(xForm);
+            return clone;
+        }
+
+        public override CommandLineResult SetFromRhinoCommandLine(RhinoDoc doc, Transform transform)
+        {
+            // ParamValue[0] requires at least one plane; with item access and an empty list, this
+            // line throws.
+            if (this.ParamAccess == GH_ParamAccess.item || this.ParamValue.Count == 1)
+            {
+                // The out parameter overwrites this initial value, so it serves only as a
+                // placeholder.
+                Plane value = this.ParamValue[0];
+                
+                // Only Cancel is checked; other non-success results continue and are compared with
+                // the current plane.
+                if (RhinoGet.GetPlane(out value) == Result.Cancel)
+                {
+                    return CommandLineResult.Cancelled;
+                }
+
+                // An unchanged plane yields Default and leaves the current value as it is.
+                if (value != this.ParamValue[0])
+                {
+                    value.Transform(transform);
+                    // Assigns ParamValue directly, so UntransformedValue keeps its previous
+                    // contents.
+                    this.ParamValue = new List<Plane>() { value };
+                    return CommandLineResult.NewValue;
+                }
+            }
+            return CommandLineResult.Default;
+        }
+
+        public override GHInputDataTypeHint GetDataType() => GHInputDataTypeHint.Plane;
+
+        /// <summary>
+        /// Each entry is cast to Plane, so the list must hold only planes.
+        /// </summary>
+        public override IEnumerable<IGH_Goo> GetGooCollection() => ParamValue.Select(pv => new GH_Plane((Plane)pv));
+    }
+}

@@ -1,0 +1,7 @@
+namespace Soltavex.Ape.Core.Elements.UIAdapters
+{
+    public interface IErrorInfo
+    {
+        string ErrorMessage { get; set; }
+    }
+}

@@ -1,0 +1,25 @@
+namespace Soltavex.Ape.RhinoUtils.Utilities
+{
+    /// <summary>
+    /// Shared prompt texts used by the commands.
+    /// </summary>
+    public static class PromptMessages
+    {
+        public const string SelectPoint = "Select a point";
+        public const string SelectBlock = "Select block";
+        public const string SelectBlocksShowPlane = "Select blocks to show plane";
+        public const string BakePlane = "Add plane as Object";
+        public const string Yes = "Yes";
+        public const string No = "No";
+        public const string Options = "Options";
+        public const string SelectObjForBlock = "Select objects to define block";
+        public const string SelectPlaneOrigin = "Select the origin for plane";
+        public const string SelectPointXDirection = "Select a point in the X direction";
+        public const string SelectPointYDirection = "Select a point in the Y direction";
+        public const string SelectObjectForPlanarity = "Select objects to check planarity";
+        public const string PromtReplaceBlock = "Do you want to replace it?";
+        public const string SelectFirstSurface = "Select first surface";
+        public const string SelectSecondSurface = "Select second surface";
+        public const string PressEnterToCreate = "Press Enter to create";
+    }
+}
