@@ -1,0 +1,4 @@
+using Xunit;
+
+// The jobs share process-wide state (the host's document, plug-in settings, the telemetry port).
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
