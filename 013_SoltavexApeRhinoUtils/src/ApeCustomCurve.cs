@@ -1,6 +1,6 @@
 using Rhino.DocObjects;
 using Rhino.DocObjects.Custom;
-using Soltavex.Ape.RhinoUtils.Extensions;
+using Soltavex.Ape.RhinoUtils.Utilities;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 

@@ -4,7 +4,6 @@ using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using Rhino.Input.Custom;
-using Rhino.Render;
 
 namespace Soltavex.RhinoUtils.Utilities
 {

@@ -1,0 +1,93 @@
+// Stand-in for RhinoCommon's Rhino.Commands: the Command base class with Rhino's begin/end events, and a
+// registry of constructed commands the host runs by name.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.PlugIns;
+
+namespace Rhino.Commands
+{
+  public enum Result { Success = 0, Cancel = 1, Nothing = 2, Failure = 3, UnknownCommand = 4, CancelModelessDialog = 5, ExitRhino = 0x0FFFFFFF }
+  public enum RunMode { Interactive = 0, Scripted = 1 }
+  [Flags] public enum Style { None = 0, Hidden = 1, ScriptRunner = 2, Transparent = 4, DoNotRepeat = 8, NotUndoable = 16 }
+
+  [AttributeUsage(AttributeTargets.Class)]
+  public partial class CommandStyleAttribute : Attribute
+  {
+    public CommandStyleAttribute(Style styles) { Styles = styles; }
+    public Style Styles { get; }
+  }
+
+  public partial class CommandEventArgs : EventArgs
+  {
+    internal CommandEventArgs(Command command, RhinoDoc doc, Result result) { m_command = command; Document = doc; CommandResult = result; }
+    readonly Command m_command;
+    public string CommandEnglishName => m_command.EnglishName;
+    public string CommandLocalName => m_command.LocalName;
+    public Guid CommandId => m_command.Id;
+    public string CommandPluginName => m_command.PlugIn?.Name ?? "";
+    public Result CommandResult { get; }
+    public RhinoDoc Document { get; }
+    public uint DocumentSerialNumber => Document?.RuntimeSerialNumber ?? 0;
+    public uint DocumentRuntimeSerialNumber => DocumentSerialNumber;
+  }
+
+  public abstract partial class Command
+  {
+    static readonly List<Command> s_commands = new List<Command>();
+    static readonly Stack<Command> s_running = new Stack<Command>();
+
+    /// <summary>Every constructed command is registered (a later one with the same name wins).</summary>
+    protected Command() { lock (s_commands) s_commands.Add(this); }
+    public abstract string EnglishName { get; }
+    public virtual string LocalName => EnglishName;
+    public virtual Guid Id => GetType().GUID;
+    public PlugIn PlugIn => PlugIn.ForAssembly(GetType().Assembly);
+    public PersistentSettings Settings => PlugIn?.Settings.AddChild("Commands").AddChild(EnglishName);
+    protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
+
+    public static event EventHandler<CommandEventArgs> BeginCommand;
+    public static event EventHandler<CommandEventArgs> EndCommand;
+    public static event EventHandler<CommandEventArgs> UndoRedo;
+
+    public static bool InCommand() => s_running.Count > 0;
+    public static bool InScriptRunnerCommand() => false;
+    public static Guid[] GetCommandStack() => s_running.Select(c => c.Id).ToArray();
+    public static bool IsValidCommandName(string name) => !string.IsNullOrEmpty(name) && !name.Any(char.IsWhiteSpace) && char.IsLetter(name[0]);
+    public static bool IsCommand(string name) => Find(name) != null;
+    public static Guid LookupCommandId(string name, bool searchForEnglishName) => Find(name)?.Id ?? Guid.Empty;
+    public static string LookupCommandName(Guid commandId, bool englishName) { var c = GetRegistered().FirstOrDefault(x => x.Id == commandId); return c == null ? null : englishName ? c.EnglishName : c.LocalName; }
+
+    public static void Register(Command command) { lock (s_commands) { s_commands.Remove(command); s_commands.Add(command); } }
+    public static Command[] GetRegistered() { lock (s_commands) return s_commands.ToArray(); }
+    /// <summary>The latest registered command with this English or local name (case-insensitive).</summary>
+    public static Command Find(string name)
+    {
+      if (string.IsNullOrEmpty(name)) return null;
+      var n = name.TrimStart('_', '-', '!');
+      var all = GetRegistered();
+      for (int i = all.Length - 1; i >= 0; i--)
+        if (string.Equals(all[i].EnglishName, n, StringComparison.OrdinalIgnoreCase) || string.Equals(all[i].LocalName, n, StringComparison.OrdinalIgnoreCase)) return all[i];
+      return null;
+    }
+
+    /// <summary>Runs the command as Rhino does: BeginCommand, RunCommand, EndCommand (with the result).</summary>
+    internal Result Execute(RhinoDoc doc, RunMode mode)
+    {
+      s_running.Push(this);
+      Result rc = Result.Failure;
+      try
+      {
+        BeginCommand?.Invoke(this, new CommandEventArgs(this, doc, Result.Success));
+        rc = RunCommand(doc, mode);
+      }
+      finally
+      {
+        s_running.Pop();
+        EndCommand?.Invoke(this, new CommandEventArgs(this, doc, rc));
+      }
+      return rc;
+    }
+    public override string ToString() => EnglishName;
+  }
+}
