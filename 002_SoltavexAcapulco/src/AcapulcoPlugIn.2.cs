@@ -193,7 +193,7 @@ namespace Soltavex.Acapulco
       setupInfo.RhinoVersion = RhinoApp.Version.ToString();
       setupInfo.OperatingSystemProductName = HostUtils.OperatingSystemProductName;
       setupInfo.MachineId = HostUtils.DeviceId.ToString();
-      var culture = new System.Globalization.CultureInfo(ApplicationSettings.AppearanceSettings.LanguageIdentifier);
+      var culture = new System.Globalization.CultureInfo(Rhino.ApplicationSettings.AppearanceSettings.LanguageIdentifier);
       setupInfo.RhinoLanguage = culture.EnglishName;
       culture = new System.Globalization.CultureInfo((int)HostUtils.CurrentOSLanguage);
       setupInfo.OperatingSystemLanguage = culture.EnglishName;

@@ -1,4 +1,3 @@
-using Soltavex.Acapulco.CustomDefinitions;
 using Rhino;
 using System;
 

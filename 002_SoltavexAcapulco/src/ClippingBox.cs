@@ -8,6 +8,7 @@ using Serilog;
 using System;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
+using Rhino.Input;
 using Rhino.Input.Custom;
 
 namespace Soltavex.Acapulco

@@ -3,6 +3,7 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino;
 using Rhino.Commands;
+using Command = Rhino.Commands.Command;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using Rhino.Input.Custom;

@@ -131,7 +131,7 @@ namespace Soltavex.Acapulco
             Vector3d normal1 = new Vector3d();
             // The centroid normal is shown as a red preview arrow so the user can see each
             // surface's direction before the miter is built.
-            surface1.GetNormalAtCentroidSurface(ref centerPt1, ref normal1);
+            surface1.GetNormalAtCentroidSurface(out centerPt1, out normal1);
 
             //display vector of normal
             DisplayObject disVector = new VectorDisplay(normal1, centerPt1, VectorColor, 2) { Enabled = true };
@@ -194,7 +194,7 @@ namespace Soltavex.Acapulco
             //calculate vector and normal
             Point3d centerPt2 = new Point3d();
             Vector3d normal2 = new Vector3d();
-            surface2.GetNormalAtCentroidSurface(ref centerPt2, ref normal2);
+            surface2.GetNormalAtCentroidSurface(out centerPt2, out normal2);
 
             //display vector of normal
             DisplayObject disVector2 = new VectorDisplay(normal2, centerPt2, VectorColor, 2) { Enabled = true };
@@ -250,7 +250,7 @@ namespace Soltavex.Acapulco
                     }
 
                 //get the miter surface between the two surfaces
-                Surface tempMiter = Surfaces.GetMidAngleSurface(surface1, surface2, doc.ModelAbsoluteTolerance, extrWidth, divisions);
+                Surface tempMiter = Surfaces.GetMidAngleSurface(surface1, surface2, doc.ModelAbsoluteTolerance, extrWidth, divisions, 0);
 
                 //if it isn't found do something
                 if (tempMiter == null)

@@ -52,13 +52,13 @@ namespace Soltavex.Acapulco
         /// alphabetical.
         /// </summary>
         public int Type { set; get; } = SharedParameters.GetInt(SharedParameters.keyType, SharedParameters.defType);
-        public bool Lock { set; get; } = SharedParameters.GetBool(SharedParameters.keyDefNumLock, SharedParameters.defDefNumLock);
-        public bool Hide { set; get; } = SharedParameters.GetBool(SharedParameters.keyDefNumHide, SharedParameters.defDefNumHide);
-        public bool Group { set; get; } = SharedParameters.GetBool(SharedParameters.keyDefDotGrp, SharedParameters.defDefDotGrp);
-        public bool Dot { set; get; } = SharedParameters.GetBool(SharedParameters.keyDefDotDraw, SharedParameters.defDefDotDraw);
-        public bool Overwrite { set; get; } = SharedParameters.GetBool(SharedParameters.keyDefOverwrite, SharedParameters.defDefOverwrite);
-        public bool Append { set; get; } = SharedParameters.GetBool(SharedParameters.keyDefAppend, SharedParameters.defDefAppend);
-        public bool Ignore { set; get; } = SharedParameters.GetBool(SharedParameters.keyDefDontTouch, SharedParameters.defDefDontTouch);
+        public bool Lock { set; get; } = SharedParameters.GetBool(SharedParameters.keyLock, SharedParameters.defLockObj);
+        public bool Hide { set; get; } = SharedParameters.GetBool(SharedParameters.keyHide, SharedParameters.defHideObj);
+        public bool Group { set; get; } = SharedParameters.GetBool(SharedParameters.keyGroup, SharedParameters.defGroup);
+        public bool Dot { set; get; } = SharedParameters.GetBool(SharedParameters.keyDot, SharedParameters.defCreateDot);
+        public bool Overwrite { set; get; } = SharedParameters.GetBool(SharedParameters.keyOverwrite, SharedParameters.defOverwrite);
+        public bool Append { set; get; } = SharedParameters.GetBool(SharedParameters.keyAppend, SharedParameters.defAppend);
+        public bool Ignore { set; get; } = SharedParameters.GetBool(SharedParameters.keyIgnore, SharedParameters.defIgnore);
         #endregion
 
         #region INotifyPropertyChanged

@@ -5,7 +5,6 @@ using Rhino.DocObjects;
 using Rhino.Geometry;
 using Rhino.Input;
 using Rhino.Input.Custom;
-using Rhino.Runtime.InProcess;
 using System;
 using System.Runtime.InteropServices;
 

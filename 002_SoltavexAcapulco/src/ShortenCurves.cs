@@ -4,7 +4,6 @@ using Rhino.Commands;
 using Rhino.Geometry;
 using Rhino.Input;
 using Rhino.Input.Custom;
-using Rhino.Runtime.InProcess;
 using Soltavex.Operators;
 
 namespace Soltavex.Acapulco

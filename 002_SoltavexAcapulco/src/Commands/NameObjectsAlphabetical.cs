@@ -1,6 +1,5 @@
 using Soltavex.Acapulco.EtoForms;
 using Soltavex.Acapulco.Helpers;
-using Soltavex.RhinoUtils.RhinoExtensionAttribute;
 using Soltavex.RhinoUtils.Utilities;
 using Rhino;
 using Rhino.Commands;
@@ -332,12 +331,12 @@ namespace Soltavex.Acapulco.Commands
                     if (alphaNumbering.CurrentValue == true)
                     {
                         Log.Information("acNameObjects - Alphabetical Naming - Alphanumeric");
-                        paramSingleton.AphNum = true;
+                        paramSingleton.AphNum = 1;
                     }
                     else if (alphaNumbering.CurrentValue == false)
                     {
                         Log.Information("acNameObjects - Alphabetical Naming - Alphabetic Only");
-                        paramSingleton.AphNum = false;
+                        paramSingleton.AphNum = 0;
                     }
                 }
             }
@@ -356,7 +355,7 @@ namespace Soltavex.Acapulco.Commands
             paramSingleton.Ignore = ignore.CurrentValue;
             paramSingleton.AphStart = startString;
             paramSingleton.AphChar = alphaCharCount.CurrentValue;
-            paramSingleton.AphNum = alphaNumbering.CurrentValue;
+            paramSingleton.AphNum = Convert.ToInt32(alphaNumbering.CurrentValue);
 
             // A single new group is created for the whole run. Every named object and every dot
             // joins the same group.
@@ -421,7 +420,7 @@ namespace Soltavex.Acapulco.Commands
                 int objCount = objRefs.Count;
                 List<string> alphaNames = null;
                 string newStart = null;
-                NameGenerator.GetAlphabetical(ref prefix, ref suffix, ref startString, ref defString, ref charCount, ref objCount, ref alphaNames, ref newStart);
+                NameGenerator.GetAlphabetical(ref prefix, ref suffix, ref startString, ref defString, ref charCount, ref objCount, out alphaNames, out newStart);
                 objNames.AddRange(alphaNames);
                 strtString = newStart;
             }
@@ -432,7 +431,7 @@ namespace Soltavex.Acapulco.Commands
                 int objCount = objRefs.Count;
                 List<string> alphaNumberNames = null;
                 string newNumStart = null;
-                NameGenerator.GetAlphaNumerical(ref prefix, ref suffix, ref startString, ref defString, ref charCount, ref objCount, ref alphaNumberNames, ref newNumStart);
+                NameGenerator.GetAlphaNumerical(ref prefix, ref suffix, ref startString, ref defString, ref charCount, ref objCount, out alphaNumberNames, out newNumStart);
                 objNames.AddRange(alphaNumberNames);
                 strtString = newNumStart;
             }

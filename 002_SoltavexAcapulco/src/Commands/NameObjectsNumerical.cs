@@ -366,7 +366,7 @@ namespace Soltavex.Acapulco.Commands
 
             // Fills modNumeric with one name per object in list order and gives remainderNum, the
             // value the next run starts from.
-            NameGenerator.GetNumeric(ref prefix, ref suffix, ref numStart, ref numEnd, ref totalList, ref modNumeric, ref remainderNum);
+            NameGenerator.GetNumeric(ref prefix, ref suffix, ref numStart, ref numEnd, ref totalList, out modNumeric, out remainderNum);
 
 
             for (int i = 0; i < listObjs.Count; i++)
@@ -540,4 +540,7 @@ namespace Soltavex.Acapulco.Commands
             return go;
         }
     }
+
+    /// <summary>The naming schemes in the Name Objects panel's tab order, as Type stores them.</summary>
+    public enum TabType { numerical, alphabetical }
 }

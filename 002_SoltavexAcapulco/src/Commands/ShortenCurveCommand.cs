@@ -762,7 +762,7 @@ namespace Soltavex.Acapulco.Commands
 
                 if (End > 0 && resultCurve != null)
                 {
-                    resultCurve = resultCurve.Trim(0, endCurveFraction);
+                    resultCurve = resultCurve.Trim(0.0, endCurveFraction);
                     endCrv = endCrv.Trim(endCurveFraction, ParamEnd);
                 }
                 else

@@ -29,6 +29,8 @@ namespace Soltavex.Acapulco.EtoForms
             // into the web view.
             txt = LicenseTextChanges.ReadAndChangeHTMLText(date, version);
             Resizable = false;
+            // Closing the window without a button is no agreement.
+            Result = Result.Cancel;
             Title = "License Agreement and Privacy Settings";
             Size = new Size(700, 600);
             Icon = Icon.FromResource("Soltavex.Acapulco.Resources.Acapulco_Logo_240x53_transparent.png");

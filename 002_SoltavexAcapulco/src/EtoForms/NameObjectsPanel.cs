@@ -91,11 +91,11 @@ namespace Soltavex.Acapulco.EtoForms
             {
                 // Here the list is passed as null, unlike the event-driven preview, which passes
                 // an empty list on the alphanumeric path.
-                NameGenerator.GetAlphabetical(ref prefix, ref suffix, ref aphStart, ref defaultStart, ref aphChar, ref count, ref names, ref lastName);
+                NameGenerator.GetAlphabetical(ref prefix, ref suffix, ref aphStart, ref defaultStart, ref aphChar, ref count, out names, out lastName);
             }
             else
             {
-                NameGenerator.GetAlphaNumerical(ref prefix, ref suffix, ref aphStart, ref defaultStart, ref aphChar, ref count, ref names, ref lastName);
+                NameGenerator.GetAlphaNumerical(ref prefix, ref suffix, ref aphStart, ref defaultStart, ref aphChar, ref count, out names, out lastName);
             }
             // Any ArgumentOutOfRangeException from a short list is not caught on this key-driven
             // path.
@@ -131,11 +131,11 @@ namespace Soltavex.Acapulco.EtoForms
 
                 if (aphNumbers)
                 {
-                    NameGenerator.GetAlphaNumerical(ref prefix, ref suffix, ref aphStart, ref defaultStart, ref aphChar, ref count, ref names, ref lastName);
+                    NameGenerator.GetAlphaNumerical(ref prefix, ref suffix, ref aphStart, ref defaultStart, ref aphChar, ref count, out names, out lastName);
                 }
                 else
                 {
-                    NameGenerator.GetAlphabetical(ref prefix, ref suffix, ref aphStart, ref defaultStart, ref aphChar, ref count, ref names, ref lastName);
+                    NameGenerator.GetAlphabetical(ref prefix, ref suffix, ref aphStart, ref defaultStart, ref aphChar, ref count, out names, out lastName);
                 }
                 // Second-to-last entry, as in the key-driven preview; a list shorter than two
                 // entries lands in the catch below.
@@ -157,7 +157,7 @@ namespace Soltavex.Acapulco.EtoForms
             int count = 1;
             int lastNumber = 0;
             List<string> names = null;
-            NameGenerator.GetNumeric(ref prefix, ref suffix, ref numStart, ref numDigits, ref count, ref names, ref lastNumber);
+            NameGenerator.GetNumeric(ref prefix, ref suffix, ref numStart, ref numDigits, ref count, out names, out lastNumber);
             // Unlike the alphabetical previews, the numeric preview takes the last entry.
             TextDisplay.Text = names[names.Count - 1];
         }

@@ -111,7 +111,7 @@ namespace Soltavex.Operators
             go.AddOptionToggle("KeepCuts", ref optKeepCuts);
             go.AddOptionToggle("ShortenClosedCurves", ref optIsClosed);
             int listOptIndex = go.AddOptionList("ShortenSytle", optionNames, styleOptValue);
-            go.AcceptNothing(acceptNothing: true);
+            go.AcceptNothing(true);
 
 
             var previewCurveConduit = new PreviewDisplay { Enabled = true };

@@ -80,6 +80,7 @@ namespace Rhino
     {
       var old = ModelUnitSystem;
       ModelUnitSystem = newUnitSystem;
+      if (old != newUnitSystem) RaiseDocumentPropertiesChanged(this);
       if (!scale || old == newUnitSystem) return;
       var factor = RhinoMath.UnitScale(old, newUnitSystem);
       var xform = Transform.Scale(Point3d.Origin, factor);

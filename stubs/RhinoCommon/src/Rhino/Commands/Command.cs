@@ -48,7 +48,7 @@ namespace Rhino.Commands
 
     public static event EventHandler<CommandEventArgs> BeginCommand;
     public static event EventHandler<CommandEventArgs> EndCommand;
-    public static event EventHandler<CommandEventArgs> UndoRedo;
+    public static event EventHandler<UndoRedoEventArgs> UndoRedo;
 
     public static bool InCommand() => s_running.Count > 0;
     public static bool InScriptRunnerCommand() => false;

@@ -82,6 +82,10 @@ namespace Rhino.PlugIns
     }
   }
 
+}
+
+namespace Rhino
+{
   /// <summary>Named values and child sections; a change is written to the owning file at once.</summary>
   public partial class PersistentSettings
   {
