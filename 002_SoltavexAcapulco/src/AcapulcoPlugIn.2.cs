@@ -91,6 +91,7 @@ namespace Soltavex.Acapulco
         }
       }
 
+      RegisterEvents();
       return base.OnLoad(ref errorMessage);
     }
 

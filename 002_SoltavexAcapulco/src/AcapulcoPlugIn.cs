@@ -56,11 +56,13 @@ namespace Soltavex.Acapulco
     private void OnDeleteObject(object sender, RhinoObjectEventArgs e)
     {
       Deleted.Add(e.TheObject);
+      RhinoApp.Idle += OnIdle;
     }
 
     private void OnIdle(object sender, EventArgs e)
     {
       RhinoApp.Idle -= OnIdle; // unregister the handler!
+      CheckDeletedObjects();
 
       if (notifyUpdate)
       {

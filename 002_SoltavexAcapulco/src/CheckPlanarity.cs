@@ -271,7 +271,7 @@ namespace Soltavex.Acapulco
                 }
                 else if (objRef.Object().ObjectType == ObjectType.Surface)
                 {
-                    Surface surface = objRef.Object().Geometry as Surface;
+                    Surface surface = objRef.Surface();
                     if (surface != null)
                     {
                         brep = surface.ToBrep();

@@ -40,8 +40,20 @@ namespace Soltavex.Tests.Acapulco
             return this;
         }
 
+        /// <summary>Gives the next typed lines (for Run or for a command's prompts and dialogs).</summary>
+        public AcapulcoStart Type(params string[] typedLines)
+        {
+            RhinoApp.InputSource = TextUi.Input = new StringReader(string.Join("\n", typedLines) + "\n");
+            return this;
+        }
+
+        /// <summary>Runs one command by its English name with typed answers, as the command line does.</summary>
+        public Rhino.Commands.Result Command(string name, params string[] answers) => Type(answers).Host.RunCommand(name);
+
         public void Dispose()
         {
+            // A host left without Run still ends its plug-ins, so a later start does not find them loaded.
+            Rhino.PlugIns.PlugIn.ShutdownPlugIns();
             Environment.SetEnvironmentVariable("RHINO_STUB_SETTINGS_DIR", null);
             RhinoApp.InputSource = Console.In;
             RhinoApp.Output = Console.Out;

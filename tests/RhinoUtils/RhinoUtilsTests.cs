@@ -53,7 +53,7 @@ namespace Soltavex.Tests.RhinoUtils
                 var group = new Plane(new Point3d(1, 2, 3), Vector3d.XAxis).GetDebugPlane(s.Doc);
                 var members = s.Doc.Groups.GroupMembers(group);
                 Assert.Equal(4, members.Length);
-                Assert.Equal(new[] { "XAxis", "YAxis", "ZAxis" }, members.Select(m => m.Attributes.Name).Where(n => n != "").OrderBy(n => n));
+                Assert.Equal(new[] { "XAxis", "YAxis", "ZAxis" }, members.Select(m => m.Attributes.Name).Where(n => n != null).OrderBy(n => n));
                 Assert.Equal(200, ((Curve)members.Single(m => m.Attributes.Name == "ZAxis").Geometry).GetLength(), 9);
             }
         }
@@ -67,7 +67,7 @@ namespace Soltavex.Tests.RhinoUtils
                 var def = s.Doc.InstanceDefinitions[index];
                 var box = new Box(new BoundingBox(0, 0, 0, 1, 1, 1)).ToBrep();
                 Assert.True(Blocks.AddGeometryToInstanceDefinition(def, box, new ObjectAttributes { Name = "lid" }, s.Doc));
-                Assert.Equal(new[] { "", "lid" }, def.GetObjects().Select(o => o.Attributes.Name));
+                Assert.Equal(new[] { null, "lid" }, def.GetObjects().Select(o => o.Attributes.Name));
                 Assert.False(Blocks.AddGeometryToInstanceDefinition(def, new List<GeometryBase> { box }, new List<ObjectAttributes>(), s.Doc));
 
                 var faces = box.Faces;

@@ -1,4 +1,5 @@
 using ApeCommon.Elements.Features;
+using DrillRow = ApeCommon.Elements.Features.DrillRow;
 using System.Reflection;
 
 namespace ApeCommon.Adapters

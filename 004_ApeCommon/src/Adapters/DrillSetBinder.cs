@@ -1,4 +1,5 @@
 using ApeCommon.Elements.Features;
+using DrillRow = ApeCommon.Elements.Features.DrillRow;
 using System;
 using System.Collections.Generic;
 using System.Linq;

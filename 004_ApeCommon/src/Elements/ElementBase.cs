@@ -1,12 +1,8 @@
 using ApeCommon.Adapters;
-using ApeCommon.AMO.BackgroundProcess;
-using ApeCommon.AMO.Serialization;
 using ApeCommon.Data;
 using ApeCommon.Data.Tables;
 using ApeCommon.Elements.Features;
 using ApeCommon.Elements.SerializationBinders;
-using ApeCommon.Errors;
-using ApeCommon.ErrorsAndWarnings;
 using ApeCommon.MetaData;
 using Newtonsoft.Json;
 using Soltavex.Ape.CommonUtils;

@@ -3,12 +3,6 @@ using System.Collections.Generic;
 
 namespace ApeCommon.Permission
 {
-  public interface IEditPermissions
-  {
-    bool EditAllowed { get; set; }
-    bool Unauthorized { get; set; }
-    List<string> GetErrorMessages();
-  }
   /// <summary>
   /// Permissions are worked out once, when the object is built, by the subclass's Analyze.
   /// </summary>

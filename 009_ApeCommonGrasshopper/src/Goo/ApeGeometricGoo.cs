@@ -5,6 +5,7 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using GH_IO.Serialization;
 using GH_IO.Types;
+using GH_Plane = GH_IO.Types.GH_Plane;
 using Soltavex.Ape.CommonUtils;
 using Rhino;
 using Rhino.DocObjects;

@@ -1,11 +1,7 @@
-using ApeCommon.Data.SeriLog;
 using ApeCommon.Elements;
-using ApeCommon.Elements.Features.DetailFeatures;
 using ApeCommon.Elements.Features.ProxyFeatures;
-using ApeCommon.IIO;
 using ApeCommon.MetaData;
 using ApeCommon.Adapters;
-using Soltavex.Ape.CommonUtils.Extensions;
 using Soltavex.Ape.RhinoUtils.Extensions;
 using Soltavex.Ape.RhinoUtils.Utilities;
 using Rhino;
@@ -674,7 +670,7 @@ namespace ApeCommon.Data.Tables
                         ElementBase.ReplaceDefinition(Instances.Doc,
                             uiAdapter.ReferencedObject,
                             elementBase,
-                            forceNew: false);
+                            false);
                     }
                 }
             }

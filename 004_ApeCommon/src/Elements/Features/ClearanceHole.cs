@@ -1,5 +1,4 @@
 using ApeCommon.Adapters;
-using ApeCommon.CustomGeometry;
 using Soltavex.Ape.CommonUtils;
 using Rhino.Geometry;
 using System;

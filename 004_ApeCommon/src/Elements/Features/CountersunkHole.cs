@@ -227,7 +227,7 @@ namespace ApeCommon.Elements.Features
         public override IControlBinder GetControlBinder(IUIAdapter adapter, int displayOrder)
         {
             return new CountersunkHoleBinder("Countersunk Hole", "Countersunk Hole", 
-                this, displayOrder, ControlType.Feature, this, adapter: adapter);
+                this, displayOrder, ControlType.Feature, this, false, null, adapter);
         }
 
         public override string ToString()

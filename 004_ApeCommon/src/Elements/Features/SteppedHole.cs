@@ -203,7 +203,7 @@ namespace ApeCommon.Elements.Features
         public override IControlBinder GetControlBinder(IUIAdapter adapter, int displayOrder)
         {
             return new SteppedHoleBinder("Stepped Hole", "Stepped Hole", this, displayOrder, ControlType.Feature,
-                this, adapter: adapter);
+                this, false, null, adapter);
         }
 
         public override string ToString()

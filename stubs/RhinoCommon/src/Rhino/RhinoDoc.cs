@@ -34,11 +34,11 @@ namespace Rhino
       s_docs.Add(this);
     }
     /// <summary>A new document that is not shown (the template is not read).</summary>
-    public static RhinoDoc CreateHeadless(string file3dmTemplatePath) => new RhinoDoc("");
+    public static RhinoDoc CreateHeadless(string file3dmTemplatePath) => new RhinoDoc(null);
     /// <summary>A new document that becomes the active one.</summary>
     public static RhinoDoc Create(string modelTemplateFileName)
     {
-      var doc = new RhinoDoc("");
+      var doc = new RhinoDoc(null);
       ActiveDoc = doc;
       NewDocument?.Invoke(null, new DocumentEventArgs(doc));
       return doc;
@@ -53,6 +53,7 @@ namespace Rhino
     public static RhinoDoc[] OpenDocuments() => s_docs.ToArray();
 
     public uint RuntimeSerialNumber { get; }
+    /// <summary>The file name of the document; null while it is untitled (never saved), as in Rhino.</summary>
     public string Name { get; set; }
     public string Path { get; set; }
     public bool Modified { get; set; }

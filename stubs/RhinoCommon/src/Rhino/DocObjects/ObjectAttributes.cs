@@ -28,7 +28,9 @@ namespace Rhino.DocObjects
     List<int> m_groups = new List<int>();
     public ObjectAttributes() { }
     public Guid ObjectId { get; set; }
-    public string Name { get; set; } = "";
+    string m_name;
+    /// <summary>The object's name; null when it has none (Rhino gives null for an empty name).</summary>
+    public string Name { get => string.IsNullOrEmpty(m_name) ? null : m_name; set => m_name = value; }
     public int LayerIndex { get; set; }
     public Color ObjectColor { get; set; } = Color.Black;
     public ObjectColorSource ColorSource { get; set; } = ObjectColorSource.ColorFromLayer;

@@ -54,9 +54,22 @@ namespace Rhino.UI
       return panel;
     }
 
-    /// <summary>Shows a registered panel of the active document until it is closed ("cancel"); unknown ids do nothing.</summary>
+    static readonly Dictionary<Guid, uint> s_pending = new Dictionary<Guid, uint>();
+
+    /// <summary>
+    /// Shows a registered panel of the active document until it is closed ("cancel"); unknown ids do nothing.
+    /// Rhino's OpenPanel returns at once and the panel stays beside the command line, so a panel opened while a
+    /// command runs is shown when the command line next waits (Rhino's idle): the command's own prompts come
+    /// first, and the panel's buttons can then run commands. It is shown for the document it was opened in.
+    /// </summary>
     public static void OpenPanel(Guid panelId, bool makeSelectedPanel)
     {
+      if (Rhino.Commands.Command.InCommand())
+      {
+        if (s_pending.Count == 0) RhinoApp.Idle += ShowPending;
+        s_pending[panelId] = RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0;
+        return;
+      }
       if (s_showing == panelId || !(GetPanel(panelId, RhinoDoc.ActiveDoc) is Control control)) return;
       uint sn = RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0;
       var previous = s_showing;
@@ -73,6 +86,15 @@ namespace Rhino.UI
         s_showing = previous;
         (control as IPanel)?.PanelHidden(sn, ShowPanelReason.ByUser);
       }
+    }
+
+    static void ShowPending(object sender, EventArgs e)
+    {
+      RhinoApp.Idle -= ShowPending;
+      var pending = new Dictionary<Guid, uint>(s_pending);
+      s_pending.Clear();
+      foreach (var p in pending)
+        if ((RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0) == p.Value) OpenPanel(p.Key, true);
     }
   }
 

@@ -27,6 +27,9 @@ namespace Rhino.DocObjects.Tables
       return a;
     }
     internal static uint NextSerial() => ++s_serial;
+    /// <summary>As in Rhino, a surface (other than an extrusion or a clipping plane) is kept as a one-face brep.</summary>
+    static GeometryBase Stored(GeometryBase geometry)
+      => geometry is Surface s && !(geometry is Extrusion) && !(geometry is ClippingPlaneSurface) ? s.ToBrep() ?? geometry : geometry;
 
     /// <summary>Puts an object (new or replacing) into the table and raises AddRhinoObject.</summary>
     internal Guid Insert(RhinoObject obj, Guid id, bool raise = true)
@@ -47,6 +50,7 @@ namespace Rhino.DocObjects.Tables
     public Guid Add(GeometryBase geometry, ObjectAttributes attributes)
     {
       if (geometry == null || !geometry.IsValid) return Guid.Empty;
+      geometry = Stored(geometry);
       var obj = RhinoObject.CreateFor(geometry);
       obj.Geometry = geometry.Duplicate();
       obj.Attributes = PrepareAttributes(attributes);
@@ -150,6 +154,7 @@ namespace Rhino.DocObjects.Tables
     {
       var old = FindId(objectId);
       if (old == null || geometry == null) return false;
+      geometry = Stored(geometry);
       var obj = RhinoObject.CreateFor(geometry);
       obj.Geometry = geometry.Duplicate();
       obj.Attributes = old.Attributes;

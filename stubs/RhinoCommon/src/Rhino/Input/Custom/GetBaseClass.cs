@@ -133,13 +133,12 @@ namespace Rhino.Input.Custom
     public CommandLineOption Option() => m_option;
     public int OptionIndex() => m_option?.Index ?? -1;
     public GetResult Result() => m_result;
+    /// <summary>As Rhino's SDK documents it: Cancel and ExitRhino map to themselves, every other result (Enter included) is Success.</summary>
     public Result CommandResult()
     {
       switch (m_result)
       {
         case GetResult.Cancel: return Commands.Result.Cancel;
-        case GetResult.Nothing: return Commands.Result.Nothing;
-        case GetResult.NoResult: return Commands.Result.Failure;
         case GetResult.ExitRhino: return Commands.Result.ExitRhino;
         default: return Commands.Result.Success;
       }

@@ -123,6 +123,9 @@ namespace Rhino.Input.Custom
       var t = o.ObjectType;
       var f = GeometryFilter;
       bool typeOk = (t & f) != 0 || (t == ObjectType.Extrusion && (f & (ObjectType.Surface | ObjectType.Brep)) != 0);
+      // A surface picked where faces may be picked is tested as its brep's face, as in Rhino.
+      if (typeOk && SubObjectSelect && (f & ObjectType.Surface) != 0 && (f & ObjectType.Brep) == 0 && o.Geometry is Brep b && b.Faces.Count == 1)
+        return CustomGeometryFilter(o, b.Faces[0], new ComponentIndex(ComponentIndexType.BrepFace, 0));
       return typeOk && CustomGeometryFilter(o, o.Geometry, ComponentIndex.Unset);
     }
     public GetResult Get() => GetMultiple(1, 1);
