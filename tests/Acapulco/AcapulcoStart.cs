@@ -25,6 +25,9 @@ namespace Soltavex.Tests.Acapulco
         public RhinoHost.Host Host { get; private set; }
         public bool Loaded { get; private set; }
 
+        /// <summary>Starts the host with the plug-in loaded and its agreement accepted (typed 4, then 6).</summary>
+        public static AcapulcoStart Accepted() => new AcapulcoStart().Load("4", "6");
+
         /// <summary>Starts the host and loads the plug-in; the lines not read by then are left for Run.</summary>
         public AcapulcoStart Load(params string[] typedLines)
         {

@@ -72,6 +72,7 @@ namespace Rhino.Commands
     }
 
     /// <summary>Runs the command as Rhino does: BeginCommand, RunCommand, EndCommand (with the result).</summary>
+    internal static readonly HashSet<Guid> PostPicked = new HashSet<Guid>();
     internal Result Execute(RhinoDoc doc, RunMode mode)
     {
       s_running.Push(this);
@@ -84,6 +85,12 @@ namespace Rhino.Commands
       finally
       {
         s_running.Pop();
+        // As in Rhino, objects picked at a command's prompts are unselected when the command ends; preselected ones stay.
+        if (s_running.Count == 0 && doc != null)
+        {
+          foreach (var id in PostPicked) { var o = doc.Objects.FindId(id); if (o != null && o.IsSelected(false) > 0) doc.Objects.Select(id, false); }
+          PostPicked.Clear();
+        }
         EndCommand?.Invoke(this, new CommandEventArgs(this, doc, rc));
       }
       return rc;

@@ -1,6 +1,6 @@
 // Stand-in for RhinoCommon's Rhino.UI.Panels, RhinoEtoApp and EtoExtensions. A registered panel is created once per document;
 // opening it shows it as Rhino's text screen shows a window (the Eto platform prints its controls and reads
-// lines until "cancel"), then it is hidden again.
+// lines until "cancel"), then it is hidden again; opened while a command runs, it is shown once the command line waits.
 using System;
 using System.Collections.Generic;
 using Eto.Forms;

@@ -35,7 +35,7 @@ namespace Rhino.DocObjects.Tables
     internal Guid Insert(RhinoObject obj, Guid id, bool raise = true)
     {
       obj.Document = m_doc; obj.IsDeleted = false;
-      obj.Id = id == Guid.Empty ? Guid.NewGuid() : id;
+      obj.Id = id == Guid.Empty || FindId(id) != null ? Guid.NewGuid() : id; // as in Rhino, an id in use is not taken twice
       obj.Attributes.ObjectId = obj.Id;
       obj.RuntimeSerialNumber = NextSerial();
       if (obj.Geometry != null) obj.Geometry.IsDocumentControlled = true;

@@ -154,7 +154,7 @@ namespace Rhino.Input.Custom
         if (picked.Count < min) { RhinoApp.WriteLine($"Select at least {min} object(s)."); return null; }
         if (maximumNumber > 0 && picked.Count > maximumNumber) picked = picked.Take(maximumNumber).ToList();
         if (DeselectAllBeforePostSelect) doc.Objects.UnselectAll();
-        foreach (var o in picked) { doc.Objects.SetSelected(o, true, true, true); m_objects.Add(new ObjRef(o)); }
+        foreach (var o in picked) { doc.Objects.SetSelected(o, true, true, true); m_objects.Add(new ObjRef(o)); Rhino.Commands.Command.PostPicked.Add(o.Id); }
         return GetResult.Object;
       });
     }
