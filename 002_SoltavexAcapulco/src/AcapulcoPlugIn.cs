@@ -56,6 +56,7 @@ namespace Soltavex.Acapulco
     private void OnDeleteObject(object sender, RhinoObjectEventArgs e)
     {
       Deleted.Add(e.TheObject);
+      RhinoApp.Idle -= OnIdle; // re-armed once, however many objects a command deletes
       RhinoApp.Idle += OnIdle;
     }
 
