@@ -14,13 +14,19 @@ namespace ApeCommon
     }
 
     /// <summary>
-    /// Licence tiers, declared from Free upwards.
+    /// Licence tiers, declared from Free upwards; Ape, ApeBasic, AssembleInBeta, Expert and Standard
+    /// are the bundles that the profile edit permissions name.
     /// </summary>
     public enum FeatureBundle
     {
         Free,
         Designer,
         Creator,
-        Corporate
+        Corporate,
+        Ape,
+        ApeBasic,
+        AssembleInBeta,
+        Expert,
+        Standard
     }
 }

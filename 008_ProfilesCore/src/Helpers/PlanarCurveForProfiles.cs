@@ -152,7 +152,7 @@ namespace Profiles.Core.Helpers
                             // The test uses the group's shared Plane and the tolerance passed into
                             // the constructor.
                             var relationship = Curve.PlanarClosedCurveRelationship(curve, curve2, this.Plane, tolerance);
-                            if (relationship == RegionContainment.AInsideB)
+                            if (relationship == RegionContainment.BInsideA)
                             {
                                 sectionCurveSets.AddInnerCurve(curve2);
                                 usedCurves.Add(curve2);

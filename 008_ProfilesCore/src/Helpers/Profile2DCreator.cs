@@ -270,9 +270,9 @@ namespace Profiles.Core.Helpers
             for (int i = 0; i < inputCurves.Count; i++)
             {
                 // Each remaining curve is tested only against the outer curve. A curve whose
-                // relationship is not AInsideB is neither returned nor kept here.
+                // relationship is not BInsideA (inside the outer curve) is neither returned nor kept here.
                 var outcome = Curve.PlanarClosedCurveRelationship(outerCurve1, inputCurves[i], curvePlane, doc.ModelAbsoluteTolerance);
-                if (outcome == RegionContainment.AInsideB)
+                if (outcome == RegionContainment.BInsideA)
                 {
                     innerCurves.Add(inputCurves[i]);
                 }

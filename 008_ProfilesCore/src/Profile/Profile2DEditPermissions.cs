@@ -1,5 +1,5 @@
 using ApeCommon;
-using ApeCommon.Instances;
+using static ApeCommon.Instances;
 using ApeCommon.Permission;
 using System.Collections.Generic;
 

@@ -1,9 +1,7 @@
-using Ape.Grasshopper.Items;
 using ApeCommon;
 using ApeCommon.Adapters;
 using ApeCommon.Elements;
 using ApeCommon.Elements.Features;
-using ApeCommon.Geometry;
 using ApeCommon.Permission;
 using Grasshopper.Kernel.Types;
 using Profiles.Core.Grasshopper;

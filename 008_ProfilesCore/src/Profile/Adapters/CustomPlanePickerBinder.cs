@@ -1,4 +1,3 @@
-using Ape.RhinoCommon.Attributes;
 using ApeCommon;
 using ApeCommon.Adapters;
 using Rhino.Geometry;

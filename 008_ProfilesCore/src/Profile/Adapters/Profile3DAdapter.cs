@@ -1,6 +1,7 @@
 using ApeCommon.Adapters;
 using ApeCommon.Elements;
 using ApeCommon.Elements.Features;
+using DrillRow = ApeCommon.Elements.Features.DrillRow;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using System;
@@ -109,27 +110,27 @@ namespace Profiles.Core.Profile.Adapters
             {
                 if (apeFeature is ClearanceHole clearanceHole)
                 {
-                    ClearanceHoleBinder binder = new ClearanceHoleBinder("Clearance Hole", "Clearance Holes", clearanceHole, displayOrder, ControlType.ComboBox, wrappedObject.Features, false, null, this);
+                    ClearanceHoleBinder binder = new ClearanceHoleBinder("Clearance Hole", "Clearance Holes", clearanceHole, displayOrder, ControlType.Feature, wrappedObject.Features, false, null, this);
                     controlBinders.Add(binder);
                 }
                 else if (apeFeature is CountersunkHole countersunkHole)
                 {
-                    CountersunkHoleBinder binder = new CountersunkHoleBinder("Countersunk Hole", "Countersunk Hole", countersunkHole, displayOrder, ControlType.ComboBox, wrappedObject.Features, false, null, this);
+                    CountersunkHoleBinder binder = new CountersunkHoleBinder("Countersunk Hole", "Countersunk Hole", countersunkHole, displayOrder, ControlType.Feature, wrappedObject.Features, false, null, this);
                     controlBinders.Add(binder);
                 }
                 else if (apeFeature is SteppedHole steppedHole)
                 {
-                    SteppedHoleBinder binder = new SteppedHoleBinder("Stepped Hole", "Stepped Hole", steppedHole, displayOrder, ControlType.ComboBox, wrappedObject.Features, false, null, this);
+                    SteppedHoleBinder binder = new SteppedHoleBinder("Stepped Hole", "Stepped Hole", steppedHole, displayOrder, ControlType.Feature, wrappedObject.Features, false, null, this);
                     controlBinders.Add(binder);
                 }
                 else if (apeFeature is DrillRow.DrillSet drillSet)
                 {
-                    DrillSetBinder binder = new DrillSetBinder("Drill Set", $"{drillSet.Hole.HoleType.ToString()} Drill Set", drillSet, displayOrder, ControlType.ComboBox, wrappedObject.Features, false, null, this);
+                    DrillSetBinder binder = new DrillSetBinder("Drill Set", $"{drillSet.Hole.HoleType.ToString()} Drill Set", drillSet, displayOrder, ControlType.Feature, wrappedObject.Features, false, null, this);
                     controlBinders.Add(binder);
                 }
                 else if (apeFeature is DrillRow.DrillRow drillRow)
                 {
-                    DrillRowBinder binder = new DrillRowBinder("Drill Row", $"{drillRow.Hole.HoleType.ToString()} Drill Row", drillRow, displayOrder, ControlType.ComboBox, wrappedObject.Features, false, null, this);
+                    DrillRowBinder binder = new DrillRowBinder("Drill Row", $"{drillRow.Hole.HoleType.ToString()} Drill Row", drillRow, displayOrder, ControlType.Feature, wrappedObject.Features, false, null, this);
                     controlBinders.Add(binder);
                 }
 
