@@ -15,7 +15,8 @@ namespace ApeCommon
 
     /// <summary>
     /// Licence tiers, declared from Free upwards; Ape, ApeBasic, AssembleInBeta, Expert and Standard
-    /// are the bundles that the profile edit permissions name.
+    /// are the bundles that the profile edit permissions name, NoLicense, Basic, Full and FullExtended
+    /// those that the A.P.E. plug-in's licence modes give.
     /// </summary>
     public enum FeatureBundle
     {
@@ -27,6 +28,10 @@ namespace ApeCommon
         ApeBasic,
         AssembleInBeta,
         Expert,
-        Standard
+        Standard,
+        NoLicense,
+        Basic,
+        Full,
+        FullExtended
     }
 }

@@ -10,6 +10,7 @@ namespace ApeCommon.Elements
         Purchased, //Accessible function if its removal would cause the element to not function
         Restricted, //Standard accesible function if its removal would cause the element to not function
         All,//All methods are accessible, including performance restricted and dependency methods
-        None//No method is accessible
+        None,//No method is accessible
+        DEFAULT//Elements that do not say their own mode
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ApeCommon.Data;
-using ApeCommon.Data.Hopper;
 using ApeCommon.Data.Tables;
 using ApeCommon.Elements;
 using Newtonsoft.Json;

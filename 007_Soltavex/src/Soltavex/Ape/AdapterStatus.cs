@@ -1,5 +1,8 @@
+using ApeCommon.Data;
 using ApeCommon.Permission;
+using Soltavex.Ape.Core.Elements.Hopper;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Soltavex.Ape
 {
@@ -19,5 +22,19 @@ namespace Soltavex.Ape
         public bool WarningWrongScale { get; set; }
         public string WarningInputMessage { get; set; }
         public List<string> MissingPlugins { get; set; }
+
+        /// <summary>The edit permissions of a placed block's definition, its scale, unverified scripts and missing plug-ins.</summary>
+        public AdapterStatus(ApeDocObject apeObject, bool solverPaused)
+        {
+            Permission = apeObject.Definition?.EditPermissions;
+            SolverPaused = solverPaused;
+            WarningWrongScale = apeObject.WronglyScaled;
+            if (apeObject.Definition?.ElementBase is GHElement element)
+            {
+                WarningScripts = element.UnverifiedScriptComponentsExist;
+                WarningPlugins = element.HasMissingPlugins;
+                MissingPlugins = element.GHMissingPluginItems.Select(x => x.PluginName).ToList();
+            }
+        }
     }
 }

@@ -8,7 +8,6 @@ using Rhino.Input.Custom;
 using ApeCommon.Adapters;
 using ApeCommon.Data;
 using ApeCommon.Data.Tables;
-using ApeCommon.Layouts;
 using Soltavex.Ape.DynamicEdit.CustomObjects;
 using System.Linq;
 using System.Drawing;

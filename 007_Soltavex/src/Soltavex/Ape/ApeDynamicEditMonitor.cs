@@ -1,6 +1,5 @@
 using ApeCommon;
 using ApeCommon.Data;
-using ApeCommon.Data.ApeData;
 using ApeCommon.Data.Tables;
 using Soltavex.Ape.DynamicEdit.CustomObjects;
 using Rhino;

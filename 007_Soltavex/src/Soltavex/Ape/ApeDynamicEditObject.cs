@@ -37,7 +37,7 @@ namespace Soltavex.Ape
 		private List<Guid> layerChangedObjIds = new List<Guid>();
 		private List<uint> serialsOfAllEditObjectsEverAdded = new List<uint>();
 
-		Soltavex.Ape.DynamicEdit.CustomObjects.ApeCustomGripsEnabler ApeCustomGripsEnabler;
+		Soltavex.Ape.DynamicEdit.ApeCustomGripsEnabler ApeCustomGripsEnabler;
 
 
 		bool TableModified { get; set; }
@@ -73,7 +73,7 @@ namespace Soltavex.Ape
         {
             if(ApeCustomGripsEnabler == null)
             {
-                ApeCustomGripsEnabler = new Soltavex.Ape.DynamicEdit.CustomObjects.ApeCustomGripsEnabler();
+                ApeCustomGripsEnabler = new Soltavex.Ape.DynamicEdit.ApeCustomGripsEnabler();
 
                 CustomObjectGrips.RegisterGripsEnabler(ApeCustomGripsEnabler.TurnOnGripsCurve, typeof(ApeCustomCurveGrips));
 

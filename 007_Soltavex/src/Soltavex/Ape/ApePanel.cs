@@ -24,7 +24,6 @@ using Soltavex.Ape.UIStatic.Views;
 using Soltavex.Ape.UI;
 using Soltavex.Ape.Data;
 using Soltavex.Ape.Core.Elements.UIAdapters;
-using Soltavex.Ape.UIStatic.Converters;
 using Soltavex.Ape.Display;
 using Soltavex.Ape.CommonUtils;
 

@@ -16,11 +16,9 @@ using ApeCommon.Data;
 using ApeCommon.Data.Tables;
 using Soltavex.Ape.Data;
 using Serilog;
-using Soltavex.Ape.UI.Etos;
 using TestProfile.UI.Bridges;
 using Newtonsoft.Json;
 using ApeCommon.Permission;
-using SparkData;
 
 
 namespace Soltavex.Ape
@@ -442,7 +440,7 @@ namespace Soltavex.Ape
                     RhinoApp.RunScript("_OptionsPage AdaptiveParts Enter", false);
 
                     // Once the panel is closed, check if the setting is allowed, and if so, reload the panel
-                    if (ApePlugInConfigSettings.ScriptingPolicy == ScriptingPolicyTypes.always)
+                    if (ApePlugInConfigSettings.ScriptingPolicy == ApeScriptingPolicy.AlwaysAsk)
                     {
                         // Select the block
                         var objectToSelect = new List<RhinoObject>();

@@ -6,11 +6,8 @@ using Eto.Drawing;
 using Eto.Forms;
 
 using Soltavex.Ape.Core.Elements.Hopper;
-using Soltavex.Ape.Core.Elements.Path;
 using Soltavex.Ape.Core.Elements.UIAdapters;
 
-using Soltavex.Ape.Core.Kernel.GH;
-using Soltavex.Ape.CommonUtils.Common;
 using Soltavex.Ape.RhinoUtils;
 using Soltavex.Ape.UI;
 using Soltavex.Ape.UIStatic.Bricks;

@@ -1,5 +1,4 @@
 using Eto.Forms;
-using Grasshopper.GUI.Gradient;
 using Soltavex.Ape.Core.Elements.UIAdapters;
 using Soltavex.Ape.UI;
 using Rhino;

@@ -4,6 +4,7 @@ using Grasshopper.Kernel;
 using System.Runtime.CompilerServices;
 using ApeCommon.Adapters;
 using Soltavex.Ape.UI;
+using Eto.Forms;
 
 namespace Soltavex.Ape
 {

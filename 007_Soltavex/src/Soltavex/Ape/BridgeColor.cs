@@ -5,7 +5,6 @@ using System.Drawing;
 using Soltavex.Ape.Core.Elements.UIAdapters;
 using ApeCommon.Adapters;
 using ApeCommon.Data.Tables;
-using ApeCommon.Resources;
 using Eto.Forms;
 using Soltavex.Ape.UI;
 using Color = System.Drawing.Color;

@@ -233,6 +233,28 @@ namespace Soltavex.Ape
     }
 
     /// <summary>
+    /// One entry of a DynamicViewModel as a property, read and written through the view model's indexer.
+    /// </summary>
+    public class MyCustomPropertyDescriptor : PropertyDescriptor
+    {
+        private readonly Type propertyType;
+
+        public MyCustomPropertyDescriptor(string name, Type type) : base(name, null)
+        {
+            propertyType = type;
+        }
+
+        public override Type ComponentType => typeof(DynamicViewModel);
+        public override bool IsReadOnly => false;
+        public override Type PropertyType => propertyType;
+        public override bool CanResetValue(object component) => false;
+        public override object GetValue(object component) => ((DynamicViewModel)component)[Name];
+        public override void ResetValue(object component) { }
+        public override void SetValue(object component, object value) => ((DynamicViewModel)component)[Name] = value;
+        public override bool ShouldSerializeValue(object component) => false;
+    }
+
+    /// <summary>
     /// Process-wide instance created lazily without locking. SetNull drops it, so the next
     /// GetInstance builds a fresh, empty one.
     /// </summary>

@@ -75,7 +75,7 @@ namespace Soltavex.Ape
             buttonFood4Rhino.Click += (o, e) => 
             {
                 // Opens the link in the system browser; the dialog stays open.
-                _ = Eto.Forms.Application.Instance.Open(PromptMessages.etoLicensing_RhinoAccountsLink);
+                Eto.Forms.Application.Instance.Open(PromptMessages.etoLicensing_RhinoAccountsLink);
             };
 
             Button continueButton = UIGeneralAssemblyMethods.GetButton(PromptMessages.licen_Request_Buttton_Added, fontMessageInArial);

@@ -1,6 +1,7 @@
 using Eto.Forms;
 using Newtonsoft.Json;
 using Soltavex.Ape.CommonUtils;
+using ApeCommon;
 using Serilog;
 using System;
 using System.IO;

@@ -58,7 +58,7 @@ namespace Soltavex.Ape
                 Padding = new Padding(10, 10, 10, 5),
                 Spacing = new Size(5, 5),
                 Rows = {
-		                                new TableRow(new[]{
+		                                new TableRow(new TableCell[]{
 			                                new Label { Text = string.Format(PromptMessages.NewerVersionFood4Rhino, strings), TextAlignment = Eto.Forms.TextAlignment.Center}
 			                             }),
 		                            }
@@ -139,7 +139,7 @@ namespace Soltavex.Ape
                 Padding = new Padding(10, 10, 10, 5),
                 Spacing = new Size(5, 5),
                 Rows = {
-		                                new TableRow(new[]{
+		                                new TableRow(new TableCell[]{
 			                                new Label { Text = string.Format(PromptMessages.NewerVersionPackageManager, strings), TextAlignment = Eto.Forms.TextAlignment.Center, Wrap = WrapMode.Word}
 			                             }),
 		                            }
@@ -210,7 +210,7 @@ namespace Soltavex.Ape
                 Padding = new Padding(10, 10, 10, 5),
                 Spacing = new Size(5, 5),
                 Rows = {
-		                                new TableRow(new[]{
+		                                new TableRow(new TableCell[]{
 			                                new Label
                                             { Text = string.Format(PromptMessages.NewerVersionPackageManager), TextAlignment = Eto.Forms.TextAlignment.Center, Wrap = WrapMode.Word}
 			                             }),

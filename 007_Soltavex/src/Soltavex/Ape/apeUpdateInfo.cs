@@ -22,7 +22,7 @@ namespace Soltavex.Ape
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
             // Show the plugin registration dialog in view-only mode
-            var dialog = new RegisterPluginDialog(0, isViewOnly: true);
+            var dialog = new RegisterPluginDialog(0, updateExistingInfo: true);
             dialog.ShowModal(RhinoEtoApp.MainWindow);
             dialog.BringToFront();
 

@@ -1,10 +1,8 @@
-using ApeCommon.Data.Hopper;
 using ApeCommon.Data.Tables;
 using Ape.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ApeCommon.Data.Settings;
 
 namespace Ape.Data.Tables
 {

@@ -1,5 +1,3 @@
-using Soltavex.Ape.CommonUtils.Extensions;
-using Soltavex.Ape.CommonUtils.Displayers;
 using Rhino.Geometry;
 using System;
 using System.Collections.Generic;

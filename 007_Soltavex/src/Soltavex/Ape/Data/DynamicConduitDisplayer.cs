@@ -161,10 +161,10 @@ namespace Soltavex.Ape.Data
                     //If Element is Modified Update the geometry
                     ApeDefinitionTable.Modify
                        (
-                       modified: Adapter.WrappedObject as ElementBase,
-                       old: old,
-                       rhinoObject: rhinoAdapter.ReferencedObject,
-                       updateAll: rhinoAdapter.UpdateAllInstances
+                       newState: Adapter.WrappedObject as ElementBase,
+                       oldState: old,
+                       referenceObject: rhinoAdapter.ReferencedObject,
+                       updateDefinition: rhinoAdapter.UpdateAllInstances
                        );
 
                 }

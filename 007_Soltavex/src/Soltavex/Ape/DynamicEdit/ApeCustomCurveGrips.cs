@@ -7,7 +7,6 @@ using Rhino.DocObjects;
 using Rhino.DocObjects.Custom;
 using Rhino.Geometry;
 using ApeCommon.Adapters;
-using ApeCommon.Utils;
 using Soltavex.Ape.BlockEdit.CustomObjects;
 
 

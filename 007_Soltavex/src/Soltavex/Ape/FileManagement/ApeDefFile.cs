@@ -2,7 +2,6 @@ using ApeCommon.ApeIO;
 using Newtonsoft.Json;
 using Soltavex.Ape.CommonUtils;
 using Soltavex.Ape.Core.Elements.Hopper;
-using Soltavex.Ape.RhinoUtils.FileSettingsDialog;
 using Serilog;
 using System;
 using System.IO;

@@ -48,7 +48,7 @@ namespace Soltavex.Ape.FileManagement
             foreach (GHInputBase input in gHElement.Inputs)
             {
                 CommandLineResult result = input.SetFromRhinoCommandLine(SoltavexApePlugIn.Doc, transform);
-                if (result == CommandLineResult.Success)
+                if (result == CommandLineResult.NewValue)
                 {
                     Edited = true;
                 }

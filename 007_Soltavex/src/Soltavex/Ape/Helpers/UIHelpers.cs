@@ -1,12 +1,9 @@
 using Eto.Drawing;
 using System.Windows.Forms;
-using Soltavex.Ape.UI.Hopper;
-using Soltavex.Ape.CommonUtils.HelpUtils;
 using System;
 using Soltavex.Ape.CommonUtils;
 using System.Windows.Forms.VisualStyles;
 using Eto.Forms;
-using Soltavex.Ape.CommonUtils.API;
 using ApeCommon;
 
 namespace Soltavex.Ape.Helpers

@@ -3,10 +3,7 @@ using Eto.Forms;
 using System.Runtime.InteropServices;
 using Rhino.UI;
 using Soltavex.Ape.CommonUtils;
-using Soltavex.Ape.CommonUtils.HelpUtils;
 using System;
-using Soltavex.Ape.CommonUtils.Constants;
-using Soltavex.Ape.Core.UI.Dialogs;
 using System.Text.RegularExpressions;
 
 namespace Soltavex.Ape.UI

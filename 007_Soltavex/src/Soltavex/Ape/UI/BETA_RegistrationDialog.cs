@@ -4,10 +4,7 @@ using System.Runtime.InteropServices;
 using Rhino.UI;
 using Soltavex.Ape.CommonUtils;
 using System.Text.RegularExpressions;
-using Soltavex.Ape.CommonUtils.HelpUtils;
 using static Soltavex.Ape.UI.UIStyles;
-using Soltavex.Ape.CommonUtils.Constants;
-using Soltavex.Ape.Core.UI.Dialogs;
 
 namespace Soltavex.Ape.UI
 {

@@ -1,14 +1,7 @@
 using ApeCommon.Adapters;
-using ApeCommon.Core.Unit;
 using ApeCommon.Data.Tables;
-using ApeCommon.Elements.Drafting;
 using ApeCommon.Elements.Features;
 using ApeCommon.Elements.Features.DrillRow;
-using ApeCommon.EtoUI.UI;
-using ApeCommon.Exceptions;
-using ApeCommon.RhinoUtils.Display;
-using ApeCommon.RhinoUtils.RhinoExtensions;
-using ApeCommon.RhinoUtils.Utilities;
 using Eto.Drawing;
 using Eto.Forms;
 

@@ -1,13 +1,6 @@
 using ApeCommon.Adapters;
-using ApeCommon.Core.Unit;
-using ApeCommon.Elements.Drafting;
 using ApeCommon.Elements.Features;
 using ApeCommon.Elements.Features.DrillRow;
-using ApeCommon.EtoUI.UI;
-using ApeCommon.Exceptions;
-using ApeCommon.RhinoUtils.Display;
-using ApeCommon.RhinoUtils.RhinoExtensions;
-using ApeCommon.RhinoUtils.Utilities;
 using Eto.Drawing;
 using Eto.Forms;
 

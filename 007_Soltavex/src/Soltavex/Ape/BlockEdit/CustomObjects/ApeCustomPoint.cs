@@ -4,7 +4,6 @@ using Rhino.DocObjects.Custom;
 using Rhino.Geometry;
 using Rhino.Display;
 using ApeCommon.Adapters;
-using ApeCommon.Utils;
 using Soltavex.Ape.DynamicEdit;
 using System;
 

@@ -5,6 +5,7 @@ using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using Rhino.UI;
+using Command = Rhino.Commands.Command;
 
 namespace Soltavex.Ape.Commands.Testing
 {

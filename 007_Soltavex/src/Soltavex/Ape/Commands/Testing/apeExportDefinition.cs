@@ -13,7 +13,6 @@ using Rhino.DocObjects.Tables;
 using Rhino.Geometry;
 using Rhino.Input;
 using Rhino.Input.Custom;
-using Rhino.Render;
 using Rhino.UI;
 using System;
 using System.IO;

@@ -1,9 +1,7 @@
 using ApeCommon.Adapters;
 using Newtonsoft.Json.Linq;
-using Soltavex.Ape.Catalog;
 using Soltavex.Ape.CommonUtils;
 using Soltavex.Ape.DynamicEdit;
-using Soltavex.Ape.DynamicEdit.LiquidApe;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using ApeCommon.Adapters;
-using ApeCommon.RhinoUtils;
 using Soltavex.Ape.CommonUtils;
 using Soltavex.Ape.RhinoUtils;
 using Rhino.DocObjects;

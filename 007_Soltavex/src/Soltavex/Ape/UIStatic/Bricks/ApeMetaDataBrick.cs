@@ -1,6 +1,4 @@
 using ApeCommon.Data;
-using ApeCommon.Data.Hopper;
-using ApeCommon.HostObjects;
 using ApeCommon.MetaData;
 using Eto.Drawing;
 using Eto.Forms;

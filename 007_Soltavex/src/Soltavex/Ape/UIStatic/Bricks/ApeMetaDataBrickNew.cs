@@ -96,13 +96,13 @@ namespace Soltavex.Ape.UIStatic.Bricks
             grid.Bind(e => e.DataContext, VM, vm => vm.InstanceMetaData, DualBindingMode.OneWay);
             grid.SelectedItemBinding.Bind(VM, vm => vm.SelectedEntry, DualBindingMode.TwoWay);
             // The command lives on the button inside the custom wrapper, its first child.
-            createNew.Children.ToList()[0].Bind(b => b.Command, VM, vm => vm.AddEntryCommand, DualBindingMode.OneWay);
-            removeSelected.Children.ToList()[0].Bind(b => b.Command, VM, vm => vm.RemoveEntryCommand, DualBindingMode.OneWay);
+            ((Button)createNew.Children.ToList()[0]).Bind(b => b.Command, VM, vm => vm.AddEntryCommand, DualBindingMode.OneWay);
+            ((Button)removeSelected.Children.ToList()[0]).Bind(b => b.Command, VM, vm => vm.RemoveEntryCommand, DualBindingMode.OneWay);
             removeSelected.Children.ToList()[0].Bind(b => b.Enabled, VM, vm => vm.CanRemoveEntry, DualBindingMode.OneWay);
             // The count label is driven through a hidden stepper bound to the collection count,
             // then formatted.
             numericHelper.ValueBinding.Bind(VM, "InstanceMetaData.Count", DualBindingMode.TwoWay);
-            numericHelper.ValueBinding.Convert(v => $"Count: {v}", null).Bind(countLabel, l => l.Text, DualBindingMode.TwoWay);
+            numericHelper.ValueBinding.Convert(v => $"Count: {v}", null).Bind((Label)countLabel.Content, l => l.Text, DualBindingMode.TwoWay);
             // A hidden label holds the selected entry's type name so the context menu can mark the
             // current type.
             datatypeHelper.TextBinding.Bind(VM,vm => vm.SelectedEntryDataType, DualBindingMode.TwoWay);
@@ -163,7 +163,7 @@ namespace Soltavex.Ape.UIStatic.Bricks
         private GridView PopulateGridView(IEnumerable<MetaDataTableEntry> entries)
         {
             grid = new GridView();
-            ApeMetaDataTableCellWidget KeyCell = new ApeMetaDataTableCellWidget(isKeyCell: true);
+            ApeMetaDataTableCellWidget KeyCell = new ApeMetaDataTableCellWidget(displayKeyAsContent: true);
             KeyCell.KeyChanged += KeyCell_KeyChanged;
             ApeMetaDataTableCellWidget ValueCell = new ApeMetaDataTableCellWidget();
             ValueCell.ValueChanged += ValueCell_ValueChanged;
