@@ -6,6 +6,7 @@ using ApeCommon.Permission;
 using GH_IO.Serialization;
 using GH_IO.Types;
 using Grasshopper;
+using Instances = Grasshopper.Instances;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Parameters;
@@ -593,7 +594,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper
             {
                 foreach (GHAuthenticatorInput authenticator in authenticators)
                 {
-                    if (authenticator.LoadState == GHComponentLoadState.UnLoaded)
+                    if (authenticator.LoadState == GHComponentLoadState.NotLoaded)
                     {
                         authenticator.LoadComponent(Document);
                     }
@@ -994,13 +995,13 @@ namespace Soltavex.Ape.Core.Elements.Hopper
             if (soltavexPlugin.CanPermitFreeAccessElementBase())
             {
                 AccessMode old = this.AccessMode;
-                accessMode = AccessMode.Free;
+                accessMode = AccessMode.All;
                 if (old != accessMode)
                 {
                     OnAccessModeChanged(new AccessModeChangedEvent(this));
                 }
             }
-            return accessMode == AccessMode.Free;
+            return accessMode == AccessMode.All;
         }
 
         public override bool SetExpiryDate(ISoltavexPlugin soltavexPlugin, DateTime dateTime)

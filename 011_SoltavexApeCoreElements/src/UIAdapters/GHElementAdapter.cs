@@ -91,7 +91,7 @@ namespace Soltavex.Ape.Core.Elements.UIAdapters
                 {
                     // The warning takes display order Count - 1, giving it the same order as the
                     // last input control.
-                    controlBinders.Add(new WarningMessageBinder("Warning","Warnings", "Current values have resulted in Invalid geometries. Please adjust values", controlBinders.Count - 1, ControlType.Message, this.WrappedObject, null, this));
+                    controlBinders.Add(new WarningMessageBinder("Warning","Warnings", "Current values have resulted in Invalid geometries. Please adjust values", controlBinders.Count - 1, ControlType.Label, this.WrappedObject, null, this));
                 }
             }
             else if (wrappedObject.MissingPlugins || wrappedObject.UnverifiedScriptComponentsExist)
@@ -106,7 +106,7 @@ namespace Soltavex.Ape.Core.Elements.UIAdapters
                     for (int i = 0; i < wrappedObject.GHMissingPluginItems.Count; i++)
                     {
                         GHMissingPluginItem missingPluginInfo = wrappedObject.GHMissingPluginItems[i];
-                        GHMissingPluginInfoBinder ghMissingPluginInfo = new GHMissingPluginInfoBinder("Missing Plugin", missingPluginInfo.PluginName, missingPluginInfo.AssemblyName, missingPluginInfo.VersionName, "Warnings", controlBinders.Count - 1, ControlType.Message, this.WrappedObject, null, this);
+                        GHMissingPluginInfoBinder ghMissingPluginInfo = new GHMissingPluginInfoBinder("Missing Plugin", missingPluginInfo.PluginName, missingPluginInfo.AssemblyName, missingPluginInfo.VersionName, "Warnings", controlBinders.Count - 1, ControlType.Label, this.WrappedObject, null, this);
                         controlBinders.Add(ghMissingPluginInfo);
                     }
                 }

@@ -64,7 +64,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.CustomParams
                 return new ApeGeometryObjectGoo(new ApeGeometryObject { Geometry = new ArcCurve(rhinoCircle), Attributes = new Rhino.DocObjects.ObjectAttributes() });
 
             if (val is Point3d rhinoPoint)
-                return new ApeGeometryObjectGoo(new ApeGeometryObject { Geometry = new Point(rhinoPoint), Attributes = new Rhino.DocObjects.ObjectAttributes() });
+                return new ApeGeometryObjectGoo(new ApeGeometryObject { Geometry = new Rhino.Geometry.Point(rhinoPoint), Attributes = new Rhino.DocObjects.ObjectAttributes() });
 
             if (val is Rectangle3d rectangle)
                 return new ApeGeometryObjectGoo(new ApeGeometryObject { Geometry = new PolylineCurve(rectangle.ToPolyline()), Attributes = new Rhino.DocObjects.ObjectAttributes() });

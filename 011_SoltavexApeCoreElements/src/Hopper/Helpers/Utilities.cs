@@ -75,7 +75,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Helpers
             return t;
         }
 
-        public static bool IsSubclassOfRawGeneric(Type generic, Type toCheck)
+        public static bool IsSubclassOfRawGeneric(this Type generic, Type toCheck)
         {
             while (toCheck is not null && toCheck != typeof(object))
             {

@@ -42,6 +42,7 @@ namespace Rhino
     public static void ClearCommandHistoryWindow() { }
     public static string CommandHistoryWindowText => "";
     public static void Wait() { }
+    public static void SetFocusToMainWindow(RhinoDoc doc) { }
     public static void Exit() { Closing?.Invoke(null, EventArgs.Empty); }
     public static void InvokeOnUiThread(Delegate method, params object[] args) => method.DynamicInvoke(args);
     public static bool InvokeRequired => false;

@@ -5,6 +5,7 @@ using Soltavex.Ape.Core.Elements.Hopper.Authentication;
 using Soltavex.Ape.Core.Elements.Hopper.CustomParams;
 using Rhino.Geometry;
 using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Custom
@@ -39,6 +40,27 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Custom
         public void CheckAuthentication()
         {
             Authenticated = Component.Authenticate();
+        }
+
+        public override IControlBinder GetControlBinder(int displayOrder, IUIAdapter owner)
+        {
+            return new BooleanToggleBinder(Name, Group, Authenticated, displayOrder, this, IsParent, GetType().GetProperty(nameof(Authenticated)), owner) { ReadOnly = true };
+        }
+
+        public override GHInputDataTypeHint GetDataType()
+        {
+            return GHInputDataTypeHint.Boolean;
+        }
+
+        public override IEnumerable<IGH_Goo> GetGooCollection()
+        {
+            return new GH_Boolean[] { new GH_Boolean(Authenticated) };
+        }
+
+        public override CommandLineResult SetFromRhinoCommandLine(Rhino.RhinoDoc doc, Transform transform)
+        {
+            CheckAuthentication();
+            return CommandLineResult.Default;
         }
         #endregion
     }

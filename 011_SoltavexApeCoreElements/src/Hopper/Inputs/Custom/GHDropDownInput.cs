@@ -105,7 +105,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Custom
                     Group,
                     SelectedItemIndex(),
                     displayOrder,
-                    ApeCommon.Adapters.ControlType.Method,
+                    ApeCommon.Adapters.ControlType.DropDown,
                     this,
                     IsParent,
                     null,

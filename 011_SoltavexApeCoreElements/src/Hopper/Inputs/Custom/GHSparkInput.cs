@@ -1,7 +1,6 @@
 using ApeCommon.Adapters;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
-using Soltavex.Ape.Core.Elements.Hopper.Extensions;
 using Soltavex.Ape.Core.Elements.Trigger;
 using Soltavex.Ape.Core.Elements.UIAdapters;
 using Rhino.Geometry;
@@ -92,7 +91,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Custom
                     Group,
                     true,
                     displayOrder,
-                    ApeCommon.Adapters.ControlType.Method,
+                    ApeCommon.Adapters.ControlType.Button,
                     this,
                     IsParent,
                     null,

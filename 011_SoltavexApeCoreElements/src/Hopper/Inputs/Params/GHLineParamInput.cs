@@ -1,11 +1,6 @@
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
-using Soltavex.Ape.Core.CommandHandlers;
-using Soltavex.Ape.Core.Elements.Hopper.Hints;
-using Soltavex.Ape.Core.Elements.Hopper.Panels;
-using Soltavex.Ape.Core.Elements.Hopper.Panels.Controls;
-using Soltavex.Ape.Core.Elements.Hopper.Panels.Controls.Extensions;
 using Rhino;
 using Rhino.Commands;
 using Rhino.DocObjects;
@@ -41,15 +36,15 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
         public override ApeCommon.Adapters.IControlBinder GetControlBinder(int displayOrder, ApeCommon.Adapters.IUIAdapter owner)
         {
             var linePickerBinder = new ApeCommon.Adapters.LinePickerBinder(
-                label: this.Name,
-                group: this.Group,
+                name: this.Name,
+                controlGroup: this.Group,
                 value: this.valueForBinder,
-                multiValues: this.ParamAccess == GH_ParamAccess.list,
+                pickMultiple: this.ParamAccess == GH_ParamAccess.list,
                 displayOrder: displayOrder,
-                isGlobalParam: this.GlobalParameter,
-                parentInput: this,
+                isGlobal: this.GlobalParameter,
+                concerningObject: this,
                 isParent: this.IsParent,
-                propertyInfo: typeof(GHInputBase).GetProperty(nameof(this.Value)), // Can't use this.getPropertyInfo as 'set' is not accessible
+                pInfo: typeof(GHInputBase).GetProperty(nameof(this.Value)), // Can't use this.getPropertyInfo as 'set' is not accessible
                 owner: owner
                 );
 

@@ -365,6 +365,18 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
         {
         }
 
+        protected GHIntegerParamInput(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context)
+        {
+        }
+
+        public override IControlBinder GetControlBinder(int displayOrder, IUIAdapter owner)
+        {
+            return new Soltavex.Ape.Core.Elements.UIAdapters.SliderBinder(Name, Group, ParamValue.FirstOrDefault(), int.MinValue, int.MaxValue, 0, Soltavex.Ape.Core.Elements.UIAdapters.SliderDataType.Integer, displayOrder, this, IsParent, typeof(GHInputBase).GetProperty(nameof(Value)), owner);
+        }
+
+        // The slider binder hands back a whole double.
+        protected override void AssignValue(object val) => base.AssignValue(val is double d ? (int)d : val);
+
         public override CommandLineResult SetFromRhinoCommandLine(RhinoDoc doc, Transform transform)
         {
             // Only an item parameter or a single-value list is prompted for. ParamValue[0] throws

@@ -3,7 +3,6 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
 using Newtonsoft.Json;
-using Soltavex.Ape.Core.Elements.Hopper.Extensions;
 using Soltavex.Ape.Core.Elements.Hopper.Helpers;
 using Soltavex.Ape.Core.Elements.UIAdapters;
 using Rhino;

@@ -1,11 +1,5 @@
 using ApeCommon.Adapters;
 using Grasshopper.Kernel;
-using Soltavex.Ape.Core.CommandHandlers;
-using Soltavex.Ape.Core.Elements.Hopper.Hints;
-using Soltavex.Ape.Core.Elements.Hopper.Panels;
-using Soltavex.Ape.Core.Elements.Hopper.Panels.Controls;
-using Soltavex.Ape.Core.Elements.Hopper.Panels.Controls.Extensions;
-using Soltavex.Ape.CoreUtils;
 using Rhino;
 using Rhino.Geometry;
 using System;

@@ -1,11 +1,6 @@
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
-using Soltavex.Ape.Core.CommandHandlers;
-using Soltavex.Ape.Core.Elements.Hopper.Hints;
-using Soltavex.Ape.Core.Elements.Hopper.Panels;
-using Soltavex.Ape.Core.Elements.Hopper.Panels.Controls;
-using Soltavex.Ape.Core.Elements.Hopper.Panels.Controls.Extensions;
 using Rhino;
 using Rhino.Commands;
 using Rhino.Input;
@@ -69,13 +64,13 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
             }
 
             var textboxBinder = new ApeCommon.Adapters.TextboxBinder(
-                label: this.Name,
-                group: this.Group,
+                name: this.Name,
+                controlGroup: this.Group,
                 value: text,
                 displayOrder: displayOrder,
-                parentInput: this,
+                concerningObject: this,
                 isParent: this.IsParent,
-                propertyInfo: typeof(GHInputBase).GetProperty(nameof(this.Value)), // Can't use this.getPropertyInfo as 'set' is not accessible
+                pInfo: typeof(GHInputBase).GetProperty(nameof(this.Value)), // Can't use this.getPropertyInfo as 'set' is not accessible
                 owner: owner
                 );
 

@@ -1,6 +1,6 @@
 using ApeCommon;
 using ApeCommon.Elements;
-using ApeCommon.Instances;
+using static ApeCommon.Instances;
 using ApeCommon.Permission;
 using GH_IO.Serialization;
 using Soltavex.Ape.Core.Elements.Hopper;
@@ -66,12 +66,12 @@ namespace Soltavex.Ape.Permission
             }
 
             // Complimentary access overrides the complexity limits only until the expiry passes.
-            if (gHElement.AccessMode == AccessMode.Complimentary && !Expired)
+            if (gHElement.AccessMode == AccessMode.All && !Expired)
             {
                 EditAllowed = true;
                 return;
             }
-            if (featureBundle == FeatureBundle.CompanyFull || featureBundle == FeatureBundle.CompanyElements || featureBundle == FeatureBundle.Teaching)
+            if (featureBundle == FeatureBundle.Corporate || featureBundle == FeatureBundle.Creator)
             {
                 EditAllowed = true;
                 return;

@@ -130,6 +130,7 @@ namespace Rhino.Geometry
       return false;
     }
     public bool IsArc() => TryGetArc(out _);
+    public bool IsArc(double tolerance) => TryGetArc(out _, tolerance);
     public bool TryGetArc(out Arc arc) => TryGetArc(out arc, RhinoMath.ZeroTolerance);
     public virtual bool TryGetArc(out Arc arc, double tolerance)
     {
@@ -155,6 +156,7 @@ namespace Rhino.Geometry
       return true;
     }
     public bool IsCircle() => TryGetCircle(out _);
+    public bool IsCircle(double tolerance) => TryGetCircle(out _, tolerance);
 
     public bool IsPlanar() => IsPlanar(RhinoMath.ZeroTolerance);
     public bool IsPlanar(double tolerance) => TryGetPlane(out _, tolerance);

@@ -102,6 +102,7 @@ namespace Rhino.Input.Custom
     public bool ProxyBrepFromSubD { get; set; }
     public bool ObjectsWerePreselected { get; private set; }
     public void EnablePreSelect(bool enable, bool ignoreUnacceptablePreselectedObjects) { m_preselect = enable; }
+    public void DisablePreSelect() { m_preselect = false; }
     public void EnablePostSelect(bool enable) { m_postselect = enable; }
     public void EnableSelPrevious(bool enable) { }
     public void EnableHighlight(bool enable) { }
