@@ -42,7 +42,8 @@ namespace Rhino.DocObjects.Tables
         (o.IsHidden ? s.HiddenObjects : o.IsLocked ? s.LockedObjects : s.NormalObjects)
         && (o.ObjectType & s.ObjectTypeFilter) != 0
         && (s.NameFilter == null || o.Name == s.NameFilter)
-        && (s.LayerIndexFilter < 0 || o.Attributes.LayerIndex == s.LayerIndexFilter)).ToList();
+        && (s.LayerIndexFilter < 0 || o.Attributes.LayerIndex == s.LayerIndexFilter)
+        && (!s.SelectedObjectsFilter || o.m_selected)).ToList();
     }
   }
 }

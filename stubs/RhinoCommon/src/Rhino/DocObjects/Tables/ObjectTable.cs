@@ -253,7 +253,8 @@ namespace Rhino.DocObjects.Tables
       if (sel.Count > 0) RhinoDoc.RaiseDeselectAllObjects(new RhinoDeselectAllObjectsEventArgs(m_doc, sel.Count));
       return sel.Count;
     }
-    public IEnumerable<RhinoObject> GetSelectedObjects(bool includeLights, bool includeGrips) => m_objects.Where(o => o.m_selected).ToList();
+    public IEnumerable<RhinoObject> GetSelectedObjects(bool includeLights, bool includeGrips)
+      => m_objects.Where(o => o.m_selected).Concat(includeGrips ? SelectedGrips() : Enumerable.Empty<RhinoObject>()).ToList();
     public IEnumerable<RhinoObject> GetSelectedObjects(ObjectType filter) => m_objects.Where(o => o.m_selected && (o.ObjectType & filter) != 0).ToList();
     public bool SelectedObjectsExist(ObjectType objectType, bool checkSubObjects) => m_objects.Any(o => o.m_selected && (o.ObjectType & objectType) != 0);
 
