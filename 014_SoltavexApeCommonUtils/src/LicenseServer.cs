@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Soltavex.Ape.CommonUtils.Properties;
 using Serilog;
 using System;
 using System.Collections.Generic;
@@ -19,7 +20,7 @@ namespace Soltavex.Ape.CommonUtils
             SoltavexLicense license = new();
             try
             {
-                string URL = @"https://license-server.example/apezoo/fetch_license?key=" + licenseKey;
+                string URL = Resources.SOLTAVEX_LICENSE_SERVER_URI + @"apezoo/fetch_license?key=" + licenseKey;
                 using (var client = new HttpClient())
                 {
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(AuthenticationSchemes.Basic.ToString(), "<BASIC_AUTH_CREDENTIALS>");
@@ -66,7 +67,7 @@ namespace Soltavex.Ape.CommonUtils
             SoltavexLicense license = new();
             try
             {
-                string URL = @"https://license-server.example/apezoo/checkout_license";
+                string URL = Resources.SOLTAVEX_LICENSE_SERVER_URI + @"apezoo/checkout_license";
 
                 using (var client = new HttpClient())
                 {
@@ -117,7 +118,7 @@ namespace Soltavex.Ape.CommonUtils
             SoltavexLicense soltavexLicense = new();
             try
             {
-                string URL = @"https://license-server.example/apezoo/renew_license";
+                string URL = Resources.SOLTAVEX_LICENSE_SERVER_URI + @"apezoo/renew_license";
 
                 using (var client = new HttpClient())
                 {
@@ -167,7 +168,7 @@ namespace Soltavex.Ape.CommonUtils
             Log.Information("Returning license to server ...");
             try
             {
-                string URL = @"https://license-server.example/apezoo/checkin_license";
+                string URL = Resources.SOLTAVEX_LICENSE_SERVER_URI + @"apezoo/checkin_license";
 
                 using (var client = new HttpClient())
                 {

@@ -153,7 +153,7 @@ namespace Soltavex.Ape.CommonUtils
 
             try
             {
-                string url = @"https://license-server.example/api/License";
+                string url = Resources.SOLTAVEX_LICENSE_SERVER_URI + @"api/License";
 
                 using (var client = new HttpClient())
                 {
@@ -199,7 +199,7 @@ namespace Soltavex.Ape.CommonUtils
 
             try
             {
-                string url = @"https://license-server.example/api/License";
+                string url = Resources.SOLTAVEX_LICENSE_SERVER_URI + @"api/License";
 
                 using (var client = new HttpClient())
                 {
@@ -242,7 +242,7 @@ namespace Soltavex.Ape.CommonUtils
 
             try
             {
-                string url = @"https://license-server.example/api/User";
+                string url = Resources.SOLTAVEX_LICENSE_SERVER_URI + @"api/User";
 
                 using (var client = new HttpClient())
                 {
@@ -306,7 +306,7 @@ namespace Soltavex.Ape.CommonUtils
             SoltavexLicense licenseState = new();
             try
             {
-                string url = @"https://license-server.example/apezoo/checkout_license";
+                string url = Resources.SOLTAVEX_LICENSE_SERVER_URI + @"apezoo/checkout_license";
                 using (var client = new HttpClient())
                 {
                     var requestData = new Dictionary<string, object> {

@@ -46,5 +46,10 @@ namespace Soltavex.Ape.CommonUtils.Properties
         {
             get { return ResourceManager.GetString("SOLTAVEX_SERVER_USAGE_URI", resourceCulture); }
         }
+
+        internal static string SOLTAVEX_LICENSE_SERVER_URI
+        {
+            get { return ResourceManager.GetString("SOLTAVEX_LICENSE_SERVER_URI", resourceCulture); }
+        }
     }
 }

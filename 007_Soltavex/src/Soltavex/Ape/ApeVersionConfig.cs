@@ -35,7 +35,8 @@ namespace Soltavex.Ape
 
             CreationDate = new DateTime(2022, 11, 15);
 
-            LatestVersionUrl = "https://releases.vendor.example/latest.json";
+            // The update server, read from the plug-in settings: on this machine unless set otherwise.
+            LatestVersionUrl = SoltavexApePlugIn.Instance.Settings.GetString("LatestVersionUrl", "http://localhost:5080/latest.json");
         }
 
         private static ApeVersionConfig apeVersionConfig;

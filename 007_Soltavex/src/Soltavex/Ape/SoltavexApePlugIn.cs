@@ -85,7 +85,7 @@ namespace Soltavex.Ape
             return LoadReturnCode.Success;
         }
 
-        protected override void OnAddOptionPages(List<OptionsDialogPage> pages)
+        protected override void OptionsDialogPages(List<OptionsDialogPage> pages)
         {
             // apePanel opens it as "_OptionsPage AdaptiveParts".
             pages.Add(new ApeSettingsPage("AdaptiveParts"));
