@@ -264,6 +264,8 @@ namespace EtoText
             switch (control)
             {
                 case Button button: // ToggleButton toggles in PerformClick
+                    if (Clickable(button))
+                        Press(button); // a pointer's click presses the mouse on the button first
                     button.PerformClick();
                     break;
                 case LinkButton link:
@@ -287,15 +289,20 @@ namespace EtoText
                         Output.WriteLine("? control can't be clicked: give it a value with N=value");
                         return;
                     }
-                    // the pointer enters the control, presses and releases in its middle, and leaves
-                    var size = control.Size;
-                    var middle = new PointF(Math.Max(0, size.Width) / 2f, Math.Max(0, size.Height) / 2f);
-                    Events.Raise(control, "OnMouseEnter", new MouseEventArgs(MouseButtons.None, Keys.None, middle));
-                    Events.Raise(control, "OnMouseDown", new MouseEventArgs(MouseButtons.Primary, Keys.None, middle));
-                    Events.Raise(control, "OnMouseUp", new MouseEventArgs(MouseButtons.Primary, Keys.None, middle));
-                    Events.Raise(control, "OnMouseLeave", new MouseEventArgs(MouseButtons.None, Keys.None, middle));
+                    Press(control);
                     break;
             }
+        }
+
+        // the pointer enters the control, presses and releases in its middle, and leaves
+        static void Press(Control control)
+        {
+            var size = control.Size;
+            var middle = new PointF(Math.Max(0, size.Width) / 2f, Math.Max(0, size.Height) / 2f);
+            Events.Raise(control, "OnMouseEnter", new MouseEventArgs(MouseButtons.None, Keys.None, middle));
+            Events.Raise(control, "OnMouseDown", new MouseEventArgs(MouseButtons.Primary, Keys.None, middle));
+            Events.Raise(control, "OnMouseUp", new MouseEventArgs(MouseButtons.Primary, Keys.None, middle));
+            Events.Raise(control, "OnMouseLeave", new MouseEventArgs(MouseButtons.None, Keys.None, middle));
         }
 
         static void SelectRadio(RadioButton radio)
