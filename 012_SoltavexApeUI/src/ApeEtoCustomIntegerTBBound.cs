@@ -1,8 +1,6 @@
 using Eto.Drawing;
 using Eto.Forms;
 using System.Reflection;
-using Soltavex.Ape.Core.Helpers;
-using ApeCommon.Resources.Strings;
 
 namespace Soltavex.Ape.UI
 {

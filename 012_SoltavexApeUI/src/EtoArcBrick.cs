@@ -174,7 +174,7 @@ namespace Soltavex.Ape.UI
 
             // Add Coordinate Custom TextBoxes:
             AddCoordinateTextBoxes(BricksColumn1, BricksColumn2, this, new List<string>() { { PromptMessages.etoPropCircleCentroid } }, new List<string>() { { OriginCoordinates } },
-                new List<PropertyInfo>() { { GetType().GetProperty("OriginCoordinates") } });
+                new List<PropertyInfo>() { { GetType().GetProperty("OriginCoordinates") } }, false);
 
             // Arc Radius, Length, Rotation:
             var props = new List<PropertyInfo>()

@@ -103,9 +103,9 @@ namespace Soltavex.Ape.UI
 
             nameLayout.Add(label, new Point(0, 0));
             nameLayout.Add(brick.HeaderButton, new Point(1, 0));
-            nameLayout.SetColumnScale(0, resizable: true);
-            nameLayout.SetColumnScale(1, resizable: true);
-            nameLayout.SetRowScale(0, resizable: true);
+            nameLayout.SetColumnScale(0, true);
+            nameLayout.SetColumnScale(1, true);
+            nameLayout.SetRowScale(0, true);
 
             return nameLayout;
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ApeCommon.Adapters;
 using ApeCommon.Data.Tables;
-using ApeCommon.Primitives;
 using Eto.Drawing;
 using Eto.Forms;
 using Soltavex.Ape.Core;

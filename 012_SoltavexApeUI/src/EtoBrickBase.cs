@@ -19,6 +19,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Geometry = Rhino.Geometry;
+using Point = Eto.Drawing.Point;
 
 namespace Soltavex.Ape.UI
 {

@@ -10,8 +10,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
-using static Soltavex.Ape.Core.RhinoGeometryUtils;
-using static Soltavex.Ape.RhinoUtils.ApeProgression;
 using static Soltavex.Ape.UI.UIStyles;
 
 namespace Soltavex.Ape.UI
@@ -224,7 +222,7 @@ namespace Soltavex.Ape.UI
             // reflection; a renamed property gives null here.
             var publNames = new[] { "ExtrusionHeight", "OuterRadius", "InnerRadius" }.ToList();
             var propTypes = new[] { GetType().GetProperty("ExtrusionHeight"), GetType().GetProperty("OuterRadius"), GetType().GetProperty("InnerRadius") }.ToList();
-            AddNumericTextBoxes(fDisp, fProp, this, publNames, propTypes, isIntegerBased: false);   // Double Label / Entry pairs
+            AddNumericTextBoxes(fDisp, fProp, this, publNames, propTypes, readOnly: false);   // Double Label / Entry pairs
 
             // Binding the checkboxes pushes their first values into CapBottom and CapTop;
             // suspending updates keeps that from rebuilding the pipe while the layout is built.
@@ -394,7 +392,7 @@ namespace Soltavex.Ape.UI
             var propVals = new [] { Area, Volume }.ToList();
             GetBrickLayoutDisplayComponentLists(this, dispNames, propVals, propNames, out var fDisp, out var fProp);
 
-            AddNumericTextBoxes(fDisp, fProp, this, new [] { PromptMessages.etoPropCircleRadius }.ToList(), new[] { GetType().GetProperty("Radius") }.ToList(), isIntegerBased: false);   // Double Label / Entry pairs
+            AddNumericTextBoxes(fDisp, fProp, this, new [] { PromptMessages.etoPropCircleRadius }.ToList(), new[] { GetType().GetProperty("Radius") }.ToList(), readOnly: false);   // Double Label / Entry pairs
 
             ExpandLayout(baseExpandedDoubleTextControlOptions, fDisp, fProp, 0);
 

@@ -133,7 +133,7 @@ namespace Soltavex.Ape.UI
                 if (!ext.IsCappedAtBottom && !ext.IsCappedAtTop)
                 {
                     //Create uncpped
-                    newExt = Extrusion.Create(profile, height, capped: false);
+                    newExt = Extrusion.Create(profile, height, cap: false);
                 }
                 else CreateExtrusion(profile, inProfiles, height, out newExt);
 
@@ -163,7 +163,7 @@ namespace Soltavex.Ape.UI
                 labels1, comboTextBoxes1, this,
                 new List<string> { nameof(this.ExtrusionHeight) },
                 new List<PropertyInfo> { this.GetType().GetProperty(nameof(this.ExtrusionHeight)) },
-                is_sliderControl: false);
+                readOnly: false);
 
             ExpandLayout(tl1, labels1, comboTextBoxes1);
             #endregion

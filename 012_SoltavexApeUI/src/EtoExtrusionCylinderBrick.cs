@@ -35,7 +35,7 @@ namespace Soltavex.Ape.UI
             Cylinder c = new Cylinder();
             // A zero tolerance means only an exact cylinder is accepted; if it fails, the radius
             // comes from a default Cylinder.
-            Value[0].TryGetFiniteCylinder(ref c, 0.0);
+            Value[0].TryGetFiniteCylinder(out c, 0.0);
             _cylinder = c;
             _radius = Cylinder.Radius;
 

@@ -1,8 +1,6 @@
 using ApeCommon.Adapters;
 using ApeCommon.Data.Tables;
-using ApeCommon.Elements.Enums;
 using ApeCommon.Elements.Features;
-using ApeCommon.Resources.Strings;
 using Eto.Drawing;
 using Eto.Forms;
 using Soltavex.Ape.UI.Bricks.Features;

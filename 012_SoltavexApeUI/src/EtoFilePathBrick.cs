@@ -2,8 +2,7 @@ using ApeCommon.Adapters;
 using ApeCommon.Data.Tables;
 using Eto.Drawing;
 using Eto.Forms;
-using Soltavex.Ape.Core.Elements.Etoplates;
-using Soltavex.Ape.Rhinoutils;
+using Soltavex.Ape.RhinoUtils;
 using Rhino;
 using Rhino.DocObjects;
 using System.Collections.Generic;
@@ -192,7 +191,7 @@ namespace Soltavex.Ape.UI
         }
         private void SetHeader()
         {
-            Expander = new ApeEtoCustomExpander(UIGeneralAssemblyMethods.GetLabelHeader(Binder.Name));
+            Expander = new ApeEtoCustomExpander(UIGeneralAssemblyMethods.GetLabelHeader(Binder.Name), Binder.Expanded);
             // Binds the expander to IsBrickExpanded both ways, so the Expander change handler
             // reads the new state.
             Expander.Bind<bool>("Value", this, "IsBrickExpanded");

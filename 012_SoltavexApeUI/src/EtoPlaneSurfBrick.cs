@@ -226,8 +226,8 @@ namespace Soltavex.Ape.UI
 
             // Layout for properties.
             TableLayout rect = new TableLayout(2, this.GetType().GetProperties().Length + 1);
-            rect.SetColumnScale(0, resizable: true);
-            rect.SetColumnScale(1, resizable: true);
+            rect.SetColumnScale(0, true);
+            rect.SetColumnScale(1, true);
 
             List<Control> displayText = new List<Control>();
             List<Control> props = new List<Control>();
@@ -265,8 +265,8 @@ namespace Soltavex.Ape.UI
 
             // Layout for Buttons
             TableLayout functions = new TableLayout(2, 12);
-            functions.SetColumnScale(0, resizable: true);
-            functions.SetColumnScale(1, resizable: true);
+            functions.SetColumnScale(0, true);
+            functions.SetColumnScale(1, true);
 
             List<Control> ctrls_1 = new List<Control>();
             List<Control> ctrls_2 = new List<Control>();

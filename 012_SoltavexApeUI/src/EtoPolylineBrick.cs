@@ -268,8 +268,8 @@ namespace Soltavex.Ape.UI
             // The wrapped CheckBox is reached as the first child; CheckedChanged flips the conduit
             // instead of reading the checked state, so it assumes the two start in step.
             highlightConduitCheckBox.Bind<double>("Value", vmAccess, nameof(vmAccess.IsPolylineHighlightEnabled));
-            ((highlightConduitCheckBox.Children.ToList()[0] as CheckBox).CheckedChanged +=
-                HighlightConduitCheckBox_CheckedChanged);
+            (highlightConduitCheckBox.Children.ToList()[0] as CheckBox).CheckedChanged +=
+                HighlightConduitCheckBox_CheckedChanged;
 
             highlightConduitLabel.Height = 24;
             highlightConduitCheckBox.Height = 24;

@@ -167,7 +167,7 @@ namespace Soltavex.Ape.UI
 
             switch (type)
             {
-                case SliderDataType.Float:
+                case SliderDataType.Double:
                     break;
                 case SliderDataType.Integer:
                     // Math.Round uses banker's rounding, so 14.5 becomes 14 and 15.5 becomes 16.

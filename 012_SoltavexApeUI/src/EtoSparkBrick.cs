@@ -5,18 +5,15 @@ using System.Reflection;
 using Eto.Drawing;
 using Eto.Forms;
 
-using Soltavex.Ape.Core.Elements.ConstructionElements;
 using Soltavex.Ape.Core.Elements.UIAdapters;
 using Soltavex.Ape.RhinoUtils;
 
-using ApeCommon.ApeObjects;
 using ApeCommon.Adapters;
 using ApeCommon.Data.Tables;
 
 using Rhino.FileIO;
 using static Soltavex.Ape.UI.EtoUIProperties;
 using static Soltavex.Ape.Core.Elements.UIAdapters.DropDownListBinder;
-using Soltavex.Ape.Core.Elements.GeometryOperations;
 using Rhino.UI;
 using Rhino.DocObjects;
 using System.Dynamic;

@@ -11,27 +11,21 @@ using Rhino.DocObjects;
 using Eto.Drawing;
 using Eto.Forms;
 
-using Soltavex.Ape.Core.Elements.ConstructionElements;
 using Soltavex.Ape.RhinoUtils;
 
-using ApeCommon.ApeObjects;
 using ApeCommon.Adapters;
 using ApeCommon.Data.Tables;
 
 using Rhino.FileIO;
 using Eto.Forms.ThemedControls;
-using Soltavex.Ape.Core.Serdes;
 using Rhino.Collections;
-using Soltavex.Ape.Core.Elements.AnalysisResults;
 using System.Security.Policy;
 using System.Linq.Expressions;
 using Soltavex.Ape.Core.Elements.UIAdapters;
 using System.Security.Cryptography;
-using Soltavex.Ape.Core.Elements.GeometryOperations;
-using Rhino.Render;
 
 using static Soltavex.Ape.UI.UIStyles;
-using static Soltavex.Ape.RhinoUtils.GeometryOps;
+using static Soltavex.Ape.UI.GeometryOps;
 
 namespace Soltavex.Ape.UI
 {
@@ -82,8 +76,8 @@ namespace Soltavex.Ape.UI
         /// </summary>
         private List<System.Reflection.PropertyInfo> sharedProperties { get; } = new List<System.Reflection.PropertyInfo>()
         {
-            typeof(EtoLineBrick).GetProperty(nameof(EtoLineBrick.Area)),
-            typeof(EtoLineBrick).GetProperty(nameof(EtoLineBrick.IsPlanar))
+            typeof(EtoSurfaceBrick).GetProperty(nameof(EtoSurfaceBrick.Area)),
+            typeof(EtoSurfaceBrick).GetProperty(nameof(EtoSurfaceBrick.IsPlanar))
         };
         private List<string> sharedPropertyLabelNames { get; } = new List<string>()
         {

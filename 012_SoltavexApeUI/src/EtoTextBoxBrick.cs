@@ -5,14 +5,11 @@ using System.Reflection;
 using Eto.Forms;
 using Eto.Drawing;
 
-using Soltavex.Ape.Core.Elements.ConstructionElements;
-using Soltavex.Ape.Core.Serdes;
 using Soltavex.Ape.RhinoUtils;
 
 using ApeCommon.Adapters;
 
 using Rhino.FileIO;
-using ApeCommon.ApeObjects;
 using ApeCommon.Data.Tables;
 using static Soltavex.Ape.UI.EtoUIProperties;
 

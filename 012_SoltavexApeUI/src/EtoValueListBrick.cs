@@ -10,11 +10,9 @@ using Rhino.DocObjects;
 using Eto.Drawing;
 using Eto.Forms;
 
-using Soltavex.Ape.Core.Elements.ConstructionElements;
 using Soltavex.Ape.Core.Elements.UIAdapters;
 using Soltavex.Ape.RhinoUtils;
 
-using ApeCommon.ApeObjects;
 using ApeCommon.Adapters;
 using ApeCommon.Data.Tables;
 

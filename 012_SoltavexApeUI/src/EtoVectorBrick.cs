@@ -12,7 +12,6 @@ using ApeCommon;
 using ApeCommon.Adapters;
 using ApeCommon.Data.Tables;
 using Soltavex.Ape.Core.Elements.UIAdapters;
-using Soltavex.Ape.Core.Elements.ControlDefinitions;
 using Soltavex.Ape.RhinoUtils;
 
 namespace Soltavex.Ape.UI

@@ -43,7 +43,7 @@ namespace Soltavex.Ape.UI
                 Close();
             };
 
-            var messageLabel = UIGeneralAssemblyMethods.GetLabel(_vm.Message,true);
+            var messageLabel = UIGeneralAssemblyMethods.GetLabel(_vm.Message,true, false, null);
             messageLabel.TextAlignment = TextAlignment.Center;
             messageLabel.Wrap = WrapMode.Word;
 

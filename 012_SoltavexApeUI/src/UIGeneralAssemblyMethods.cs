@@ -1,8 +1,6 @@
 #region
 using Eto.Drawing;
 using Eto.Forms;
-using Soltavex.Ape.Core.Functions;
-using Soltavex.Ape.UI.Commands;
 using Rhino;
 using Serilog;
 using System;
@@ -20,7 +18,7 @@ using Control = Eto.Forms.Control;
 
 namespace Soltavex.Ape.UI
 {
-  public class UIGeneralAssemblyMethods
+  public static class UIGeneralAssemblyMethods
   {
     /// <summary>
     /// The resource is matched by suffix, so Single throws when no name ends with Name or when more
@@ -109,7 +107,7 @@ namespace Soltavex.Ape.UI
       };
       return b;
     }
-    public static Control GetLinkButton(string prompt, bool overrideStyle, string url)
+    public static Control GetLinkButton(this string prompt, bool overrideStyle, string url)
     {
       String style = null;
 
@@ -136,7 +134,7 @@ namespace Soltavex.Ape.UI
 
       return q;
     }
-    public static Control GetLabelHeader(String text)
+    public static Control GetLabelHeader(this String text)
     {
       Label label = new Label() { Text = text, Style = "ApeLabel" };
 

@@ -10,7 +10,6 @@ using Soltavex.Ape.Core.Elements.Hopper.Inputs.Custom;
 using System.IO;
 using Soltavex.Ape.Core.Elements.Trigger;
 using System;
-using ApeCommon.Serilog;
 
 namespace Soltavex.Ape.UI.Bricks
 {

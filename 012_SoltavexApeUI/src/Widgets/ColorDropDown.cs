@@ -11,6 +11,7 @@ using Graphics = System.Drawing.Graphics;
 using SolidBrush = System.Drawing.SolidBrush;
 using Image = Eto.Drawing.Image;
 using Bitmap = Eto.Drawing.Bitmap;
+using ImageFormat = System.Drawing.Imaging.ImageFormat;
 
 namespace Soltavex.Ape.UI.Widgets
 {

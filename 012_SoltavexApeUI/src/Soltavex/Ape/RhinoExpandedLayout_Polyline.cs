@@ -103,7 +103,7 @@ namespace Soltavex.Ape
             uiRows.Rows.Add(UIGeneralAssemblyMethods.GetResponsiveRow(null, null, null, refreshButton));
 
             //togglemode
-            Control cModeVanilla = UIGeneralAssemblyMethods.GetLabelExpanded("Computation Mode", isRequired: true);
+            Control cModeVanilla = UIGeneralAssemblyMethods.GetLabelExpanded("Computation Mode");
 
             ListItemCollection itemListBBoxVanilla = new ListItemCollection();
 
@@ -127,7 +127,7 @@ namespace Soltavex.Ape
                 RhiObjVMSingleton.GetInstance().vanillaBBox_Mode = dropBBoxModeVanilla.SelectedIndex;
             };
 
-            Button genMinBBoxCurve = UIGeneralAssemblyMethods.GetButton("Try Get Minimal BBox", isRequired: true);
+            Button genMinBBoxCurve = UIGeneralAssemblyMethods.GetButton("Try Get Minimal BBox");
             genMinBBoxCurve.Click += GenerateMinBBox;
 
             void GenerateMinBBox(Object o, EventArgs e)

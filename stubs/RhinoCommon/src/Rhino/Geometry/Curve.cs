@@ -480,7 +480,7 @@ namespace Rhino.Geometry
       for (int i = 1; i < pts.Count; i++) knots.Add(knots[i - 1] + pts[i - 1].DistanceTo(pts[i]));
       return new NurbsCurve(1, pts, Enumerable.Repeat(1.0, pts.Count).ToList(), knots);
     }
-    public int Degree => m_degree;
+    public override int Degree => m_degree;
     public int Order => m_degree + 1;
     public bool IsRational => m_w.Any(w => w != 1.0);
     public int PointCount => m_cv.Length;

@@ -92,7 +92,7 @@ namespace Rhino.Geometry
     public double Diameter { get => 2 * m_radius; set => m_radius = value / 2; }
     public Point3d Center { get => m_plane.Origin; set => m_plane.Origin = value; }
     public Vector3d Normal => m_plane.ZAxis;
-    public double Circumference => 2 * Math.PI * Math.Abs(m_radius);
+    public double Circumference { get => 2 * Math.PI * Math.Abs(m_radius); set => m_radius = value / (2 * Math.PI); }
     public bool IsValid => m_plane.IsValid && RhinoMath.IsValidDouble(m_radius) && m_radius > 0;
     public BoundingBox BoundingBox { get { var pts = new List<Point3d>(); for (int i = 0; i < 64; i++) pts.Add(PointAt(i * Math.PI / 32)); return new BoundingBox(pts); } }
     public Point3d PointAt(double t) => m_plane.PointAt(m_radius * Math.Cos(t), m_radius * Math.Sin(t));
