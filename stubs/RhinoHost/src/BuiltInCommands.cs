@@ -28,6 +28,9 @@ namespace RhinoHost
       new PlaneSrfCommand();
       new DeleteCommand();
       new ListCommand();
+      new OptionsCommand();
+      new PointsOnCommand();
+      new MoveCommand();
     }
 
     /// <summary>Asks for a point (and a number when acceptNumber); returns the getter's result.</summary>

@@ -88,7 +88,7 @@ namespace Rhino.Commands
         // As in Rhino, objects picked at a command's prompts are unselected when the command ends; preselected ones stay.
         if (s_running.Count == 0 && doc != null)
         {
-          foreach (var id in PostPicked) { var o = doc.Objects.FindId(id); if (o != null && o.IsSelected(false) > 0) doc.Objects.Select(id, false); }
+          foreach (var id in PostPicked) { var o = doc.Objects.FindId(id); if (o != null && o.IsSelected(false) > 0) doc.Objects.Select(id, false); else if (o == null && doc.Objects.FindGrip(id) is DocObjects.GripObject g) g.m_selected = false; }
           PostPicked.Clear();
         }
         EndCommand?.Invoke(this, new CommandEventArgs(this, doc, rc));

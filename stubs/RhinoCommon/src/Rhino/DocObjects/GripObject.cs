@@ -10,7 +10,7 @@ namespace Rhino.DocObjects
   {
     Point3d m_original = Point3d.Origin;
     Point3d m_current = Point3d.Origin;
-    protected GripObject() { Geometry = new Geometry.Point(Point3d.Origin); }
+    protected GripObject() { Id = Guid.NewGuid(); Geometry = new Geometry.Point(Point3d.Origin); }
     internal Custom.CustomObjectGrips OwnerGrips { get; set; }
     public override ObjectType ObjectType => ObjectType.Grip;
     /// <summary>The object whose grip this is.</summary>

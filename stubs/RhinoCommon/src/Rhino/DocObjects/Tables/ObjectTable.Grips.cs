@@ -7,6 +7,8 @@ namespace Rhino.DocObjects.Tables
 {
   public partial class ObjectTable
   {
+    /// <summary>A grip (of an object whose grips are on) by its id; picked by typed id like an object.</summary>
+    internal GripObject FindGrip(System.Guid id) => m_objects.Where(o => o.m_grips != null).SelectMany(o => o.m_grips.Grips).FirstOrDefault(g => g.Id == id);
     IEnumerable<RhinoObject> SelectedGrips() => m_objects.Where(o => o.m_grips != null).SelectMany(o => o.m_grips.Grips).Where(g => g.m_selected);
 
     /// <summary>

@@ -154,7 +154,7 @@ namespace Rhino.Input.Custom
         if (picked.Count < min) { RhinoApp.WriteLine($"Select at least {min} object(s)."); return null; }
         if (maximumNumber > 0 && picked.Count > maximumNumber) picked = picked.Take(maximumNumber).ToList();
         if (DeselectAllBeforePostSelect) doc.Objects.UnselectAll();
-        foreach (var o in picked) { doc.Objects.SetSelected(o, true, true, true); m_objects.Add(new ObjRef(o)); Rhino.Commands.Command.PostPicked.Add(o.Id); }
+        foreach (var o in picked) { if (o is GripObject) o.m_selected = true; else doc.Objects.SetSelected(o, true, true, true); m_objects.Add(new ObjRef(o)); Rhino.Commands.Command.PostPicked.Add(o.Id); }
         return GetResult.Object;
       });
     }
@@ -171,7 +171,7 @@ namespace Rhino.Input.Custom
       foreach (var part in line.Split(new[] { ' ', ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
       {
         if (!Guid.TryParse(part, out var id)) return null;
-        var o = doc.Objects.FindId(id);
+        var o = doc.Objects.FindId(id) ?? doc.Objects.FindGrip(id);
         if (o == null || !o.IsSelectable() || !PassesFilter(o)) { RhinoApp.WriteLine("Object cannot be selected: " + part); continue; }
         if (!result.Contains(o)) result.Add(o);
       }
