@@ -1,6 +1,7 @@
-// Stand-in for RhinoCommon's custom grips (Rhino.DocObjects.Custom): CustomGripObject, CustomObjectGrips and its
-// grips-enabler registry, GripsDrawEventArgs. An object's grips are a list of grip objects kept by the owner; a
-// moved grip raises NewLocation, and ObjectTable.GripUpdate asks NewGeometry for the owner's new geometry.
+// Stand-in for RhinoCommon's custom grips and points (Rhino.DocObjects.Custom): CustomGripObject, CustomObjectGrips
+// and its grips-enabler registry, GripsDrawEventArgs (grips are never drawn here), CustomPointObject. An object's
+// grips are a list of grip objects kept by the owner; a moved grip raises NewLocation, and ObjectTable.GripUpdate
+// asks NewGeometry for the owner's new geometry.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,7 +19,7 @@ namespace Rhino.DocObjects.Custom
     public new Point3d OriginalLocation { get => base.OriginalLocation; set => SetOriginal(value); }
   }
 
-  public partial class CustomObjectGrips : IDisposable
+  public partial class CustomObjectGrips
   {
     static readonly List<KeyValuePair<Type, TurnOnGripsEventHandler>> s_enablers = new List<KeyValuePair<Type, TurnOnGripsEventHandler>>();
     readonly List<GripObject> m_grips = new List<GripObject>();
@@ -44,12 +45,9 @@ namespace Rhino.DocObjects.Custom
     }
 
     public RhinoObject OwnerObject { get; internal set; }
-    public int GripCount => m_grips.Count;
-    public GripObject Grip(int index) => index >= 0 && index < m_grips.Count ? m_grips[index] : null;
     internal IEnumerable<GripObject> Grips => m_grips;
     /// <summary>True when a grip was moved since the grips were made or last reset.</summary>
     public bool NewLocation { get; set; }
-    public bool GripsMoved => m_grips.Any(g => g.Moved);
 
     /// <summary>Adds a grip (once) at the end of the list; its Index is its place there.</summary>
     protected void AddGrip(CustomGripObject grip)
@@ -68,14 +66,12 @@ namespace Rhino.DocObjects.Custom
     protected virtual void OnDraw(GripsDrawEventArgs args) { }
 
     internal GeometryBase RaiseNewGeometry() => NewGeometry();
-    internal void RaiseDraw(GripsDrawEventArgs args) => OnDraw(args);
     internal void Reset()
     {
       foreach (var g in m_grips) g.Accept();
       NewLocation = false;
       OnReset();
     }
-    public void Dispose() { }
   }
 
   /// <summary>The standard grips of a plain object: a point's location, a curve's control points.</summary>
