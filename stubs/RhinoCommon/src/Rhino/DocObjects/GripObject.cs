@@ -15,7 +15,6 @@ namespace Rhino.DocObjects
     public override ObjectType ObjectType => ObjectType.Grip;
     /// <summary>The object whose grip this is.</summary>
     public RhinoObject OwnerObject => OwnerGrips?.OwnerObject;
-    public Guid OwnerId => OwnerObject?.Id ?? Guid.Empty;
     /// <summary>Position of the grip in its owner's list.</summary>
     public int Index { get; internal set; } = -1;
     public Point3d OriginalLocation { get => m_original; protected set { m_original = value; m_current = value; Sync(); } }
@@ -26,16 +25,11 @@ namespace Rhino.DocObjects
     }
     /// <summary>True when the grip is away from its original location.</summary>
     public bool Moved => m_current != m_original;
-    public void Move(Point3d newLocation) => CurrentLocation = newLocation;
-    /// <summary>Translation applied to the original location.</summary>
-    public void Move(Vector3d delta) => CurrentLocation = m_original + delta;
     /// <summary>Transformation applied to the original location.</summary>
     public void Move(Transform xform) => CurrentLocation = xform * m_original;
-    public void UndoMove() { m_current = m_original; Sync(); }
     /// <summary>The current location becomes the original one (after the owner took the grip's move).</summary>
     internal void Accept() { m_original = m_current; Sync(); }
     internal void SetOriginal(Point3d location) => OriginalLocation = location;
     void Sync() => Geometry = new Geometry.Point(m_current);
-    public override string ShortDescription(bool plural) => plural ? "grips" : "grip";
   }
 }
