@@ -10,7 +10,7 @@ namespace Soltavex.Ape.UI
     /// </summary>
     public class ApeEtoDialogLabel : ApeEtoCustomBase<string>
     {
-        public ApeEtoDialogLabel(string text, bool bold, TextAlignment alignment)
+        public ApeEtoDialogLabel(string text, bool bold, TextAlignment textAlignment)
         {
             Label dialogLabel = new Label();
             dialogLabel.Text = text;
@@ -26,7 +26,7 @@ namespace Soltavex.Ape.UI
                 else
                     label.Font = EtoUIProperties.EtoDialogRegularFont;
 
-                label.TextAlignment = alignment;
+                label.TextAlignment = textAlignment;
             });
 
             Content = dialogLabel;

@@ -117,7 +117,7 @@ namespace Soltavex.Ape.UI
       };
       return b;
     }
-    public static Label GetLabel(String text, bool overrideStyle, bool hasTooltip, string tooltip)
+    public static Label GetLabel(this String text, [Optional] bool overrideStyle, [Optional] bool hasTooltip, [Optional] string tooltip)
     {
       Label q = new Label();
       q.Text = text; // access to modify Label's text

@@ -43,7 +43,8 @@ namespace Rhino.DocObjects
       return Document.Objects.SetSelected(this, on, ignoreLayerLocking, ignoreLayerVisibility) ? (on ? 1 : 0) : 0;
     }
     public bool Highlight(bool enable) => true;
-    public bool IsHighlighted(bool checkSubObjects) => m_selected;
+    /// <summary>0 not highlighted, 1 highlighted (selected objects are shown highlighted).</summary>
+    public int IsHighlighted(bool checkSubObjects) => m_selected ? 1 : 0;
     public bool CommitChanges() => Document != null && Document.Objects.ModifyAttributes(this, m_attributes, true);
     public GeometryBase DuplicateGeometry() => Geometry?.Duplicate();
     public virtual string ShortDescription(bool plural) => ObjectType.ToString().ToLowerInvariant() + (plural ? "s" : "");
