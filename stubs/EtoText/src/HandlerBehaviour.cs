@@ -97,6 +97,12 @@ namespace EtoText
                 case "Append" when args.Length == 2 && args[0] is string text && widget is TextArea area:
                     area.Text = (area.Text ?? "") + text;
                     return true;
+                case "get_Buffer" when widget is RichTextArea:
+                    // the rich text area's buffer is a generic handler too: it takes the text loaded into it
+                    if (!h.Has("Buffer"))
+                        h.Put("Buffer", HandlerProxy.Create(typeof(ITextBuffer)));
+                    result = h.Get("Buffer");
+                    return true;
                 case "get_TextLength":
                     result = (h.Get("Text") as string ?? "").Length;
                     return true;

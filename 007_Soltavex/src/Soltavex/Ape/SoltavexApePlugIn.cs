@@ -201,7 +201,7 @@ namespace Soltavex.Ape
             if (state == ApeRegistrationState.Registered)
                 RhinoApp.WriteLine(PromptMessages.etoActivation_CommandLineRegistered);
             else if (state == ApeRegistrationState.UnregisteredDaysLeft)
-                RhinoApp.WriteLine(daysLeft == 1 ? PromptMessages.etoActivation_CommandLineReminderLastDay : string.Format(PromptMessages.etoActivation_CommandLineReminderRegistrationDays, daysLeft));
+                RhinoApp.WriteLine(daysLeft == 1 ? PromptMessages.etoActivation_CommandLineReminderLastDay : PromptMessages.etoActivation_CommandLineReminderRegistrationDays + " " + daysLeft);
             else if (state == ApeRegistrationState.UnregisteredRemindRegister && !VersionManager.IsTomorrow())
                 RhinoApp.WriteLine(PromptMessages.etoActivation_CommandLineReminderSkipped);
             else if (new RegisterPluginDialog(state == ApeRegistrationState.UnregisteredNoDaysLeft ? 0 : daysLeft, false).ShowModal(RhinoEtoApp.MainWindow) != DialogResult.Ok && state == ApeRegistrationState.UnregisteredNoDaysLeft)
