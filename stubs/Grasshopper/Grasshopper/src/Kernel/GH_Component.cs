@@ -70,8 +70,11 @@ namespace Grasshopper.Kernel
                 param.ClearData();
         }
 
+        /// <summary>As in Grasshopper, only a Blank or Failed component collects; ComputeData runs only on Collected.</summary>
         public override void CollectData()
         {
+            if (Phase != GH_SolutionPhase.Blank && Phase != GH_SolutionPhase.Failed)
+                return;
             Phase = GH_SolutionPhase.Collecting;
             foreach (var param in Params.Input)
             {
@@ -87,6 +90,8 @@ namespace Grasshopper.Kernel
         /// </summary>
         public override void ComputeData()
         {
+            if (Phase != GH_SolutionPhase.Collected)
+                return;
             Phase = GH_SolutionPhase.Computing;
             foreach (var param in Params.Output)
                 param.ClearData();
@@ -119,7 +124,10 @@ namespace Grasshopper.Kernel
             }
 
             foreach (var param in Params.Output)
+            {
+                param.Phase = GH_SolutionPhase.Collected;
                 param.ComputeData();
+            }
             Phase = RuntimeMessageLevel == GH_RuntimeMessageLevel.Error ? GH_SolutionPhase.Failed : GH_SolutionPhase.Computed;
         }
 

@@ -174,8 +174,11 @@ namespace Grasshopper.Kernel
             m_data.Clear();
         }
 
+        /// <summary>As in Grasshopper, only a Blank or Failed parameter collects; ComputeData runs only on Collected.</summary>
         public override void CollectData()
         {
+            if (Phase != GH_SolutionPhase.Blank && Phase != GH_SolutionPhase.Failed)
+                return;
             Phase = GH_SolutionPhase.Collecting;
             m_data.Clear();
             if (sources.Count > 0)
@@ -192,6 +195,8 @@ namespace Grasshopper.Kernel
 
         public override void ComputeData()
         {
+            if (Phase != GH_SolutionPhase.Collected)
+                return;
             if (Simplify)
                 m_data.Simplify(GH_SimplificationMode.CollapseAllOverlaps);
             if (Reverse)

@@ -37,6 +37,20 @@ namespace Grasshopper.Kernel.Types
 
         public override bool CastFrom(object source) => GH_Convert.TryValue(source, out m_value);
 
+        /// <summary>A plane as an archive item, for the goo of shapes that stand on one.</summary>
+        protected static void WritePlane(GH_IWriter writer, Plane p) =>
+            writer.SetPlane("plane", new GH_IO.Types.GH_Plane(p.Origin.X, p.Origin.Y, p.Origin.Z, p.XAxis.X, p.XAxis.Y, p.XAxis.Z, p.YAxis.X, p.YAxis.Y, p.YAxis.Z));
+
+        protected static Plane ReadPlane(GH_IReader reader)
+        {
+            var p = reader.GetPlane("plane");
+            return new Plane(new Point3d(p.Origin.x, p.Origin.y, p.Origin.z), new Vector3d(p.XAxis.x, p.XAxis.y, p.XAxis.z), new Vector3d(p.YAxis.x, p.YAxis.y, p.YAxis.z));
+        }
+
+        protected static void WriteInterval(GH_IWriter writer, string name, Interval i) => writer.SetInterval1D(name, new GH_IO.Types.GH_Interval1D(i.T0, i.T1));
+
+        protected static Interval ReadInterval(GH_IReader reader, string name) { var i = reader.GetInterval1D(name); return new Interval(i.a, i.b); }
+
         public override bool CastTo<Q>(out Q target)
         {
             if (typeof(Q).IsAssignableFrom(typeof(T))) return GH_Convert.Finish(m_value, out target);
@@ -208,6 +222,10 @@ namespace Grasshopper.Kernel.Types
             c.Transform(xform);
             return new GH_Circle(c);
         }
+
+        public override bool Write(GH_IWriter writer) { WritePlane(writer, m_value.Plane); writer.SetDouble("radius", m_value.Radius); return true; }
+
+        public override bool Read(GH_IReader reader) { m_value = new Circle(ReadPlane(reader), reader.GetDouble("radius")); return true; }
     }
 
     public partial class GH_Arc : GH_ValueGeometryGoo<Arc>
@@ -228,6 +246,10 @@ namespace Grasshopper.Kernel.Types
             a.Transform(xform);
             return new GH_Arc(a);
         }
+
+        public override bool Write(GH_IWriter writer) { WritePlane(writer, m_value.Plane); writer.SetDouble("radius", m_value.Radius); WriteInterval(writer, "angle", m_value.AngleDomain); return true; }
+
+        public override bool Read(GH_IReader reader) { m_value = new Arc(new Circle(ReadPlane(reader), reader.GetDouble("radius")), ReadInterval(reader, "angle")); return true; }
     }
 
     public partial class GH_Box : GH_ValueGeometryGoo<Box>
@@ -249,6 +271,10 @@ namespace Grasshopper.Kernel.Types
             b.Transform(xform);
             return new GH_Box(b);
         }
+
+        public override bool Write(GH_IWriter writer) { WritePlane(writer, m_value.Plane); WriteInterval(writer, "x", m_value.X); WriteInterval(writer, "y", m_value.Y); WriteInterval(writer, "z", m_value.Z); return true; }
+
+        public override bool Read(GH_IReader reader) { m_value = new Box(ReadPlane(reader), ReadInterval(reader, "x"), ReadInterval(reader, "y"), ReadInterval(reader, "z")); return true; }
     }
 
     public partial class GH_Rectangle : GH_ValueGeometryGoo<Rectangle3d>
@@ -269,6 +295,10 @@ namespace Grasshopper.Kernel.Types
             r.Transform(xform);
             return new GH_Rectangle(r);
         }
+
+        public override bool Write(GH_IWriter writer) { WritePlane(writer, m_value.Plane); WriteInterval(writer, "x", m_value.X); WriteInterval(writer, "y", m_value.Y); return true; }
+
+        public override bool Read(GH_IReader reader) { m_value = new Rectangle3d(ReadPlane(reader), ReadInterval(reader, "x"), ReadInterval(reader, "y")); return true; }
     }
 
     public partial class GH_Transform : GH_Goo<Transform>
