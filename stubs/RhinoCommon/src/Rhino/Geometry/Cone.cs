@@ -1,4 +1,4 @@
-// Stand-in for RhinoCommon's Rhino.Geometry.Cone: a base plane, a height along its Z axis and a base radius.
+// Stand-in for RhinoCommon's Rhino.Geometry.Cone: a plane at its apex, a height along the plane's Z axis to the base and a base radius.
 using System;
 
 namespace Rhino.Geometry
@@ -11,7 +11,6 @@ namespace Rhino.Geometry
     public Plane Plane { get; set; }
     public double Height { get; set; }
     public double Radius { get; set; }
-    public bool IsValid => Plane.IsValid && RhinoMath.IsValidDouble(Height) && Height != 0 && RhinoMath.IsValidDouble(Radius) && Radius > 0;
     public Point3d ApexPoint => Plane.Origin;
     public Point3d BasePoint => Plane.Origin + Height * Plane.ZAxis;
   }

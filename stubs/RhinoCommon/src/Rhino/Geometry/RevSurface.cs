@@ -15,7 +15,6 @@ namespace Rhino.Geometry
     public static RevSurface Create(Curve revoluteCurve, Line axisOfRevolution)
       => revoluteCurve != null && axisOfRevolution.IsValid && axisOfRevolution.Length > 0 ? new RevSurface(revoluteCurve, axisOfRevolution) : null;
     public Curve Curve => m_curve;
-    public Line Axis => m_axis;
     public override bool IsValid => m_curve.IsValid && m_axis.IsValid;
     public override Interval Domain(int direction) => direction == 0 ? new Interval(0, 2 * Math.PI) : m_curve.Domain;
     public override bool IsClosed(int direction) => direction == 0;
