@@ -48,7 +48,7 @@ namespace Soltavex.Ape
                         // Only an explicit EditAllowed of false blocks editing. A null object,
                         // definition or permissions makes the comparison false, so the block is
                         // still added.
-                        if (apeObject?.Definition?.EditPermissions.EditAllowed == false)
+                        if (apeObject?.Definition?.EditPermissions?.EditAllowed == false)
                         {
                             return;
                         }

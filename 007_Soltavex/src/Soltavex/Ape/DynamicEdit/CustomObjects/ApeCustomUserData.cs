@@ -81,7 +81,7 @@ namespace Soltavex.Ape.DynamicEdit.CustomObjects
                 {
                     if (i == ValueIndex)
                     {
-                        customList.Add(objGeometry);
+                        customList.Add((dynamic)objGeometry);
                     }
                     else
                     {
