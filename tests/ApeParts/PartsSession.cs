@@ -1,10 +1,13 @@
 using System;
 using System.IO;
+using System.Reflection;
+using ApeCommon.Data.Tables;
 using EtoText;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using Soltavex.Ape;
+using Soltavex.Ape.Commands;
 using Soltavex.Ape.CommonUtils;
 using Soltavex.Ape.Core.Elements.Hopper;
 using Soltavex.Tests.Ape;
@@ -22,10 +25,22 @@ namespace Soltavex.Tests.ApeParts
         const string CreatorKey = "AP1C-PART-0000-0000-0000-0001";
 
         public ApeStart Start { get; } = ApeStart.Accepted();
+
+        public PartsSession()
+        {
+            // Rhino makes a plug-in's commands once per run; the hosts started earlier in this test process left
+            // theirs subscribed to the cutter proxy event, and their apeEditFeatures would delete this session's
+            // proxies as their own.
+            var proxyAdded = (Delegate)typeof(ApeDefinitionTable).GetField(nameof(ApeDefinitionTable.ProxyElementAdded), BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            foreach (var handler in proxyAdded?.GetInvocationList() ?? new Delegate[0])
+                if (handler.Target is apeEditFeatures command && command != apeEditFeatures.Instance)
+                    ApeDefinitionTable.ProxyElementAdded -= (ApeDefinitionTable.OnProxyObjectAdd)handler;
+        }
         public RhinoDoc Doc => Start.Host.Document;
         public string Folder { get; } = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ape-parts-" + Guid.NewGuid().ToString("N"))).FullName;
 
-        public static PartsSession Licensed()
+        /// <summary>A session whose plug-in runs in this licence mode on a creator licence held in the test alone.</summary>
+        public static PartsSession Licensed(LicenseMode mode = LicenseMode.Creator)
         {
             var session = new PartsSession();
             Licensing.GetAllLicenses().Add(new SoltavexLicense
@@ -33,9 +48,15 @@ namespace Soltavex.Tests.ApeParts
                 Key = CreatorKey, ProductId = "15608752-1e6b-4673-a6ce-6eb2aff6e09f", Edition = "Test", Remark = "OK",
                 LeaseExpiry = DateTime.Today.AddDays(30), Expiry = DateTime.Today.AddDays(100),
             });
-            SoltavexApePlugIn.Instance.Settings.SetEnumValue("LicenseMode", LicenseMode.Creator);
-            session.Start.Command("apeValidateLicense");
+            session.RunIn(mode);
             return session;
+        }
+
+        /// <summary>The licence mode kept in the plug-in's settings, taken up as apeValidateLicense does.</summary>
+        public void RunIn(LicenseMode mode)
+        {
+            SoltavexApePlugIn.Instance.Settings.SetEnumValue("LicenseMode", mode);
+            Start.Command("apeValidateLicense");
         }
 
         /// <summary>An A.P.E. definition in the document: the element's block definition under this name.</summary>
@@ -47,6 +68,10 @@ namespace Soltavex.Tests.ApeParts
             element.ElementUnitSystem = Doc.ModelUnitSystem;
             return element.CreateInstanceDefinition(Doc, name);
         }
+
+        /// <summary>A block of the definition placed at (x, 0, 0).</summary>
+        public InstanceObject Place(InstanceDefinition definition, double x) =>
+            (InstanceObject)Doc.Objects.FindId(Doc.Objects.AddInstanceObject(definition.Index, Transform.Translation(x, 0, 0)));
 
         /// <summary>Types lines on the host's command line (commands and their answers, idle between commands); returns what it printed.</summary>
         public string Type(params string[] lines)

@@ -105,6 +105,8 @@ namespace EtoText
                     Print(window);
                     Output.WriteLine("(N clicks, N=value sets, N key Enter presses a key, ? lists, cancel closes)");
                 }
+                if (!(window is Dialog))
+                    ModelessShown?.Invoke();
                 while (Shown(window))
                 {
                     var line = Input.ReadLine();

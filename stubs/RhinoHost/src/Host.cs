@@ -26,10 +26,12 @@ namespace RhinoHost
       RhinoApp.Output = output;
       TextUi.Input = input;
       TextUi.Output = output;
+      TextUi.ModelessShown = RhinoApp.RaiseIdle;
       TextPlatform.Initialize();
       AppDomain.CurrentDomain.AssemblyResolve += ResolveFromPlugInFolders;
       BuiltInCommands.Create();
       Document = RhinoDoc.Create(null);
+      RhinoDoc.RaiseOpenDocument(Document);
     }
 
     /// <summary>The document opened at start.</summary>
