@@ -13,14 +13,15 @@ namespace Soltavex.Tests.Ape
     internal sealed class ApeStart : IDisposable
     {
         // The agreement dialog: the accept box and "I agree"; then the running-mode dialog: "Run in free mode".
-        internal static readonly string[] AgreeAndRunFree = { "8", "10", "11" };
+        internal static readonly string[] AgreeAndRunFree = { "5", "7", "11" };
 
-        public ApeStart(string settingsFolder = null)
+        public ApeStart(string settingsFolder = null, bool keepRegistration = false)
         {
             SettingsFolder = settingsFolder ?? Path.Combine(Path.GetTempPath(), "ape-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("RHINO_STUB_SETTINGS_DIR", SettingsFolder);
             // The user record is kept beside the licences, outside the settings: each start begins unregistered.
-            ApeUserInfo.SetRegisteredStatus(false);
+            if (!keepRegistration)
+                ApeUserInfo.SetRegisteredStatus(false);
         }
 
         public string SettingsFolder { get; }
