@@ -21,7 +21,7 @@ namespace Soltavex.Tests.Ape
                 Assert.Contains("Days left to register: 30", output);
                 Assert.Contains("Loaded Adaptive Parts Environment plug-in", output);
                 var plugIn = SoltavexApePlugIn.Instance;
-                Assert.IsType<SoltavexApePlugIn>(Instances.SoltavexApePlugin); // the first plug-in object of the process
+                Assert.Same(plugIn, Instances.SoltavexApePlugin);
                 Assert.True(plugIn.Settings.GetBool("Agreed"));
                 Assert.Equal(FeatureBundle.NoLicense, plugIn.GetFeatureBundle());
                 Assert.Contains(PlugIn.GetOptionsDialogPages(), page => page.EnglishPageTitle == "AdaptiveParts");

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using ApeCommon;
 using EtoText;
 using Rhino;
 using Soltavex.Ape;
@@ -22,7 +24,11 @@ namespace Soltavex.Tests.Ape
             // The user record is kept beside the licences, outside the settings: each start begins unregistered.
             if (!keepRegistration)
                 ApeUserInfo.SetRegisteredStatus(false);
+            ForgetPlugIn();
         }
+
+        // Each start is a Rhino session of its own: ApeCommon knows no plug-in object (first one wins) before it.
+        static void ForgetPlugIn() => typeof(Instances).GetField("_soltavexApePlugin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
         public string SettingsFolder { get; }
         public StringWriter Output { get; } = new StringWriter();
@@ -56,6 +62,7 @@ namespace Soltavex.Tests.Ape
         public void Dispose()
         {
             Rhino.PlugIns.PlugIn.ShutdownPlugIns();
+            ForgetPlugIn();
             Environment.SetEnvironmentVariable("RHINO_STUB_SETTINGS_DIR", null);
             RhinoApp.InputSource = Console.In;
             RhinoApp.Output = Console.Out;
