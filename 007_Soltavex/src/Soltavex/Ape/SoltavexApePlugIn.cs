@@ -7,7 +7,6 @@ using Rhino;
 using Rhino.PlugIns;
 using Rhino.Runtime;
 using Rhino.UI;
-using Serilog;
 using ApeCommon;
 using ApeCommon.Data.Tables;
 using Ape.Data;
