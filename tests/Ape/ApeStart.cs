@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using ApeCommon;
 using EtoText;
 using Rhino;
 using Soltavex.Ape;
@@ -13,15 +15,20 @@ namespace Soltavex.Tests.Ape
     internal sealed class ApeStart : IDisposable
     {
         // The agreement dialog: the accept box and "I agree"; then the running-mode dialog: "Run in free mode".
-        internal static readonly string[] AgreeAndRunFree = { "8", "10", "11" };
+        internal static readonly string[] AgreeAndRunFree = { "5", "7", "11" };
 
-        public ApeStart(string settingsFolder = null)
+        public ApeStart(string settingsFolder = null, bool keepRegistration = false)
         {
             SettingsFolder = settingsFolder ?? Path.Combine(Path.GetTempPath(), "ape-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("RHINO_STUB_SETTINGS_DIR", SettingsFolder);
             // The user record is kept beside the licences, outside the settings: each start begins unregistered.
-            ApeUserInfo.SetRegisteredStatus(false);
+            if (!keepRegistration)
+                ApeUserInfo.SetRegisteredStatus(false);
+            ForgetPlugIn();
         }
+
+        // Each start is a Rhino session of its own: ApeCommon knows no plug-in object (first one wins) before it.
+        static void ForgetPlugIn() => typeof(Instances).GetField("_soltavexApePlugin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
         public string SettingsFolder { get; }
         public StringWriter Output { get; } = new StringWriter();
@@ -55,6 +62,7 @@ namespace Soltavex.Tests.Ape
         public void Dispose()
         {
             Rhino.PlugIns.PlugIn.ShutdownPlugIns();
+            ForgetPlugIn();
             Environment.SetEnvironmentVariable("RHINO_STUB_SETTINGS_DIR", null);
             RhinoApp.InputSource = Console.In;
             RhinoApp.Output = Console.Out;
