@@ -12,12 +12,10 @@ using Rhino.UI;
 
 using System.Drawing;
 
-using ApeCommon.Interfaces;
 using ApeCommon.Elements;
 using Eto.Forms;
 
 using ApeCommon.Elements.Features.DrillRow;
-using ApeCommon.UI;
 
 using ApeCommon.Data.Tables;
 using Profiles.Core.Profile;
@@ -80,19 +78,19 @@ namespace AdaptiveProfiles.Commands
             ref OptionDouble sinkAngle, ref OptionDouble depth, ref OptionDouble boreDepth)
         {
 
-            if (holeType == HoleType.CLEARANCE_HOLE)
+            if (holeType == HoleType.ClearanceHole)
             {
                 getBase.AddOptionDouble("Diameter", ref diameterOption);
                 getBase.AddOptionDouble("Depth", ref depth);
             }
-            else if (holeType == HoleType.COUNTERSUNK_HOLE)
+            else if (holeType == HoleType.CountersunkHole)
             {
                 getBase.AddOptionDouble("Diameter", ref diameterOption);
                 getBase.AddOptionDouble("HeadDiameter", ref headDiameterOption);
                 getBase.AddOptionDouble("SinkAngle", ref sinkAngle);
                 getBase.AddOptionDouble("Depth", ref depth);
             }
-            else if (holeType == HoleType.STEPPED_HOLE)
+            else if (holeType == HoleType.SteppedHole)
             {
                 getBase.AddOptionDouble("Diameter", ref diameterOption);
                 getBase.AddOptionDouble("HeadDiameter", ref headDiameterOption);
@@ -104,7 +102,7 @@ namespace AdaptiveProfiles.Commands
         [Obsolete("Has been split into AddDrillsInteractive() and AddDrillsScripted()")]
         public static void AddDrills(BrepFace pickedFace, Profile3D profile, InstanceObject block,
             UI.apePTPersistentSettings settings, DrillType drillType, RunMode runMode,
-            AdaptiveProfiles.ProfilePreviewGenerator previewGenerator)
+            ProfilePreviewGenerator previewGenerator)
         {
             if (pickedFace == null) return;
             // Same role as the inverse in AddDrillsInteractive.
@@ -124,7 +122,7 @@ namespace AdaptiveProfiles.Commands
 
             HoleType drillHoleType = (HoleType)settings.GetInt(settings.keyPT_HoleType, settings.defaultPT_HoleType);
             // Same fallback as in AddDrillsInteractive.
-            if (drillHoleType == HoleType.HOLE_TYPE_ERROR) drillHoleType = HoleType.CLEARANCE_HOLE;
+            if (drillHoleType == HoleType.None) drillHoleType = HoleType.ClearanceHole;
 
             var copy = profile.CopyProfile3D();
 
@@ -139,7 +137,7 @@ namespace AdaptiveProfiles.Commands
 
             block.Document.Objects.Hide(block, true);
 
-            if (drillType == DrillType.DrillSet || drillType == DrillType.DrillCenter)
+            if (drillType == DrillType.DrillSet || drillType == DrillType.IndivudialDrills)
             {
                 var getPoint = new GetPoint();
                 getPoint.AcceptNothing(true);
@@ -325,7 +323,7 @@ namespace AdaptiveProfiles.Commands
 
         public static void AddDrillsInteractive(BrepFace pickedFace, Profile3D profile, InstanceObject block,
             UI.apePTPersistentSettings apePersistentSettings, DrillType drillType,
-            AdaptiveProfiles.ProfilePreviewGenerator profilePreviewGenerator)
+            ProfilePreviewGenerator profilePreviewGenerator)
         {
             if (pickedFace == null) return;
             // The inverse maps picked world geometry back into block definition coordinates; it is
@@ -352,7 +350,7 @@ namespace AdaptiveProfiles.Commands
             HoleType drillHoleType = (HoleType)apePersistentSettings.GetInt(apePersistentSettings.keyPT_HoleType, apePersistentSettings.defaultPT_HoleType);
             // A stored error value falls back to clearance holes so the dialog always starts with
             // a valid type.
-            if (drillHoleType == HoleType.HOLE_TYPE_ERROR) drillHoleType = HoleType.CLEARANCE_HOLE;
+            if (drillHoleType == HoleType.None) drillHoleType = HoleType.ClearanceHole;
 
             // Features are added to a copy so that cancelling the dialog leaves the original
             // profile untouched.
@@ -369,7 +367,7 @@ namespace AdaptiveProfiles.Commands
             block.Document.Objects.Hide(block, true);
             try
             {
-                if (drillType == DrillType.DrillSet || drillType == DrillType.DrillCenter)
+                if (drillType == DrillType.DrillSet || drillType == DrillType.IndivudialDrills)
                 {
                     var getPoint = new GetPoint();
                     getPoint.AcceptNothing(true);
@@ -439,7 +437,7 @@ namespace AdaptiveProfiles.Commands
 
         public static void AddDrillsScripted(BrepFace pickedFace, Profile3D profile, InstanceObject block,
             UI.apePTPersistentSettings apePersistentSettings, DrillType drillType,
-            AdaptiveProfiles.ProfilePreviewGenerator profilePreviewGenerator)
+            ProfilePreviewGenerator profilePreviewGenerator)
         {
 
             //Had to create local functions to convert hole type to index and vice versa because
@@ -462,7 +460,7 @@ namespace AdaptiveProfiles.Commands
             var boreDepth = new OptionDouble(apePersistentSettings.GetDouble(apePersistentSettings.keyPT_BoreDepth, apePersistentSettings.defaultPT_BoreDepth));
             var depth = new OptionDouble(apePersistentSettings.GetDouble(apePersistentSettings.keyPT_Depth, apePersistentSettings.defaultPT_Depth));
             HoleType drillHoleType = (HoleType)apePersistentSettings.GetInt(apePersistentSettings.keyPT_HoleType, apePersistentSettings.defaultPT_HoleType);
-            if (drillHoleType == HoleType.HOLE_TYPE_ERROR) drillHoleType = HoleType.CLEARANCE_HOLE;
+            if (drillHoleType == HoleType.None) drillHoleType = HoleType.ClearanceHole;
             double rowSpacing = apePersistentSettings.GetDouble(apePersistentSettings.keyPT_Spacing, apePersistentSettings.defaultPT_RowSpacing);
             bool throughAll = apePersistentSettings.GetBool(apePersistentSettings.keyPT_Through, apePersistentSettings.defaultPT_Through);
             bool includeStart = apePersistentSettings.GetBool(apePersistentSettings.keyPT_includeStart,
@@ -475,7 +473,7 @@ namespace AdaptiveProfiles.Commands
 
             try
             {
-                if (drillType == DrillType.DrillSet || drillType == DrillType.DrillCenter)
+                if (drillType == DrillType.DrillSet || drillType == DrillType.IndivudialDrills)
                 {
                     var getPoint = new GetPoint();
                     getPoint.AcceptNothing(true);
@@ -594,7 +592,7 @@ namespace AdaptiveProfiles.Commands
                     profilePlane.Transform(inverse);
                     planes.Add(profilePlane);
 
-                    if (drillType == DrillType.DrillCenter)
+                    if (drillType == DrillType.IndivudialDrills)
                     {
                         var hole = CreateHole(profilePlane, copyOfProfile, sharedParams);
                         previewGenerator.AddHole(hole);
@@ -640,20 +638,20 @@ namespace AdaptiveProfiles.Commands
         }
 
         /// <summary>
-        /// Returns null for HOLE_TYPE_ERROR or any value outside the three known hole types.
+        /// Returns null for None or any value outside the three known hole types.
         /// </summary>
         private static Hole CreateHole(Plane planeOfHole, HoleType holeType, Profile3D profileCopy, double _diameter,
             double _headDiameter, double _sinkAngle, double _depth, double _boreDepth, bool _throughAll)
         {
-            if (holeType == HoleType.CLEARANCE_HOLE)
+            if (holeType == HoleType.ClearanceHole)
             {
                 return new ClearanceHole(planeOfHole, _diameter, _depth, _throughAll);
             }
-            else if (holeType == HoleType.COUNTERSUNK_HOLE)
+            else if (holeType == HoleType.CountersunkHole)
             {
                 return new CountersunkHole(planeOfHole, _diameter, _headDiameter, _sinkAngle, _depth, _throughAll);
             }
-            else if (holeType == HoleType.STEPPED_HOLE)
+            else if (holeType == HoleType.SteppedHole)
             {
                 return new SteppedHole(planeOfHole, _diameter, _headDiameter, _boreDepth, _depth, _throughAll);
             }
@@ -681,16 +679,16 @@ namespace AdaptiveProfiles.Commands
                 curve.Transform(inverse);
 
                 Hole hole = null;
-                if (sharedParams.HoleType == HoleType.CLEARANCE_HOLE)
+                if (sharedParams.HoleType == HoleType.ClearanceHole)
                 {
                     hole = new ClearanceHole(Plane.WorldXY, sharedParams.Diameter, sharedParams.Depth, sharedParams.ThroughAll);
                 }
-                else if (sharedParams.HoleType == HoleType.COUNTERSUNK_HOLE)
+                else if (sharedParams.HoleType == HoleType.CountersunkHole)
                 {
                     hole = new CountersunkHole(Plane.WorldXY, sharedParams.Diameter,
                         sharedParams.HeadDiameter, sharedParams.SinkAngle, sharedParams.Depth, sharedParams.ThroughAll);
                 }
-                else if (sharedParams.HoleType == HoleType.STEPPED_HOLE)
+                else if (sharedParams.HoleType == HoleType.SteppedHole)
                 {
                     hole = new SteppedHole(Plane.WorldXY, sharedParams.Diameter,
                         sharedParams.HeadDiameter, sharedParams.BoreDepth, sharedParams.Depth, sharedParams.ThroughAll);

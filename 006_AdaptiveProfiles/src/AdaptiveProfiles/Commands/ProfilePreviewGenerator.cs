@@ -12,7 +12,6 @@ using Eto.Forms;
 
 using Rhino.Geometry;
 using Rhino.UI;
-using ApeCommon.Utilities;
 
 namespace AdaptiveProfiles.Commands
 {
@@ -162,19 +161,19 @@ namespace AdaptiveProfiles.Commands
                 {
                     var hole = NewHolesList[i];
 
-                    if (SharedParams.HoleType == HoleType.Clearance)
+                    if (SharedParams.HoleType == HoleType.ClearanceHole)
                     {
                         newHoles.Add(new ClearanceHole(hole.Plane, SharedParams.Diameter, SharedParams.Depth, SharedParams.ThroughAll));
                         CurrentProfile.RemoveFeature(hole);
                         NewHolesList.RemoveAt(i);
                     }
-                    else if (SharedParams.HoleType == HoleType.Countersunk)
+                    else if (SharedParams.HoleType == HoleType.CountersunkHole)
                     {
                         newHoles.Add(new CountersunkHole(hole.Plane, SharedParams.Diameter, SharedParams.HeadDiameter, SharedParams.SinkAngle, SharedParams.Depth, SharedParams.ThroughAll));
                         CurrentProfile.RemoveFeature(hole);
                         NewHolesList.RemoveAt(i);
                     }
-                    else if (SharedParams.HoleType == HoleType.Stepped)
+                    else if (SharedParams.HoleType == HoleType.SteppedHole)
                     {
                         newHoles.Add(new SteppedHole(hole.Plane, SharedParams.Diameter, SharedParams.HeadDiameter, SharedParams.BoreDepth, SharedParams.Depth, SharedParams.ThroughAll));
                         CurrentProfile.RemoveFeature(hole);
@@ -201,17 +200,17 @@ namespace AdaptiveProfiles.Commands
 
                 Hole hole = null;
 
-                if (SharedParams.HoleType == HoleType.Clearance)
+                if (SharedParams.HoleType == HoleType.ClearanceHole)
                 {
                     hole = new ClearanceHole(DrillSet.Hole.Plane, SharedParams.Diameter, SharedParams.Depth, SharedParams.ThroughAll);
                     CurrentProfile.RemoveFeature(DrillSet);
                 }
-                else if (SharedParams.HoleType == HoleType.Countersunk)
+                else if (SharedParams.HoleType == HoleType.CountersunkHole)
                 {
                     hole = new CountersunkHole(DrillSet.Hole.Plane, SharedParams.Diameter, SharedParams.HeadDiameter, SharedParams.SinkAngle, SharedParams.Depth, SharedParams.ThroughAll);
                     CurrentProfile.RemoveFeature(DrillSet);
                 }
-                else if (SharedParams.HoleType == HoleType.Stepped)
+                else if (SharedParams.HoleType == HoleType.SteppedHole)
                 {
                     hole = new SteppedHole(DrillSet.Hole.Plane, SharedParams.Diameter, SharedParams.HeadDiameter, SharedParams.BoreDepth, SharedParams.Depth, SharedParams.ThroughAll);
                     CurrentProfile.RemoveFeature(DrillSet);

@@ -1,7 +1,6 @@
 using System.Drawing;
 
 using ApeCommon.Data.Tables;
-using ApeCommon.Utilities;
 
 using AdaptiveProfiles.UI;
 

@@ -8,7 +8,7 @@ using Rhino.DocObjects;
 using Rhino.UI;
 
 using ApeCommon.Data.Tables;
-using ApeCommon.Instances;
+using static ApeCommon.Instances;
 
 namespace AdaptiveProfiles.Commands
 {

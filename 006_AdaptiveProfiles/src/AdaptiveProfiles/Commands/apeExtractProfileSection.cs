@@ -1,4 +1,4 @@
-using ApeCommon.Instances;
+using static ApeCommon.Instances;
 using Rhino;
 using Rhino.Commands;
 using Rhino.DocObjects;
@@ -42,7 +42,7 @@ namespace AdaptiveProfiles.Commands
 
             // Only instance references qualify, and an object chosen before the command starts is
             // accepted too.
-            var rObj = Utilities.Get.GetObject(doc, "Select profile block", ObjectType.InstanceReference, postSelect: true);
+            var rObj = Soltavex.Ape.RhinoUtils.Utilities.Get.GetObject(doc, "Select profile block", ObjectType.InstanceReference, preselect: true);
             if (!(rObj?.Object() is InstanceObject iBlockObject))
             {
                 return Result.Failure;

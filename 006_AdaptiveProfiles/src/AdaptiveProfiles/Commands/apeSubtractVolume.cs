@@ -2,7 +2,7 @@ using ApeCommon.Data;
 using ApeCommon.Data.Tables;
 using ApeCommon.Elements;
 using ApeCommon.Elements.Features;
-using ApeCommon.Instances;
+using static ApeCommon.Instances;
 using Profiles.Core.Profile;
 using Soltavex.Ape.RhinoUtils;
 using System;
@@ -35,7 +35,7 @@ namespace AdaptiveProfiles.Commands
                 return Rhino.Commands.Result.Failure;
             }
 
-            var rObj = Utilities.Get.GetObject(doc, "Select profile block", Rhino.DocObjects.ObjectType.InstanceReference, postSelect: true);
+            var rObj = Soltavex.Ape.RhinoUtils.Utilities.Get.GetObject(doc, "Select profile block", Rhino.DocObjects.ObjectType.InstanceReference, preselect: true);
             if (!(rObj?.Object() is Rhino.DocObjects.InstanceObject iBlockObject))
             {
                 return Rhino.Commands.Result.Failure;

@@ -62,6 +62,11 @@ namespace AdaptiveProfiles.UI
         {
             get; set;
         }
+        /// <summary>
+        /// Eto's windows have no maximum size; this dialog is not resizable, so the value is only
+        /// kept.
+        /// </summary>
+        Size MaximumSize { get; set; }
         #endregion
 
         #region Events
@@ -181,7 +186,7 @@ namespace AdaptiveProfiles.UI
                 }
                 // An empty name is not replaced: sectionName stays null until the text box
                 // changes, so the default text "profileSection" shown at start is never applied.
-                Profile2D profile2D = Profile2D.Create(OuterCurve.DuplicateCurve(), InnerCurves, Plane.WorldXY);
+                Profile2D profile2D = Profile2D.Create(OuterCurve.DuplicateCurve(), InnerCurves, Plane.WorldXY, ApeCommon.Elements.LevelOfDetail.Full);
                 profile2D.ElementUnitSystem = doc.ModelUnitSystem;
                 //Save block in the doc as a profile2d.
                 if (!profile2D.CurrentMember.IsValid)
@@ -316,7 +321,7 @@ namespace AdaptiveProfiles.UI
                 // Running "!" cancels any command still active once the dialog closes.
                 Rhino.RhinoApp.RunScript("!", false);
             };
-            this.Shown += new EventHandler(Dialog_Shown);
+            this.Shown += new EventHandler<EventArgs>(Dialog_Shown);
         }
         #endregion
 

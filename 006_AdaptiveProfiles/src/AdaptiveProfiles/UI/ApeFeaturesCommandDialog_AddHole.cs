@@ -55,6 +55,24 @@ namespace AdaptiveProfiles.UI
         
         private apePTPersistentSettings persistentSettings { get; set; }
 
+        /// <summary>
+        /// Keeps what the point pick and the preview use; the hole options are shown by the
+        /// features dialog body, whose changes reach the preview through sharedFeatureParams.
+        /// </summary>
+        public ApeFeaturesCommandDialog_AddHole(apePTPersistentSettings settings, ProfilePreviewGenerator previewGenerator, DrillType drillType, SharedFeatureParams sharedFeatureParams, GetPoint gPoint, Profile3D profile, BrepFace pickedFace, Transform xForm)
+        {
+            persistentSettings = settings;
+            PreviewGenerator = previewGenerator;
+            DrillType = drillType;
+            SharedFeatureParams = sharedFeatureParams;
+            this.gPoint = gPoint;
+            Profile = profile;
+            PickedFace = pickedFace;
+            XForm = xForm;
+            Title = Soltavex.Ape.UI.PromptMessages.profileTool_Popup_Title;
+            Content = new EtoFeaturesCommandDialog(settings, new Soltavex.Ape.UI.ApeEtoCustomButton(Soltavex.Ape.UI.PromptMessages.OK), new Soltavex.Ape.UI.ApeEtoCustomButton(Soltavex.Ape.UI.PromptMessages.Cancel), sharedFeatureParams);
+        }
+
         /*
          * 
          *      properties

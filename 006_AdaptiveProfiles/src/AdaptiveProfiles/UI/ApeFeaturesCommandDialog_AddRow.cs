@@ -32,6 +32,18 @@ namespace AdaptiveProfiles.UI
         private TypeAssistant RowSpacingTypeAssistant { get; set; }
 
         /// <summary>
+        /// As the hole dialog, with the row curve picked through getObject; the row's spacing and
+        /// ends come from sharedFeatureParams.
+        /// </summary>
+        public ApeFeaturesCommandDialog_AddRow(apePTPersistentSettings settings, ProfilePreviewGenerator previewGenerator, DrillType drillType, SharedFeatureParams sharedFeatureParams, Rhino.Input.Custom.GetObject getObject, Profile3D profile, BrepFace pickedFace, Transform xForm)
+            : base(settings, previewGenerator, drillType, sharedFeatureParams, null, profile, pickedFace, xForm)
+        {
+            persistentSettings = settings;
+            GetObject = getObject;
+            Title = Soltavex.Ape.UI.PromptMessages.profileTool_Popup_TitleRow;
+        }
+
+        /// <summary>
         /// Replaces point picking with curve picking for a row of holes; the success and close
         /// rules match the base dialog.
         /// </summary>

@@ -149,13 +149,13 @@ namespace AdaptiveProfiles.UI
                     switch (_holeType)
                     {
                         case 0:
-                            SharedFeatureParams.HoleType = ApeCommon.Elements.Features.HoleType.Clearance;
+                            SharedFeatureParams.HoleType = ApeCommon.Elements.Features.HoleType.ClearanceHole;
                             break;
                         case 1:
-                            SharedFeatureParams.HoleType = ApeCommon.Elements.Features.HoleType.CounterSunk;
+                            SharedFeatureParams.HoleType = ApeCommon.Elements.Features.HoleType.CountersunkHole;
                             break;
                         case 2:
-                            SharedFeatureParams.HoleType = ApeCommon.Elements.Features.HoleType.Stepped;
+                            SharedFeatureParams.HoleType = ApeCommon.Elements.Features.HoleType.SteppedHole;
                             break;
                     }
 
@@ -326,13 +326,13 @@ namespace AdaptiveProfiles.UI
             int typeInt = 0;
             switch (holeType)
             {
-                case ApeCommon.Elements.Features.HoleType.Clearance:
+                case ApeCommon.Elements.Features.HoleType.ClearanceHole:
                     typeInt = 0;
                     break;
-                case ApeCommon.Elements.Features.HoleType.CounterSunk:
+                case ApeCommon.Elements.Features.HoleType.CountersunkHole:
                     typeInt = 1;
                     break;
-                case ApeCommon.Elements.Features.HoleType.Stepped:
+                case ApeCommon.Elements.Features.HoleType.SteppedHole:
                     typeInt = 2;
                     break;
             }

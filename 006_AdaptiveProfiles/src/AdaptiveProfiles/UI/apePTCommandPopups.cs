@@ -1,6 +1,5 @@
 using Eto.Forms;
 using Soltavex.Ape.UI;
-using Soltavex.Ape.UI.LayoutExtensions;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;

@@ -1,5 +1,4 @@
 using AdaptiveProfiles.Commands;
-using Soltavex.Ape.Core.Models.ProfileTools;
 
 namespace AdaptiveProfiles.UI
 {

@@ -7,7 +7,6 @@ using ApeCommon.Elements.Features;
 using AdaptiveProfiles.UI;
 
 using Profiles.Core.Profile;
-using Profiles.Core.Profile.Blob;
 using Profiles.Core.Helpers;
 
 using Rhino;
@@ -60,7 +59,7 @@ namespace AdaptiveProfiles.Commands.Test
             string errorMsg = null;
             // A failure is only reported; the profile is still created using commonPlane.
             if (!Profiles.Core.Helpers.Profile2DCreator.CommonCurvePlane(doc.ModelAbsoluteTolerance, 
-                inputCrvs, ref commonPlane, ref errorMsg))
+                inputCrvs, out commonPlane, out errorMsg))
             {
                 RhinoApp.WriteLine(errorMsg);
             }
