@@ -31,6 +31,7 @@ namespace RhinoHost
       new OptionsCommand();
       new PointsOnCommand();
       new MoveCommand();
+      new ExtrudeCrvCommand();
     }
 
     /// <summary>Asks for a point (and a number when acceptNumber); returns the getter's result.</summary>

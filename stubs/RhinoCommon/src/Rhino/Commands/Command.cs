@@ -42,7 +42,9 @@ namespace Rhino.Commands
     public abstract string EnglishName { get; }
     public virtual string LocalName => EnglishName;
     public virtual Guid Id => GetType().GUID;
-    public PlugIn PlugIn => PlugIn.ForAssembly(GetType().Assembly);
+    internal PlugIn m_plugin;
+    /// <summary>The plug-in that registered the command (PlugIn.RegisterCommand), else the plug-in of its assembly.</summary>
+    public PlugIn PlugIn => m_plugin ?? PlugIn.ForAssembly(GetType().Assembly);
     public PersistentSettings Settings => PlugIn?.Settings.AddChild("Commands").AddChild(EnglishName);
     protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
 
