@@ -1,5 +1,5 @@
 // Stand-in for RhinoCommon's Curve.Degree, SetStartPoint and SetEndPoint, Mesh.Ngons, Vector3d.Multiply(double,
-// Vector3d) and BrepLoop as geometry. Lines, polylines and NURBS curves
+// Vector3d), Rectangle3d.CreateFromPolyline(points) and BrepLoop as geometry. Lines, polylines and NURBS curves
 // move their end point or control point; other curves refuse. Meshes here have no n-gons.
 using System;
 using System.Collections.Generic;
@@ -55,6 +55,11 @@ namespace Rhino.Geometry
   public partial struct Vector3d
   {
     public static Vector3d Multiply(double t, Vector3d vector) => t * vector;
+  }
+
+  public partial struct Rectangle3d
+  {
+    public static Rectangle3d CreateFromPolyline(IEnumerable<Point3d> polyline) => CreateFromPolyline(polyline, out _, out _);
   }
 
   public partial class BrepLoop : GeometryBase
