@@ -81,6 +81,9 @@ namespace Soltavex.Ape
             objectWatcher = new ObjectReplacementBlocker(Doc);
             Instances.ExtensionsDirectory = Path.Combine(Path.GetDirectoryName(Assembly.Location), "Extensions");
             ExtensionLoader.LoadExtensions(Instances.ExtensionsDirectory);
+            // The extensions' commands (PluginExtension.GetCommands) run as the plug-in's own.
+            foreach (var command in Instances.PluginExtensions.SelectMany(e => e.GetCommands()))
+                RegisterCommand(command);
             LogSetupInformation(false);
             return LoadReturnCode.Success;
         }
