@@ -13,7 +13,7 @@ namespace Soltavex.Tests.Ape
     internal sealed class ApeStart : IDisposable
     {
         // The agreement dialog: the accept box and "I agree"; then the running-mode dialog: "Run in free mode".
-        internal static readonly string[] AgreeAndRunFree = { "8", "10", "11" };
+        internal static readonly string[] AgreeAndRunFree = { "5", "7", "11" };
 
         public ApeStart(string settingsFolder = null)
         {

@@ -190,8 +190,11 @@ namespace Soltavex.Tests.ProfilesCore
         public void ProfilesAreEditableOnlyUnderTheirFeatureBundles()
         {
             ApeCommonTests.Doc();
-            Instances.SetPlugin(ApePlugIn.Instance);
-            Assert.Same(ApePlugIn.Instance, Instances.SoltavexApePlugin);
+            // This test's plug-in stands in Instances for the test alone: the process also loads the A.P.E. plug-in,
+            // and the first plug-in set there keeps the place.
+            var registered = typeof(Instances).GetField("_soltavexApePlugin", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var previous = registered.GetValue(null);
+            registered.SetValue(null, ApePlugIn.Instance);
             var section = Profile2D.Create(Rectangle(Plane.WorldXY, 0, 0, 20, 10), new List<Curve>(), Plane.WorldXY, LevelOfDetail.Full);
             var profile = Profile3D.Create(section, Vector3d.ZAxis, 100, UnitSystem.Millimeters, Plane.WorldXY);
             try
@@ -206,7 +209,7 @@ namespace Soltavex.Tests.ProfilesCore
                 Assert.False(section.GetEditPermissions().EditAllowed);
                 Assert.False(profile.GetEditPermissions().EditAllowed);
             }
-            finally { ApePlugIn.Instance.Bundle = FeatureBundle.Free; }
+            finally { ApePlugIn.Instance.Bundle = FeatureBundle.Free; registered.SetValue(null, previous); }
         }
     }
 }

@@ -99,12 +99,14 @@ namespace EtoText
                 }
                 if (!reshown)
                     Guard(() => Events.Raise(window, "OnLoadComplete", EventArgs.Empty));
-                Guard(() => Events.Raise(window, "OnShown", EventArgs.Empty));
+                // the window is on screen when Shown is raised: a window whose code works (and closes it) in Shown
+                // is seen first
                 if (Shown(window))
                 {
                     Print(window);
                     Output.WriteLine("(N clicks, N=value sets, N key Enter presses a key, ? lists, cancel closes)");
                 }
+                Guard(() => Events.Raise(window, "OnShown", EventArgs.Empty));
                 while (Shown(window))
                 {
                     var line = Input.ReadLine();

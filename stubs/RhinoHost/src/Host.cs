@@ -23,13 +23,14 @@ namespace RhinoHost
     public Host(TextReader input, TextWriter output)
     {
       RhinoApp.InputSource = input;
+      RhinoApp.ClearScript();
       RhinoApp.Output = output;
       TextUi.Input = input;
       TextUi.Output = output;
       TextPlatform.Initialize();
       AppDomain.CurrentDomain.AssemblyResolve += ResolveFromPlugInFolders;
       BuiltInCommands.Create();
-      Document = RhinoDoc.Create(null);
+      Document = RhinoDoc.OpenStartDocument();
     }
 
     /// <summary>The document opened at start.</summary>

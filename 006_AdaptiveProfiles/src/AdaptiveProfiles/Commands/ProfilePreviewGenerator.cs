@@ -96,6 +96,9 @@ namespace AdaptiveProfiles.Commands
         /// </summary>
         private void SharedParams_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
+            // Until the first set or row is placed there is nothing to update (as in ChangeHoleType); the dialog
+            // sets every value once when it opens.
+            if (DrillType != DrillType.IndivudialDrills && DrillSet == null) return;
             if (e.PropertyName == "Diameter")
             {
                 UpdateAllDiameter();

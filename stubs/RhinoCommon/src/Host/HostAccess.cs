@@ -1,6 +1,7 @@
 // Stand-in support for the host program (stubs/RhinoHost), which plays Rhino's part: it reads the command line
-// through RhinoApp's internal members, raises the idle event, and takes back the commands of a plug-in whose
-// load failed, as Rhino unloads it.
+// through RhinoApp's internal members, raises the idle event, takes back the commands of a plug-in whose
+// load failed, as Rhino unloads it, and starts with no script lines queued and its start document opened as
+// Rhino opens its default template.
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("RhinoHost")]
@@ -11,5 +12,30 @@ namespace Rhino.Commands
   {
     /// <summary>Removes a command from the registry (a plug-in that failed to load keeps no commands).</summary>
     internal static void Unregister(Command command) { lock (s_commands) s_commands.Remove(command); }
+  }
+}
+
+namespace Rhino
+{
+  public static partial class RhinoApp
+  {
+    /// <summary>A new Rhino has no script lines queued (RunScript) from an earlier one.</summary>
+    internal static void ClearScript() => s_script.Clear();
+  }
+
+  public partial class RhinoDoc
+  {
+    /// <summary>
+    /// Rhino's start document: a new model from the default template, which is read as a file is read, so
+    /// BeginOpenDocument and EndOpenDocument are raised (no merge) and watchers of the open document follow it.
+    /// </summary>
+    internal static RhinoDoc OpenStartDocument()
+    {
+      var doc = Create(null);
+      var e = new DocumentOpenEventArgs(doc, "", false, false);
+      BeginOpenDocument?.Invoke(null, e);
+      EndOpenDocument?.Invoke(null, e);
+      return doc;
+    }
   }
 }
