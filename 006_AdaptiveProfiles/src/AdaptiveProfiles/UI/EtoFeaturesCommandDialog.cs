@@ -144,8 +144,8 @@ namespace AdaptiveProfiles.UI
                 {
                     _holeType = value;
 
-                    // Any other index stores and persists the int but leaves
-                    // SharedFeatureParams.HoleType unchanged.
+                    // Any other index stores the int but leaves SharedFeatureParams.HoleType
+                    // unchanged. The setting keeps the HoleType value, as the commands read it.
                     switch (_holeType)
                     {
                         case 0:
@@ -159,7 +159,7 @@ namespace AdaptiveProfiles.UI
                             break;
                     }
 
-                    persistentSettings.SetInt(persistentSettings.keyPT_HoleType, _holeType);
+                    persistentSettings.SetInt(persistentSettings.keyPT_HoleType, (int)SharedFeatureParams.HoleType);
                     OnPropertyChanged("HoleType");
                 }
             }

@@ -20,7 +20,7 @@ namespace AdaptiveProfiles.UI
         public double defaultPT_SinkAngle => 90;
         public double defaultPT_RowSpacing => 40;
         /// <summary>
-        /// Uses the same numbering as the dialog's dropdown, so 1 means countersunk.
+        /// A HoleType value, as the commands read it: 1 means clearance.
         /// </summary>
         public int defaultPT_HoleType => 1;
         public bool defaultPT_includeStart => true;
