@@ -14,6 +14,7 @@ namespace Rhino.Display
     public bool DrawingGrips => false;
     public void DrawCircle(Circle circle, Color color, int thickness) { }
     public void DrawMeshWires(Mesh mesh, Color color, int thickness) { }
+    public void DrawPoint(Point3d point, PointStyle style, float radius, Color color) { }
     public void DrawPolygon(IEnumerable<Point3d> points, Color color, bool filled) { }
   }
 }
