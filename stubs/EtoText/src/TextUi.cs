@@ -524,6 +524,8 @@ namespace EtoText
             }
             var args = new GridViewCellEventArgs(column, row, col, items[row]);
             Events.Raise(grid, "OnCellEditing", args);
+            if (column.DataCell is CustomCell custom)
+                EditCustomCell(CellControl(custom, grid, row, col, items[row]), value);
             var binding = column.DataCell?.GetType().GetProperty("Binding")?.GetValue(column.DataCell);
             var set = binding?.GetType().GetMethods().FirstOrDefault(x => x.Name == "SetValue" && x.GetParameters().Length == 2);
             if (set != null)
@@ -698,7 +700,7 @@ namespace EtoText
                 new Row { Text = "      columns: " + string.Join(" | ", grid.Columns.Select(c => c.HeaderText)) + (grid.Columns.Any(c => c.Editable) ? "  (editable: " + string.Join(",", grid.Columns.Select((c, i) => c.Editable ? i.ToString(Inv) : null).Where(i => i != null)) + ")" : "") }
             };
             for (int r = 0; r < items.Count && r < MaxRows; r++)
-                lines.Add(new Row { Text = "     " + (selected.Contains(r) ? "*" : " ") + r + ": " + string.Join(" | ", grid.Columns.Select(c => CellText(c.DataCell, items[r]))) });
+                lines.Add(new Row { Text = "     " + (selected.Contains(r) ? "*" : " ") + r + ": " + string.Join(" | ", grid.Columns.Select((c, i) => c.DataCell is CustomCell custom ? CustomCellText(custom, grid, r, i, items[r]) : CellText(c.DataCell, items[r]))) });
             if (items.Count > MaxRows)
                 lines.Add(new Row { Text = "      ... " + (items.Count - MaxRows) + " more rows" });
             return " (" + items.Count + " rows; selected: " + (selected.Count == 0 ? "none" : string.Join(",", selected.OrderBy(i => i))) + ")";

@@ -31,6 +31,8 @@ namespace RhinoHost
       new OptionsCommand();
       new PointsOnCommand();
       new MoveCommand();
+      new SelIDCommand();
+      new SelNoneCommand();
     }
 
     /// <summary>Asks for a point (and a number when acceptNumber); returns the getter's result.</summary>

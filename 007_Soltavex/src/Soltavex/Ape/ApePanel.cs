@@ -185,6 +185,7 @@ namespace Soltavex.Ape
       {
         ElemAdapter = ApeDocWatcher.SelectedDocObjects[0].UIAdapter;
         selectedBlock = ApeDocWatcher.SelectedApeBlocks[0];
+        ApeDocObject = ApeDocWatcher.SelectedDocObjects[0];
 
         IsScaleWrong = ApeDocWatcher.SelectedDocObjects[0].WronglyScaled;
 

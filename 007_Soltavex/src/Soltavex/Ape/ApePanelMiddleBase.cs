@@ -25,8 +25,8 @@ namespace Soltavex.Ape
 {
     public class ApePanelMiddleBase : Scrollable
     {
-        internal List<IEtoApeBrick> BricksNew;
-        public TableLayout MiddleBorder { get; set; }
+        internal List<IEtoApeBrick> BricksNew = new List<IEtoApeBrick>();
+        public TableLayout MiddleBorder { get; set; } = new TableLayout();
         public GHScriptAuthenticationBinder WarningScriptsBinder { get; set; }
         public ApeMetaDataBrickNew MetaDataBrick { get; set; }
 
