@@ -29,6 +29,7 @@ namespace RhinoHost
       new DeleteCommand();
       new ListCommand();
       new OptionsCommand();
+      new OptionsPageCommand();
       new PointsOnCommand();
       new MoveCommand();
       new SelIDCommand();

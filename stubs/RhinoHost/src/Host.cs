@@ -30,6 +30,7 @@ namespace RhinoHost
       AppDomain.CurrentDomain.AssemblyResolve += ResolveFromPlugInFolders;
       BuiltInCommands.Create();
       Document = RhinoDoc.Create(null);
+      RhinoDoc.RaiseOpenDocument(Document, null);
     }
 
     /// <summary>The document opened at start.</summary>

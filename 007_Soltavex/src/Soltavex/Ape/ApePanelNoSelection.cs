@@ -93,9 +93,8 @@ namespace Soltavex.Ape
         }
 
         /// <summary>
-        /// Sets the panel's scroll and border behaviour, then appends the toolbar to MiddleBorder
-        /// and returns MiddleBorder rather than the new table. Calling it again appends another
-        /// table to the same MiddleBorder.
+        /// Sets the panel's scroll and border behaviour, then puts the toolbar in MiddleBorder in
+        /// place of what it held and returns MiddleBorder rather than the new table.
         /// </summary>
         TableLayout CreateNoSelectionLayout()
         {
@@ -110,6 +109,7 @@ namespace Soltavex.Ape
             // A null row takes up the leftover height, which keeps the toolbar at the top.
             b.Rows.Add(null);
 
+            MiddleBorder.Rows.Clear();
             MiddleBorder.Rows.Add(b);
             return MiddleBorder;
         }

@@ -44,7 +44,7 @@ namespace Soltavex.Ape.Commands
                     foreach (var definition in proxyDefinitions)
                     {
                         var id = definition.GetInstanceDefinition();
-                        if (definition != null)
+                        if (id != null)
                         {
                             SoltavexApePlugIn.Doc.InstanceDefinitions.Delete(id.Index, true, true);
                         }

@@ -78,7 +78,7 @@ namespace Rhino.PlugIns
     public static void ShutdownPlugIns()
     {
       PlugIn[] all; lock (s_plugins) all = s_plugins.Where(p => p.IsLoaded).ToArray();
-      foreach (var p in all) { p.OnShutdown(); p.m_settings?.SaveNow(); p.IsLoaded = false; }
+      foreach (var p in all) { p.OnShutdown(); UI.Panels.ClosePanels(p); p.m_settings?.SaveNow(); p.IsLoaded = false; }
     }
   }
 
