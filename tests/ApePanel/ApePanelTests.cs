@@ -14,6 +14,7 @@ using Soltavex.Ape;
 using Soltavex.Ape.Core.Elements.Hopper;
 using Soltavex.Ape.Core.Elements.UIAdapters;
 using Soltavex.Ape.Data;
+using Soltavex.Ape.UIStatic.Views;
 using Soltavex.Tests.Ape;
 using Soltavex.Tests.CoreElements;
 using Xunit;
@@ -39,7 +40,7 @@ namespace Soltavex.Tests.ApePanel
     public class ApePanelTests
     {
         /// <summary>A part whose circle takes its radius from the slider Radius (2, of 0 to 10).</summary>
-        static GHElement Part()
+        static GHElement Part(bool withScript = false)
         {
             var doc = new GH_Document();
             var slider = new GH_NumberSlider { NickName = "Radius" };
@@ -52,6 +53,7 @@ namespace Soltavex.Tests.ApePanel
             input.Params.Input[0].AddSource(slider);
             ((Param_String)input.Params.Input[1]).SetPersistentData("Radius");
             output.Params.Input[0].AddSource(circle.Params.Output[0]);
+            if (withScript) doc.AddObject(new TestScriptComponent(), false);
             doc.NewSolution(false);
             return GHElement.Create(doc);
         }
@@ -114,6 +116,13 @@ namespace Soltavex.Tests.ApePanel
                 Assert.Equal("Steel", attributes.GetUserString("Material"));
                 Assert.Equal(new[] { "Material" }, attributes.GetUserStrings().AllKeys);
                 Assert.True(ApeObjectTable.GetFromBlockId(block.Id).MetaData.TryGetValue("Material", out string value) && value == "Steel");
+
+                // The read-only pop-up lists the same table.
+                var popUp = new StringWriter();
+                TextUi.Output = popUp;
+                TextUi.Input = new StringReader("cancel\n");
+                new ApeMetaDataPopUp(ApeObjectTable.GetFromBlockId(block.Id)).ShowModal();
+                Assert.Contains("0: Material | Steel", popUp.ToString());
             }
         }
 
@@ -168,6 +177,20 @@ namespace Soltavex.Tests.ApePanel
                 var settings = SoltavexApePlugIn.Instance.Settings;
                 Assert.Equal(ApeLanguagePreference.German, settings.GetEnumValue<ApeLanguagePreference>("LanguagePreference"));
                 Assert.Equal(ApeScriptingPolicy.NeverAllow, settings.GetEnumValue<ApeScriptingPolicy>("ScriptingPolicy"));
+            }
+        }
+
+        [Fact]
+        public void WithoutALicenceABlockWithScriptsShowsItsPermissionWarningInPlaceOfItsBricks()
+        {
+            using (var start = Start())
+            {
+                var doc = start.Host.Document;
+                var block = Place(doc, Part(withScript: true), Transform.Identity);
+                var shown = Typed(start, "SelID", block.Id.ToString(), "apeShowPanel", "cancel", "Exit");
+                Assert.Contains("[9] Label: Permissions", shown);
+                Assert.Contains("Button \"More Info\"", shown);
+                Assert.DoesNotContain("Radius", shown);
             }
         }
     }
