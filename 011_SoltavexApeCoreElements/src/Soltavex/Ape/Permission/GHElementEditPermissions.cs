@@ -71,7 +71,7 @@ namespace Soltavex.Ape.Permission
                 EditAllowed = true;
                 return;
             }
-            if (featureBundle == FeatureBundle.Corporate || featureBundle == FeatureBundle.Creator)
+            if (featureBundle == FeatureBundle.FullExtended || featureBundle == FeatureBundle.Full)
             {
                 EditAllowed = true;
                 return;
