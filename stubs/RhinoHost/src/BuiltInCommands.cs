@@ -29,8 +29,11 @@ namespace RhinoHost
       new DeleteCommand();
       new ListCommand();
       new OptionsCommand();
+      new OptionsPageCommand();
       new PointsOnCommand();
       new MoveCommand();
+      new SelIDCommand();
+      new SelNoneCommand();
       new ExtrudeCrvCommand();
     }
 

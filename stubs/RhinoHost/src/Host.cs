@@ -30,7 +30,8 @@ namespace RhinoHost
       TextPlatform.Initialize();
       AppDomain.CurrentDomain.AssemblyResolve += ResolveFromPlugInFolders;
       BuiltInCommands.Create();
-      Document = RhinoDoc.OpenStartDocument();
+      Document = RhinoDoc.Create(null);
+      RhinoDoc.RaiseOpenDocument(Document, null);
     }
 
     /// <summary>The document opened at start.</summary>
