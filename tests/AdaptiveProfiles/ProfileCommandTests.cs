@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using ApeCommon;
-using ApeCommon.Data.Tables;
 using ApeCommon.Elements.Features;
 using ApeCommon.Elements.Features.DrillRow;
 using Profiles.Core.Profile;
