@@ -99,12 +99,14 @@ namespace EtoText
                 }
                 if (!reshown)
                     Guard(() => Events.Raise(window, "OnLoadComplete", EventArgs.Empty));
-                Guard(() => Events.Raise(window, "OnShown", EventArgs.Empty));
+                // the window is on screen when Shown is raised: a window whose code works (and closes it) in Shown
+                // is seen first
                 if (Shown(window))
                 {
                     Print(window);
                     Output.WriteLine("(N clicks, N=value sets, N key Enter presses a key, ? lists, cancel closes)");
                 }
+                Guard(() => Events.Raise(window, "OnShown", EventArgs.Empty));
                 if (!(window is Dialog))
                     ModelessShown?.Invoke();
                 while (Shown(window))
@@ -526,6 +528,8 @@ namespace EtoText
             }
             var args = new GridViewCellEventArgs(column, row, col, items[row]);
             Events.Raise(grid, "OnCellEditing", args);
+            if (column.DataCell is CustomCell custom)
+                EditCustomCell(CellControl(custom, grid, row, col, items[row]), value);
             var binding = column.DataCell?.GetType().GetProperty("Binding")?.GetValue(column.DataCell);
             var set = binding?.GetType().GetMethods().FirstOrDefault(x => x.Name == "SetValue" && x.GetParameters().Length == 2);
             if (set != null)
@@ -700,7 +704,7 @@ namespace EtoText
                 new Row { Text = "      columns: " + string.Join(" | ", grid.Columns.Select(c => c.HeaderText)) + (grid.Columns.Any(c => c.Editable) ? "  (editable: " + string.Join(",", grid.Columns.Select((c, i) => c.Editable ? i.ToString(Inv) : null).Where(i => i != null)) + ")" : "") }
             };
             for (int r = 0; r < items.Count && r < MaxRows; r++)
-                lines.Add(new Row { Text = "     " + (selected.Contains(r) ? "*" : " ") + r + ": " + string.Join(" | ", grid.Columns.Select(c => CellText(c.DataCell, items[r]))) });
+                lines.Add(new Row { Text = "     " + (selected.Contains(r) ? "*" : " ") + r + ": " + string.Join(" | ", grid.Columns.Select((c, i) => c.DataCell is CustomCell custom ? CustomCellText(custom, grid, r, i, items[r]) : CellText(c.DataCell, items[r]))) });
             if (items.Count > MaxRows)
                 lines.Add(new Row { Text = "      ... " + (items.Count - MaxRows) + " more rows" });
             return " (" + items.Count + " rows; selected: " + (selected.Count == 0 ? "none" : string.Join(",", selected.OrderBy(i => i))) + ")";

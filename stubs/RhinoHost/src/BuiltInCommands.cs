@@ -29,8 +29,12 @@ namespace RhinoHost
       new DeleteCommand();
       new ListCommand();
       new OptionsCommand();
+      new OptionsPageCommand();
       new PointsOnCommand();
       new MoveCommand();
+      new SelIDCommand();
+      new SelNoneCommand();
+      new ExtrudeCrvCommand();
     }
 
     /// <summary>Asks for a point (and a number when acceptNumber); returns the getter's result.</summary>

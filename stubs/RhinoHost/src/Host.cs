@@ -23,6 +23,7 @@ namespace RhinoHost
     public Host(TextReader input, TextWriter output)
     {
       RhinoApp.InputSource = input;
+      RhinoApp.ClearScript();
       RhinoApp.Output = output;
       TextUi.Input = input;
       TextUi.Output = output;
@@ -31,7 +32,7 @@ namespace RhinoHost
       AppDomain.CurrentDomain.AssemblyResolve += ResolveFromPlugInFolders;
       BuiltInCommands.Create();
       Document = RhinoDoc.Create(null);
-      RhinoDoc.RaiseOpenDocument(Document);
+      RhinoDoc.RaiseOpenDocument(Document, null);
     }
 
     /// <summary>The document opened at start.</summary>

@@ -144,22 +144,22 @@ namespace AdaptiveProfiles.UI
                 {
                     _holeType = value;
 
-                    // Any other index stores and persists the int but leaves
-                    // SharedFeatureParams.HoleType unchanged.
+                    // Any other index stores the int but leaves SharedFeatureParams.HoleType
+                    // unchanged. The setting keeps the HoleType value, as the commands read it.
                     switch (_holeType)
                     {
                         case 0:
-                            SharedFeatureParams.HoleType = ApeCommon.Elements.Features.HoleType.Clearance;
+                            SharedFeatureParams.HoleType = ApeCommon.Elements.Features.HoleType.ClearanceHole;
                             break;
                         case 1:
-                            SharedFeatureParams.HoleType = ApeCommon.Elements.Features.HoleType.CounterSunk;
+                            SharedFeatureParams.HoleType = ApeCommon.Elements.Features.HoleType.CountersunkHole;
                             break;
                         case 2:
-                            SharedFeatureParams.HoleType = ApeCommon.Elements.Features.HoleType.Stepped;
+                            SharedFeatureParams.HoleType = ApeCommon.Elements.Features.HoleType.SteppedHole;
                             break;
                     }
 
-                    persistentSettings.SetInt(persistentSettings.keyPT_HoleType, _holeType);
+                    persistentSettings.SetInt(persistentSettings.keyPT_HoleType, (int)SharedFeatureParams.HoleType);
                     OnPropertyChanged("HoleType");
                 }
             }
@@ -326,13 +326,13 @@ namespace AdaptiveProfiles.UI
             int typeInt = 0;
             switch (holeType)
             {
-                case ApeCommon.Elements.Features.HoleType.Clearance:
+                case ApeCommon.Elements.Features.HoleType.ClearanceHole:
                     typeInt = 0;
                     break;
-                case ApeCommon.Elements.Features.HoleType.CounterSunk:
+                case ApeCommon.Elements.Features.HoleType.CountersunkHole:
                     typeInt = 1;
                     break;
-                case ApeCommon.Elements.Features.HoleType.Stepped:
+                case ApeCommon.Elements.Features.HoleType.SteppedHole:
                     typeInt = 2;
                     break;
             }

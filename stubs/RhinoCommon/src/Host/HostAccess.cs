@@ -1,6 +1,6 @@
 // Stand-in support for the host program (stubs/RhinoHost), which plays Rhino's part: it reads the command line
-// through RhinoApp's internal members, raises the idle event, and takes back the commands of a plug-in whose
-// load failed, as Rhino unloads it.
+// through RhinoApp's internal members, raises the idle event, takes back the commands of a plug-in whose
+// load failed, as Rhino unloads it, and starts with no script lines queued.
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("RhinoHost")]
@@ -11,5 +11,14 @@ namespace Rhino.Commands
   {
     /// <summary>Removes a command from the registry (a plug-in that failed to load keeps no commands).</summary>
     internal static void Unregister(Command command) { lock (s_commands) s_commands.Remove(command); }
+  }
+}
+
+namespace Rhino
+{
+  public static partial class RhinoApp
+  {
+    /// <summary>A new Rhino has no script lines queued (RunScript) from an earlier one.</summary>
+    internal static void ClearScript() => s_script.Clear();
   }
 }

@@ -1,16 +1,15 @@
-// Stand-in for Rhino opening the document it starts with (read from its template): the open events around it.
+// Stand-in for the open events Rhino raises when it opens a document's model (at start, the new model it reads from
+// its default template): BeginOpenDocument, then EndOpenDocument, neither a merge nor a reference. The host program
+// raises them for the document it opens, so what followed an earlier document starts over with this one.
 namespace Rhino
 {
   public partial class RhinoDoc
   {
-    /// <summary>
-    /// Raises BeginOpenDocument and EndOpenDocument (not a merge) for a new document, as Rhino does when it opens
-    /// its start document; handlers of plug-ins loaded earlier in the process then leave the document before it.
-    /// </summary>
-    internal static void RaiseOpenDocument(RhinoDoc doc)
+    internal static void RaiseOpenDocument(RhinoDoc doc, string fileName)
     {
-      BeginOpenDocument?.Invoke(null, new DocumentOpenEventArgs(doc, null, false, false));
-      EndOpenDocument?.Invoke(null, new DocumentOpenEventArgs(doc, null, false, false));
+      var e = new DocumentOpenEventArgs(doc, fileName, false, false);
+      BeginOpenDocument?.Invoke(doc, e);
+      EndOpenDocument?.Invoke(doc, e);
     }
   }
 }
