@@ -42,10 +42,16 @@ namespace Soltavex.Tests.ApeParts
             {
                 var ring = s.Define();
                 var profile = s.Doc.Objects.AddCircle(new Circle(new Point3d(5, 0, 0), 3));
-                s.Type("apeInsert", "Nothing", "apeInsert", "EditParameters", "Ring", "5,0,0", "4", profile.ToString());
+                s.Type("apeInsert", "Nothing", "apeInsert", "EditParameters", "Ring", "5,0,0", "4", profile.ToString(),
+                    // EditParameters, kept from the last insert, turned off again; the point picked in Rhino's Insert
+                    "apeInsert", "EditParameters", "DynamicInsertion", "Ring", "-3,0,0");
 
                 // the unknown name placed nothing; the edited parameters made a definition of their own
-                var block = Assert.Single(Blocks(s));
+                var blocks = Blocks(s).OrderBy(b => b.InsertionPoint.X).ToArray();
+                Assert.Equal(2, blocks.Length);
+                Assert.Equal(new Point3d(-3, 0, 0), blocks[0].InsertionPoint);
+                Assert.Equal(ring.Index, blocks[0].InstanceDefinition.Index);
+                var block = blocks[1];
                 Assert.Equal(new Point3d(5, 0, 0), block.InstanceXform * Point3d.Origin);
                 Assert.NotEqual(ring.Index, block.InstanceDefinition.Index);
                 Assert.Equal(3, ProfileOf(block).Radius, 6);

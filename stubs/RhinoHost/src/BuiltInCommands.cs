@@ -35,6 +35,7 @@ namespace RhinoHost
       new SelIDCommand();
       new SelNoneCommand();
       new ExtrudeCrvCommand();
+      new InsertCommand();
     }
 
     /// <summary>Asks for a point (and a number when acceptNumber); returns the getter's result.</summary>

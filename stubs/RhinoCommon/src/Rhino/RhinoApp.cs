@@ -54,10 +54,11 @@ namespace Rhino
     public static event EventHandler AppSettingsChanged;
     internal static void RaiseIdle() => Idle?.Invoke(null, EventArgs.Empty);
 
-    /// <summary>The next typed line: first any lines queued by RunScript, then InputSource (null at its end).</summary>
+    /// <summary>The next typed line: first any lines queued by RunScript ("Pause" waits for a typed one), then InputSource (null at its end).</summary>
     internal static string ReadInputLine()
     {
-      if (s_script.Count > 0) return s_script.Dequeue();
+      if (s_script.Count > 0 && !string.Equals(s_script.Peek(), "Pause", StringComparison.OrdinalIgnoreCase)) return s_script.Dequeue();
+      if (s_script.Count > 0) s_script.Dequeue();
       var line = InputSource?.ReadLine();
       if (EchoInput && line != null) Output.WriteLine(line);
       return line;
@@ -66,9 +67,9 @@ namespace Rhino
 
     /// <summary>
     /// Runs a macro: each word is one typed line ("_Enter"/"Enter" an empty line, "_Escape" a cancel; leading
-    /// _ - ! are dropped; "quoted words" stay whole). When no command is running and the first word names a
-    /// registered command, that command runs with the other words as its answers; otherwise the words answer
-    /// the running command's next prompts.
+    /// _ - ! are dropped; "quoted words" stay whole). When no command is running (or a script-runner command runs
+    /// the script) and the first word names a registered command, that command runs with the other words as its
+    /// answers; otherwise the words answer the running command's next prompts.
     /// </summary>
     public static bool RunScript(string script, bool echo) => RunScript(RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0, script, echo);
     public static bool RunScript(string script, string mruDisplayString, bool echo) => RunScript(script, echo);
@@ -77,7 +78,7 @@ namespace Rhino
       var words = SplitScript(script);
       if (words.Count == 0) return false;
       var doc = RhinoDoc.FromRuntimeSerialNumber(documentSerialNumber) ?? RhinoDoc.ActiveDoc;
-      if (!Command.InCommand() && Command.Find(words[0]) != null)
+      if ((!Command.InCommand() || Command.InScriptRunnerCommand()) && Command.Find(words[0]) != null)
       {
         var name = words[0]; words.RemoveAt(0);
         foreach (var w in words) s_script.Enqueue(w);

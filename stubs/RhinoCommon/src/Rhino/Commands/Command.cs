@@ -53,7 +53,7 @@ namespace Rhino.Commands
     public static event EventHandler<UndoRedoEventArgs> UndoRedo;
 
     public static bool InCommand() => s_running.Count > 0;
-    public static bool InScriptRunnerCommand() => false;
+    public static bool InScriptRunnerCommand() => s_running.Count > 0 && s_running.Peek().GetType().GetCustomAttributes(typeof(CommandStyleAttribute), true).OfType<CommandStyleAttribute>().Any(a => (a.Styles & Style.ScriptRunner) != 0);
     public static Guid[] GetCommandStack() => s_running.Select(c => c.Id).ToArray();
     public static bool IsValidCommandName(string name) => !string.IsNullOrEmpty(name) && !name.Any(char.IsWhiteSpace) && char.IsLetter(name[0]);
     public static bool IsCommand(string name) => Find(name) != null;
