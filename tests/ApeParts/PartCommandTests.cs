@@ -78,6 +78,15 @@ namespace Soltavex.Tests.ApeParts
                 Assert.Equal(new Point3d(2, 0, 0), ProfileOf(block).Center);
                 Assert.Equal(new Point3d(10, 0, 0), block.InstanceXform * Point3d.Origin);
 
+                // a grip moved so that no circle is left is put back
+                s.Type("PointsOn", edit.Id.ToString());
+                var grip = s.Doc.Objects.FindId(edit.Id).GetGrips()[0];
+                // (an empty line: Rhino's idle passes again, when the edit sees the change)
+                Assert.Contains("Some geometries have been reverted as a result of invalid Input", s.Type("Move", grip.Id.ToString(), "13,0,0", "17,0,0", ""));
+                Assert.True(((Curve)s.Doc.Objects.FindId(edit.Id).Geometry).TryGetCircle(out var reverted, 0.01));
+                Assert.Equal(new Point3d(12, 0, 0), reverted.Center);
+                Assert.Equal(new Point3d(2, 0, 0), ProfileOf(Assert.Single(Blocks(s))).Center);
+
                 // run again on the block, the edit ends and its objects go
                 s.Type("apeEditBlocks", block.Id.ToString(), "");
                 Assert.DoesNotContain(s.Doc.Objects, o => o.Attributes.Name == "Edit Circle");
