@@ -119,9 +119,13 @@ namespace Soltavex.Tests.ApeParts
             {
                 var block = s.Place(s.Define(), 0);
                 string path = Path.Combine(s.Folder, "ring.apt");
-                s.Type("apeExportPart", "cancel", "apeExportPart", block.Id.ToString(), "", "apeExportPart", block.Id.ToString(), path);
+                var output = s.Type("apeExportPart", "cancel", "apeExportPart", block.Id.ToString(), "", "apeExportPart", block.Id.ToString(), path,
+                    "-apeExportPart", block.Id.ToString(), Path.ChangeExtension(path, ".APT"), "-apeExportPart", block.Id.ToString(), path);
 
-                Assert.Equal(new[] { path }, Directory.GetFiles(s.Folder)); // the cancelled dialog wrote nothing
+                // the cancelled dialog and the scripted run with another extension wrote nothing
+                Assert.Equal(new[] { path }, Directory.GetFiles(s.Folder));
+                Assert.Contains("Invalid extension used. Please use .apt to save files", output);
+                Assert.Contains("Sucessfully saved!", output);
                 var element = Assert.IsType<GHElement>(ApePartFile.Read(path).ElementBase);
                 Assert.Equal(new[] { "Radius", "Profile" }, element.Inputs.Select(i => i.Name));
                 Assert.Equal(ElementOf(block).Id, element.Id);

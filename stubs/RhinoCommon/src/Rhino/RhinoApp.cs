@@ -109,12 +109,13 @@ namespace Rhino
       return w.Length > 0 && (w[0] == '_' || w[0] == '-' || w[0] == '!') ? t : w;
     }
 
-    /// <summary>Runs a registered command by English or local name (the host's command line).</summary>
+    /// <summary>Runs a registered command by English or local name (the host's command line); a name typed with a
+    /// leading '-' runs it scripted (prompts on the command line instead of dialogs), as in Rhino.</summary>
     public static Result ExecuteCommand(RhinoDoc document, string commandName)
     {
       var cmd = Command.Find(commandName);
       if (cmd == null) { WriteLine("Unknown command: " + commandName); return Result.UnknownCommand; }
-      return cmd.Execute(document ?? RhinoDoc.ActiveDoc, RunMode.Interactive);
+      return cmd.Execute(document ?? RhinoDoc.ActiveDoc, commandName.TrimStart('_').StartsWith("-") ? RunMode.Scripted : RunMode.Interactive);
     }
   }
 }
