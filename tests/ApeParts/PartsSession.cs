@@ -36,6 +36,7 @@ namespace Soltavex.Tests.ApeParts
                 if (handler.Target is apeEditFeatures command && command != apeEditFeatures.Instance)
                     ApeDefinitionTable.ProxyElementAdded -= (ApeDefinitionTable.OnProxyObjectAdd)handler;
         }
+
         public RhinoDoc Doc => Start.Host.Document;
         public string Folder { get; } = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ape-parts-" + Guid.NewGuid().ToString("N"))).FullName;
 
@@ -73,12 +74,12 @@ namespace Soltavex.Tests.ApeParts
         public InstanceObject Place(InstanceDefinition definition, double x) =>
             (InstanceObject)Doc.Objects.FindId(Doc.Objects.AddInstanceObject(definition.Index, Transform.Translation(x, 0, 0)));
 
-        /// <summary>Types lines on the host's command line (commands and their answers, idle between commands); returns what it printed.</summary>
+        /// <summary>Types lines on the host's command line (commands and their answers, idle between commands), the plug-in staying loaded; returns what it printed.</summary>
         public string Type(params string[] lines)
         {
             int before = Start.Output.ToString().Length;
             RhinoApp.InputSource = TextUi.Input = new StringReader(string.Join("\n", lines) + "\n");
-            Start.Run();
+            Start.Host.Run(end: false);
             return Start.Output.ToString().Substring(before);
         }
 

@@ -155,9 +155,9 @@ namespace RhinoHost
     /// <summary>
     /// Reads typed lines until "Exit" or the end of input: a command's English name runs it (its prompts read
     /// the following lines). Rhino's idle event is raised whenever the command line waits. Plug-ins are shut
-    /// down at the end.
+    /// down at the end, unless end is false (the session goes on with more typed lines).
     /// </summary>
-    public void Run()
+    public void Run(bool end = true)
     {
       while (true)
       {
@@ -176,6 +176,8 @@ namespace RhinoHost
           break;
         RunCommand(line);
       }
+      if (!end)
+        return;
       PlugIn.ShutdownPlugIns();
       RhinoApp.Exit();
     }
