@@ -5,7 +5,7 @@ using static Soltavex.Ape.Grasshopper.Blocks.Resources;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;
-using Soltavex.Ape.RhinoUtils.Extensions.File3dmExtension;
+using static Soltavex.Ape.RhinoUtils.Extensions.File3dmExtension;
 using Soltavex.Ape.Core.Elements.Hopper.Helpers;
 
 using GH_IO.Serialization;

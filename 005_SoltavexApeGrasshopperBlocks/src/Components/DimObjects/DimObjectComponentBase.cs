@@ -1,5 +1,4 @@
 using Grasshopper.Kernel;
-using Soltavex.Ape.Grasshopper.Blocks.Resources;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;

@@ -2,7 +2,6 @@ using Grasshopper.Kernel;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using Soltavex.Ape.Grasshopper.Blocks.Custom_Data;
-using Soltavex.Ape.Grasshopper.Blocks.Resources;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -2,7 +2,6 @@ using Grasshopper.Kernel;
 using Rhino.Geometry;
 using System;
 using System.Drawing;
-using Soltavex.Ape.Grasshopper.Blocks.Resources;
 using Soltavex.Ape.Grasshopper.Blocks.Custom_Data;
 using Rhino.DocObjects;
 

@@ -81,7 +81,7 @@ namespace Rhino.FileIO
       var def = m_file.AllInstanceDefinitions.FindIndex(instanceDefinitionIndex);
       return def == null ? Guid.Empty : Add(new InstanceReferenceGeometry(def.Id, instanceXform), attributes);
     }
-    public File3dmObject FindId(Guid id) => m_objects.FirstOrDefault(o => o.Id == id);
+    public File3dmObject FindId(Guid id) => m_objects.FirstOrDefault(o => o.Id == id) ?? m_file.AllInstanceDefinitions.SelectMany(d => d.m_objects).FirstOrDefault(o => o.Id == id);
     public bool Delete(Guid objectId) => m_objects.RemoveAll(o => o.Id == objectId) > 0;
     public int Delete(IEnumerable<Guid> objectIds) => objectIds.ToList().Count(Delete);
     public File3dmObject[] FindByLayer(Layer layer) => m_objects.Where(o => o.Attributes.LayerIndex == layer.Index).ToArray();

@@ -101,7 +101,7 @@ namespace Rhino.Geometry
     {
       m_plane.ClosestParameter(testPoint, out var s, out var u);
       t = Math.Atan2(u, s); if (t < 0) t += 2 * Math.PI;
-      return s != 0 || u != 0;
+      return IsValid && (s != 0 || u != 0);
     }
     public Point3d ClosestPoint(Point3d testPoint) { ClosestParameter(testPoint, out var t); return PointAt(t); }
     public bool Transform(Transform xform)
