@@ -28,6 +28,7 @@ namespace RhinoHost
       new PlaneSrfCommand();
       new DeleteCommand();
       new ListCommand();
+      CreateGrasshopperCommands();
     }
 
     /// <summary>Asks for a point (and a number when acceptNumber); returns the getter's result.</summary>

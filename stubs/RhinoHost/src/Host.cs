@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using EtoText;
+using Grasshopper.Kernel;
 using Rhino;
 using Rhino.Commands;
 using Rhino.PlugIns;
@@ -62,6 +63,8 @@ namespace RhinoHost
         return false;
       }
       bool ok = true;
+      if (LoadableTypes(assembly).Any(t => typeof(GH_AssemblyInfo).IsAssignableFrom(t) && !t.IsAbstract))
+        LoadGrasshopperLibrary(assembly);
       foreach (var type in LoadableTypes(assembly).Where(t => typeof(PlugIn).IsAssignableFrom(t) && !t.IsAbstract))
         ok &= LoadPlugIn(type);
       return ok;
@@ -102,6 +105,16 @@ namespace RhinoHost
       PlugIns.Add(plugIn);
       RhinoApp.WriteLine("Loaded " + plugIn.Name + " plug-in (" + commands.Count + " commands).");
       return true;
+    }
+
+    /// <summary>As Grasshopper loads a library: its GH_AssemblyInfo read and its object types registered by id.</summary>
+    static void LoadGrasshopperLibrary(Assembly assembly)
+    {
+      var server = Grasshopper.Instances.ComponentServer;
+      server.AddAssembly(assembly);
+      var info = server.Libraries.FirstOrDefault(l => l.Assembly == assembly);
+      int count = server.ObjectIds.Count(id => server.FindAssemblyByObject(id)?.Assembly == assembly);
+      RhinoApp.WriteLine("Loaded Grasshopper library " + (info?.Name ?? assembly.GetName().Name) + " (" + count + " objects).");
     }
 
     static List<Command> CreateCommands(Assembly assembly)
