@@ -1,24 +1,9 @@
-// Stand-in for RhinoCommon's Rhino.Geometry.AnnotationBase, Leader, TextEntity and Hatch: geometry kinds with
-// nothing of their own yet (the project only tells them apart when it replaces an object's geometry).
+// Stand-in for RhinoCommon's Rhino.Geometry.Hatch: a geometry kind with nothing of its own yet (the project only
+// tells it apart when it replaces an object's geometry). The annotation types are in AnnotationBase.cs.
 using System;
 
 namespace Rhino.Geometry
 {
-  [Serializable]
-  public partial class AnnotationBase : GeometryBase
-  {
-  }
-
-  [Serializable]
-  public partial class Leader : AnnotationBase
-  {
-  }
-
-  [Serializable]
-  public partial class TextEntity : AnnotationBase
-  {
-  }
-
   [Serializable]
   public partial class Hatch : GeometryBase
   {
