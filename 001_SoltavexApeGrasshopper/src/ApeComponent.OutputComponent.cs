@@ -238,15 +238,15 @@ namespace Soltavex.Ape.Grasshopper
         }
 
         /// <summary>
-        /// A full, precise analysis of the whole document runs on every solve. Findings are
+        /// The whole document is analysed on every solve, from the messages of its current
+        /// solution. Findings are
         /// reported only when the definition is not OK for build, and only those with a message.
         /// </summary>
         private void CheckForValidity(out List<GH_String> errors)
         {
-            var settings = new AnalysisSettings(analyzeIndividualParts: true, analyzeGeometriesPrecise: true, analyzeFileForNeccessaryContent: true,
-               getSubComponents: true, useExtendedTypeInformation: true);
+            var settings = new AnalysisSettings(true, true, true, true, true, false, false, false);
             var analyzer = new GHFileAnalysis(OnPingDocument(), settings);
-            analyzer.RunAnalysis();
+            analyzer.RunAnalysis(false);
             errors = new List<GH_String>();
 
             if (!analyzer.Result.OKForBuild)

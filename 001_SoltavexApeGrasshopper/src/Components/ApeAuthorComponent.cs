@@ -233,7 +233,7 @@ namespace Soltavex.Ape.Grasshopper.Components
                 IApeMetaData metaValue = new ApeGHCalculatedStringMetaData(item.Key, item.Value);
                 ApeMetaDataObject metaObject = new ApeMetaDataObject()
                 {
-                    Level = MetaDataLevel.Design,
+                    Level = MetaDataLevel.Definition,
                     MetaData = metaValue
                 };
 
@@ -258,7 +258,7 @@ namespace Soltavex.Ape.Grasshopper.Components
                     {
                         // Only the multiple-author finding is reported here. Other findings that
                         // block the build are ignored by this component.
-                        if (finding.errorType == AnalysisFindingType.ISSUE_MULTIPLE_AUTHOR_DEFINITION)
+                        if (finding.errorType == AnalysisFindingType.MoreThanOneSoloObject)
                         {
                             AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ErrorMessages.MultipleAuthorError);
                             errors.Add(new GH_String(ErrorMessages.MultipleAuthorError));

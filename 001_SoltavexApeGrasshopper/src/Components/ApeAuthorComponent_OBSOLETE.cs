@@ -108,7 +108,7 @@ namespace Soltavex.Ape.Grasshopper.Components
             foreach (var pair in metaDataDictionary)
             {
                 IApeMetaData metaData = new ApeGHCalculatedStringMetaData(pair.Key, pair.Value);
-                var metaDataObject = new ApeMetaDataObject() { Level = MetaDataLevel.Object, MetaData = metaData };
+                var metaDataObject = new ApeMetaDataObject() { Level = MetaDataLevel.Instance, MetaData = metaData };
                 metaDataObjects.Add(metaDataObject);
             }
             DA.SetDataList(0, metaDataObjects);

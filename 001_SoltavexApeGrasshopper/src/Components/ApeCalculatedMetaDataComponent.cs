@@ -94,7 +94,7 @@ namespace Soltavex.Ape.Grasshopper.Components
                 // Calculated metadata is always given global level.
                 ApeMetaDataObject metaDataObject = new ApeMetaDataObject
                 {
-                    Level = MetaDataLevel.Global,
+                    Level = MetaDataLevel.Both,
                     MetaData = metaData
                 };
                 DA.SetData(0, metaDataObject);

@@ -1,5 +1,4 @@
 using ApeCommon.Grasshopper;
-using ApeCommon.Grasshopper.DataUtils;
 using Grasshopper;
 using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
@@ -8,8 +7,6 @@ using Soltavex.Ape.Core.Elements.Hopper;
 using Soltavex.Ape.Core.Elements.Hopper.Authentication;
 using Soltavex.Ape.Core.Elements.Hopper.Helpers;
 using Soltavex.Ape.Core.Elements.Hopper.Inputs;
-using Soltavex.Ape.Grasshopper.CustomParams;
-using Soltavex.Ape.Grasshopper.CustomParams.Inputs;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -181,12 +178,12 @@ namespace Soltavex.Ape.Grasshopper.Components
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
             pManager.AddGenericParameter("Input", "I", "", GH_ParamAccess.list);
-            // The nickname is the first letter of the matching ApeInput property, for example "N"
+            // The nickname is the first letter of the matching GHInputBase name constant, for example "N"
             // for Name.
-            pManager.AddTextParameter("Name", nameof(ApeInput.Name)[..1], "Name of the control to be shown in UI", GH_ParamAccess.list, "");
-            pManager.AddBooleanParameter("Anchored", nameof(ApeInput.Anchored)[..1], "If true, this input will be a global parameter, and will not be transformed based on the block transformation", GH_ParamAccess.list, false);
-            pManager.AddBooleanParameter("Multiple", nameof(ApeInput.Multiple)[..1], "If true, the input can be a list, otherwise single parameter (Datatrees cannot be used)", GH_ParamAccess.list, false);
-            pManager.AddTextParameter("Category", nameof(ApeInput.Category)[..1], "Categorize controls under one name in UI Panel", GH_ParamAccess.list, "");
+            pManager.AddTextParameter("Name", GHInputBase.ComponentValue_Name[..1], "Name of the control to be shown in UI", GH_ParamAccess.list, "");
+            pManager.AddBooleanParameter("Anchored", GHInputBase.ComponentValue_Global[..1], "If true, this input will be a global parameter, and will not be transformed based on the block transformation", GH_ParamAccess.list, false);
+            pManager.AddBooleanParameter("Multiple", GHInputBase.ComponentValue_ListAccess[..1], "If true, the input can be a list, otherwise single parameter (Datatrees cannot be used)", GH_ParamAccess.list, false);
+            pManager.AddTextParameter("Category", GHInputBase.ComponentValue_Category[..1], "Categorize controls under one name in UI Panel", GH_ParamAccess.list, "");
         }
 
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
@@ -389,7 +386,7 @@ namespace Soltavex.Ape.Grasshopper.Components
                     return;
                 }
 
-                var ghInput = input.GetInputBase();
+                var ghInput = GHElement.GetInputBase(input);
                 if (ghInput == null)
                 {
                     // This GUID is compared as given; when it matches, a null input base is

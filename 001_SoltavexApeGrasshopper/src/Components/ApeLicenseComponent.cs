@@ -76,7 +76,7 @@ namespace Soltavex.Ape.Grasshopper.Components
             {
                 ApeMetaDataObject metaObject = new ApeMetaDataObject()
                 {
-                    Level = MetaDataLevel.Design,
+                    Level = MetaDataLevel.Definition,
                     MetaData = metaValue
                 };
 

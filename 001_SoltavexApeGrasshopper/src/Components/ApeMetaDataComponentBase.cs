@@ -11,7 +11,7 @@ namespace Soltavex.Ape.Grasshopper.Components;
 /// the document.
 /// </summary>
 public abstract class ApeMetaDataComponentBase : GH_Component {
-    protected MetaDataType dataType = MetaDataType.ObjectName;
+    protected MetaDataType dataType = MetaDataType.String;
 
     protected ApeMetaDataComponentBase(string name, string nickname, string description, string category, string subcategory) : base(name, nickname, description, category, subcategory) {
     }
@@ -22,7 +22,7 @@ public abstract class ApeMetaDataComponentBase : GH_Component {
     }
 
     public override bool Read(GH_IO.Serialization.GH_IReader reader) {
-        // When the key is missing, the ObjectName default is kept and the -1 is never cast.
+        // When the key is missing, the String default is kept and the -1 is never cast.
         int dataTypeIndex = -1;
 
         if(reader.TryGetInt32("MetaDataType", ref dataTypeIndex)) {

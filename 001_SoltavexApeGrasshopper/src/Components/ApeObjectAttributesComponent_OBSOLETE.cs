@@ -1,9 +1,7 @@
 using Grasshopper.Kernel;
 using Soltavex.Ape.Core.Elements.Hopper.CustomData;
 using Soltavex.Ape.Core.Elements.Hopper.CustomParams;
-using Soltavex.Ape.Core.Elements.Hopper.CustomParams.Goos;
 using Soltavex.Ape.Grasshopper.CustomData;
-using Soltavex.Ape.Grasshopper.CustomParams;
 using System;
 using System.Drawing;
 

@@ -62,7 +62,7 @@ namespace Soltavex.Ape.Grasshopper.Components
                 ApeCommon.MetaData.IApeMetaData castedMd = new ApeGHCalculatedStringMetaData(pair.Key, pair.Value);
                 ApeMetaDataObject metaDataObject = new ApeMetaDataObject
                 {
-                    Level = Core.Elements.Hopper.CustomData.MetaDataLevel.Global,
+                    Level = Core.Elements.Hopper.CustomData.MetaDataLevel.Both,
                     MetaData = castedMd
                 };
                 metaDataObjects.Add(metaDataObject);
@@ -70,7 +70,7 @@ namespace Soltavex.Ape.Grasshopper.Components
             // The publishing date is always appended last, after the text entries.
             metaDataObjects.Add(new ApeMetaDataObject
             {
-                Level = Core.Elements.Hopper.CustomData.MetaDataLevel.Global,
+                Level = Core.Elements.Hopper.CustomData.MetaDataLevel.Both,
                 MetaData = new ApeCommon.MetaData.ApeCustomMetaData<string>(false, "Publishing Date", GetPublishingDate(version.Value))
             });
             

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System;
 using System.Linq;
-using Soltavex.Ape.Core.Elements.Control;
 using Soltavex.Ape.Core.Elements.Hopper.CustomData;
 using Soltavex.Ape.Core.Elements.Hopper.CustomParams;
 

@@ -1,7 +1,6 @@
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Soltavex.Ape.CommonUtils;
-using Soltavex.Ape.Core.Elements.Control;
 using Soltavex.Ape.Core.Elements.Hopper.Helpers;
 using Soltavex.Ape.Core.Elements.Trigger;
 using Soltavex.Ape.Grasshopper.Properties;

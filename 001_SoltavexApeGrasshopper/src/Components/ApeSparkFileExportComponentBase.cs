@@ -6,7 +6,6 @@ using System.IO;
 using Grasshopper.GUI;
 using Soltavex.Ape.UI;
 using Soltavex.Ape.UI.ViewModels;
-using Soltavex.Ape.Grasshopper.Components.ExecutionSettings;
 
 namespace Soltavex.Ape.Grasshopper.Components;
 
@@ -89,7 +88,7 @@ public abstract class ApeSparkFileExportComponentBase<T> : ApeSparkComponentBase
         EtoSparkFileExportPopUpResult result = popUp.ShowModal();
         // Once a confirmed export has run, FileExists is cleared so the second dialog shows the
         // log instead of asking again.
-        if(result == EtoSparkFileExportPopUpResult.Export)
+        if(result == EtoSparkFileExportPopUpResult.Override)
         {
             execLog = ((ISparkComponent)this).Execute();
             vm.ExportLog = execLog;

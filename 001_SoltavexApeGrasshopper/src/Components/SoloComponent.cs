@@ -7,8 +7,6 @@ using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
 using Soltavex.Ape.Core.Elements.Hopper;
 using Soltavex.Ape.Core.Elements.Trigger;
-using Soltavex.Ape.CommonUtils.Exceptions;
-using Soltavex.Ape.Grasshopper.Data;
 using Soltavex.Ape.Grasshopper.Properties;
 using System.Collections.Generic;
 using System.Linq;

@@ -74,7 +74,7 @@ namespace Soltavex.Ape.Grasshopper.Helpers
 
             switch (input?.GetDataType())
             {
-                case GHInputDataTypeHint.Number:
+                case GHInputDataTypeHint.Double:
                     var numberParam = new Param_Number();
                     numberParam.SetPersistentData(input.GetGooCollection().Cast<GH_Number>());
                     if (input is GHSliderInput slider)
@@ -167,7 +167,7 @@ namespace Soltavex.Ape.Grasshopper.Helpers
                     setDefaultNamebyDataType(input, "Rectangle");
                     param = rectangleParam;
                     break;
-                case GHInputDataTypeHint.Text:
+                case GHInputDataTypeHint.String:
                     var textParam = new Param_String();
                     textParam.SetPersistentData(input.GetGooCollection().Cast<GH_String>());
                     setDefaultNamebyDataType(input, "String");
@@ -346,7 +346,7 @@ namespace Soltavex.Ape.Grasshopper.Helpers
             switch (ghElement.Inputs[index].GetDataType())
             {
                 
-                case GHInputDataTypeHint.Number:
+                case GHInputDataTypeHint.Double:
                     ExtractAndAssignDataList<double>(owner,dataAccess,ghElement, accessIndex, index);
                     break;
                 case GHInputDataTypeHint.Integer:
@@ -388,7 +388,7 @@ namespace Soltavex.Ape.Grasshopper.Helpers
                 case GHInputDataTypeHint.Rectangle:
                     ExtractAndAssignDataList<Rectangle3d>(owner,dataAccess,ghElement, accessIndex, index);
                     break;
-                case GHInputDataTypeHint.Text:
+                case GHInputDataTypeHint.String:
                     ExtractAndAssignDataList<string>(owner,dataAccess,ghElement, accessIndex, index);
                     break;
                 case GHInputDataTypeHint.Surface:

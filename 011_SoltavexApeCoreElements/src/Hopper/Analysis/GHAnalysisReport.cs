@@ -69,6 +69,19 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Analysis
             errorType = errType;
             ErrorMessage = errorMessage;
         }
+
+        /// <summary>
+        /// The message, at Error level for a finding that blocks a build (see
+        /// GHAnalysisReport.CheckForBuild) and at Warning level otherwise; written from its caller.
+        /// </summary>
+        public string GetErrorMessage(out GH_RuntimeMessageLevel level)
+        {
+            var report = new GHAnalysisReport();
+            report.Append(this);
+            report.CheckForBuild();
+            level = report.OKForBuild ? GH_RuntimeMessageLevel.Warning : GH_RuntimeMessageLevel.Error;
+            return ErrorMessage;
+        }
     }
 
     internal class ErrorMessages
