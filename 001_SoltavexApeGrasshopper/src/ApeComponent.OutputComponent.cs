@@ -239,8 +239,8 @@ namespace Soltavex.Ape.Grasshopper
 
         /// <summary>
         /// The whole document is analysed on every solve, from the messages of its current
-        /// solution. Findings are
-        /// reported only when the definition is not OK for build, and only those with a message.
+        /// solution. Findings are reported only when the definition is not OK for build, and only
+        /// those with a message.
         /// </summary>
         private void CheckForValidity(out List<GH_String> errors)
         {
