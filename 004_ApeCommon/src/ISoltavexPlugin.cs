@@ -14,13 +14,24 @@ namespace ApeCommon
     }
 
     /// <summary>
-    /// Licence tiers, declared from Free upwards.
+    /// Licence tiers, declared from Free upwards; Ape, ApeBasic, AssembleInBeta, Expert and Standard
+    /// are the bundles that the profile edit permissions name, NoLicense, Basic, Full and FullExtended
+    /// those that the A.P.E. plug-in's licence modes give.
     /// </summary>
     public enum FeatureBundle
     {
         Free,
         Designer,
         Creator,
-        Corporate
+        Corporate,
+        Ape,
+        ApeBasic,
+        AssembleInBeta,
+        Expert,
+        Standard,
+        NoLicense,
+        Basic,
+        Full,
+        FullExtended
     }
 }
