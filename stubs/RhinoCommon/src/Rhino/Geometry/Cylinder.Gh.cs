@@ -17,7 +17,7 @@ namespace Rhino.Geometry
   {
     public Brep ToBrep(bool capBottom)
     {
-      if (!IsValid) return null;
+      if (!Plane.IsValid || Height == 0 || !(Radius > 0)) return null;
       var p = Plane;
       var side = new Line(p.Origin, p.PointAt(Radius, 0, Height));
       return Brep.CreateFromRevSurface(RevSurface.Create(new LineCurve(side), new Line(p.Origin, p.Origin + p.ZAxis)), capBottom, false);
