@@ -1,9 +1,10 @@
 // Stand-in for Grasshopper's editor inside Rhino: the Grasshopper libraries given to the host are loaded as Rhino's
 // Grasshopper loads them (Host.LoadAssembly), and these commands work on one Grasshopper document per Rhino document
 // as a canvas would. GhPlace puts an object in it by name (or nickname, or class name) and asks for its inputs, GhSet
-// asks for them again, GhMenu clicks an item of an object's context menu (WinForms: needs a display), GhBake bakes
-// an object into the Rhino document, GhSave writes the document to a file. Each then solves the document and prints
-// the object's outputs and messages, and those of the objects downstream of it.
+// asks for them again, GhAddInput adds an input to a component with variable inputs (the canvas's "+"), GhMenu
+// clicks an item of an object's context menu (WinForms: needs a display), GhBake bakes an object into the Rhino
+// document, GhSave writes the document to a file. Each then solves the document and prints the object's outputs and
+// messages, and those of the objects downstream of it.
 //
 // Typed input values: an empty line leaves the input as it is; "-" empties it; values separated by ";" make a list;
 // "#2" wires the first output of object #2 in, "#2.Name" its output of that name or nickname; "x,y,z" is a point
@@ -39,6 +40,7 @@ namespace RhinoHost
       new GhSetCommand();
       new GhMenuCommand();
       new GhBakeCommand();
+      new GhAddInputCommand();
       new GhSaveCommand();
     }
 
@@ -251,6 +253,27 @@ namespace RhinoHost
     }
   }
 
+  class GhAddInputCommand : Command
+  {
+    public override string EnglishName => "GhAddInput";
+
+    /// <summary>Adds an input at the end of a component with variable inputs, as the canvas's "+" does.</summary>
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var gh = BuiltInCommands.GhDocument(doc);
+      var obj = BuiltInCommands.AskObject(gh);
+      if (!(obj is IGH_VariableParameterComponent variable) || !(obj is IGH_Component component)) return obj == null ? Result.Cancel : Result.Nothing;
+      int index = component.Params.Input.Count;
+      if (!variable.CanInsertParameter(GH_ParameterSide.Input, index)) return Result.Nothing;
+      component.Params.RegisterInputParam(variable.CreateParameter(GH_ParameterSide.Input, index), index);
+      variable.VariableParameterMaintenance();
+      component.Params.OnParametersChanged();
+      BuiltInCommands.AskInputs(gh, obj);
+      BuiltInCommands.SolveAndPrint(gh, obj);
+      return Result.Success;
+    }
+  }
+
   class GhBakeCommand : Command
   {
     public override string EnglishName => "GhBake";
@@ -260,10 +283,10 @@ namespace RhinoHost
       var gh = BuiltInCommands.GhDocument(doc);
       var obj = BuiltInCommands.AskObject(gh);
       if (!(obj is IGH_BakeAwareObject bakeable)) return obj == null ? Result.Cancel : Result.Nothing;
-      var ids = new List<Guid>();
-      bakeable.BakeGeometry(doc, ids);
+      int objects = doc.Objects.Count(), blocks = doc.InstanceDefinitions.Count;
+      bakeable.BakeGeometry(doc, new List<Guid>());
       doc.Views.Redraw();
-      RhinoApp.WriteLine(ids.Count + " object(s) baked" + string.Concat(ids.Select(id => " " + id)));
+      RhinoApp.WriteLine("Baked: " + (doc.Objects.Count() - objects) + " object(s), " + (doc.InstanceDefinitions.Count - blocks) + " block definition(s) added.");
       if (obj is IGH_ActiveObject active)
         foreach (var message in active.RuntimeMessages(GH_RuntimeMessageLevel.Warning))
           RhinoApp.WriteLine("  Warning: " + message);
