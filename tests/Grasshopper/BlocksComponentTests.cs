@@ -1,0 +1,166 @@
+using System.Linq;
+using Rhino.DocObjects;
+using Rhino.Geometry;
+using Soltavex.Ape.Grasshopper.Blocks.Custom_Data;
+using Xunit;
+
+namespace Soltavex.Tests.Grasshopper
+{
+    /// <summary>The components of 005 placed and solved from the host, on good input and on the mistake each checks for.</summary>
+    public class BlocksComponentTests
+    {
+        static AnnotationBase Annotation(GhStart gh) => ((DimensionObjectGoo)gh.Get<global::Grasshopper.Kernel.IGH_Component>().Params.Output[0].VolatileData.AllData(true).First()).Value;
+
+        [Fact]
+        public void LinearDimensionMeasuresAlongItsPlane()
+        {
+            using (var gh = new GhStart())
+            {
+                Assert.Contains("LinearDimension \"11.18\"", gh.Place("LDim", "0,0,0", "10,5,0", "", "2"));
+                Assert.Contains("LinearDimension \"10.00\"", gh.Place("LDim", "0,0,0", "10,5,0", "0,0,0", "2"));
+                Assert.Contains("Input parameter B failed to collect data", gh.Place("LDim", "0,0,0"));
+            }
+        }
+
+        [Fact]
+        public void AngularDimensionMeasuresFromAToBOrTheOtherWayWhenFlipped()
+        {
+            using (var gh = new GhStart())
+            {
+                Assert.Contains("AngularDimension \"270°\"", gh.Place("ADim", "0,0,0", "10,0,0", "0,10,0", "2"));
+                Assert.Contains("AngularDimension \"90°\"", gh.Place("ADim", "0,0,0", "10,0,0", "0,10,0", "2", "true"));
+                Assert.Contains("Warning: Invalid point input", gh.Place("ADim", "0,0,0", "0,0,0", "0,10,0", "2"));
+            }
+        }
+
+        [Fact]
+        public void RadialDimensionShowsRadiusOrDiameter()
+        {
+            using (var gh = new GhStart())
+            {
+                Assert.Contains("RadialDimension \"R5.00\"", gh.Place("RDim", "0,0,0", "5,0,0", "8,0,0"));
+                Assert.Contains("RadialDimension \"Ø10.00\"", gh.Place("RDim", "0,0,0", "5,0,0", "8,0,0", "", "true"));
+                Assert.Contains("Input parameter L failed to collect data", gh.Place("RDim", "0,0,0", "5,0,0"));
+            }
+        }
+
+        [Fact]
+        public void OrdinateDimensionMeasuresXFromThePlaneOrigin()
+        {
+            using (var gh = new GhStart())
+            {
+                Assert.Contains("OrdinateDimension \"3.00\"", gh.Place("ODim", "3,4,0", "3,8,0"));
+                Assert.Contains("OrdinateDimension \"2.00\"", gh.Place("ODim", "3,4,0", "3,8,0", "1,0,0"));
+                Assert.Contains("Input parameter L failed to collect data", gh.Place("ODim", "3,4,0"));
+            }
+        }
+
+        [Fact]
+        public void LeaderNeedsTwoPoints()
+        {
+            using (var gh = new GhStart())
+            {
+                Assert.Contains("Leader \"note\"", gh.Place("LDR", "0,0,0;5,5,3", "note"));
+                Assert.Equal(0, ((Leader)Annotation(gh)).Points3D[1].Z);
+                Assert.Contains("Warning: Need at least 2 points to define a leader", gh.Place("LDR", "0,0,0", "note"));
+            }
+        }
+
+        [Fact]
+        public void TextObjectTakesHeightAndWrapsTheJustificationIndex()
+        {
+            using (var gh = new GhStart())
+            {
+                Assert.Contains("TextEntity \"Hi\"", gh.Place("Text Object", "Hi", "", "", "2", "-1"));
+                var text = (TextEntity)Annotation(gh);
+                Assert.Equal(2, text.TextHeight);
+                Assert.Equal(TextJustification.TopRight, text.Justification);
+                Assert.Contains("Input parameter T failed to collect data", gh.Place("Text Object"));
+            }
+        }
+
+        [Fact]
+        public void TextDotRaisesASmallFontHeightToFive()
+        {
+            using (var gh = new GhStart())
+            {
+                Assert.DoesNotContain("Warning", gh.Place("Text Dot", "1,2,3", "8", "Dot", "second"));
+                Assert.Contains("Warning: Minimum font height is 5", gh.Place("Text Dot", "1,2,3", "2", "Dot"));
+                var dot = ((TextDotObjectGoo)gh.Get<global::Grasshopper.Kernel.IGH_Component>().Params.Output[0].VolatileData.AllData(true).First()).Value;
+                Assert.Equal(5, dot.FontHeight);
+            }
+        }
+
+        [Fact]
+        public void DimensionStylesOfTheDocumentFeedTheDimensions()
+        {
+            using (var gh = new GhStart())
+            {
+                Assert.Contains("Dimension Styles: Default", gh.Place("Read Dimension Styles"));
+                gh.Place("LDim", "0,0,0", "10,0,0", "", "1", "", "#1");
+                Assert.Same(gh.Doc.DimStyles[0], Annotation(gh).ParentDimensionStyle);
+            }
+        }
+
+        [Fact]
+        public void DefineBlockBakesADefinitionAndKeepsAnExistingOneUnlessOverwritten()
+        {
+            using (var gh = new GhStart())
+            {
+                Assert.Contains("Block: Door BlockObject", gh.Place("Define Block", "1,1,1;2,2,2", "", "Door"));
+                Assert.Contains("1 block definition(s) added", gh.Command("GhBake", "#1"));
+                Assert.Equal(2, gh.Doc.InstanceDefinitions.Find("Door").ObjectCount);
+                gh.Place("Define Block", "3,3,3", "", "Door", "", "false");
+                Assert.Contains("Warning: You are trying to define a block with a name that already exists", gh.Command("GhBake", "#2"));
+                gh.Command("GhSet", "#2", "", "", "", "", "true");
+                gh.Command("GhBake", "#2");
+                Assert.Equal(1, gh.Doc.InstanceDefinitions.Find("Door").ObjectCount);
+            }
+        }
+
+        [Fact]
+        public void BlockListNamesTheDefinitionsAfterTheirLastColon()
+        {
+            using (var gh = new GhStart())
+            {
+                gh.Doc.InstanceDefinitions.Add("Lib : Door", "", Point3d.Origin, new GeometryBase[] { new Point(Point3d.Origin) }, null);
+                Assert.Contains("Name: Door", gh.Place("Block List"));
+            }
+        }
+
+        [Fact]
+        public void InsertBlockFindsBlocksByNameAndDeconstructBlockTakesThemApart()
+        {
+            using (var gh = new GhStart())
+            {
+                gh.Doc.InstanceDefinitions.Add("Door", "", Point3d.Origin, new GeometryBase[] { new Point(new Point3d(1, 1, 1)) }, null);
+                var output = gh.Place("Insert Block", "Door;Window");
+                Assert.Contains("Block: Door BlockObject; Window BlockObject", output);
+                Assert.Contains("Warning: Block 'Window' could not be found.", output);
+                var parts = gh.Place("Deconstruct Block", "#1");
+                Assert.Contains("Geometry: {1, 1, 1}" + System.Environment.NewLine, parts);
+                Assert.Contains("Name: Door; Window", parts);
+            }
+        }
+
+        [Fact]
+        public void CreateAttributesFindsLayerMaterialAndLinetypeAndExplodeAttributesReadsThemBack()
+        {
+            using (var gh = new GhStart())
+            {
+                gh.Doc.Materials.Add(new Material { Name = "Steel" });
+                gh.Doc.Linetypes.Add(new Linetype { Name = "Dashed" });
+                gh.Place("Create Attributes", "Door", "Default", "255,0,0", "Steel", "Dashed", "0;2", "0.5", "", "false", "k1;k2", "v1;v2");
+                var parts = gh.Place("Explode Attributes", "#1");
+                foreach (var line in new[] { "Name: Door", "Layer Name: Default", "Color: 255,0,0", "Material Name: Steel", "Linetype Name: Dashed", "Group Indices: 0; 2", "Plot Weight: 0.5", "Visibility: False", "UserData Keys: k1; k2", "UserData Values: v1; v2" })
+                    Assert.Contains(line, parts);
+                Assert.Equal(3, gh.Doc.Groups.Count);
+                var missing = gh.Place("Create Attributes", "", "Nowhere", "", "Wood", "Dots", "", "", "", "", "k1", "a;b");
+                Assert.Contains("Warning: Specified Layer not found.", missing);
+                Assert.Contains("Warning: Specified Material not found.", missing);
+                Assert.Contains("Warning: Specified Linetype not found.", missing);
+                Assert.Contains("Warning: The user data keys and values must have the same number of items", missing);
+            }
+        }
+    }
+}
