@@ -11,7 +11,8 @@
 // where a point, vector, plane or geometry is asked (a plane at that origin parallel to World XY; three points
 // "o x y" make a plane); the id of a Rhino object gives its geometry, referenced from the document; anything else is
 // text that the parameter converts as Grasshopper does. A placed slider takes "value" or "min<value<max", a panel its
-// text, a toggle true/false, a value list the number of the item to select.
+// text, a toggle true/false, a value list the number of the item to select, another object that keeps a state (as
+// Grasshopper's saved states restore it) that state.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -113,6 +114,7 @@ namespace RhinoHost
         case GH_BooleanToggle toggle: toggle.Value = bool.Parse(line); break;
         case GH_ValueList list: list.SelectItem(int.Parse(line) - 1); break;
         case GH_ColourSwatch swatch: GH_Convert.ToColor(line, out var colour, GH_Conversion.Both); swatch.SwatchColour = colour; break;
+        case IGH_StateAwareObject state: state.LoadState(line); break;
         default: SetInput(gh, param, line); break;
       }
     }
