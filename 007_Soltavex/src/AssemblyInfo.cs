@@ -15,4 +15,4 @@ using System.Runtime.InteropServices;
 
 // The following GUID is for the ID of the typelib if this project is exposed to COM
 // This will also be the Guid of the Rhino plug-in
-[assembly: Guid("7be51a89-9fc8-41db-8284-c2ba6a254651")]
+[assembly: Guid("15608752-1e6b-4673-a6ce-6eb2aff6e09f")]

@@ -185,6 +185,9 @@ namespace Soltavex.Ape
         }
 
         public bool HasDeveloperLicense() => apeLicense.Bundle == FeatureBundle.Full || apeLicense.Bundle == FeatureBundle.FullExtended;
+        /// <summary>Asked by the Grasshopper components (late bound): any licence held; creating definitions needs a developer one.</summary>
+        public bool HasLicense() => apeLicense.Bundle != FeatureBundle.NoLicense;
+        public bool CreationAllowed() => HasDeveloperLicense();
         public bool CanPermitFreeAccessElementBase() => apeLicense.Mode == LicenseMode.Internal;
         public FeatureBundle GetFeatureBundle() => apeLicense.Bundle;
         public Guid GetId() => Id;
