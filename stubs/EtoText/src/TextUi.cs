@@ -107,6 +107,8 @@ namespace EtoText
                     Output.WriteLine("(N clicks, N=value sets, N key Enter presses a key, ? lists, cancel closes)");
                 }
                 Guard(() => Events.Raise(window, "OnShown", EventArgs.Empty));
+                if (!(window is Dialog))
+                    ModelessShown?.Invoke();
                 while (Shown(window))
                 {
                     var line = Input.ReadLine();

@@ -35,6 +35,7 @@ namespace RhinoHost
       new SelIDCommand();
       new SelNoneCommand();
       new ExtrudeCrvCommand();
+      new InsertCommand();
       CreateGrasshopperCommands();
     }
 

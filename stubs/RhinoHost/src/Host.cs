@@ -28,6 +28,7 @@ namespace RhinoHost
       RhinoApp.Output = output;
       TextUi.Input = input;
       TextUi.Output = output;
+      TextUi.ModelessShown = RhinoApp.RaiseIdle;
       TextPlatform.Initialize();
       AppDomain.CurrentDomain.AssemblyResolve += ResolveFromPlugInFolders;
       BuiltInCommands.Create();
