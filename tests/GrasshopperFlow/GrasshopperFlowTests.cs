@@ -16,14 +16,15 @@ using Xunit;
 namespace Soltavex.Tests.GrasshopperFlow
 {
     /// <summary>
-    /// The whole A.P.E. flow from the start (A.P.E. and the two Grasshopper libraries loaded): a definition authored
-    /// with the host's Grasshopper commands, saved and baked by its output component, inserted with apeInsert, and
-    /// an input typed in the A.P.E. panel re-solving the block.
+    /// The whole A.P.E. flow from the start (A.P.E. and the two Grasshopper libraries loaded, as the README's start
+    /// command loads them): a definition authored with the host's Grasshopper commands, saved and baked by its output
+    /// component, inserted with apeInsert, placed back in Grasshopper by the definition component, and an input typed
+    /// in the A.P.E. panel re-solving the block.
     /// </summary>
     public class GrasshopperFlowTests
     {
-        // A panel "1,2,3" gives the A.P.E. input Location and, through a point parameter, the part's geometry; the
-        // publisher's metadata goes to the bake with the part's name.
+        // #1 a panel "1,2,3" is the A.P.E. input Location (#3) and, through a point parameter (#2), the part's geometry
+        // (#4); the publisher's metadata (#5) goes to the bake (#6) with the part's name.
         static readonly string[][] Authoring =
         {
             new[] { "Panel", "1,2,3" },
@@ -43,27 +44,25 @@ namespace Soltavex.Tests.GrasshopperFlow
             return start.Output.ToString().Substring(before);
         }
 
-        /// <summary>Types lines on the command line, idle between commands, to "Exit"; returns what it printed.</summary>
-        static string Run(ApeStart start, RhinoHost.Host host, params string[] lines)
-        {
-            int before = start.Output.ToString().Length;
-            RhinoApp.InputSource = TextUi.Input = new StringReader(string.Join("\n", lines) + "\n");
-            host.Run();
-            return start.Output.ToString().Substring(before);
-        }
-
-        static RhinoHost.Host Host(ApeStart start) => new RhinoHost.Host(new StringReader(string.Join("\n", ApeStart.AgreeAndRunFree) + "\n"), start.Output);
-
-        static readonly string[] Libraries = { typeof(SoltavexApePlugIn).Assembly.Location, typeof(SoltavexApeGrasshopperInfo).Assembly.Location, typeof(Soltavex_Ape_Grasshopper_Blocks_Info).Assembly.Location };
+        static Point3d PointOf(InstanceObject block) => block.InstanceXform * ((Rhino.Geometry.Point)block.InstanceDefinition.GetObjects().Single().Geometry).Location;
 
         [Fact]
-        public void DefinitionBakedInsertedAndReSolvedFromThePanel()
+        public void DefinitionBakedOnlyWithALicenceThenInsertedAndReSolvedFromThePanel()
         {
             const string key = "AP1C-FLOW-0000-0000-0000-0001";
             using (var start = new ApeStart())
             {
-                var host = Host(start);
-                host.Load(Libraries);
+                // The agreement accepted and the plug-in run in free mode, as on a first start.
+                var host = new RhinoHost.Host(new StringReader(string.Join("\n", ApeStart.AgreeAndRunFree) + "\n"), start.Output);
+                host.Load(typeof(SoltavexApePlugIn).Assembly.Location, typeof(SoltavexApeGrasshopperInfo).Assembly.Location,
+                    typeof(Soltavex_Ape_Grasshopper_Blocks_Info).Assembly.Location);
+                var doc = host.Document;
+                var file = Path.Combine(start.SettingsFolder, "pin.gh");
+                foreach (var place in Authoring) Command(start, host, "GhPlace", place);
+                Assert.Contains("Saved " + file, Command(start, host, "GhSave", file));
+                Assert.Contains("[Warning] No Adaptive Parts Environment license found", Command(start, host, "GhBake", "#6"));
+                Assert.Equal(0, doc.InstanceDefinitions.Count);
+
                 // A creator licence held in the test alone, taken up as apeValidateLicense does.
                 Licensing.GetAllLicenses().Add(new SoltavexLicense
                 {
@@ -73,24 +72,24 @@ namespace Soltavex.Tests.GrasshopperFlow
                 try
                 {
                     SoltavexApePlugIn.Instance.Settings.SetEnumValue("LicenseMode", LicenseMode.Creator);
-                    var file = Path.Combine(start.SettingsFolder, "pin.gh");
                     Command(start, host, "apeValidateLicense");
-                    foreach (var place in Authoring) Command(start, host, "GhPlace", place);
-                    Command(start, host, "GhSave", file);
                     Assert.Contains("1 block definition(s) added", Command(start, host, "GhBake", "#6"));
-                    Assert.True(File.Exists(file));
-                    var doc = host.Document;
-                    foreach (var o in doc.Objects.OfType<InstanceObject>().ToList()) doc.Objects.Delete(o, true);
+                    foreach (var baked in doc.Objects.OfType<InstanceObject>().ToList()) doc.Objects.Delete(baked, true);
 
                     Command(start, host, "apeInsert", "Pin", "10,0,0");
                     var block = doc.Objects.OfType<InstanceObject>().Single();
-                    Assert.Equal(new Point3d(1, 2, 3), ((Rhino.Geometry.Point)block.InstanceDefinition.GetObjects().Single().Geometry).Location);
+                    Assert.Equal(new Point3d(11, 2, 3), PointOf(block));
                     Assert.True(ApeMetaDataTable.ReadFrom(block.InstanceDefinition).TryGetValue("Version", out string version) && version == "1.0");
 
-                    var shown = Run(start, host, "SelID", block.Id.ToString(), "apeShowPanel", "10=4,5,6", "cancel", "Exit");
-                    Assert.Contains("[9] Label: Location", shown);
-                    block = doc.Objects.OfType<InstanceObject>().Single();
-                    Assert.Equal(new Point3d(14, 5, 6), block.InstanceXform * ((Rhino.Geometry.Point)block.InstanceDefinition.GetObjects().Single().Geometry).Location);
+                    // The definition component (#7) takes the block's definition from its menu and solves it on its own input.
+                    Command(start, host, "GhPlace", "Ape Place");
+                    Assert.Contains("Output: {1, 2, 3}", Command(start, host, "GhMenu", "#7", "1", block.Id.ToString()));
+                    Assert.Contains("Output: {7, 8, 9}", Command(start, host, "GhSet", "#7", "", "7,8,9"));
+
+                    // The panel follows the selection (shown when the command line waits); its Location box (10) typed.
+                    RhinoApp.InputSource = TextUi.Input = new StringReader(string.Join("\n", "SelID", block.Id.ToString(), "apeShowPanel", "10=4,5,6", "cancel", "Exit") + "\n");
+                    host.Run();
+                    Assert.Equal(new Point3d(14, 5, 6), PointOf(doc.Objects.OfType<InstanceObject>().Single()));
                 }
                 finally
                 {
