@@ -36,6 +36,7 @@ namespace RhinoHost
       new SelNoneCommand();
       new ExtrudeCrvCommand();
       new InsertCommand();
+      CreateGrasshopperCommands();
     }
 
     /// <summary>Asks for a point (and a number when acceptNumber); returns the getter's result.</summary>
