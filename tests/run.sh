@@ -9,7 +9,7 @@ dotnet build tests/Soltavex.Tests.csproj -nologo -v q -clp:ErrorsOnly
 packages="$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')"
 # WinForms (menus and forms the code builds) needs a display: a virtual one when there is none.
 xvfb=(); [ -z "$DISPLAY" ] && command -v xvfb-run >/dev/null && xvfb=(xvfb-run -a)
-run() { "${xvfb[@]}" mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" bin/Soltavex.Tests/Soltavex.Tests.dll -noshadow "$@"; }
+run() { timeout 900 "${xvfb[@]}" mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" bin/Soltavex.Tests/Soltavex.Tests.dll -noshadow -noappdomain "$@"; }
 if [ $# -gt 0 ]; then run "$@"; exit; fi
 total=0; errors=0; failed=0; skipped=0; status=0
 for dir in tests/*/; do
