@@ -78,6 +78,9 @@ namespace Soltavex.Tests.CoreElements
         protected override void RegisterInputParams(GH_InputParamManager pManager) { }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager) { }
         protected override void SolveInstance(IGH_DataAccess DA) { }
+        /// <summary>The code the script verifier reads, as from the real component.</summary>
+        public Source ScriptSource { get; } = new Source();
+        public class Source { public string ScriptCode => "A = x;"; public string AdditionalCode => ""; }
     }
 
     static class Definition

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using ApeCommon.ApeIO;
+using ApeCommon.Data.Tables;
 using ApeCommon.MetaData;
 using EtoText;
 using Rhino;
@@ -8,6 +10,8 @@ using Rhino.DocObjects;
 using Rhino.Geometry;
 using Soltavex.Ape;
 using Soltavex.Ape.CommonUtils;
+using Soltavex.Ape.Core.Elements.Hopper;
+using Soltavex.Ape.Core.Elements.Hopper.Analysis;
 using Soltavex.Ape.Grasshopper;
 using Soltavex.Ape.Grasshopper.Blocks;
 using Soltavex.Tests.Ape;
@@ -95,6 +99,26 @@ namespace Soltavex.Tests.GrasshopperFlow
                 {
                     Licensing.GetAllLicenses().RemoveAll(l => l.Key == key);
                 }
+            }
+        }
+
+        [Fact]
+        public void ScriptsTrustedAtImportAreTrustedByThePlugIn()
+        {
+            using (var start = new ApeStart())
+            {
+                var host = new RhinoHost.Host(new StringReader(string.Join("\n", ApeStart.AgreeAndRunFree) + "\n"), start.Output);
+                host.Load(typeof(SoltavexApePlugIn).Assembly.Location, typeof(SoltavexApeGrasshopperInfo).Assembly.Location);
+                foreach (var place in Authoring) Command(start, host, "GhPlace", place);
+                Command(start, host, "GhPlace", "C# Script");
+                var part = Path.Combine(start.SettingsFolder, "scripted.apt");
+                Assert.True(new ApePartFile(GHElement.Create(global::Grasshopper.Instances.DocumentServer.Last())).Write(part));
+
+                // Trusting the scripts at the import records them with the plug-in's script verifier.
+                var verifier = (GHScriptUserValidation)ApeDefinitionTable.GetVerifier(typeof(GHElement));
+                Command(start, host, "GhPlace", "Ape Import");
+                Assert.Contains("This definition contains unverified script components", Command(start, host, "GhMenu", "#8", "1", part, "Yes"));
+                Assert.NotEmpty(verifier.ScriptItems);
             }
         }
     }

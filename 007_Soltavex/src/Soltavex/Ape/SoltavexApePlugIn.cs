@@ -262,10 +262,14 @@ namespace Soltavex.Ape
         internal static void AuthenticateGHScriptElement(Guid elementId)
         {
             if (ApeDefinitionTable.GetFromGeometryID(elementId)?.ElementBase is GHElement element)
-            {
-                Instance.scriptValidation.Validate(element);
-                ApeDefinitionTable.Verify(element);
-            }
+                Instance.AuthenticateGHScriptElement(element);
+        }
+
+        /// <summary>The same for an element at hand: the Grasshopper import component calls it late bound on the plug-in.</summary>
+        public void AuthenticateGHScriptElement(GHElement element)
+        {
+            scriptValidation.Validate(element);
+            ApeDefinitionTable.Verify(element);
         }
     }
 }
