@@ -9,7 +9,12 @@ dotnet build tests/Soltavex.Tests.csproj -nologo -v q -clp:ErrorsOnly
 packages="$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')"
 # WinForms (menus and forms the code builds) needs a display: a virtual one when there is none.
 xvfb=(); [ -z "$DISPLAY" ] && command -v xvfb-run >/dev/null && xvfb=(xvfb-run -a)
-run() { timeout 900 "${xvfb[@]}" mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" bin/Soltavex.Tests/Soltavex.Tests.dll -noshadow -noappdomain "$@"; }
+# Each run has a home of its own (removed after), so that no test writes the user's own files.
+run() {
+  local home rc=0; home=$(mktemp -d)
+  HOME=$home XDG_CONFIG_HOME=$home/.config timeout 900 "${xvfb[@]}" mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" bin/Soltavex.Tests/Soltavex.Tests.dll -noshadow -noappdomain "$@" || rc=$?
+  rm -rf "$home"; return $rc
+}
 if [ $# -gt 0 ]; then run "$@"; exit; fi
 total=0; errors=0; failed=0; skipped=0; status=0
 for dir in tests/*/; do

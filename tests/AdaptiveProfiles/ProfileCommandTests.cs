@@ -27,7 +27,6 @@ namespace Soltavex.Tests.AdaptiveProfiles
                 Assert.Equal("AdaptiveProfilesExtension", extension.GetType().Name);
                 Assert.Equal(Commands.OrderBy(n => n), extension.GetCommands().Select(c => c.EnglishName).OrderBy(n => n));
                 Assert.All(extension.GetCommands(), c => Assert.Same(SoltavexApePlugIn.Instance, c.PlugIn));
-                Assert.False(extension.GetLicense()); // its trial ended on 31 July 2023
             }
         }
 

@@ -52,6 +52,13 @@ namespace Soltavex.Tests.Ape
                     Assert.Contains("No licence found", Validate(start, LicenseMode.Creator, "6"));
                     Assert.Contains("with Basic license", Validate(start, LicenseMode.Designer));
                     Assert.False(plugIn.HasDeveloperLicense());
+                    // nor does it run the modes of other licences: Internal needs a creator key, Corporate its edition
+                    Assert.Contains("No licence found", Validate(start, LicenseMode.Internal, "6"));
+                    Assert.False(plugIn.CanPermitFreeAccessElementBase());
+                    Assert.Contains("No licence found", Validate(start, LicenseMode.Corporate, "6"));
+                    Assert.Equal(FeatureBundle.NoLicense, plugIn.GetFeatureBundle());
+                    designer.Edition = "Corporate";
+                    Assert.Contains("with FullExtended license", Validate(start, LicenseMode.Corporate));
                     var creator = Held(CreatorKey, 100);
                     Assert.Contains("with Full license", Validate(start, LicenseMode.Creator));
                     Assert.True(plugIn.HasDeveloperLicense());
@@ -76,7 +83,7 @@ namespace Soltavex.Tests.Ape
         {
             using (var start = ApeStart.Accepted())
             {
-                Held(DesignerKey, 5);
+                Held(DesignerKey, 5).Edition = "Trial";
                 try
                 {
                     // "OK" of the reminder: reminded again tomorrow, and run without licence as its Continue does

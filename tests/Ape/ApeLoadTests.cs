@@ -1,5 +1,7 @@
+using System;
 using System.Linq;
 using ApeCommon;
+using Rhino.Commands;
 using Rhino.PlugIns;
 using Soltavex.Ape;
 using Xunit;
@@ -25,6 +27,19 @@ namespace Soltavex.Tests.Ape
                 Assert.True(plugIn.Settings.GetBool("Agreed"));
                 Assert.Equal(FeatureBundle.NoLicense, plugIn.GetFeatureBundle());
                 Assert.Contains(PlugIn.GetOptionsDialogPages(), page => page.EnglishPageTitle == "AdaptiveParts");
+            }
+        }
+
+        [Fact]
+        public void AnExtensionWhoseOwnLicenceEndedGetsNoCommand()
+        {
+            using (var start = ApeStart.Accepted())
+            {
+                var extension = Instances.FindPluginExtension(new Guid("7F16CB2C-0203-4749-95D2-73D06AF5541B"));
+                Assert.False(extension.GetLicense()); // AdaptiveProfiles: its trial ended on 31 July 2023
+                Assert.NotEmpty(extension.GetCommands());
+                Assert.Equal(Result.UnknownCommand, start.Command("apeExtrudeProfile"));
+                Assert.Contains("Unknown command: apeExtrudeProfile", start.Output.ToString());
             }
         }
 

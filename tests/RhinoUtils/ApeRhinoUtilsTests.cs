@@ -192,6 +192,7 @@ namespace Soltavex.Tests.RhinoUtils
                 s.Doc.InstanceDefinitions.Add("Temp", "", Point3d.Origin, new Rhino.Geometry.Point(Point3d.Origin), null);
                 s.Doc.Objects.Select(added);
                 var blockEdit = new BlockEdit();
+                Command.Register(blockEdit); // Rhino's own command, registered as the host registers its own
                 Assert.Equal(Result.Cancel, RhinoApp.ExecuteCommand(s.Doc, "BlockEdit"));
                 Assert.Equal(Result.Cancel, blockEdit.PickResult);
                 Assert.False(s.Doc.Objects.Find(added).IsHidden);

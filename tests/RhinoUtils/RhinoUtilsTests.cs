@@ -100,7 +100,7 @@ namespace Soltavex.Tests.RhinoUtils
                     Assert.True(s.Doc.Objects.Find(kept).IsLocked);
                     var added = s.Doc.Objects.AddPoint(new Point3d(1, 0, 0));
                     s.Doc.Objects.Select(added);
-                    new BlockEdit();
+                    Command.Register(new BlockEdit()); // Rhino's own command, registered as the host registers its own
                     Assert.Equal(Result.Cancel, RhinoApp.ExecuteCommand(s.Doc, "BlockEdit"));
                     session.Unlock();
                     session.GetNewlyAddedObjects();

@@ -15,28 +15,13 @@ namespace RhinoHost
   {
     static bool s_created;
 
-    /// <summary>Constructing a command registers it; they are made once per process.</summary>
+    /// <summary>Every command class of the host, made and registered once per process.</summary>
     internal static void Create()
     {
       if (s_created)
         return;
       s_created = true;
-      new LineCommand();
-      new PolylineCommand();
-      new CircleCommand();
-      new BoxCommand();
-      new PlaneSrfCommand();
-      new DeleteCommand();
-      new ListCommand();
-      new OptionsCommand();
-      new OptionsPageCommand();
-      new PointsOnCommand();
-      new MoveCommand();
-      new SelIDCommand();
-      new SelNoneCommand();
-      new ExtrudeCrvCommand();
-      new InsertCommand();
-      CreateGrasshopperCommands();
+      Host.CreateCommands(typeof(BuiltInCommands).Assembly);
     }
 
     /// <summary>Asks for a point (and a number when acceptNumber); returns the getter's result.</summary>

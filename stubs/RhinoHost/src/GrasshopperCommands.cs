@@ -35,16 +35,6 @@ namespace RhinoHost
     static GH_Document s_ghDoc;
     static RhinoDoc s_ghDocOf;
 
-    static void CreateGrasshopperCommands()
-    {
-      new GhPlaceCommand();
-      new GhSetCommand();
-      new GhMenuCommand();
-      new GhBakeCommand();
-      new GhAddInputCommand();
-      new GhSaveCommand();
-    }
-
     /// <summary>The Grasshopper document of the Rhino document (a new one for a new Rhino document).</summary>
     internal static GH_Document GhDocument(RhinoDoc doc)
     {

@@ -120,7 +120,8 @@ namespace RhinoHost
       RhinoApp.WriteLine("Loaded Grasshopper library " + (info?.Name ?? assembly.GetName().Name) + " (" + count + " objects).");
     }
 
-    static List<Command> CreateCommands(Assembly assembly)
+    /// <summary>Makes and registers every command class of the assembly.</summary>
+    internal static List<Command> CreateCommands(Assembly assembly)
     {
       var commands = new List<Command>();
       foreach (var type in LoadableTypes(assembly).Where(t => typeof(Command).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
@@ -128,6 +129,7 @@ namespace RhinoHost
         try
         {
           commands.Add((Command)Activator.CreateInstance(type));
+          Command.Register(commands[commands.Count - 1]);
         }
         catch (TargetInvocationException e)
         {

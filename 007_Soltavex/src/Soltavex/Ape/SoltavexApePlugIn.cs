@@ -80,8 +80,9 @@ namespace Soltavex.Ape
             objectWatcher = new ObjectReplacementBlocker(Doc);
             Instances.ExtensionsDirectory = Path.Combine(Path.GetDirectoryName(Assembly.Location), "Extensions");
             ExtensionLoader.LoadExtensions(Instances.ExtensionsDirectory);
-            // The extensions' commands (PluginExtension.GetCommands) run as the plug-in's own.
-            foreach (var command in Instances.PluginExtensions.SelectMany(e => e.GetCommands()))
+            // The commands of an extension whose own licence holds (PluginExtension.GetLicense) run as the plug-in's own;
+            // the others' types stay loaded (documents holding their elements still read).
+            foreach (var command in Instances.PluginExtensions.Where(e => e.GetLicense()).SelectMany(e => e.GetCommands()))
                 RegisterCommand(command);
             LogSetupInformation(false);
             return LoadReturnCode.Success;
@@ -104,7 +105,8 @@ namespace Soltavex.Ape
         #region Licence
         /// <summary>
         /// Runs the plug-in in this mode and raises LicenseChange. Every mode but NoLicense runs on a valid
-        /// A.P.E. licence held on this machine (a creator key for Creator); without one the plug-in runs
+        /// A.P.E. licence of its kind held on this machine (a creator key for Creator and Internal, any key for
+        /// Designer, a licence whose Edition names the mode for the others); without one the plug-in runs
         /// without licence and says why: an ended trial, or the licence-not-found dialog. save keeps the chosen
         /// mode for the next start.
         /// </summary>
@@ -129,7 +131,8 @@ namespace Soltavex.Ape
         static SoltavexLicense FetchApeLicense(LicenseMode mode)
         {
             var keys = LicenseManager.ApeProducts.SelectMany(LicenseManager.GetAvailableLicenseKeys);
-            return LicenseManager.FetchLicense(keys.Where(k => mode != LicenseMode.Creator || LicenseManager.IsCreatorKey(k)).ToList());
+            return LicenseManager.FetchLicense(keys.Where(k => mode == LicenseMode.Creator || mode == LicenseMode.Internal ? LicenseManager.IsCreatorKey(k)
+                : mode == LicenseMode.Designer || string.Equals(LicenseManager.GetLicenseDetails(k)?.Edition, mode.ToString(), StringComparison.OrdinalIgnoreCase)).ToList());
         }
 
         /// <summary>

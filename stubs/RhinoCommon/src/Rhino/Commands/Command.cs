@@ -1,5 +1,5 @@
 // Stand-in for RhinoCommon's Rhino.Commands: the Command base class with Rhino's begin/end events, and a
-// registry of constructed commands the host runs by name.
+// registry of the commands the host runs by name (a plug-in's, made at its load, and those PlugIn.RegisterCommand adds).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,8 +37,8 @@ namespace Rhino.Commands
     static readonly List<Command> s_commands = new List<Command>();
     static readonly Stack<Command> s_running = new Stack<Command>();
 
-    /// <summary>Every constructed command is registered (a later one with the same name wins).</summary>
-    protected Command() { lock (s_commands) s_commands.Add(this); }
+    /// <summary>A command made is not yet registered: the host registers a plug-in's (a later one with the same name wins).</summary>
+    protected Command() { }
     public abstract string EnglishName { get; }
     public virtual string LocalName => EnglishName;
     public virtual Guid Id => GetType().GUID;
