@@ -146,6 +146,20 @@ namespace Soltavex.Tests.AdaptiveProfiles
         }
 
         [Fact]
+        public void AddProfileHoleWithThePanelOpenTakesTheDialogsDiameterAndLeavesTheHostRunning()
+        {
+            using (var start = ProfilesStart.Licensed())
+            {
+                var block = start.Profile(50);
+                // the panel shown and left; the hole dialog's diameter (4) set while the points are asked; the host goes on
+                var output = start.Run("apeShowPanel", "cancel", "apeAddProfileHole", block.ToString(), "all", ">4=8", "10,0,20", "", "List");
+                Assert.Equal(8, Assert.IsType<ClearanceHole>(Assert.Single(start.Element<Profile3D>(block).Features)).Diameter);
+                Assert.DoesNotContain("exception", output, StringComparison.OrdinalIgnoreCase);
+                Assert.Contains("2 object(s).", output);
+            }
+        }
+
+        [Fact]
         public void AddDrillSetAddsASetOfHolesOrARowOfThemAlongACurve()
         {
             using (var start = ProfilesStart.Licensed())

@@ -113,6 +113,22 @@ namespace Soltavex.Tests.ApeParts
         }
 
         [Fact]
+        public void EditFeaturesTakesACutterMovedBesideItsWindowBeforeApply()
+        {
+            using (var s = PartsSession.Licensed())
+            {
+                var definition = s.Define();
+                ApeDefinitionTable.GetFromIDefIndex(definition.Index).ElementBase.AddFeature(new ClearanceHole(new Plane(new Point3d(1, 0, 0), Vector3d.ZAxis), 0.5, 2, false));
+                var block = s.Place(definition, 10);
+
+                // the cutter (the one object not locked for the edit) moved on the command line, then "Apply Changes" (1)
+                s.Type("apeEditFeatures", block.Id.ToString(), "", "Move", "all", "0,0,0", "0,3,0", "1");
+                var edited = ElementOf(Assert.Single(Blocks(s)));
+                Assert.Equal(new Point3d(1, 3, 0), edited.Features.OfType<ClearanceHole>().Single().Plane.Origin);
+            }
+        }
+
+        [Fact]
         public void ExportPartWritesAPartFileThatReadsBackAsTheElement()
         {
             using (var s = PartsSession.Licensed())

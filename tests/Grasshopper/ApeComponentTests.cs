@@ -114,9 +114,8 @@ namespace Soltavex.Tests.Grasshopper
             {
                 gh.Place("Panel", "Me");
                 gh.Place("ApeAuthorComponent_OBSOLETE", "#1");
-                var upgraded = (IGH_Component)new ApeAuthorComponent_Upgrader().Upgrade(gh.Get<IGH_DocumentObject>(), gh.Gh);
-                Assert.IsType<ApeAuthorComponent>(upgraded);
-                Assert.Same(upgraded, gh.Gh.Objects[1]);
+                Assert.Contains("#2 Ape Author (ApeAuthorComponent_OBSOLETE) upgraded to ApeAuthorComponent.", gh.Command("GhUpgrade"));
+                var upgraded = Assert.IsType<ApeAuthorComponent>(gh.Gh.Objects[1]);
                 Assert.Equal(gh.Gh.Objects[0], upgraded.Params.Input.First(p => p.Name == "Publisher").Sources.Single());
             }
         }
@@ -161,9 +160,19 @@ namespace Soltavex.Tests.Grasshopper
             using (var gh = new GhStart())
             {
                 gh.Place("ApeObjectAttributesComponent_OBSOLETE", "Door");
-                var upgraded = (IGH_Component)new ApeObjectAttributes_Upgrader().Upgrade(gh.Get<IGH_DocumentObject>(), gh.Gh);
-                Assert.IsType<ApeObjectAttributesComponent>(upgraded);
-                Assert.Contains("Attributes: A.p.e. ObjectAttribute", gh.Command("GhSet", "#1"));
+                Assert.Contains("Attributes: A.p.e. ObjectAttribute", gh.Command("GhUpgrade"));
+                var upgraded = Assert.IsType<ApeObjectAttributesComponent>(gh.Get<IGH_DocumentObject>());
+                Assert.Equal("UserData Keys", upgraded.Params.Input[6].Name);
+            }
+        }
+
+        [Fact]
+        public void MenuOfAComponentWithNoItemsSaysSo()
+        {
+            using (var gh = new GhStart())
+            {
+                gh.Place("Ape Publisher", "1.0", "A door");
+                Assert.Contains("#1 Ape Publisher has no menu items.", gh.Command("GhMenu", "#1", "1"));
             }
         }
 

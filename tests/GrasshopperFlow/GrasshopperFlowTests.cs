@@ -50,33 +50,66 @@ namespace Soltavex.Tests.GrasshopperFlow
 
         static Point3d PointOf(InstanceObject block) => block.InstanceXform * ((Rhino.Geometry.Point)block.InstanceDefinition.GetObjects().Single().Geometry).Location;
 
+        /// <summary>The host as the start command starts it, the agreement accepted and the plug-in run in free mode, as on a first start.</summary>
+        static RhinoHost.Host Host(ApeStart start)
+        {
+            var host = new RhinoHost.Host(new StringReader(string.Join("\n", ApeStart.AgreeAndRunFree) + "\n"), start.Output);
+            host.Load(typeof(SoltavexApePlugIn).Assembly.Location, typeof(SoltavexApeGrasshopperInfo).Assembly.Location,
+                typeof(Soltavex_Ape_Grasshopper_Blocks_Info).Assembly.Location);
+            return host;
+        }
+
+        /// <summary>Runs the flow behind a creator licence held in the test alone, taken up as apeValidateLicense does.</summary>
+        static void Licensed(ApeStart start, RhinoHost.Host host, Action flow)
+        {
+            const string key = "AP1C-FLOW-0000-0000-0000-0001";
+            Licensing.GetAllLicenses().Add(new SoltavexLicense
+            {
+                Key = key, ProductId = "15608752-1e6b-4673-a6ce-6eb2aff6e09f", Edition = "Test", Remark = "OK",
+                LeaseExpiry = DateTime.Today.AddDays(30), Expiry = DateTime.Today.AddDays(100),
+            });
+            try
+            {
+                SoltavexApePlugIn.Instance.Settings.SetEnumValue("LicenseMode", LicenseMode.Creator);
+                Command(start, host, "apeValidateLicense");
+                flow();
+            }
+            finally
+            {
+                Licensing.GetAllLicenses().RemoveAll(l => l.Key == key);
+            }
+        }
+
+        /// <summary>Types lines on the command line until "Exit" (idle between them, panels shown when it waits); returns what it printed.</summary>
+        static string Typed(ApeStart start, RhinoHost.Host host, params string[] lines)
+        {
+            int before = start.Output.ToString().Length;
+            RhinoApp.InputSource = TextUi.Input = new StringReader(string.Join("\n", lines) + "\n");
+            host.Run();
+            return start.Output.ToString().Substring(before);
+        }
+
+        /// <summary>Places the objects in order, each with its typed inputs (as in Authoring).</summary>
+        static void Author(ApeStart start, RhinoHost.Host host, params string[][] objects)
+        {
+            foreach (var place in objects) Command(start, host, "GhPlace", place);
+        }
+
         [Fact]
         public void DefinitionBakedOnlyWithALicenceThenInsertedAndReSolvedFromThePanel()
         {
-            const string key = "AP1C-FLOW-0000-0000-0000-0001";
             using (var start = new ApeStart())
             {
-                // The agreement accepted and the plug-in run in free mode, as on a first start.
-                var host = new RhinoHost.Host(new StringReader(string.Join("\n", ApeStart.AgreeAndRunFree) + "\n"), start.Output);
-                host.Load(typeof(SoltavexApePlugIn).Assembly.Location, typeof(SoltavexApeGrasshopperInfo).Assembly.Location,
-                    typeof(Soltavex_Ape_Grasshopper_Blocks_Info).Assembly.Location);
+                var host = Host(start);
                 var doc = host.Document;
                 var file = Path.Combine(start.SettingsFolder, "pin.gh");
-                foreach (var place in Authoring) Command(start, host, "GhPlace", place);
+                Author(start, host, Authoring);
                 Assert.Contains("Saved " + file, Command(start, host, "GhSave", file));
                 Assert.Contains("[Warning] No Adaptive Parts Environment license found", Command(start, host, "GhBake", "#6"));
                 Assert.Equal(0, doc.InstanceDefinitions.Count);
 
-                // A creator licence held in the test alone, taken up as apeValidateLicense does.
-                Licensing.GetAllLicenses().Add(new SoltavexLicense
+                Licensed(start, host, () =>
                 {
-                    Key = key, ProductId = "15608752-1e6b-4673-a6ce-6eb2aff6e09f", Edition = "Test", Remark = "OK",
-                    LeaseExpiry = DateTime.Today.AddDays(30), Expiry = DateTime.Today.AddDays(100),
-                });
-                try
-                {
-                    SoltavexApePlugIn.Instance.Settings.SetEnumValue("LicenseMode", LicenseMode.Creator);
-                    Command(start, host, "apeValidateLicense");
                     Assert.Contains("1 block definition(s) added", Command(start, host, "GhBake", "#6"));
                     foreach (var baked in doc.Objects.OfType<InstanceObject>().ToList()) doc.Objects.Delete(baked, true);
 
@@ -91,14 +124,59 @@ namespace Soltavex.Tests.GrasshopperFlow
                     Assert.Contains("Output: {7, 8, 9}", Command(start, host, "GhSet", "#7", "", "7,8,9"));
 
                     // The panel follows the selection (shown when the command line waits); its Location box (10) typed.
-                    RhinoApp.InputSource = TextUi.Input = new StringReader(string.Join("\n", "SelID", block.Id.ToString(), "apeShowPanel", "10=4,5,6", "cancel", "Exit") + "\n");
-                    host.Run();
+                    Typed(start, host, "SelID", block.Id.ToString(), "apeShowPanel", "10=4,5,6", "cancel", "Exit");
                     Assert.Equal(new Point3d(14, 5, 6), PointOf(doc.Objects.OfType<InstanceObject>().Single()));
-                }
-                finally
+                });
+            }
+        }
+
+        [Fact]
+        public void RhinoCircleAsTheProfileIsBakedInsertedAndEditedTwiceInOnePanelSession()
+        {
+            using (var start = new ApeStart())
+            {
+                var host = Host(start);
+                var doc = host.Document;
+                Licensed(start, host, () =>
                 {
-                    Licensing.GetAllLicenses().RemoveAll(l => l.Key == key);
-                }
+                    // A Rhino circle in a circle parameter (#1) is the part's input Profile (#2) and its geometry (#3, baked by #4).
+                    Command(start, host, "Circle", "0,0,0", "3");
+                    Assert.Contains("Circle: Circle (R:3)", Command(start, host, "GhPlace", "Param_Circle", doc.Objects.Single().Id.ToString()));
+                    Author(start, host, new[] { "Ape Input", "#1", "Profile" }, new[] { "Ape Object", "#1" }, new[] { "Ape Bake", "#3", "Ring", "", "" });
+                    Assert.Contains("1 block definition(s) added", Command(start, host, "GhBake", "#4"));
+                    Command(start, host, "apeInsert", "Ring", "10,0,0");
+                    var block = doc.Objects.OfType<InstanceObject>().Last();
+
+                    // The Profile brick expanded (9) and its radius (15) typed; the edited block, re-bound on idle, is
+                    // shown anew, so it is expanded again for the second value.
+                    Typed(start, host, "SelID", block.Id.ToString(), "apeShowPanel", "9", "15=5", "9", "15=7", "cancel", "Exit");
+                    var radii = doc.Objects.OfType<InstanceObject>().Select(b => ((ArcCurve)b.InstanceDefinition.GetObjects().Single().Geometry).Radius);
+                    Assert.Equal(new[] { 3.0, 7.0 }, radii.OrderBy(r => r)); // the baked block as it was
+                });
+            }
+        }
+
+        [Fact]
+        public void ReferencedCurveAndTypedDropdownOptionsAreKeptInTheBakedPart()
+        {
+            using (var start = new ApeStart())
+            {
+                var host = Host(start);
+                var doc = host.Document;
+                Licensed(start, host, () =>
+                {
+                    // A Rhino curve in a curve parameter (#1) is the input Profile (#3) and the geometry (#4, baked by #5);
+                    // an A.P.E. dropdown (#2) offers typed options.
+                    Command(start, host, "Circle", "0,0,0", "3");
+                    Command(start, host, "GhPlace", "Param_Curve", doc.Objects.Single().Id.ToString());
+                    Author(start, host, new[] { "Ape Dropdown", "a;b;c", "Size", "" }, new[] { "Ape Input", "#1", "Profile" }, new[] { "Ape Object", "#1" },
+                        new[] { "Ape Bake", "#4", "Ring", "", "" });
+                    Command(start, host, "GhBake", "#5");
+
+                    var shown = Typed(start, host, "SelID", doc.Objects.OfType<InstanceObject>().Single().Id.ToString(), "apeShowPanel", "cancel", "Exit");
+                    Assert.Contains("DropDown = \"a\" (a|b|c)", shown);
+                    Assert.Contains("Button \"Pick a Curve\"", shown);
+                });
             }
         }
 
@@ -107,9 +185,8 @@ namespace Soltavex.Tests.GrasshopperFlow
         {
             using (var start = new ApeStart())
             {
-                var host = new RhinoHost.Host(new StringReader(string.Join("\n", ApeStart.AgreeAndRunFree) + "\n"), start.Output);
-                host.Load(typeof(SoltavexApePlugIn).Assembly.Location, typeof(SoltavexApeGrasshopperInfo).Assembly.Location);
-                foreach (var place in Authoring) Command(start, host, "GhPlace", place);
+                var host = Host(start);
+                Author(start, host, Authoring);
                 Command(start, host, "GhPlace", "C# Script");
                 var part = Path.Combine(start.SettingsFolder, "scripted.apt");
                 Assert.True(new ApePartFile(GHElement.Create(global::Grasshopper.Instances.DocumentServer.Last())).Write(part));

@@ -25,6 +25,9 @@
 //     (empty)      Enter: clicks the dialog's default button, if it has one
 //     ?            prints the controls again
 //     cancel       Escape: clicks the dialog's abort button, or closes the window as its close box does
+// A window shown modeless (a form's Show, a panel) stands beside the command line: a line there that names a command
+// runs that command (its prompts read the next lines), and the window takes lines again when it ends; while a prompt
+// of the command line waits beside a shown window, ">" and one of the lines above is typed in that window.
 // A text value is typed as a person does: GotFocus, TextInput (which the code may cancel), the new text
 // (TextChanged), LostFocus. The controls are printed again after each line, until the window's own code
 // closes it (Close, Close(result)); end of input closes it as "cancel" does.
@@ -106,9 +109,10 @@ namespace EtoText
                     Print(window);
                     Output.WriteLine("(N clicks, N=value sets, N key Enter presses a key, ? lists, cancel closes)");
                 }
+                s_shown.Add(window);
                 Guard(() => Events.Raise(window, "OnShown", EventArgs.Empty));
                 if (!(window is Dialog))
-                    ModelessShown?.Invoke();
+                    ModelessIdle?.Invoke();
                 while (Shown(window))
                 {
                     var line = Input.ReadLine();
@@ -120,12 +124,15 @@ namespace EtoText
                         break;
                     }
                     Guard(() => Apply(window, line.Trim()));
+                    if (!(window is Dialog))
+                        ModelessIdle?.Invoke();
                     if (Shown(window) && line.Trim() != "?")
                         Print(window);
                 }
             }
             finally
             {
+                s_shown.Remove(window);
                 h.Put(RunningKey, false);
             }
             // a window its code hid (Visible = false) stays open, for Close or Show, but takes no lines
@@ -210,6 +217,8 @@ namespace EtoText
                 Target(controls, m, c => PressKey(c, m.Groups[2].Value));
             else if ((m = Regex.Match(line, @"^(\d+)$")).Success)
                 Target(controls, m, Activate);
+            else if (!(window is Dialog) && CommandLine?.Invoke(line) == true)
+                return;
             else
                 Output.WriteLine("? unknown line \"" + line + "\": use N, N=value, N.R.C=value, N key NAME, ?, cancel");
         }

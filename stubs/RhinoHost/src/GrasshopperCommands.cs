@@ -3,8 +3,8 @@
 // as a canvas would. GhPlace puts an object in it by name (or nickname, or class name) and asks for its inputs, GhSet
 // asks for them again, GhAddInput adds an input to a component with variable inputs (the canvas's "+"), GhMenu
 // clicks an item of an object's context menu (WinForms: needs a display), GhBake bakes an object into the Rhino
-// document, GhSave writes the document to a file. Each then solves the document and prints the object's outputs and
-// messages, and those of the objects downstream of it.
+// document, GhSave writes the document to a file, GhUpgrade upgrades its obsolete objects. Each then solves the
+// document and prints the object's outputs and messages, and those of the objects downstream of it.
 //
 // Typed input values: an empty line leaves the input as it is; "-" empties it; values separated by ";" make a list;
 // "#2" wires the first output of object #2 in, "#2.Name" its output of that name or nickname; "x,y,z" is a point
@@ -43,6 +43,7 @@ namespace RhinoHost
       new GhBakeCommand();
       new GhAddInputCommand();
       new GhSaveCommand();
+      new GhUpgradeCommand();
     }
 
     /// <summary>The Grasshopper document of the Rhino document (a new one for a new Rhino document).</summary>
@@ -58,7 +59,7 @@ namespace RhinoHost
       return s_ghDoc;
     }
 
-    static string Label(GH_Document gh, IGH_DocumentObject obj) => "#" + (gh.Objects.IndexOf(obj) + 1) + " " + obj.Name;
+    internal static string Label(GH_Document gh, IGH_DocumentObject obj) => "#" + (gh.Objects.IndexOf(obj) + 1) + " " + obj.Name;
 
     static string Ask(string prompt, bool acceptNothing)
     {
@@ -242,6 +243,11 @@ namespace RhinoHost
       var menu = new ToolStripDropDownMenu();
       obj.AppendMenuItems(menu);
       var items = menu.Items.OfType<ToolStripMenuItem>().ToList();
+      if (items.Count == 0)
+      {
+        RhinoApp.WriteLine(BuiltInCommands.Label(gh, obj) + " has no menu items.");
+        return Result.Nothing;
+      }
       for (int i = 0; i < items.Count; i++)
         RhinoApp.WriteLine("  " + (i + 1) + ". " + items[i].Text + (items[i].Checked ? " [x]" : "") + (items[i].Enabled ? "" : " (disabled)"));
       var gi = new GetInteger();
@@ -313,6 +319,36 @@ namespace RhinoHost
       gh.FilePath = path;
       RhinoApp.WriteLine("Saved " + path + ".");
       return Result.Success;
+    }
+  }
+
+  class GhUpgradeCommand : Command
+  {
+    public override string EnglishName => "GhUpgrade";
+
+    /// <summary>
+    /// Upgrades the document's obsolete objects, as Grasshopper's menu does: each through the latest upgrader
+    /// (IGH_UpgradeObject) of the loaded libraries that upgrades its type.
+    /// </summary>
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var gh = BuiltInCommands.GhDocument(doc);
+      var upgraders = Instances.ComponentServer.Libraries.SelectMany(l => Host.LoadableTypes(l.Assembly))
+        .Where(t => typeof(IGH_UpgradeObject).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
+        .Select(t => (IGH_UpgradeObject)Activator.CreateInstance(t)).ToList();
+      var upgraded = new List<IGH_DocumentObject>();
+      foreach (var obj in gh.Objects.Where(o => o.Obsolete).ToList())
+      {
+        var label = BuiltInCommands.Label(gh, obj) + " (" + obj.GetType().Name + ")";
+        var upgrader = upgraders.Where(u => u.UpgradeFrom == obj.ComponentGuid).OrderByDescending(u => u.Version).FirstOrDefault();
+        var result = upgrader?.Upgrade(obj, gh);
+        RhinoApp.WriteLine(result == null ? label + " has no upgrade." : label + " upgraded to " + result.GetType().Name + ".");
+        if (result != null) upgraded.Add(result);
+      }
+      if (upgraded.Count == 0) RhinoApp.WriteLine("No obsolete objects upgraded.");
+      foreach (var obj in upgraded)
+        BuiltInCommands.SolveAndPrint(gh, obj);
+      return upgraded.Count > 0 ? Result.Success : Result.Nothing;
     }
   }
 }

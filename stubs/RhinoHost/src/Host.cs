@@ -28,7 +28,10 @@ namespace RhinoHost
       RhinoApp.Output = output;
       TextUi.Input = input;
       TextUi.Output = output;
-      TextUi.ModelessShown = RhinoApp.RaiseIdle;
+      TextUi.ModelessIdle = RhinoApp.RaiseIdle;
+      // the command line beside a window: a command's name typed in a modeless one runs it; a prompt's ">line" types in the window
+      TextUi.CommandLine = line => { if (Command.Find(line) == null) return false; RunCommand(line); return true; };
+      RhinoApp.WindowLine = TextUi.TypeInShownWindow;
       TextPlatform.Initialize();
       AppDomain.CurrentDomain.AssemblyResolve += ResolveFromPlugInFolders;
       BuiltInCommands.Create();
@@ -137,7 +140,7 @@ namespace RhinoHost
       return commands;
     }
 
-    static IEnumerable<Type> LoadableTypes(Assembly assembly)
+    internal static IEnumerable<Type> LoadableTypes(Assembly assembly)
     {
       try
       {

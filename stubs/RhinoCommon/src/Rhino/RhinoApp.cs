@@ -52,7 +52,15 @@ namespace Rhino
     public static event EventHandler Initialized;
     public static event EventHandler EscapeKeyPressed;
     public static event EventHandler AppSettingsChanged;
-    internal static void RaiseIdle() => Idle?.Invoke(null, EventArgs.Empty);
+    internal static void RaiseIdle() => Raise(() => Idle?.Invoke(null, EventArgs.Empty));
+
+    /// <summary>Raises one of Rhino's events: an exception a plug-in's handler throws is reported on the command line
+    /// and the program goes on, as in Rhino.</summary>
+    internal static void Raise(Action raise)
+    {
+      try { raise(); }
+      catch (Exception e) { WriteLine("An exception was thrown in an event handler: " + e); }
+    }
 
     /// <summary>The next typed line: first any lines queued by RunScript ("Pause" waits for a typed one), then InputSource (null at its end).</summary>
     internal static string ReadInputLine()

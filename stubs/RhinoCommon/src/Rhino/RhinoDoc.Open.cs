@@ -8,8 +8,8 @@ namespace Rhino
     internal static void RaiseOpenDocument(RhinoDoc doc, string fileName)
     {
       var e = new DocumentOpenEventArgs(doc, fileName, false, false);
-      BeginOpenDocument?.Invoke(doc, e);
-      EndOpenDocument?.Invoke(doc, e);
+      RhinoApp.Raise(() => BeginOpenDocument?.Invoke(doc, e));
+      RhinoApp.Raise(() => EndOpenDocument?.Invoke(doc, e));
     }
   }
 }

@@ -8,7 +8,7 @@ namespace Rhino
   public partial class RhinoDoc
   {
     public static event EventHandler<DocumentEventArgs> DocumentPropertiesChanged;
-    internal static void RaiseDocumentPropertiesChanged(RhinoDoc doc) => DocumentPropertiesChanged?.Invoke(doc, new DocumentEventArgs(doc));
+    internal static void RaiseDocumentPropertiesChanged(RhinoDoc doc) => RhinoApp.Raise(() => DocumentPropertiesChanged?.Invoke(doc, new DocumentEventArgs(doc)));
 
     public bool UndoActive => false;
     public bool RedoActive => false;

@@ -40,14 +40,14 @@ namespace Rhino
     {
       var doc = new RhinoDoc(null);
       ActiveDoc = doc;
-      NewDocument?.Invoke(null, new DocumentEventArgs(doc));
+      RhinoApp.Raise(() => NewDocument?.Invoke(null, new DocumentEventArgs(doc)));
       return doc;
     }
     static RhinoDoc s_active;
     public static RhinoDoc ActiveDoc
     {
       get => s_active;
-      set { if (s_active == value) return; s_active = value; ActiveDocumentChanged?.Invoke(null, new DocumentEventArgs(value)); }
+      set { if (s_active == value) return; s_active = value; RhinoApp.Raise(() => ActiveDocumentChanged?.Invoke(null, new DocumentEventArgs(value))); }
     }
     public static RhinoDoc FromRuntimeSerialNumber(uint serialNumber) => s_docs.Find(d => d.RuntimeSerialNumber == serialNumber);
     public static RhinoDoc[] OpenDocuments() => s_docs.ToArray();
@@ -108,21 +108,21 @@ namespace Rhino
     public static event EventHandler<DocumentSaveEventArgs> BeginSaveDocument;
     public static event EventHandler<DocumentSaveEventArgs> EndSaveDocument;
 
-    internal static void RaiseAddRhinoObject(RhinoObjectEventArgs e) => AddRhinoObject?.Invoke(e.TheObject.Document, e);
-    internal static void RaiseDeleteRhinoObject(RhinoObjectEventArgs e) => DeleteRhinoObject?.Invoke(e.TheObject.Document, e);
-    internal static void RaiseUndeleteRhinoObject(RhinoObjectEventArgs e) => UndeleteRhinoObject?.Invoke(e.TheObject.Document, e);
-    internal static void RaiseReplaceRhinoObject(RhinoReplaceObjectEventArgs e) => ReplaceRhinoObject?.Invoke(e.Document, e);
-    internal static void RaiseSelectObjects(RhinoObjectSelectionEventArgs e) => SelectObjects?.Invoke(e.Document, e);
-    internal static void RaiseDeselectObjects(RhinoObjectSelectionEventArgs e) => DeselectObjects?.Invoke(e.Document, e);
-    internal static void RaiseDeselectAllObjects(RhinoDeselectAllObjectsEventArgs e) => DeselectAllObjects?.Invoke(e.Document, e);
-    internal static void RaiseModifyObjectAttributes(RhinoModifyObjectAttributesEventArgs e) => ModifyObjectAttributes?.Invoke(e.Document, e);
-    internal static void RaiseInstanceDefinitionTableEvent(InstanceDefinitionTableEventArgs e) => InstanceDefinitionTableEvent?.Invoke(e.Document, e);
-    internal static void RaiseLayerTableEvent(LayerTableEventArgs e) => LayerTableEvent?.Invoke(e.Document, e);
+    internal static void RaiseAddRhinoObject(RhinoObjectEventArgs e) => RhinoApp.Raise(() => AddRhinoObject?.Invoke(e.TheObject.Document, e));
+    internal static void RaiseDeleteRhinoObject(RhinoObjectEventArgs e) => RhinoApp.Raise(() => DeleteRhinoObject?.Invoke(e.TheObject.Document, e));
+    internal static void RaiseUndeleteRhinoObject(RhinoObjectEventArgs e) => RhinoApp.Raise(() => UndeleteRhinoObject?.Invoke(e.TheObject.Document, e));
+    internal static void RaiseReplaceRhinoObject(RhinoReplaceObjectEventArgs e) => RhinoApp.Raise(() => ReplaceRhinoObject?.Invoke(e.Document, e));
+    internal static void RaiseSelectObjects(RhinoObjectSelectionEventArgs e) => RhinoApp.Raise(() => SelectObjects?.Invoke(e.Document, e));
+    internal static void RaiseDeselectObjects(RhinoObjectSelectionEventArgs e) => RhinoApp.Raise(() => DeselectObjects?.Invoke(e.Document, e));
+    internal static void RaiseDeselectAllObjects(RhinoDeselectAllObjectsEventArgs e) => RhinoApp.Raise(() => DeselectAllObjects?.Invoke(e.Document, e));
+    internal static void RaiseModifyObjectAttributes(RhinoModifyObjectAttributesEventArgs e) => RhinoApp.Raise(() => ModifyObjectAttributes?.Invoke(e.Document, e));
+    internal static void RaiseInstanceDefinitionTableEvent(InstanceDefinitionTableEventArgs e) => RhinoApp.Raise(() => InstanceDefinitionTableEvent?.Invoke(e.Document, e));
+    internal static void RaiseLayerTableEvent(LayerTableEventArgs e) => RhinoApp.Raise(() => LayerTableEvent?.Invoke(e.Document, e));
 
     public void Dispose()
     {
       s_docs.Remove(this);
-      CloseDocument?.Invoke(null, new DocumentEventArgs(this));
+      RhinoApp.Raise(() => CloseDocument?.Invoke(null, new DocumentEventArgs(this)));
       if (s_active == this) ActiveDoc = null;
     }
     public override string ToString() => string.IsNullOrEmpty(Name) ? "Untitled" : Name;

@@ -40,6 +40,11 @@ namespace Grasshopper.Kernel
                 value = (T)(object)point.Location;
                 return true;
             }
+            if (typeof(T) == typeof(Circle) && data is Curve curve && curve.TryGetCircle(out var circle))
+            {
+                value = (T)(object)circle;
+                return true;
+            }
             if (typeof(T) == typeof(Vector3d) && data is Point3d p)
             {
                 value = (T)(object)new Vector3d(p);

@@ -1,6 +1,7 @@
 // Stand-in for RhinoCommon's Rhino.UI.Panels, RhinoEtoApp and EtoExtensions. A registered panel is created once per document;
-// opening it shows it as Rhino's text screen shows a window (the Eto platform prints its controls and reads
-// lines until "cancel"), then it is hidden again; opened while a command runs, it is shown once the command line waits.
+// opening it shows it as Rhino's text screen shows a modeless window (the Eto platform prints its controls and reads
+// lines until "cancel", Rhino's idle passing between them), then it is hidden again; opened while a command runs, it
+// is shown once the command line waits.
 using System;
 using System.Collections.Generic;
 using Eto.Forms;
@@ -74,11 +75,11 @@ namespace Rhino.UI
       uint sn = RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0;
       var previous = s_showing;
       s_showing = panelId;
-      var window = new Dialog { Title = s_panels[panelId].Caption, Content = control };
+      var window = new Form { Title = s_panels[panelId].Caption, Content = control };
       try
       {
         (control as IPanel)?.PanelShown(sn, ShowPanelReason.Active);
-        window.ShowModal();
+        window.Show();
       }
       finally
       {

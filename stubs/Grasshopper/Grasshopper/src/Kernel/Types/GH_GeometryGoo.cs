@@ -1,7 +1,8 @@
 // Stand-in for Grasshopper's standard geometry goo (McNeel's Grasshopper.dll): points, vectors,
 // planes, lines, circles, arcs, boxes, rectangles and transforms held by value, curves, breps,
-// surfaces and meshes held as Rhino geometry. Transforms and bounding boxes use RhinoCommon;
-// morphing is offered for points and Rhino geometry only; preview drawing does nothing.
+// surfaces and meshes held as Rhino geometry (archived in RhinoCommon's serialized form).
+// Transforms and bounding boxes use RhinoCommon; morphing is offered for points and Rhino
+// geometry only; preview drawing does nothing.
 using GH_IO.Serialization;
 using GH_IO.Types;
 using Rhino;
@@ -9,6 +10,8 @@ using Rhino.DocObjects;
 using Rhino.Geometry;
 using System;
 using System.Globalization;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 
 namespace Grasshopper.Kernel.Types
 {
@@ -395,6 +398,28 @@ namespace Grasshopper.Kernel.Types
         {
             obj_guid = m_value == null ? Guid.Empty : doc.Objects.Add(m_value, att);
             return obj_guid != Guid.Empty;
+        }
+
+        /// <summary>The geometry as a byte array (RhinoCommon's serialized form), as Grasshopper archives it.</summary>
+        public override bool Write(GH_IWriter writer)
+        {
+            if (m_value == null)
+                return true;
+            using (var stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, m_value);
+                writer.SetByteArray("geometry", stream.ToArray());
+            }
+            return true;
+        }
+
+        public override bool Read(GH_IReader reader)
+        {
+            if (!reader.ItemExists("geometry"))
+                return true;
+            using (var stream = new MemoryStream(reader.GetByteArray("geometry")))
+                m_value = (T)new BinaryFormatter().Deserialize(stream);
+            return true;
         }
     }
 

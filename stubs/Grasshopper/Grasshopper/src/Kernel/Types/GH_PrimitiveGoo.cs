@@ -228,5 +228,20 @@ namespace Grasshopper.Kernel.Types
             m_value = source is IGH_Goo goo ? goo.ScriptVariable() : source;
             return true;
         }
+
+        /// <summary>Text and numbers (the values typed into a generic parameter) are archived.</summary>
+        public override bool Write(GH_IWriter writer)
+        {
+            if (m_value is string text) writer.SetString("string", text);
+            else if (m_value is double number) writer.SetDouble("number", number);
+            return true;
+        }
+
+        public override bool Read(GH_IReader reader)
+        {
+            if (reader.ItemExists("string")) m_value = reader.GetString("string");
+            else if (reader.ItemExists("number")) m_value = reader.GetDouble("number");
+            return true;
+        }
     }
 }

@@ -208,7 +208,7 @@ namespace Rhino.DocObjects.Tables
     {
       if (obj == null || !m_objects.Contains(obj)) return false;
       if (!ignoreModes && obj.IsLocked) return false;
-      obj.m_selected = false;
+      SetSelected(obj, false); // as in Rhino, a selected object is unselected (with its event) before it goes
       m_objects.Remove(obj); obj.IsDeleted = true; m_deleted.Add(obj);
       obj.RaiseDelete(m_doc);
       RhinoDoc.RaiseDeleteRhinoObject(new RhinoObjectEventArgs(obj));

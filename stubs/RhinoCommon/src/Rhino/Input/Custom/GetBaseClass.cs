@@ -2,7 +2,8 @@
 // typed lines through RhinoApp (queued script words first, then RhinoApp.InputSource):
 //   an empty line = Enter (the default, or Nothing when accepted, else Cancel); "cancel" = Escape;
 //   an option's English name (or Name=Value) picks or sets that option; "x,y,z" or "x,y" a point;
-//   a number; object ids (separated by spaces or commas) or "all" to pick objects; other text a string.
+//   a number; object ids (separated by spaces or commas) or "all" to pick objects; other text a string;
+//   ">line" a line for the window shown beside the command line (see EtoText.TextUi).
 // Unusable lines are reported and the prompt is asked again.
 using System;
 using System.Collections.Generic;
@@ -239,6 +240,7 @@ namespace Rhino.Input.Custom
         }
         if (line.Equals("cancel", StringComparison.OrdinalIgnoreCase) || line.Equals("escape", StringComparison.OrdinalIgnoreCase)) return m_result = GetResult.Cancel;
         if (m_acceptUndo && line.Equals("undo", StringComparison.OrdinalIgnoreCase)) return m_result = GetResult.Undo;
+        if (line.StartsWith(">") && RhinoApp.WindowLine?.Invoke(line.Substring(1)) == true) continue;
         if (m_options.Count > 0 && TryOption(line)) { if (m_option != null) return m_result = GetResult.Option; continue; }
         var r = parse(line);
         if (r.HasValue) return m_result = r.Value;
