@@ -2,7 +2,6 @@
 // typed answers are read from InputSource (stdin by default), after any lines queued by RunScript.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text;
 using Rhino.Commands;
@@ -19,14 +18,6 @@ namespace Rhino
     public static string CommandPrompt { get; set; } = "Command";
     public static string Name => "Rhinoceros";
     public static Version Version => new Version(7, 0, 0, 0);
-    public static int ExeVersion => 7;
-    public static int ExeServiceRelease => 0;
-    public static DateTime BuildDate => new DateTime(2021, 1, 1);
-    public static bool IsRunningHeadless => true;
-    public static bool IsRunningAutomated => true;
-    public static Guid CurrentRhinoId { get; } = Guid.NewGuid();
-    public static string SchemeName => "Default";
-    public static CultureInfo LocaleId => CultureInfo.InvariantCulture;
 
     public static void WriteLine() => Output.WriteLine();
     public static void WriteLine(string message) => Output.WriteLine(message);
@@ -39,8 +30,6 @@ namespace Rhino
     public static void Write(string format, params object[] args) => Output.Write(format, args);
     public static void SetCommandPrompt(string prompt) { CommandPrompt = prompt; }
     public static void SetCommandPrompt(string prompt, string promptDefault) { CommandPrompt = prompt; }
-    public static void ClearCommandHistoryWindow() { }
-    public static string CommandHistoryWindowText => "";
     public static void Wait() { }
     public static void SetFocusToMainWindow(RhinoDoc doc) { }
     public static void Exit() { Closing?.Invoke(null, EventArgs.Empty); }
@@ -51,7 +40,6 @@ namespace Rhino
     public static event EventHandler Closing;
     public static event EventHandler Initialized;
     public static event EventHandler EscapeKeyPressed;
-    public static event EventHandler AppSettingsChanged;
     internal static void RaiseIdle() => Idle?.Invoke(null, EventArgs.Empty);
 
     /// <summary>The next typed line: first any lines queued by RunScript ("Pause" waits for a typed one), then InputSource (null at its end).</summary>

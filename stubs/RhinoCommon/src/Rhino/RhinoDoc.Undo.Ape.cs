@@ -11,7 +11,6 @@ namespace Rhino
     internal static void RaiseDocumentPropertiesChanged(RhinoDoc doc) => DocumentPropertiesChanged?.Invoke(doc, new DocumentEventArgs(doc));
 
     public bool UndoActive => false;
-    public bool RedoActive => false;
     public uint CurrentUndoRecordSerialNumber => 0;
     public bool Undo() => false;
     public bool Redo() => false;

@@ -14,7 +14,6 @@ namespace Rhino
     internal DocumentEventArgs(RhinoDoc doc) { Document = doc; }
     public RhinoDoc Document { get; }
     public uint DocumentSerialNumber => Document?.RuntimeSerialNumber ?? 0;
-    public int DocumentId => (int)DocumentSerialNumber;
   }
 
   public partial class RhinoDoc : IDisposable
@@ -50,17 +49,13 @@ namespace Rhino
       set { if (s_active == value) return; s_active = value; ActiveDocumentChanged?.Invoke(null, new DocumentEventArgs(value)); }
     }
     public static RhinoDoc FromRuntimeSerialNumber(uint serialNumber) => s_docs.Find(d => d.RuntimeSerialNumber == serialNumber);
-    public static RhinoDoc[] OpenDocuments() => s_docs.ToArray();
 
     public uint RuntimeSerialNumber { get; }
     /// <summary>The file name of the document; null while it is untitled (never saved), as in Rhino.</summary>
     public string Name { get; set; }
     public string Path { get; set; }
     public bool Modified { get; set; }
-    public bool IsHeadless => true;
     public bool IsLocked => false;
-    public bool IsCreating => false;
-    public bool IsOpening => false;
     public ObjectTable Objects { get; }
     public LayerTable Layers { get; }
     public InstanceDefinitionTable InstanceDefinitions { get; }
@@ -69,13 +64,9 @@ namespace Rhino
     public Rhino.Collections.ArchivableDictionary UserDictionary { get; } = new Rhino.Collections.ArchivableDictionary();
 
     public UnitSystem ModelUnitSystem { get; set; } = UnitSystem.Millimeters;
-    public UnitSystem PageUnitSystem { get; set; } = UnitSystem.Millimeters;
     public double ModelAbsoluteTolerance { get; set; } = 0.01;
     public double ModelRelativeTolerance { get; set; } = 0.01;
     public double ModelAngleToleranceRadians { get; set; } = RhinoMath.ToRadians(1.0);
-    public double ModelAngleToleranceDegrees { get => RhinoMath.ToDegrees(ModelAngleToleranceRadians); set => ModelAngleToleranceRadians = RhinoMath.ToRadians(value); }
-    public double PageAbsoluteTolerance { get; set; } = 0.01;
-    public int DistanceDisplayPrecision { get; set; } = 2;
     /// <summary>Changes the model units; with scale the objects are scaled about the origin by the unit ratio.</summary>
     public void AdjustModelUnitSystem(UnitSystem newUnitSystem, bool scale)
     {
@@ -92,7 +83,6 @@ namespace Rhino
     public static event EventHandler<RhinoObjectEventArgs> AddRhinoObject;
     public static event EventHandler<RhinoObjectEventArgs> DeleteRhinoObject;
     public static event EventHandler<RhinoObjectEventArgs> UndeleteRhinoObject;
-    public static event EventHandler<RhinoObjectEventArgs> PurgeRhinoObject;
     public static event EventHandler<RhinoReplaceObjectEventArgs> ReplaceRhinoObject;
     public static event EventHandler<RhinoObjectSelectionEventArgs> SelectObjects;
     public static event EventHandler<RhinoObjectSelectionEventArgs> DeselectObjects;
@@ -106,7 +96,6 @@ namespace Rhino
     public static event EventHandler<DocumentOpenEventArgs> BeginOpenDocument;
     public static event EventHandler<DocumentOpenEventArgs> EndOpenDocument;
     public static event EventHandler<DocumentSaveEventArgs> BeginSaveDocument;
-    public static event EventHandler<DocumentSaveEventArgs> EndSaveDocument;
 
     internal static void RaiseAddRhinoObject(RhinoObjectEventArgs e) => AddRhinoObject?.Invoke(e.TheObject.Document, e);
     internal static void RaiseDeleteRhinoObject(RhinoObjectEventArgs e) => DeleteRhinoObject?.Invoke(e.TheObject.Document, e);

@@ -13,7 +13,6 @@ using System.Xml.Linq;
 namespace Rhino.PlugIns
 {
   public enum LoadReturnCode { Success = 1, ErrorShowDialog = 0, ErrorNoDialog = -1 }
-  public enum PlugInLoadTime { Disabled = 0, AtStartup = 1, WhenNeeded = 2, WhenNeededIgnoreDockingBars = 6, WhenNeededOrOptionsDialog = 10, WhenNeededOrTabbedDockBar = 18 }
 
   public abstract partial class PlugIn
   {
@@ -34,8 +33,6 @@ namespace Rhino.PlugIns
     public string Name => Assembly.GetCustomAttribute<AssemblyTitleAttribute>()?.Title is string t && t.Length > 0 ? t : Assembly.GetName().Name;
     public string Version => Assembly.GetName().Version?.ToString() ?? "1.0.0.0";
     public string Description => Assembly.GetCustomAttribute<AssemblyDescriptionAttribute>()?.Description ?? "";
-    public string AssemblyPath => Assembly.Location;
-    public virtual PlugInLoadTime LoadTime => PlugInLoadTime.WhenNeeded;
     public bool IsLoaded { get; private set; }
     protected virtual LoadReturnCode OnLoad(ref string errorMessage) => LoadReturnCode.Success;
     protected virtual void OnShutdown() { }
@@ -49,7 +46,6 @@ namespace Rhino.PlugIns
         return Path.Combine(root, "Plug-ins", Name + " (" + Id + ")", "settings");
       }
     }
-    public string SettingsDirectoryAllUsers => SettingsDirectory;
     string SettingsFile => Path.Combine(SettingsDirectory, "settings.xml");
     public PersistentSettings Settings => m_settings ?? (m_settings = PersistentSettings.Load(SettingsFile));
     public void SaveSettings() => Settings.SaveNow();
@@ -58,13 +54,6 @@ namespace Rhino.PlugIns
     public static PlugIn Find(Guid plugInId) { lock (s_plugins) return s_plugins.LastOrDefault(p => p.Id == plugInId); }
     public static PlugIn Find(Assembly pluginAssembly) => ForAssembly(pluginAssembly);
     internal static PlugIn ForAssembly(Assembly assembly) { lock (s_plugins) return s_plugins.LastOrDefault(p => p.Assembly == assembly); }
-    public static Guid IdFromName(string pluginName) { lock (s_plugins) return s_plugins.LastOrDefault(p => string.Equals(p.Name, pluginName, StringComparison.OrdinalIgnoreCase))?.Id ?? Guid.Empty; }
-    public static string[] GetInstalledPlugInNames() { lock (s_plugins) return s_plugins.Select(p => p.Name).ToArray(); }
-    public static bool PlugInExists(Guid id, out bool loaded, out bool loadProtected)
-    {
-      var p = Find(id); loaded = p?.IsLoaded ?? false; loadProtected = false;
-      return p != null;
-    }
     public static bool LoadPlugIn(Guid pluginId) { var p = Find(pluginId); return p != null && LoadPlugIn(p, out _) == LoadReturnCode.Success; }
     /// <summary>The host's call: runs OnLoad once and reports its code and message.</summary>
     public static LoadReturnCode LoadPlugIn(PlugIn plugIn, out string errorMessage)
@@ -123,19 +112,13 @@ namespace Rhino
     }
 
     public IEnumerable<string> Keys => m_values.Keys.ToList();
-    public IEnumerable<string> ChildKeys => m_children.Keys.ToList();
     public bool ContainsKey(string key) => m_values.ContainsKey(key);
-    public bool ContainsChangedValues => false;
-    public bool HiddenFromUserInterface { get; set; }
     public void DeleteItem(string key) { if (m_values.Remove(key)) SaveNow(); }
-    public void DeleteChild(string key) { if (m_children.Remove(key)) SaveNow(); }
     public PersistentSettings AddChild(string key)
     {
       if (!m_children.TryGetValue(key, out var c)) { c = new PersistentSettings(m_root, null); m_children[key] = c; }
       return c;
     }
-    public PersistentSettings GetChild(string key) => m_children.TryGetValue(key, out var c) ? c : throw new KeyNotFoundException(key);
-    public bool TryGetChild(string key, out PersistentSettings child) => m_children.TryGetValue(key, out child);
 
     void Set(string key, string value) { m_values[key] = value; SaveNow(); }
     bool TryGet(string key, out string value) => m_values.TryGetValue(key, out value);
@@ -147,9 +130,6 @@ namespace Rhino
     public void SetBool(string key, bool value) => Set(key, value ? "true" : "false");
     public void SetGuid(string key, Guid value) => Set(key, value.ToString());
     public void SetDate(string key, DateTime value) => Set(key, value.ToString("o", Inv));
-    public void SetColor(string key, System.Drawing.Color value) => Set(key, value.ToArgb().ToString(Inv));
-    public void SetStringList(string key, string[] value) => Set(key, string.Join("\u001f", value ?? new string[0]));
-    public void SetStringDictionary(string key, KeyValuePair<string, string>[] value) => Set(key, string.Join("\u001e", (value ?? new KeyValuePair<string, string>[0]).Select(kv => kv.Key + "\u001f" + kv.Value)));
     public void SetEnumValue<T>(string key, T value) where T : struct, IConvertible => Set(key, value.ToString());
     public void SetDefault(string key, string value) { if (!m_values.ContainsKey(key)) m_values[key] = value; }
     public void SetDefault(string key, bool value) { if (!m_values.ContainsKey(key)) m_values[key] = value ? "true" : "false"; }

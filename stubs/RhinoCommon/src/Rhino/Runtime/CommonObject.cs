@@ -29,14 +29,12 @@ namespace Rhino.Runtime
       return true;
     }
     public string GetUserString(string key) => key != null && m_userStrings.TryGetValue(key, out var v) ? v : null;
-    public int UserStringCount => m_userStrings.Count;
     public NameValueCollection GetUserStrings()
     {
       var c = new NameValueCollection();
       foreach (var kv in m_userStrings) c.Add(kv.Key, kv.Value);
       return c;
     }
-    public bool DeleteUserString(string key) => key != null && m_userStrings.Remove(key);
     public void DeleteAllUserStrings() => m_userStrings.Clear();
 
     /// <summary>Copies user strings, the user dictionary and user data (through UserData.OnDuplicate) from source.</summary>

@@ -7,7 +7,6 @@ namespace Rhino.Runtime
   public static partial class HostUtils
   {
     public static bool RunningOnWindows => Environment.OSVersion.Platform == PlatformID.Win32NT;
-    public static bool RunningOnOSX => Environment.OSVersion.Platform == PlatformID.MacOSX;
     public static string OperatingSystemVersion => Environment.OSVersion.Version.ToString();
     public static string OperatingSystemEdition => "";
     public static string OperatingSystemProductName => Environment.OSVersion.VersionString;

@@ -10,7 +10,6 @@ namespace Rhino.UI
     public string Title { get; set; }
     public bool MultiSelect { get; set; }
     public string FileName { get; set; }
-    public string[] FileNames => FileName == null ? new string[0] : new[] { FileName };
 
     public bool ShowOpenDialog()
     {
