@@ -23,13 +23,10 @@ namespace Rhino.Commands
     internal CommandEventArgs(Command command, RhinoDoc doc, Result result) { m_command = command; Document = doc; CommandResult = result; }
     readonly Command m_command;
     public string CommandEnglishName => m_command.EnglishName;
-    public string CommandLocalName => m_command.LocalName;
     public Guid CommandId => m_command.Id;
-    public string CommandPluginName => m_command.PlugIn?.Name ?? "";
     public Result CommandResult { get; }
     public RhinoDoc Document { get; }
     public uint DocumentSerialNumber => Document?.RuntimeSerialNumber ?? 0;
-    public uint DocumentRuntimeSerialNumber => DocumentSerialNumber;
   }
 
   public abstract partial class Command
@@ -54,10 +51,6 @@ namespace Rhino.Commands
 
     public static bool InCommand() => s_running.Count > 0;
     public static bool InScriptRunnerCommand() => s_running.Count > 0 && s_running.Peek().GetType().GetCustomAttributes(typeof(CommandStyleAttribute), true).OfType<CommandStyleAttribute>().Any(a => (a.Styles & Style.ScriptRunner) != 0);
-    public static Guid[] GetCommandStack() => s_running.Select(c => c.Id).ToArray();
-    public static bool IsValidCommandName(string name) => !string.IsNullOrEmpty(name) && !name.Any(char.IsWhiteSpace) && char.IsLetter(name[0]);
-    public static bool IsCommand(string name) => Find(name) != null;
-    public static Guid LookupCommandId(string name, bool searchForEnglishName) => Find(name)?.Id ?? Guid.Empty;
     public static string LookupCommandName(Guid commandId, bool englishName) { var c = GetRegistered().FirstOrDefault(x => x.Id == commandId); return c == null ? null : englishName ? c.EnglishName : c.LocalName; }
 
     public static void Register(Command command) { lock (s_commands) { s_commands.Remove(command); s_commands.Add(command); } }

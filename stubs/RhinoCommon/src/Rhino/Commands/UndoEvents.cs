@@ -22,7 +22,6 @@ namespace Rhino.Commands
     public bool IsEndUndo { get; }
     public bool IsBeginRedo { get; }
     public bool IsEndRedo { get; }
-    public bool IsPurgeRecord => false;
   }
 
   public partial class CustomUndoEventArgs : EventArgs

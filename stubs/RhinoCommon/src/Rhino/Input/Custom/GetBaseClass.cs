@@ -45,11 +45,6 @@ namespace Rhino.Input.Custom
     public double CurrentValue { get; set; }
     internal double? Lower { get; } internal double? Upper { get; }
   }
-  public partial class OptionColor
-  {
-    public OptionColor(System.Drawing.Color initialValue) { CurrentValue = initialValue; }
-    public System.Drawing.Color CurrentValue { get; set; }
-  }
 
   public partial class CommandLineOption
   {
@@ -69,12 +64,11 @@ namespace Rhino.Input.Custom
   {
     readonly List<CommandLineOption> m_options = new List<CommandLineOption>();
     string m_prompt = "", m_promptDefault;
-    bool m_acceptNothing, m_acceptNumber, m_acceptZero = true, m_acceptString, m_acceptPoint, m_acceptUndo;
+    bool m_acceptNothing, m_acceptNumber, m_acceptZero = true, m_acceptString, m_acceptPoint;
     protected internal GetResult m_result = GetResult.NoResult;
     internal double m_number = RhinoMath.UnsetValue;
     internal string m_string;
     internal Geometry.Point3d m_point = Geometry.Point3d.Unset;
-    internal bool m_gotDefault;
     CommandLineOption m_option;
 
     public void SetCommandPrompt(string prompt) { m_prompt = prompt ?? ""; }
@@ -83,12 +77,8 @@ namespace Rhino.Input.Custom
     public void AcceptNumber(bool enable, bool acceptZero) { m_acceptNumber = enable; m_acceptZero = acceptZero; }
     public void AcceptString(bool enable) { m_acceptString = enable; }
     public void AcceptPoint(bool enable) { m_acceptPoint = enable; }
-    public void AcceptUndo(bool enable) { m_acceptUndo = enable; }
-    public void AcceptColor(bool enable) { }
-    public void AcceptCustomMessage(bool enable) { }
     public void AcceptEnterWhenDone(bool enable) { m_acceptNothing |= enable; }
     public bool EnableTransparentCommands(bool enable) => true;
-    public void SetWaitDuration(int milliseconds) { }
     internal bool AcceptsNothing => m_acceptNothing;
     internal bool AcceptsNumber => m_acceptNumber;
     internal bool AcceptsString => m_acceptString;
@@ -108,7 +98,6 @@ namespace Rhino.Input.Custom
     public int AddOptionInteger(string englishName, ref OptionInteger intValue, string prompt) => AddOptionInteger(englishName, ref intValue);
     public int AddOptionDouble(string englishName, ref OptionDouble numberValue) { var o = NewOption(englishName); o.Double = numberValue; return o.Index; }
     public int AddOptionDouble(string englishName, ref OptionDouble numberValue, string prompt) => AddOptionDouble(englishName, ref numberValue);
-    public int AddOptionColor(string englishName, ref OptionColor colorValue) => NewOption(englishName).Index;
     public int AddOptionList(string englishOptionName, IEnumerable<string> listValues, int listCurrentIndex)
     {
       var o = NewOption(englishOptionName); o.List = listValues.ToArray(); o.CurrentListOptionIndex = listCurrentIndex;
@@ -146,7 +135,6 @@ namespace Rhino.Input.Custom
     public double Number() => m_number;
     public string StringResult() => m_string;
     public Geometry.Point3d Point() => m_point;
-    public bool GotDefault() => m_gotDefault;
     public void Dispose() { }
 
     internal string PromptText(string extra = null)
@@ -224,7 +212,7 @@ namespace Rhino.Input.Custom
     /// </summary>
     internal GetResult ReadAnswer(Func<string, GetResult?> parse, Func<GetResult?> onEnter = null, string defaultText = null)
     {
-      m_option = null; m_gotDefault = false;
+      m_option = null;
       while (true)
       {
         RhinoApp.Write(PromptText(defaultText));
@@ -234,11 +222,10 @@ namespace Rhino.Input.Custom
         if (line.Length == 0)
         {
           var d = onEnter?.Invoke();
-          if (d.HasValue) { m_gotDefault = true; return m_result = d.Value; }
+          if (d.HasValue) return m_result = d.Value;
           return m_result = m_acceptNothing ? GetResult.Nothing : GetResult.Cancel;
         }
         if (line.Equals("cancel", StringComparison.OrdinalIgnoreCase) || line.Equals("escape", StringComparison.OrdinalIgnoreCase)) return m_result = GetResult.Cancel;
-        if (m_acceptUndo && line.Equals("undo", StringComparison.OrdinalIgnoreCase)) return m_result = GetResult.Undo;
         if (m_options.Count > 0 && TryOption(line)) { if (m_option != null) return m_result = GetResult.Option; continue; }
         var r = parse(line);
         if (r.HasValue) return m_result = r.Value;

@@ -22,14 +22,11 @@ namespace Rhino.Input.Custom
     public GetPoint Source { get; }
     public Point3d Point { get; }
     public RhinoViewport Viewport { get; }
-    public bool ShiftKeyDown => false;
-    public bool ControlKeyDown => false;
-    public bool CtrlKeyDown => false;
   }
 
   public partial class GetPoint : GetBaseClass
   {
-    Point3d m_base = Point3d.Unset, m_default = Point3d.Unset;
+    Point3d m_default = Point3d.Unset;
     Line? m_lineConstraint; Plane? m_planeConstraint;
     public GetPoint() { }
     public event EventHandler<GetPointDrawEventArgs> DynamicDraw;
@@ -37,24 +34,14 @@ namespace Rhino.Input.Custom
     public event EventHandler<GetPointDrawEventArgs> PostDrawObjects;
     protected virtual void OnDynamicDraw(GetPointDrawEventArgs e) => DynamicDraw?.Invoke(this, e);
     protected virtual void OnMouseMove(GetPointMouseEventArgs e) => MouseMove?.Invoke(this, e);
-    public void SetBasePoint(Point3d basePoint, bool showDistanceInStatusBar) { m_base = basePoint; }
-    public bool TryGetBasePoint(out Point3d point) { point = m_base; return m_base.IsValid; }
+    public void SetBasePoint(Point3d basePoint, bool showDistanceInStatusBar) { }
     public void SetDefaultPoint(Point3d point) { m_default = point; }
     public void ClearDefault() { m_default = Point3d.Unset; }
     public void PermitObjectSnap(bool permit) { }
-    public void PermitOrthoSnap(bool permit) { }
-    public void PermitElevatorMode(int permitMode) { }
     public void PermitTabMode(bool permit) { }
-    public void PermitConstraintOptions(bool permit) { }
-    public void PermitFromOption(bool permit) { }
-    public void DrawLineFromPoint(Point3d startPoint, bool showDistanceInStatusBar) { }
-    public void EnableDrawLineFromPoint(bool enable) { }
-    public void EnableCurveSnapArrow(bool drawDirectionArrowAtSnapPoint, bool reverseArrow) { }
-    public void EnableObjectSnapCursors(bool enable) { }
     public bool Constrain(Line line) { m_lineConstraint = line; m_planeConstraint = null; return line.IsValid; }
     public bool Constrain(Plane plane, bool allowElevator) { m_planeConstraint = plane; m_lineConstraint = null; return plane.IsValid; }
     public bool Constrain(Point3d from, Point3d to) => Constrain(new Line(from, to));
-    public void ClearConstraints() { m_lineConstraint = null; m_planeConstraint = null; }
     Point3d ApplyConstraint(Point3d p)
     {
       if (m_lineConstraint.HasValue) return m_lineConstraint.Value.ClosestPoint(p, false);
@@ -86,37 +73,22 @@ namespace Rhino.Input.Custom
   {
     readonly List<ObjRef> m_objects = new List<ObjRef>();
     GetObjectGeometryFilter m_filter;
-    bool m_preselect = true, m_postselect = true;
+    bool m_preselect = true;
     public GetObject() { }
     public ObjectType GeometryFilter { get; set; } = ObjectType.AnyObject;
     public GeometryAttributeFilter GeometryAttributeFilter { get; set; }
     public bool SubObjectSelect { get; set; } = true;
     public bool GroupSelect { get; set; }
     public bool DeselectAllBeforePostSelect { get; set; } = true;
-    public bool OneByOnePostSelect { get; set; }
-    public bool BottomObjectPreference { get; set; }
-    public bool ChooseOneQuestion { get; set; }
     public bool ReferenceObjectSelect { get; set; } = true;
-    public bool InactiveDetailPickEnabled { get; set; }
-    public bool AlreadySelectedObjectSelect { get; set; }
-    public bool ProxyBrepFromSubD { get; set; }
     public bool ObjectsWerePreselected { get; private set; }
     public void EnablePreSelect(bool enable, bool ignoreUnacceptablePreselectedObjects) { m_preselect = enable; }
     public void DisablePreSelect() { m_preselect = false; }
-    public void EnablePostSelect(bool enable) { m_postselect = enable; }
-    public void EnableSelPrevious(bool enable) { }
-    public void EnableHighlight(bool enable) { }
-    public void EnableIgnoreGrips(bool enable) { }
-    public void EnableClearObjectsOnEntry(bool enable) { }
-    public void EnableUnselectObjectsOnExit(bool enable) { }
-    public void EnablePressEnterWhenDonePrompt(bool enable) { }
-    public void SetPressEnterWhenDonePrompt(string prompt) { }
     public void SetCustomGeometryFilter(GetObjectGeometryFilter filter) { m_filter = filter; }
     public virtual bool CustomGeometryFilter(RhinoObject rhObject, GeometryBase geometry, ComponentIndex componentIndex) => m_filter == null || m_filter(rhObject, geometry, componentIndex);
     public int ObjectCount => m_objects.Count;
     public ObjRef Object(int index) => m_objects[index];
     public ObjRef[] Objects() => m_objects.ToArray();
-    public void ClearObjects() => m_objects.Clear();
 
     /// <summary>Whether the object may be picked: its type is in GeometryFilter and the custom filter accepts it.</summary>
     public bool PassesFilter(RhinoObject o)
@@ -146,7 +118,6 @@ namespace Rhino.Input.Custom
           return m_result = GetResult.Object;
         }
       }
-      if (!m_postselect) return m_result = GetResult.Cancel;
       return ReadAnswer(line =>
       {
         var picked = Pick(doc, line);
