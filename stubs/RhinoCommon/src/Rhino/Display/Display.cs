@@ -13,12 +13,6 @@ namespace Rhino.Display
     public Guid Id { get; } = Guid.NewGuid();
     public string Name { get; set; }
     public Plane ConstructionPlane() => Plane.WorldXY;
-    public void SetConstructionPlane(Plane plane) { }
-    public Point3d CameraLocation { get; set; } = new Point3d(0, 0, 100);
-    public Vector3d CameraDirection { get; set; } = -Vector3d.ZAxis;
-    public Vector3d CameraUp { get; set; } = Vector3d.YAxis;
-    public bool ZoomBoundingBox(BoundingBox box) => box.IsValid;
-    public bool ZoomExtents() => true;
   }
 
   public partial class RhinoView
@@ -40,14 +34,11 @@ namespace Rhino.Display
     public void DrawLine(Line line, Color color, int thickness) { }
     public void DrawLine(Point3d from, Point3d to, Color color) { }
     public void DrawLine(Point3d from, Point3d to, Color color, int thickness) { }
-    public void DrawLines(IEnumerable<Line> lines, Color color) { }
-    public void DrawDottedLine(Point3d from, Point3d to, Color color) { }
     public void DrawPolyline(IEnumerable<Point3d> polyline, Color color) { }
     public void DrawPolyline(IEnumerable<Point3d> polyline, Color color, int thickness) { }
     public void DrawCurve(Curve curve, Color color) { }
     public void DrawCurve(Curve curve, Color color, int thickness) { }
     public void DrawCircle(Circle circle, Color color) { }
-    public void DrawArc(Arc arc, Color color) { }
     public void DrawBox(Box box, Color color) { }
     public void DrawBox(BoundingBox box, Color color) { }
     public void DrawBox(Box box, Color color, int thickness) { }
@@ -56,18 +47,14 @@ namespace Rhino.Display
     public void DrawBrepShaded(Brep brep, DisplayMaterial material) { }
     public void DrawMeshWires(Mesh mesh, Color color) { }
     public void DrawMeshShaded(Mesh mesh, DisplayMaterial material) { }
-    public void DrawExtrusionWires(Extrusion extrusion, Color color) { }
     public void DrawSurface(Surface surface, Color wireColor, int wireDensity) { }
     public void DrawPoint(Point3d point, Color color) { }
     public void DrawPoint(Point3d point, PointStyle style, int radius, Color color) { }
-    public void DrawPoints(IEnumerable<Point3d> points, PointStyle style, int radius, Color color) { }
     public void DrawDot(Point3d worldPosition, string text) { }
     public void DrawDot(Point3d worldPosition, string text, Color dotColor, Color textColor) { }
     public void DrawArrow(Line line, Color color) { }
     public void DrawDirectionArrow(Point3d location, Vector3d direction, Color color) { }
-    public void Draw2dText(string text, Color color, Point2d screenCoordinate, bool middleJustified) { }
     public void Draw3dText(string text, Color color, Plane textPlane, double height, string fontface) { }
-    public void DrawConstructionPlane(object constructionPlane) { }
     public void DrawObject(DocObjects.RhinoObject rhinoObject) { }
     public void DrawObject(DocObjects.RhinoObject rhinoObject, Transform xform) { }
   }

@@ -45,9 +45,7 @@ namespace Rhino.Display
   {
     public void DrawDot(TextDot dot, Color fillColor, Color textColor, Color borderColor) { }
     public void PushDepthTesting(bool enable) { }
-    public void PopDepthTesting() { }
     public void PushDepthWriting(bool enable) { }
-    public void PopDepthWriting() { }
   }
 
   /// <summary>Rhino's standard display modes.</summary>
@@ -72,10 +70,8 @@ namespace Rhino.DocObjects
 {
   public partial class ObjectAttributes
   {
-    Guid m_displayModeOverride = Guid.Empty;
-    /// <summary>Draws the object in this display mode in every viewport (null clears the override).</summary>
-    public bool SetDisplayModeOverride(Display.DisplayModeDescription mode) { m_displayModeOverride = mode?.Id ?? Guid.Empty; return true; }
-    public void RemoveDisplayModeOverride() { m_displayModeOverride = Guid.Empty; }
-    public bool HasDisplayModeOverride(Guid viewportId) => m_displayModeOverride != Guid.Empty;
+    /// <summary>A display-mode override is accepted; nothing is drawn here, so it is not kept.</summary>
+    public bool SetDisplayModeOverride(Display.DisplayModeDescription mode) => true;
+    public void RemoveDisplayModeOverride() { }
   }
 }
