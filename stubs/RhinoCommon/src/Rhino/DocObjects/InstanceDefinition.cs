@@ -21,7 +21,6 @@ namespace Rhino.DocObjects
     public string Url { get; internal set; } = "";
     public bool IsDeleted { get; internal set; }
     public bool IsReference => false;
-    public bool IsTenuous => false;
     public InstanceDefinitionUpdateType UpdateType => InstanceDefinitionUpdateType.Static;
     public string SourceArchive => "";
     public int ObjectCount => m_objects.Count;
@@ -37,8 +36,6 @@ namespace Rhino.DocObjects
       var result = wheretoLook == 0 ? top : wheretoLook == 2 ? nested : top.Concat(nested);
       return result.ToArray();
     }
-    public int UseCount() => GetReferences(1).Length;
-    public bool InUse(int wheretoLook) => GetReferences(wheretoLook).Length > 0;
     public InstanceDefinition[] GetContainers() => Table.Where(d => !d.IsDeleted && d.m_objects.OfType<InstanceObject>().Any(o => o.InstanceDefinition == this)).ToArray();
     public override string ToString() => Name;
   }

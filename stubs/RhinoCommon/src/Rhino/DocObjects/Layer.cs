@@ -12,7 +12,6 @@ namespace Rhino.DocObjects
     public Layer() { }
     internal Tables.LayerTable Table { get; set; }
     internal FileIO.File3dmLayerTable FileTable { get; set; }
-    public static Layer GetDefaultLayerProperties() => new Layer();
     public string Name { get; set; } = "";
     public int Index { get; internal set; } = -1;
     public Guid Id { get; set; } = Guid.NewGuid();

@@ -11,15 +11,11 @@ namespace Rhino.DocObjects
     public ObjRef(Guid id) : this(RhinoDoc.ActiveDoc, id) { }
     public ObjRef(RhinoDoc doc, Guid id) { m_doc = doc; ObjectId = id; m_object = doc?.Objects.FindId(id); }
     public ObjRef(RhinoObject rhinoObject) { m_object = rhinoObject; ObjectId = rhinoObject?.Id ?? Guid.Empty; m_doc = rhinoObject?.Document; }
-    internal ObjRef(RhinoObject rhinoObject, Point3d selectionPoint) : this(rhinoObject) { m_point = selectionPoint; }
-    readonly Point3d m_point = Point3d.Unset;
     public Guid ObjectId { get; }
     public RhinoDoc Document => m_doc;
-    public ComponentIndex GeometryComponentIndex => ComponentIndex.Unset;
     public uint RuntimeSerialNumber => m_object?.RuntimeSerialNumber ?? 0;
     public RhinoObject Object() => m_object != null && m_doc != null ? (m_doc.Objects.FindId(ObjectId) ?? m_object) : m_object;
     public GeometryBase Geometry() => Object()?.Geometry;
-    public ObjectType GeometryType => Object()?.ObjectType ?? ObjectType.None;
     public Curve Curve() => Geometry() as Curve;
     public Brep Brep() { var g = Geometry(); return g as Brep ?? (g as Extrusion)?.ToBrep() ?? (g is Surface s ? s.ToBrep() : null); }
     public Surface Surface() { var g = Geometry(); return g as Surface ?? ((g as Brep)?.Faces.Count == 1 ? ((Brep)g).Faces[0] : null); }
@@ -31,8 +27,6 @@ namespace Rhino.DocObjects
     public TextDot TextDot() => Geometry() as TextDot;
     public ClippingPlaneSurface ClippingPlaneSurface() => Geometry() as ClippingPlaneSurface;
     public Extrusion Extrusion() => Geometry() as Extrusion;
-    public InstanceDefinition InstanceDefinitionPart() => (Object() as InstanceObject)?.InstanceDefinition;
-    public Point3d SelectionPoint() => m_point;
     public void Dispose() { }
   }
 }

@@ -47,12 +47,9 @@ namespace Rhino.DocObjects
     public Color PlotColor { get; set; } = Color.Black;
     public int WireDensity { get; set; } = 1;
     public int DisplayOrder { get; set; }
-    public bool IsInstanceDefinitionObject => Mode == ObjectMode.InstanceDefinitionObject;
     public int GroupCount => m_groups.Count;
     public int[] GetGroupList() => m_groups.Count == 0 ? null : m_groups.ToArray();
     public void AddToGroup(int groupIndex) { if (!m_groups.Contains(groupIndex)) m_groups.Add(groupIndex); }
-    public void RemoveFromGroup(int groupIndex) => m_groups.Remove(groupIndex);
-    public void RemoveFromAllGroups() => m_groups.Clear();
     public ObjectAttributes Duplicate() => (ObjectAttributes)DuplicateCommon();
     internal override void OnDuplicated() { m_groups = new List<int>(m_groups); }
   }

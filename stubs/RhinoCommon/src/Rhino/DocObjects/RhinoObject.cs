@@ -47,10 +47,8 @@ namespace Rhino.DocObjects
     public int IsHighlighted(bool checkSubObjects) => m_selected ? 1 : 0;
     public bool CommitChanges() => Document != null && Document.Objects.ModifyAttributes(this, m_attributes, true);
     public GeometryBase DuplicateGeometry() => Geometry?.Duplicate();
-    public virtual string ShortDescription(bool plural) => ObjectType.ToString().ToLowerInvariant() + (plural ? "s" : "");
     public int[] GetGroupList() => m_attributes.GetGroupList();
     public int GroupCount => m_attributes.GroupCount;
-    public Guid[] GetTextureChannels() => new Guid[0];
 
     protected virtual void OnTransform(Transform transform) { }
     protected virtual void OnDuplicate(RhinoObject source) { }
@@ -102,39 +100,19 @@ namespace Rhino.DocObjects
   public partial class CurveObject : RhinoObject
   {
     public Curve CurveGeometry => Geometry as Curve;
-    public Curve DuplicateCurveGeometry() => CurveGeometry?.DuplicateCurve();
   }
   public partial class BrepObject : RhinoObject
   {
     public Brep BrepGeometry => Geometry as Brep;
     /// <summary>A one-face brep is picked as a surface, as in Rhino.</summary>
     public override ObjectType ObjectType => BrepGeometry != null && BrepGeometry.Faces.Count == 1 ? ObjectType.Surface : ObjectType.Brep;
-    public Brep DuplicateBrepGeometry() => BrepGeometry?.DuplicateBrep();
   }
-  public partial class SurfaceObject : RhinoObject
-  {
-    public Surface SurfaceGeometry => Geometry as Surface;
-  }
-  public partial class ExtrusionObject : RhinoObject
-  {
-    public Extrusion ExtrusionGeometry => Geometry as Extrusion;
-  }
-  public partial class MeshObject : RhinoObject
-  {
-    public Mesh MeshGeometry => Geometry as Mesh;
-  }
-  public partial class PointObject : RhinoObject
-  {
-    public Geometry.Point PointGeometry => Geometry as Geometry.Point;
-  }
-  public partial class PointCloudObject : RhinoObject
-  {
-    public PointCloud PointCloudGeometry => Geometry as PointCloud;
-  }
-  public partial class TextDotObject : RhinoObject
-  {
-    public TextDot TextDotGeometry => Geometry as TextDot;
-  }
+  public partial class SurfaceObject : RhinoObject { }
+  public partial class ExtrusionObject : RhinoObject { }
+  public partial class MeshObject : RhinoObject { }
+  public partial class PointObject : RhinoObject { }
+  public partial class PointCloudObject : RhinoObject { }
+  public partial class TextDotObject : RhinoObject { }
   public partial class ClippingPlaneObject : RhinoObject
   {
     public ClippingPlaneSurface ClippingPlaneGeometry => Geometry as ClippingPlaneSurface;

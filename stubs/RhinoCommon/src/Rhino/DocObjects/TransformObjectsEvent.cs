@@ -14,7 +14,6 @@ namespace Rhino.DocObjects
     public Transform Transform { get; }
     public RhinoObject[] Objects { get; }
     public int ObjectCount => Objects.Length;
-    public int GripCount => 0;
     public bool ObjectsWillBeCopied { get; }
   }
 }

@@ -12,11 +12,7 @@ namespace Rhino.DocObjects
     public bool LockedObjects { get; set; } = true;
     public bool HiddenObjects { get; set; }
     public bool ActiveObjects { get; set; } = true;
-    public bool ReferenceObjects { get; set; } = true;
     public bool DeletedObjects { get; set; }
-    public bool IncludeLights { get; set; }
-    public bool IncludeGrips { get; set; }
-    public bool IncludePhantoms { get; set; }
     public ObjectType ObjectTypeFilter { get; set; } = ObjectType.AnyObject;
     public string NameFilter { get; set; }
     public int LayerIndexFilter { get; set; } = -1;

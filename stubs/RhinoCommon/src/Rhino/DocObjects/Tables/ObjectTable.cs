@@ -117,7 +117,6 @@ namespace Rhino.DocObjects.Tables
     public RhinoObject Find(Guid objectId) => FindId(objectId);
     public RhinoObject FindId(Guid id) => m_objects.FirstOrDefault(o => o.Id == id);
     public RhinoObject Find(uint runtimeSerialNumber) => m_objects.FirstOrDefault(o => o.RuntimeSerialNumber == runtimeSerialNumber);
-    public GeometryBase FindGeometry(Guid id) => FindId(id)?.Geometry;
     public RhinoObject MostRecentObject() => m_objects.OrderByDescending(o => o.RuntimeSerialNumber).FirstOrDefault();
     /// <summary>Objects added after the one with the given serial number (null when there are none).</summary>
     public RhinoObject[] AllObjectsSince(uint runtimeSerialNumber)
@@ -127,7 +126,6 @@ namespace Rhino.DocObjects.Tables
     }
     public RhinoObject[] FindByLayer(Layer layer) => layer == null ? new RhinoObject[0] : m_objects.Where(o => o.Attributes.LayerIndex == layer.Index).ToArray();
     public RhinoObject[] FindByLayer(string layerName) => FindByLayer(m_doc.Layers.FindName(layerName));
-    public RhinoObject[] FindByObjectType(ObjectType filter) => m_objects.Where(o => (o.ObjectType & filter) != 0).ToArray();
     public RhinoObject[] FindByUserString(string key, string value, bool caseSensitive)
       => m_objects.Where(o => { var v = o.Attributes.GetUserString(key); return v != null && string.Equals(v, value, caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase); }).ToArray();
     public RhinoObject[] FindByGroup(int groupIndex) => m_objects.Where(o => o.Attributes.GetGroupList()?.Contains(groupIndex) == true).ToArray();
@@ -256,7 +254,6 @@ namespace Rhino.DocObjects.Tables
     public IEnumerable<RhinoObject> GetSelectedObjects(bool includeLights, bool includeGrips)
       => m_objects.Where(o => o.m_selected).Concat(includeGrips ? SelectedGrips() : Enumerable.Empty<RhinoObject>()).ToList();
     public IEnumerable<RhinoObject> GetSelectedObjects(ObjectType filter) => m_objects.Where(o => o.m_selected && (o.ObjectType & filter) != 0).ToList();
-    public bool SelectedObjectsExist(ObjectType objectType, bool checkSubObjects) => m_objects.Any(o => o.m_selected && (o.ObjectType & objectType) != 0);
 
     // ----- modes and attributes -----
     bool SetMode(Guid id, ObjectMode mode, Func<RhinoObject, bool> applies)

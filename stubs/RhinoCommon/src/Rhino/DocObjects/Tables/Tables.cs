@@ -250,10 +250,8 @@ namespace Rhino.DocObjects.Tables
     internal ViewTable(RhinoDoc doc) { m_doc = doc; m_views.Add(new RhinoView(doc, "Perspective")); ActiveView = m_views[0]; }
     public RhinoDoc Document => m_doc;
     public RhinoView ActiveView { get; set; }
-    public bool RedrawEnabled { get; set; } = true;
     public int RedrawCount { get; private set; }
     public void Redraw() { RedrawCount++; }
-    public RhinoView[] GetViewList(bool includeStandardViews, bool includePageViews) => includeStandardViews ? m_views.ToArray() : new RhinoView[0];
     public RhinoView Find(string mainViewportName, bool compareCase) => m_views.FirstOrDefault(v => string.Equals(v.MainViewport.Name, mainViewportName, compareCase ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase));
     public RhinoView Find(Guid mainViewportId) => m_views.FirstOrDefault(v => v.MainViewport.Id == mainViewportId);
     public IEnumerator<RhinoView> GetEnumerator() => m_views.GetEnumerator();
