@@ -84,11 +84,8 @@ namespace Rhino.Collections
       if (key != null && m_items.TryGetValue(key, out var v) && (v is int || v is float || v is long)) { value = Convert.ToDouble(v); return true; }
       return false;
     }
-    public bool TryGetFloat(string key, out float value) => TryGet(key, out value);
     public bool TryGetString(string key, out string value) => TryGet(key, out value);
     public bool TryGetGuid(string key, out Guid value) => TryGet(key, out value);
-    public bool TryGetPoint3d(string key, out Point3d value) => TryGet(key, out value);
-    public bool TryGetVector3d(string key, out Vector3d value) => TryGet(key, out value);
     public bool TryGetPlane(string key, out Plane value) => TryGet(key, out value);
     public bool TryGetDictionary(string key, out ArchivableDictionary value) => TryGet(key, out value);
     public bool GetBool(string key) => Get<bool>(key);
@@ -112,7 +109,6 @@ namespace Rhino.Collections
       if (source == null) return;
       foreach (var kv in source.m_items) m_items[kv.Key] = CloneValue(kv.Value);
     }
-    public bool ReplaceContentsWith(ArchivableDictionary source) { Clear(); AddContentsFrom(source); return true; }
     public ArchivableDictionary Clone()
     {
       var d = new ArchivableDictionary(Version, Name);

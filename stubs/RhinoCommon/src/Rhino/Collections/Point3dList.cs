@@ -19,12 +19,6 @@ namespace Rhino.Collections
     public Point3dList(int initialCapacity) : base(initialCapacity) { }
     public Point3dList(IEnumerable<Point3d> collection) : base(collection) { }
     public BoundingBox BoundingBox => new BoundingBox(this);
-    public int ClosestIndex(Point3d testPoint)
-    {
-      int best = -1; double d = double.MaxValue;
-      for (int i = 0; i < Count; i++) { double di = this[i].DistanceToSquared(testPoint); if (di < d) { d = di; best = i; } }
-      return best;
-    }
     public void Transform(Transform xform) { for (int i = 0; i < Count; i++) this[i] = xform * this[i]; }
   }
 }

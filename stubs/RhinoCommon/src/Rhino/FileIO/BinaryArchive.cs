@@ -13,14 +13,10 @@ namespace Rhino.FileIO
     readonly BinaryWriter m_writer;
     public BinaryArchiveWriter(Stream stream) { m_writer = new BinaryWriter(stream); }
     public bool WriteErrorOccured { get; set; }
-    public void Write3dmChunkVersion(int major, int minor) { m_writer.Write(major); m_writer.Write(minor); }
     public void WriteBool(bool value) => m_writer.Write(value);
     public void WriteByte(byte value) => m_writer.Write(value);
     public void WriteInt(int value) => m_writer.Write(value);
-    public void WriteUInt(uint value) => m_writer.Write(value);
-    public void WriteInt64(long value) => m_writer.Write(value);
     public void WriteDouble(double value) => m_writer.Write(value);
-    public void WriteSingle(float value) => m_writer.Write(value);
     public void WriteString(string value) { m_writer.Write(value != null); if (value != null) m_writer.Write(value); }
     public void WriteGuid(Guid value) => m_writer.Write(value.ToByteArray());
     public void WritePoint3d(Point3d value) { WriteDouble(value.X); WriteDouble(value.Y); WriteDouble(value.Z); }
@@ -29,8 +25,6 @@ namespace Rhino.FileIO
     public void WriteTransform(Transform value) { for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) WriteDouble(value[r, c]); }
     public void WriteStringArray(IEnumerable<string> value) { var l = new List<string>(value); WriteInt(l.Count); foreach (var s in l) WriteString(s); }
     public void WriteGuidArray(IEnumerable<Guid> value) { var l = new List<Guid>(value); WriteInt(l.Count); foreach (var g in l) WriteGuid(g); }
-    public void WriteIntArray(IEnumerable<int> value) { var l = new List<int>(value); WriteInt(l.Count); foreach (var i in l) WriteInt(i); }
-    public void WriteDoubleArray(IEnumerable<double> value) { var l = new List<double>(value); WriteInt(l.Count); foreach (var d in l) WriteDouble(d); }
     /// <summary>Writes each entry with a type tag; values of other types are written as text.</summary>
     public void WriteDictionary(ArchivableDictionary dictionary)
     {
@@ -63,14 +57,10 @@ namespace Rhino.FileIO
     readonly BinaryReader m_reader;
     public BinaryArchiveReader(Stream stream) { m_reader = new BinaryReader(stream); }
     public bool ReadErrorOccured { get; set; }
-    public void Read3dmChunkVersion(out int major, out int minor) { major = m_reader.ReadInt32(); minor = m_reader.ReadInt32(); }
     public bool ReadBool() => m_reader.ReadBoolean();
     public byte ReadByte() => m_reader.ReadByte();
     public int ReadInt() => m_reader.ReadInt32();
-    public uint ReadUInt() => m_reader.ReadUInt32();
-    public long ReadInt64() => m_reader.ReadInt64();
     public double ReadDouble() => m_reader.ReadDouble();
-    public float ReadSingle() => m_reader.ReadSingle();
     public string ReadString() => m_reader.ReadBoolean() ? m_reader.ReadString() : null;
     public Guid ReadGuid() => new Guid(m_reader.ReadBytes(16));
     public Point3d ReadPoint3d() => new Point3d(ReadDouble(), ReadDouble(), ReadDouble());
@@ -79,8 +69,6 @@ namespace Rhino.FileIO
     public Transform ReadTransform() { var t = new Transform(); for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) t[r, c] = ReadDouble(); return t; }
     public string[] ReadStringArray() { var a = new string[ReadInt()]; for (int i = 0; i < a.Length; i++) a[i] = ReadString(); return a; }
     public Guid[] ReadGuidArray() { var a = new Guid[ReadInt()]; for (int i = 0; i < a.Length; i++) a[i] = ReadGuid(); return a; }
-    public int[] ReadIntArray() { var a = new int[ReadInt()]; for (int i = 0; i < a.Length; i++) a[i] = ReadInt(); return a; }
-    public double[] ReadDoubleArray() { var a = new double[ReadInt()]; for (int i = 0; i < a.Length; i++) a[i] = ReadDouble(); return a; }
     public ArchivableDictionary ReadDictionary()
     {
       var d = new ArchivableDictionary(ReadInt(), ReadString());

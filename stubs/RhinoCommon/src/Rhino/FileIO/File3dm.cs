@@ -21,12 +21,6 @@ namespace Rhino.FileIO
     public File3dmLayerTable AllLayers { get; }
     public File3dmInstanceDefinitionTable AllInstanceDefinitions { get; }
     public File3dmSettings Settings { get; } = new File3dmSettings();
-    public string ApplicationName { get; set; } = "";
-    public string ApplicationUrl { get; set; } = "";
-    public string ApplicationDetails { get; set; } = "";
-    public string CreatedBy { get; set; } = "";
-    public string LastEditedBy { get; set; } = "";
-    public string Notes { get; set; } = "";
     public Rhino.Collections.ArchivableDictionary UserDictionary { get; } = new Rhino.Collections.ArchivableDictionary();
     public void Dispose() { }
   }
@@ -37,7 +31,6 @@ namespace Rhino.FileIO
     public double ModelAbsoluteTolerance { get; set; } = 0.01;
     public double ModelAngleToleranceRadians { get; set; } = RhinoMath.ToRadians(1.0);
     public double ModelRelativeTolerance { get; set; } = 0.01;
-    public Point3d ModelBasepoint { get; set; } = Point3d.Origin;
   }
 
   public partial class File3dmObject
