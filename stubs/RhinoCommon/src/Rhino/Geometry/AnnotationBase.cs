@@ -39,11 +39,9 @@ namespace Rhino.Geometry
     public override ObjectType ObjectType => ObjectType.Annotation;
     public override bool IsValid => m_plane.IsValid && m_points.All(p => p.IsValid);
     public DimensionStyle ParentDimensionStyle { get => m_style; set => m_style = value; }
-    public Guid DimensionStyleId => m_style?.Id ?? Guid.Empty;
     internal DimensionStyle Style => m_style ?? new DimensionStyle();
     /// <summary>The text shown: the text set, else what the annotation measures.</summary>
     public string PlainText { get => m_text ?? MeasuredText(); set => m_text = value; }
-    public string RichText { get => PlainText; set => PlainText = value; }
     public double TextHeight { get => RhinoMath.IsValidDouble(m_textHeight) ? m_textHeight : Style.TextHeight; set => m_textHeight = value; }
     internal virtual string MeasuredText() => "";
 
@@ -86,7 +84,6 @@ namespace Rhino.Geometry
     Point2d Local(int i) { Plane.ClosestParameter(m_points[i], out var s, out var t); return new Point2d(s, t); }
     public Point2d ExtensionLine1End => Local(0);
     public Point2d ExtensionLine2End => Local(1);
-    public Point2d DimensionLinePoint => Local(2);
     public override double NumericValue => Math.Abs(ExtensionLine2End.X - ExtensionLine1End.X);
   }
 

@@ -11,8 +11,6 @@ using Rhino.Geometry.Collections;
 namespace Rhino.Geometry
 {
   public enum BrepLoopType { Unknown = 0, Outer = 1, Inner = 2, Slit = 3, CurveOnSurface = 4, PointOnSurface = 5 }
-  public enum BrepTrimType { Unknown = 0, Boundary = 1, Mated = 2, Seam = 3, Singular = 4, CurveOnSurface = 5, PointOnSurface = 6, Slit = 7 }
-  public enum EdgeAdjacency { None = 0, Naked = 1, Interior = 2, NonManifold = 3 }
   public enum BrepSolidOrientation { None = 0, Outward = 1, Inward = -1, Unknown = 2 }
 
   [Serializable]
@@ -36,8 +34,6 @@ namespace Rhino.Geometry
     public BrepSurfaceList Surfaces => new BrepSurfaceList(this);
     public override bool IsValid => m_faces.Count > 0 && m_surfaces.All(s => s.IsValid);
     public bool IsSolid => m_faces.Count > 0 && m_edges.Count > 0 && m_edges.All(e => e.m_trims.Count == 2);
-    public bool IsManifold => m_edges.All(e => e.m_trims.Count <= 2);
-    public bool IsSurface => m_faces.Count == 1;
     public BrepSolidOrientation SolidOrientation => !IsSolid ? BrepSolidOrientation.None : (SignedVolume() >= 0 ? BrepSolidOrientation.Outward : BrepSolidOrientation.Inward);
 
     internal override IEnumerable<Point3d> BoundingPoints()
@@ -205,7 +201,6 @@ namespace Rhino.Geometry
     public Curve[] DuplicateEdgeCurves(bool nakedOnly) => m_edges.Where(e => !nakedOnly || e.m_trims.Count == 1).Select(e => e.EdgeCurve.DuplicateCurve()).ToArray();
     public Curve[] DuplicateNakedEdgeCurves(bool outer, bool inner)
       => m_edges.Where(e => e.m_trims.Count == 1 && (m_loops[m_trims[e.m_trims[0]].m_loop].LoopType == BrepLoopType.Outer ? outer : inner)).Select(e => e.EdgeCurve.DuplicateCurve()).ToArray();
-    public Point3d[] DuplicateVertices() => m_vertices.Select(v => v.Location).ToArray();
     internal double SignedVolume()
     {
       double v = 0;
@@ -234,7 +229,6 @@ namespace Rhino.Geometry
     public Brep Brep { get; }
     public int VertexIndex { get; }
     public int[] EdgeIndices() => m_edges.ToArray();
-    public int EdgeCount => m_edges.Count;
   }
 
   [Serializable]
@@ -246,13 +240,8 @@ namespace Rhino.Geometry
     public Brep Brep { get; }
     public int EdgeIndex { get; }
     public Curve EdgeCurve { get; internal set; }
-    public Curve DuplicateEdgeCurve() => EdgeCurve.DuplicateCurve();
-    public BrepVertex StartVertex => Brep.m_vertices[m_v0];
-    public BrepVertex EndVertex => Brep.m_vertices[m_v1];
     public int[] TrimIndices() => m_trims.ToArray();
-    public int TrimCount => m_trims.Count;
     public int[] AdjacentFaces() => m_trims.Select(t => Brep.m_trims[t].m_face).ToArray();
-    public EdgeAdjacency Valence => m_trims.Count == 0 ? EdgeAdjacency.None : m_trims.Count == 1 ? EdgeAdjacency.Naked : m_trims.Count == 2 ? EdgeAdjacency.Interior : EdgeAdjacency.NonManifold;
     public override Interval Domain => EdgeCurve.Domain;
     public override Point3d PointAt(double t) => EdgeCurve.PointAt(t);
     internal override bool IsPiecewiseLinear => EdgeCurve.IsPiecewiseLinear;
@@ -273,7 +262,6 @@ namespace Rhino.Geometry
     public BrepEdge Edge => Brep.m_edges[m_edge];
     public BrepLoop Loop => Brep.m_loops[m_loop];
     public BrepFace Face => Brep.m_faces[m_face];
-    public BrepTrimType TrimType => Edge.m_trims.Count > 1 ? BrepTrimType.Mated : BrepTrimType.Boundary;
     /// <summary>True when the trim runs against its edge's direction.</summary>
     public bool IsReversed() => m_reversed;
     public override Interval Domain => Edge.Domain;
@@ -311,7 +299,6 @@ namespace Rhino.Geometry
     internal BrepFace(Brep brep, int index, int surfaceIndex, bool reversed) { Brep = brep; FaceIndex = index; m_surface = surfaceIndex; OrientationIsReversed = reversed; }
     public Brep Brep { get; }
     public int FaceIndex { get; }
-    public int SurfaceIndex => m_surface;
     public bool OrientationIsReversed { get; set; }
     public Surface UnderlyingSurface() => Brep.m_surfaces[m_surface];
     public BrepLoop OuterLoop => m_loops.Count > 0 ? Brep.m_loops[m_loops[0]] : null;
@@ -334,7 +321,6 @@ namespace Rhino.Geometry
     }
     public Brep DuplicateFace(bool duplicateMeshes) { var b = new Brep(); b.AddFaceCopy(this); return b; }
     public override Brep ToBrep() => DuplicateFace(false);
-    public Surface DuplicateSurface() => (Surface)UnderlyingSurface().Duplicate();
     public override GeometryBase Duplicate() => DuplicateFace(false);
   }
 }
@@ -348,7 +334,6 @@ namespace Rhino.Geometry.Collections
     public BrepFace this[int index] => m_brep.m_faces[index];
     public IEnumerator<BrepFace> GetEnumerator() => m_brep.m_faces.GetEnumerator();
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
-    public Brep ExtractFace(int faceIndex) => m_brep.m_faces[faceIndex].DuplicateFace(false);
   }
   public partial class BrepEdgeList : IEnumerable<BrepEdge>
   {

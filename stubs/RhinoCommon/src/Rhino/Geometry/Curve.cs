@@ -21,8 +21,6 @@ namespace Rhino.Geometry
     public Vector3d TangentAtStart => TangentAt(Domain.T0);
     public Vector3d TangentAtEnd => TangentAt(Domain.T1);
     public virtual bool IsClosed { get { var a = PointAtStart; var b = PointAtEnd; return a.DistanceTo(b) <= RhinoMath.ZeroTolerance && GetLength() > RhinoMath.ZeroTolerance; } }
-    public bool IsPeriodic => false;
-    public int SpanCount => SpanParameters().Length - 1;
     public Curve DuplicateCurve() => (Curve)Duplicate();
 
     /// <summary>Parameters where the curve's pieces meet (ends included).</summary>
@@ -79,7 +77,6 @@ namespace Rhino.Geometry
       t = Domain.T1;
       return segmentLength <= acc + RhinoMath.SqrtEpsilon;
     }
-    public bool NormalizedLengthParameter(double s, out double t) => LengthParameter(s * GetLength(), out t);
     public Point3d PointAtLength(double length) => LengthParameter(length, out var t) ? PointAt(t) : Point3d.Unset;
     public Point3d PointAtNormalizedLength(double length) => PointAtLength(length * GetLength());
 
@@ -424,7 +421,6 @@ namespace Rhino.Geometry
     public ArcCurve(Circle circle) : this(new Arc(circle, new Interval(0, 2 * Math.PI))) { }
     public Arc Arc => m_arc;
     public double Radius => m_arc.Radius;
-    public double AngleRadians => m_arc.Angle;
     public bool IsCompleteCircle => m_arc.IsCircle;
     public override Interval Domain => m_domain;
     public override bool IsValid => m_arc.IsValid;
@@ -484,11 +480,7 @@ namespace Rhino.Geometry
     }
     public override int Degree => m_degree;
     public int Order => m_degree + 1;
-    public bool IsRational => m_w.Any(w => w != 1.0);
     public int PointCount => m_cv.Length;
-    public Point3d GetControlPoint(int index) => m_cv[index];
-    public double GetWeight(int index) => m_w[index];
-    public double[] GetKnots() => (double[])m_knots.Clone();
     public bool SetControlPoint(int index, Point3d point) { m_cv[index] = point; return true; }
     public override Interval Domain => new Interval(m_knots[m_degree - 1], m_knots[m_cv.Length - 1]);
     public override bool IsValid => m_cv.Length > m_degree && m_cv.All(p => p.IsValid);
@@ -548,7 +540,6 @@ namespace Rhino.Geometry
     List<double> m_t = new List<double> { 0 };
     public PolyCurve() { }
     public int SegmentCount => m_segments.Count;
-    public Curve SegmentCurve(int index) => m_segments[index];
     public Curve[] Explode() => m_segments.Select(s => s.DuplicateCurve()).ToArray();
     public bool Append(Curve curve)
     {

@@ -246,11 +246,9 @@ namespace Rhino.Geometry.Intersect
   {
     internal IntersectionEvent(double t, Point3d point) { ParameterA = t; PointA = point; PointB = point; }
     public bool IsPoint => true;
-    public bool IsOverlap => false;
     public double ParameterA { get; }
     public Point3d PointA { get; }
     public Point3d PointB { get; }
-    public Interval OverlapA => new Interval(ParameterA, ParameterA);
   }
 
   public partial class CurveIntersections : IEnumerable<IntersectionEvent>

@@ -26,7 +26,6 @@ namespace Rhino.Geometry
     public int ProfileCount => m_profiles.Count;
     public bool IsCappedAtBottom => m_cap && m_profiles.Count > 0 && m_profiles[0].IsClosed;
     public bool IsCappedAtTop => IsCappedAtBottom;
-    public int CapCount => IsCappedAtBottom ? 2 : 0;
     public bool IsSolid => IsCappedAtBottom;
     public bool IsMiteredAtStart => m_n0 != Vector3d.ZAxis;
     public bool IsMiteredAtEnd => m_n1 != Vector3d.ZAxis;
@@ -71,7 +70,6 @@ namespace Rhino.Geometry
       var o = m_from + s * (m_to - m_from);
       return new Plane(o, Vector3d.CrossProduct(y, z), y);
     }
-    public Plane GetPathPlane(double s) => Frame(s);
     Transform ProfileToWorld(double s)
     {
       var t = Frame(s).ToWorld();
@@ -121,7 +119,6 @@ namespace Rhino.Geometry
       if (!e.SetOuterProfile(profile, cap) || !e.SetPathAndUp(plane.Origin, plane.Origin + plane.Normal * height, plane.YAxis)) return null;
       return e;
     }
-    public static Extrusion CreateBoxExtrusion(Box box, bool cap) => box.IsValid ? box.ToExtrusion() : null;
 
     public override Brep ToBrep() => ToBrep(false);
     /// <summary>Planar side faces (one per profile segment) and, when capped, the two end faces.</summary>

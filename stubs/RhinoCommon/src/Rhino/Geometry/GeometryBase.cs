@@ -32,7 +32,6 @@ namespace Rhino.Geometry
     public ComponentIndexType ComponentIndexType { get; }
     public int Index { get; }
     public static ComponentIndex Unset => new ComponentIndex(ComponentIndexType.InvalidType, -1);
-    public bool IsUnset() => ComponentIndexType == ComponentIndexType.InvalidType && Index == -1;
   }
 
   [Serializable]
@@ -59,7 +58,6 @@ namespace Rhino.Geometry
     public bool Scale(double scaleFactor) => Transform(Geometry.Transform.Scale(Point3d.Origin, scaleFactor));
 
     public virtual GeometryBase Duplicate() => (GeometryBase)DuplicateCommon();
-    public GeometryBase DuplicateShallow() => Duplicate();
 
     public BoundingBox GetBoundingBox(bool accurate) => new BoundingBox(BoundingPoints());
     public BoundingBox GetBoundingBox(Transform xform) => new BoundingBox(BoundingPoints(), xform);
@@ -95,7 +93,6 @@ namespace Rhino.Geometry
     public int Count => m_points.Count;
     public void Add(Point3d point) => m_points.Add(point);
     public void AddRange(IEnumerable<Point3d> points) => m_points.AddRange(points);
-    public Point3d[] GetPoints() => m_points.ToArray();
     public override ObjectType ObjectType => ObjectType.PointSet;
     internal override IEnumerable<Point3d> BoundingPoints() => m_points;
     internal override bool ApplyTransform(Transform xform) { for (int i = 0; i < m_points.Count; i++) m_points[i] = xform * m_points[i]; return true; }
@@ -110,7 +107,6 @@ namespace Rhino.Geometry
     public Point3d Point { get; set; }
     public string SecondaryText { get; set; }
     public int FontHeight { get; set; } = 14;
-    public string FontFace { get; set; } = "Arial";
     public override ObjectType ObjectType => ObjectType.TextDot;
     internal override IEnumerable<Point3d> BoundingPoints() { yield return Point; }
     internal override bool ApplyTransform(Transform xform) { Point = xform * Point; return true; }

@@ -19,9 +19,7 @@ namespace Rhino.Geometry
     public double Mid => 0.5 * (m_t0 + m_t1);
     public double Length => m_t1 - m_t0;
     public bool IsValid => RhinoMath.IsValidDouble(m_t0) && RhinoMath.IsValidDouble(m_t1);
-    public bool IsSingleton => IsValid && m_t0 == m_t1;
     public bool IsIncreasing => IsValid && m_t0 < m_t1;
-    public bool IsDecreasing => IsValid && m_t0 > m_t1;
     public double ParameterAt(double normalizedParameter) => m_t0 + normalizedParameter * (m_t1 - m_t0);
     public double NormalizedParameterAt(double t) => m_t1 == m_t0 ? 0 : (t - m_t0) / (m_t1 - m_t0);
     public bool IncludesParameter(double t) => t >= Min && t <= Max;
@@ -35,7 +33,6 @@ namespace Rhino.Geometry
       if (m_t0 <= m_t1) { if (value < m_t0) m_t0 = value; else if (value > m_t1) m_t1 = value; }
       else { if (value > m_t0) m_t0 = value; else if (value < m_t1) m_t1 = value; }
     }
-    public static Interval FromUnion(Interval a, Interval b) => new Interval(Math.Min(a.Min, b.Min), Math.Max(a.Max, b.Max));
     public static Interval operator +(Interval a, double t) => new Interval(a.m_t0 + t, a.m_t1 + t);
     public static Interval operator -(Interval a, double t) => new Interval(a.m_t0 - t, a.m_t1 - t);
     public static Interval operator *(Interval a, double t) => new Interval(a.m_t0 * t, a.m_t1 * t);

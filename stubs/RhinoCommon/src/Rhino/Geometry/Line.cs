@@ -45,7 +45,6 @@ namespace Rhino.Geometry
       return PointAt(t);
     }
     public double DistanceTo(Point3d testPoint, bool limitToFiniteSegment) => testPoint.DistanceTo(ClosestPoint(testPoint, limitToFiniteSegment));
-    public double MinimumDistanceTo(Point3d testPoint) => DistanceTo(testPoint, true);
     public bool Extend(double startLength, double endLength)
     {
       var d = UnitTangent; if (d.IsZero || !d.IsValid) return false;
@@ -73,7 +72,6 @@ namespace Rhino.Geometry
     public bool IsValid => Count >= 2 && TrueForAll(p => p.IsValid);
     public int SegmentCount => Math.Max(0, Count - 1);
     public bool IsClosed => Count >= 4 && this[0].DistanceTo(this[Count - 1]) <= RhinoMath.ZeroTolerance;
-    public bool IsClosedWithinTolerance(double tolerance) => Count >= 3 && this[0].DistanceTo(this[Count - 1]) <= tolerance;
     public double Length { get { double l = 0; for (int i = 1; i < Count; i++) l += this[i - 1].DistanceTo(this[i]); return l; } }
     public Line SegmentAt(int index) => new Line(this[index], this[index + 1]);
     public Line[] GetSegments() { var s = new Line[SegmentCount]; for (int i = 0; i < s.Length; i++) s[i] = SegmentAt(i); return s; }

@@ -30,25 +30,11 @@ namespace Rhino.Geometry
     public MeshingParameters(double density, double minimumEdgeLength) { RelativeTolerance = density; MinimumEdgeLength = minimumEdgeLength; }
     public static MeshingParameters Default => new MeshingParameters();
     public static MeshingParameters Minimal => new MeshingParameters { SimplePlanes = true };
-    public static MeshingParameters FastRenderMesh => new MeshingParameters();
-    public static MeshingParameters QualityRenderMesh => new MeshingParameters();
-    public static MeshingParameters DefaultAnalysisMesh => new MeshingParameters();
-    public static MeshingParameters Coarse => new MeshingParameters();
     public static MeshingParameters Smooth => new MeshingParameters();
     public bool SimplePlanes { get; set; }
-    public bool JaggedSeams { get; set; }
-    public bool RefineGrid { get; set; } = true;
-    public bool ClosedObjectPostProcess { get; set; }
     public double RelativeTolerance { get; set; }
     public double MinimumEdgeLength { get; set; } = 0.0001;
-    public double MaximumEdgeLength { get; set; }
-    public double GridAngle { get; set; } = RhinoMath.ToRadians(20);
-    public int GridMinCount { get; set; }
-    public int GridMaxCount { get; set; }
     public double Tolerance { get; set; }
-    public double MinimumTolerance { get; set; }
-    public double RefineAngle { get; set; }
-    public double GridAspectRatio { get; set; } = 6;
   }
 
   [Serializable]
@@ -195,9 +181,6 @@ namespace Rhino.Geometry.Collections
     public int Add(double x, double y, double z) => Add((float)x, (float)y, (float)z);
     public int Add(Point3d vertex) => Add(vertex.X, vertex.Y, vertex.Z);
     public int Add(Point3f vertex) { m_mesh.m_vertices.Add(vertex); return Count - 1; }
-    public void AddVertices(IEnumerable<Point3d> vertices) { foreach (var v in vertices) Add(v); }
-    public Point3d[] ToPoint3dArray() => m_mesh.m_vertices.Select(v => (Point3d)v).ToArray();
-    public Point3f[] ToPoint3fArray() => m_mesh.m_vertices.ToArray();
     public void Clear() => m_mesh.m_vertices.Clear();
     public IEnumerator<Point3f> GetEnumerator() => m_mesh.m_vertices.GetEnumerator();
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
@@ -206,8 +189,6 @@ namespace Rhino.Geometry.Collections
   {
     readonly Mesh m_mesh; internal MeshFaceList(Mesh mesh) { m_mesh = mesh; }
     public int Count => m_mesh.m_faces.Count;
-    public int TriangleCount => m_mesh.m_faces.Count(f => f.IsTriangle);
-    public int QuadCount => m_mesh.m_faces.Count(f => f.IsQuad);
     public MeshFace this[int index] { get => m_mesh.m_faces[index]; set => m_mesh.m_faces[index] = value; }
     public int AddFace(int a, int b, int c) => AddFace(new MeshFace(a, b, c));
     public int AddFace(int a, int b, int c, int d) => AddFace(new MeshFace(a, b, c, d));

@@ -67,7 +67,6 @@ namespace Rhino.Geometry
     }
     public Point3d ClosestPoint(Point3d testPoint) { ClosestParameter(testPoint, out var s, out var t); return PointAt(s, t); }
     public double DistanceTo(Point3d testPoint) => (testPoint - m_origin) * m_z;
-    public double ValueAt(Point3d p) => DistanceTo(p);
     public bool RemapToPlaneSpace(Point3d ptSample, out Point3d ptPlane)
     {
       var d = ptSample - m_origin;

@@ -26,19 +26,10 @@ namespace Rhino.Geometry
     public double DistanceTo(Point3d other) => Math.Sqrt(DistanceToSquared(other));
     public double DistanceToSquared(Point3d other) { double dx = X - other.X, dy = Y - other.Y, dz = Z - other.Z; return dx * dx + dy * dy + dz * dz; }
     public void Transform(Transform xform) { this = xform * this; }
-    public void Interpolate(Point3d pA, Point3d pB, double t) { X = pA.X + t * (pB.X - pA.X); Y = pA.Y + t * (pB.Y - pA.Y); Z = pA.Z + t * (pB.Z - pA.Z); }
     public bool EpsilonEquals(Point3d other, double epsilon) => Math.Abs(X - other.X) <= epsilon && Math.Abs(Y - other.Y) <= epsilon && Math.Abs(Z - other.Z) <= epsilon;
     public static Point3d Add(Point3d a, Vector3d b) => a + b;
     public static Vector3d Subtract(Point3d a, Point3d b) => a - b;
     public static Point3d Multiply(Point3d p, double t) => p * t;
-    public static Point3d Divide(Point3d p, double t) => p / t;
-    public static Point3d[] CullDuplicates(System.Collections.Generic.IEnumerable<Point3d> points, double tolerance)
-    {
-      var result = new System.Collections.Generic.List<Point3d>();
-      foreach (var p in points)
-        if (!result.Exists(q => q.DistanceTo(p) <= tolerance)) result.Add(p);
-      return result.ToArray();
-    }
 
     public static Point3d operator +(Point3d a, Vector3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
     public static Point3d operator +(Vector3d b, Point3d a) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
@@ -174,20 +165,6 @@ namespace Rhino.Geometry
       this[i] = b; this[j] = a; this[k] = 0.0;
       return a != 0.0;
     }
-    /// <summary>1 parallel, -1 antiparallel, 0 otherwise.</summary>
-    public int IsParallelTo(Vector3d other, double angleTolerance = RhinoMath.DefaultAngleTolerance)
-    {
-      double la = Length, lb = other.Length;
-      if (la <= 0 || lb <= 0) return 0;
-      double cos = (this * other) / (la * lb), c = Math.Cos(angleTolerance);
-      return cos >= c ? 1 : cos <= -c ? -1 : 0;
-    }
-    public bool IsPerpendicularTo(Vector3d other, double angleTolerance = RhinoMath.DefaultAngleTolerance)
-    {
-      double la = Length, lb = other.Length;
-      if (la <= 0 || lb <= 0) return false;
-      return Math.Abs((this * other) / (la * lb)) <= Math.Sin(angleTolerance);
-    }
     public bool EpsilonEquals(Vector3d other, double epsilon) => Math.Abs(X - other.X) <= epsilon && Math.Abs(Y - other.Y) <= epsilon && Math.Abs(Z - other.Z) <= epsilon;
 
     public static Vector3d CrossProduct(Vector3d a, Vector3d b) => new Vector3d(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
@@ -195,7 +172,6 @@ namespace Rhino.Geometry
     public static Vector3d Multiply(Vector3d a, double t) => a * t;
     public static Vector3d Add(Vector3d a, Vector3d b) => a + b;
     public static Vector3d Subtract(Vector3d a, Vector3d b) => a - b;
-    public static Vector3d Negate(Vector3d a) => -a;
     public static double VectorAngle(Vector3d a, Vector3d b)
     {
       if (!a.Unitize() || !b.Unitize()) return RhinoMath.UnsetValue;

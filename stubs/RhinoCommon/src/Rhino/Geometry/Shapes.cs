@@ -144,9 +144,6 @@ namespace Rhino.Geometry
     public Point3d Center { get => m_plane.Origin; set => m_plane.Origin = value; }
     public Interval AngleDomain { get => m_angle; set => m_angle = value; }
     public double Angle { get => m_angle.Length; set => m_angle = new Interval(m_angle.T0, m_angle.T0 + value); }
-    public double AngleDegrees => RhinoMath.ToDegrees(Angle);
-    public double StartAngle => m_angle.T0;
-    public double EndAngle => m_angle.T1;
     public double Length => Math.Abs(Angle * m_radius);
     public bool IsCircle => Math.Abs(Math.Abs(Angle) - 2 * Math.PI) <= RhinoMath.ZeroTolerance;
     public bool IsValid => m_plane.IsValid && m_radius > 0 && m_angle.IsValid && m_angle.Length > 0 && m_angle.Length <= 2 * Math.PI + RhinoMath.ZeroTolerance;

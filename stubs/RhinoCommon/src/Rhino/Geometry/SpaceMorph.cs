@@ -6,8 +6,6 @@ namespace Rhino.Geometry
   public abstract partial class SpaceMorph
   {
     public double Tolerance { get; set; }
-    public bool QuickPreview { get; set; }
-    public bool PreserveStructure { get; set; }
 
     public abstract Point3d MorphPoint(Point3d point);
 

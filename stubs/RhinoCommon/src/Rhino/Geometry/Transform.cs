@@ -13,7 +13,6 @@ namespace Rhino.Geometry
       M00 = M11 = M22 = diagonalValue; M33 = 1.0;
     }
     public static Transform Identity => new Transform(1.0);
-    public static Transform ZeroTransformation => new Transform { M33 = 1.0 };
     public static Transform Unset
     {
       get
@@ -165,7 +164,6 @@ namespace Rhino.Geometry
       inverseTransform = res;
       return true;
     }
-    public Transform Transpose() { var t = new Transform(); for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) t[r, c] = this[c, r]; return t; }
 
     public static Transform operator *(Transform a, Transform b)
     {

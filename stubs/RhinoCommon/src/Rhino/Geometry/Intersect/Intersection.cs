@@ -30,15 +30,6 @@ namespace Rhino.Geometry.Intersect
       intersectionLine = new Line(near, near + dir);
       return true;
     }
-    public static bool LineLine(Line lineA, Line lineB, out double a, out double b)
-    {
-      a = b = RhinoMath.UnsetValue;
-      var u = lineA.Direction; var v = lineB.Direction; var w = lineA.From - lineB.From;
-      double uu = u * u, uv = u * v, vv = v * v, uw = u * w, vw = v * w, den = uu * vv - uv * uv;
-      if (Math.Abs(den) <= 1e-14 * uu * vv) return false;
-      a = (uv * vw - vv * uw) / den; b = (uu * vw - uv * uw) / den;
-      return true;
-    }
 
     static bool PlanarRect(Surface s, out Plane plane, out Interval x, out Interval y)
     {
