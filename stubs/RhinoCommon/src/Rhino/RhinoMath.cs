@@ -20,7 +20,6 @@ namespace Rhino
     public const float UnsetSingle = -1.234321e+38f;
     public const double ZeroTolerance = 2.3283064365386962890625e-10;
     public const double SqrtEpsilon = 1.490116119385000000e-8;
-    public const double DefaultAngleTolerance = Math.PI / 180.0;
     public const double Epsilon = double.Epsilon;
 
     public static double ToRadians(double degrees) => degrees * Math.PI / 180.0;

@@ -60,7 +60,7 @@ namespace Rhino.Runtime
       ISurrogateSelector m_next;
       static readonly StateSurrogate s_surrogate = new StateSurrogate();
       public void ChainSelector(ISurrogateSelector selector) => m_next = selector;
-      public ISurrogateSelector GetNextSelector() => m_next;
+      public ISurrogateSelector GetNextSelector() => m_next; // called by .NET serialization through ISurrogateSelector
       public ISerializationSurrogate GetSurrogate(Type type, StreamingContext context, out ISurrogateSelector selector)
       {
         if (typeof(CommonObject).IsAssignableFrom(type)) { selector = this; return s_surrogate; }
@@ -76,6 +76,7 @@ namespace Rhino.Runtime
       {
         foreach (var f in StateFields(obj.GetType())) info.AddValue(Key(f), f.GetValue(obj), f.FieldType);
       }
+      // called by BinaryFormatter through ISerializationSurrogate when it reads a Rhino object
       public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
       {
         foreach (var f in StateFields(obj.GetType())) f.SetValue(obj, info.GetValue(Key(f), f.FieldType));
