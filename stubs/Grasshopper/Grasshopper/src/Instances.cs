@@ -33,8 +33,6 @@ namespace Grasshopper
     {
         private readonly List<GH_Document> documents = new List<GH_Document>();
 
-        public int DocumentCount => documents.Count;
-
         public void AddDocument(GH_Document document)
         {
             if (document != null && !documents.Contains(document))

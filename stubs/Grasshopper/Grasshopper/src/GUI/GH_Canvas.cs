@@ -43,7 +43,6 @@ namespace Grasshopper.GUI.Canvas
     {
         public static int ZoomFadeLow => 255;
         public static int ZoomFadeMedium => 255;
-        public static int ZoomFadeHigh => 255;
 
         public GH_Document Document { get; set; }
         public GH_Painter Painter { get; } = new GH_Painter();
@@ -98,8 +97,6 @@ namespace Grasshopper.GUI
     public static partial class GH_TextRenderingConstants
     {
         public static StringFormat CenterCenter => new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
-        public static StringFormat NearCenter => new StringFormat { Alignment = StringAlignment.Near, LineAlignment = StringAlignment.Center };
-        public static StringFormat FarCenter => new StringFormat { Alignment = StringAlignment.Far, LineAlignment = StringAlignment.Center };
     }
 }
 
@@ -117,9 +114,6 @@ namespace Grasshopper.Kernel
 
     public abstract partial class GH_Attributes<T>
     {
-        /// <summary>Where wires come in: the middle of the left edge.</summary>
-        public virtual PointF InputGrip => new PointF(Bounds.Left, (Bounds.Top + Bounds.Bottom) / 2);
-
         /// <summary>Where wires leave: the middle of the right edge.</summary>
         public virtual PointF OutputGrip => new PointF(Bounds.Right, (Bounds.Top + Bounds.Bottom) / 2);
 

@@ -90,8 +90,6 @@ namespace Grasshopper.Kernel
 
         public bool UnregisterOutputParameter(IGH_Param param, bool isolate) => Unregister(param, output, isolate);
 
-        public bool UnregisterParameter(IGH_Param param) => Unregister(param, input, true) || Unregister(param, output, true);
-
         private bool Unregister(IGH_Param param, List<IGH_Param> list, bool isolate)
         {
             if (param == null || !list.Remove(param))

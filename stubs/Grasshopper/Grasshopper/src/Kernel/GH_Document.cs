@@ -65,17 +65,11 @@ namespace Grasshopper.Kernel
 
         public string FilePath { get; set; }
 
-        public string DisplayName => string.IsNullOrEmpty(FilePath) ? "unnamed" : System.IO.Path.GetFileNameWithoutExtension(FilePath);
-
-        public bool IsFilePathDefined => !string.IsNullOrEmpty(FilePath);
-
         public bool Enabled { get; set; } = true;
 
         public bool IsModified { get; set; }
 
         public GH_SolutionState SolutionState { get; private set; } = GH_SolutionState.Idle;
-
-        public GH_DocumentContext Context { get; private set; } = GH_DocumentContext.None;
 
         public IList<IGH_DocumentObject> Objects => objects.AsReadOnly();
 
@@ -123,14 +117,6 @@ namespace Grasshopper.Kernel
             return true;
         }
 
-        public void AddObjects(IEnumerable<IGH_DocumentObject> objs, bool update)
-        {
-            foreach (var obj in objs.ToList())
-                AddObject(obj, false);
-            if (update)
-                NewSolution(false);
-        }
-
         /// <summary>Takes the object out with its wires; everything it fed is expired.</summary>
         public bool RemoveObject(IGH_DocumentObject obj, bool update)
         {
@@ -152,14 +138,6 @@ namespace Grasshopper.Kernel
             if (update)
                 NewSolution(false);
             return true;
-        }
-
-        public void RemoveObjects(IEnumerable<IGH_DocumentObject> objs, bool update)
-        {
-            foreach (var obj in objs.ToList())
-                RemoveObject(obj, false);
-            if (update)
-                NewSolution(false);
         }
 
         /// <summary>The parameters of an object: itself, or a component's inputs and outputs.</summary>
@@ -189,10 +167,6 @@ namespace Grasshopper.Kernel
         }
 
         public T FindObject<T>(Guid id, bool topLevelOnly) where T : class, IGH_DocumentObject => FindObject(id, topLevelOnly) as T;
-
-        public IGH_Component FindComponent(Guid id) => FindObject(id, true) as IGH_Component;
-
-        public IGH_Param FindParameter(Guid id) => FindObject(id, false) as IGH_Param;
 
         /// <summary>Every active object fed, directly or not, by the given one.</summary>
         public List<IGH_ActiveObject> FindAllDownstreamObjects(IGH_ActiveObject obj)
@@ -258,18 +232,6 @@ namespace Grasshopper.Kernel
                 SolutionState = GH_SolutionState.Idle;
             }
             SolutionEnd?.Invoke(this, new GH_SolutionEventArgs(this));
-        }
-
-        #endregion
-
-        #region Context
-
-        public void NewContext(GH_DocumentContext context)
-        {
-            Context = context;
-            foreach (var obj in objects.ToList())
-                obj.DocumentContextChanged(this, context);
-            ContextChanged?.Invoke(this, new GH_DocContextEventArgs(this, context));
         }
 
         #endregion

@@ -170,12 +170,6 @@ namespace Grasshopper.Kernel
 
         public void OnObjectChanged(GH_ObjectChangedEventArgs e) => ObjectChanged?.Invoke(this, e);
 
-        public void OnAttributesChanged() { }
-
-        public void OnDisplayExpired(bool redraw) { }
-
-        public void OnSolutionExpired(bool recompute) => ExpireSolution(recompute);
-
         public virtual void RecordUndoEvent(string undoName) { }
 
         #region Menus (built, never shown: there is no canvas)

@@ -77,8 +77,6 @@ namespace Grasshopper.Kernel
             OnObjectChanged(GH_ObjectEventType.PersistentData);
         }
 
-        public void ClearPersistentData() => persistentData.Clear();
-
         protected override void CollectVolatileData_Custom()
         {
             m_data = persistentData.ShallowDuplicate();

@@ -34,10 +34,6 @@ namespace Grasshopper.Kernel.Data
 
         public GH_Path AppendElement(int element) => new GH_Path(indices.Concat(new[] { element }).ToArray());
 
-        public GH_Path PrependElement(int element) => new GH_Path(new[] { element }.Concat(indices).ToArray());
-
-        public GH_Path CullElement() => indices.Length <= 1 ? new GH_Path(this) : new GH_Path(indices.Take(indices.Length - 1).ToArray());
-
         public GH_Path Increment(int index) => Increment(index, 1);
 
         public GH_Path Increment(int index, int offset)

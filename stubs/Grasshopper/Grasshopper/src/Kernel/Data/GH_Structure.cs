@@ -81,14 +81,6 @@ namespace Grasshopper.Kernel.Data
 
         IList IGH_Structure.get_Branch(GH_Path path) => get_Branch(path);
 
-        public T get_DataItem(GH_Path path, int index)
-        {
-            var branch = get_Branch(path);
-            return branch == null || index < 0 || index >= branch.Count ? default : branch[index];
-        }
-
-        public T get_FirstItem(bool skipNulls) => AllTyped(skipNulls).FirstOrDefault();
-
         public bool PathExists(GH_Path path) => branches.ContainsKey(path);
 
         public List<T> EnsurePath(GH_Path path)
@@ -121,8 +113,6 @@ namespace Grasshopper.Kernel.Data
             else
                 branch.Add(data);
         }
-
-        public bool RemovePath(GH_Path path) => branches.Remove(path);
 
         public void Clear() => branches.Clear();
 
