@@ -59,17 +59,14 @@ namespace Soltavex.Ape.Grasshopper.Blocks
             // if object attributes, we can select them directly. If not select it from doc
             GH_ObjectWrapper objWrap = objAtt as GH_ObjectWrapper;
             ObjectAttributes objAttribute = new ObjectAttributes();
-            if (objWrap != null)
+            if (objWrap?.Value is ObjectAttributes) objAttribute = (objWrap.Value as ObjectAttributes);
+            else
             {
-                if (objWrap.Value is ObjectAttributes) objAttribute = (objWrap.Value as ObjectAttributes);
-                else
+                IGH_GeometricGoo geo = objAtt as IGH_GeometricGoo;
+                if (geo != null)
                 {
-                    IGH_GeometricGoo geo = objAtt as IGH_GeometricGoo;
-                    if (geo != null)
-                    {
-                        Guid guid = geo.ReferenceID; 
-                        objAttribute = doc.Objects.Find(guid).Attributes;
-                    }
+                    Guid guid = geo.ReferenceID; 
+                    objAttribute = doc.Objects.Find(guid)?.Attributes;
                 }
             }
             if (objAttribute == null) return;

@@ -144,7 +144,7 @@ namespace Soltavex.Ape.Grasshopper.Blocks
 
             foreach (Plane pln in planes)
             {
-                Transform transform = Transform.ChangeBasis(Plane.WorldXY, pln);//for block object           
+                Transform transform = Transform.PlaneToPlane(Plane.WorldXY, pln);//for block object           
                 transforms.Add(transform);
             }
 
@@ -177,12 +177,12 @@ namespace Soltavex.Ape.Grasshopper.Blocks
                             foreach (RhinoObject obj in objs)
                             {
                                 attributes.Add(obj.Attributes.Duplicate());
-                                geometries.Add(obj.Geometry);
+                                geometries.Add(obj.Geometry.Duplicate());
                             }
                         }
 
                         //transform geometry based on plane
-                        Transform transform = Transform.ChangeBasis(Plane.WorldXY, planes[i]);
+                        Transform transform = Transform.PlaneToPlane(Plane.WorldXY, planes[i]);
                         foreach (GeometryBase geo in geometries)
                         {
                             geo.Transform(transform);
@@ -225,7 +225,7 @@ namespace Soltavex.Ape.Grasshopper.Blocks
                     }
 
                     //transform geometry based on plane
-                    Transform transform = Transform.ChangeBasis(Plane.WorldXY, planes[i]);
+                    Transform transform = Transform.PlaneToPlane(Plane.WorldXY, planes[i]);
                     foreach (GeometryBase geo in geometries)
                     {
                         geo.Transform(transform);

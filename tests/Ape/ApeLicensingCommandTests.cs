@@ -23,7 +23,7 @@ namespace Soltavex.Tests.Ape
         [InlineData("apeDelete", Product, "Enter product ID")]
         [InlineData("apeReturn", Product, "Enter product ID")]
         [InlineData("apeLogout", "", "")]
-        [InlineData("apeRequestLicense", "", "Testing Update dialog")]
+        [InlineData("apeRequestLicense", "cancel", "Testing Update dialog(.|\\n)*== Request trial ==")]
         [InlineData("apeValidateLicense", "", "running in viewer mode")]
         [InlineData("apeLicenseMode", "11", "== Select mode ==")]
         [InlineData("apeGetLicense", "cancel", "== Select mode ==")]

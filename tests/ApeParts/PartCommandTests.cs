@@ -54,6 +54,7 @@ namespace Soltavex.Tests.ApeParts
                 var block = blocks[1];
                 Assert.Equal(new Point3d(5, 0, 0), block.InstanceXform * Point3d.Origin);
                 Assert.NotEqual(ring.Index, block.InstanceDefinition.Index);
+                Assert.Equal("Ring 01", block.InstanceDefinition.Name);
                 Assert.Equal(3, ProfileOf(block).Radius, 6);
                 Assert.Equal(4.0, ((GHElement)ElementOf(block)).Inputs[0].Value);
                 Assert.Equal(2.0, ((GHElement)ApeDefinitionTable.GetFromIDefIndex(ring.Index).ElementBase).Inputs[0].Value);

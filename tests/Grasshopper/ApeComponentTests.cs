@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using ApeCommon.ApeIO;
 using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+using Soltavex.Ape.Core.Elements.Hopper;
 using Soltavex.Ape.Core.Elements.Trigger;
 using Soltavex.Ape.Grasshopper.Components;
 using Xunit;
@@ -41,6 +44,20 @@ namespace Soltavex.Tests.Grasshopper
         }
 
         [Fact]
+        public void ApeBakeNamesTheComponentsOfItsFindings()
+        {
+            using (var gh = new GhStart())
+            {
+                gh.Place("Text Dot", "0,0,0", "8", "T");
+                gh.Place("Ape Input", "#1", "Label");
+                gh.Place("Ape Object", "1,1,1");
+                var output = gh.Place("Ape Bake", "#3", "Part");
+                Assert.Contains("Error: Adaptive Parts Environment Input Component 'Ape Input' has warnings", output);
+                Assert.Contains("Warning: Component 'Ape Input' has warnings", output);
+            }
+        }
+
+        [Fact]
         public void ApePlaceWantsADefinition()
         {
             using (var gh = new GhStart())
@@ -56,6 +73,29 @@ namespace Soltavex.Tests.Grasshopper
                 var junk = Temp(".apt");
                 File.WriteAllText(junk, "not a part file");
                 Assert.Contains("Couldnt read given path", gh.Command("GhMenu", "#1", "1", junk));
+            }
+        }
+
+        [Fact]
+        public void ApeImportGivesADropdownInputItsPickAndItems()
+        {
+            using (var gh = new GhStart())
+            {
+                gh.Place("Panel", "1,2,3");
+                gh.Place("Point", "#1");
+                gh.Place("Ape Input", "#1", "Location");
+                gh.Place("Ape Object", "#2");
+                gh.Place("Ape Bake", "#4", "Pin");
+                gh.Place("Ape Dropdown", "a;b;c", "Pick");
+                gh.Command("GhMenu", "#6", "3");
+                var part = Temp(".apt");
+                Assert.True(new ApePartFile(GHElement.Create(gh.Gh)).Write(part));
+                gh.Place("Ape Import");
+                Assert.DoesNotContain("failed", gh.Command("GhMenu", "#7", "1", part));
+                var pick = gh.Get<IGH_Component>().Params.Input.Single(p => p.Name == "Pick");
+                Assert.Equal(2, ((GH_Integer)pick.VolatileData.AllData(true).Single()).Value);
+                Assert.Contains("Pick value list \n\n0: ", pick.Description);
+                Assert.Contains("\n2: ", pick.Description);
             }
         }
 

@@ -144,6 +144,31 @@ namespace Soltavex.Tests.Grasshopper
         }
 
         [Fact]
+        public void InsertBlockPlacesTheBlockOnItsPlaneAndLeavesTheDefinitionAsItIs()
+        {
+            using (var gh = new GhStart())
+            {
+                gh.Doc.InstanceDefinitions.Add("Gate", "", Point3d.Origin, new GeometryBase[] { new Point(new Point3d(1, 0, 0)) }, null);
+                gh.Place("Insert Block", "Gate", "10,0,0");
+                Assert.Contains("Geometry: {11, 0, 0}", gh.Place("Deconstruct Block", "#1"));
+                gh.Command("GhBake", "#1");
+                Assert.Equal(new Point3d(10, 0, 0), gh.Doc.Objects.OfType<InstanceObject>().Single().InsertionPoint);
+                gh.Place("Insert Block", "Gate");
+                Assert.Contains("Geometry: {1, 0, 0}", gh.Place("Deconstruct Block", "#3"));
+            }
+        }
+
+        [Fact]
+        public void ExplodeAttributesReadsARhinoObjectsAttributesFromTheDocument()
+        {
+            using (var gh = new GhStart())
+            {
+                var line = gh.Doc.Objects.AddLine(new Line(Point3d.Origin, new Point3d(5, 0, 0)), new ObjectAttributes { Name = "Rail" });
+                Assert.Contains("Name: Rail", gh.Place("Explode Attributes", line.ToString()));
+            }
+        }
+
+        [Fact]
         public void CreateAttributesFindsLayerMaterialAndLinetypeAndExplodeAttributesReadsThemBack()
         {
             using (var gh = new GhStart())

@@ -91,9 +91,19 @@ namespace Soltavex.Tests.GrasshopperFlow
                     Assert.Contains("Output: {7, 8, 9}", Command(start, host, "GhSet", "#7", "", "7,8,9"));
 
                     // The panel follows the selection (shown when the command line waits); its Location box (10) typed.
-                    RhinoApp.InputSource = TextUi.Input = new StringReader(string.Join("\n", "SelID", block.Id.ToString(), "apeShowPanel", "10=4,5,6", "cancel", "Exit") + "\n");
-                    host.Run();
+                    RhinoApp.InputSource = TextUi.Input = new StringReader(string.Join("\n", "SelID", block.Id.ToString(), "apeShowPanel", "10=4,5,6", "cancel", "SelNone") + "\n");
+                    host.Run(end: false);
                     Assert.Equal(new Point3d(14, 5, 6), PointOf(doc.Objects.OfType<InstanceObject>().Single()));
+
+                    // Baked by the definition component with no input wired, the block is another of its definition: the
+                    // first value typed in the panel gives it a definition of its own, and the panel follows it there.
+                    Assert.Contains("Baked: 1 object(s), 0 block definition(s) added", Command(start, host, "GhBake", "#7"));
+                    var placed = doc.Objects.OfType<InstanceObject>().Single(b => b.Id != block.Id);
+                    int before = start.Output.ToString().Length;
+                    RhinoApp.InputSource = TextUi.Input = new StringReader(string.Join("\n", "SelID", placed.Id.ToString(), "apeShowPanel", "10=1,1,1", "10=2,2,2", "cancel", "Exit") + "\n");
+                    host.Run();
+                    Assert.DoesNotContain("Exception", start.Output.ToString().Substring(before));
+                    Assert.Equal(new Point3d(2, 2, 2), PointOf(doc.Objects.OfType<InstanceObject>().Single(b => b.Id != block.Id)));
                 }
                 finally
                 {

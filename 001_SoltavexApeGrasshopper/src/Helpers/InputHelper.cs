@@ -4,6 +4,7 @@ using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
 using Soltavex.Ape.Core.Elements.Hopper;
 using Soltavex.Ape.Core.Elements.Hopper.Inputs;
+using Soltavex.Ape.Core.Elements.Hopper.Inputs.Custom;
 using Soltavex.Ape.Core.Elements.Hopper.Inputs.Special;
 using Rhino.Geometry;
 using System;
@@ -48,15 +49,17 @@ namespace Soltavex.Ape.Grasshopper.Helpers
             return (index % length + length) % length;
         }
 
-        internal static string GenerateTooltip(this GHValueListInput input)
+        internal static string GenerateTooltip(this GHValueListInput input) => GenerateTooltip(input.Name, input.ValueItems.Select(item => item.Name));
+
+        static string GenerateTooltip(string name, IEnumerable<object> items)
         {
             // The header is followed by one "index: name" line per item, in list order, e.g. "0:
             // Low".
-            var builder = new StringBuilder(input.Name + " value list \n\n");
+            var builder = new StringBuilder(name + " value list \n\n");
             var index = 0;
-            foreach (var valueItem in input.ValueItems)
+            foreach (var item in items)
             {
-                builder.AppendLine(String.Format("{0}: {1}", index, valueItem.Name));
+                builder.AppendLine(String.Format("{0}: {1}", index, item));
                 index += 1;
             }
 
@@ -193,11 +196,13 @@ namespace Soltavex.Ape.Grasshopper.Helpers
                     break;
                 case GHInputDataTypeHint.ValueList:
                     var valueListParam = new Param_Integer();
-                    // The value list is exposed on the canvas as an integer parameter seeded with
-                    // the selected index; the description lists each index and its item name so
-                    // users know which integer picks which item.
-                    valueListParam.SetPersistentData(new object[] { (input as GHValueListInput).GetSelectedItemIndex() });
-                    valueListParam.Description = (input as GHValueListInput).GenerateTooltip();
+                    // The value list (or an Ape Dropdown, which also answers ValueList) is exposed
+                    // on the canvas as an integer parameter seeded with the selected index; the
+                    // description lists each index and its item name so users know which integer
+                    // picks which item.
+                    var dropDown = input as GHDropDownInput;
+                    valueListParam.SetPersistentData(new object[] { dropDown?.SelectedIndex ?? (input as GHValueListInput).GetSelectedItemIndex() });
+                    valueListParam.Description = dropDown != null ? GenerateTooltip(input.Name, dropDown.OptionsList) : (input as GHValueListInput).GenerateTooltip();
                     setDefaultNamebyDataType(input, "ValueList");
                     param = valueListParam;
                     break;

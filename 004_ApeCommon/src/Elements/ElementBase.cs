@@ -193,7 +193,7 @@ public abstract class ElementBase : ISerializable
 
 		if (string.IsNullOrWhiteSpace(temp))
 		{
-			temp = GetBlockNameRoot();
+			temp = BlockNameRoot ?? GetBlockNameRoot();
 		}
 
 		this.BlockNameRoot = string.Copy(temp);

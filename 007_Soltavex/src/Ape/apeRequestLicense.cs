@@ -2,6 +2,7 @@ using Eto.Forms;
 using Newtonsoft.Json;
 using Rhino;
 using Rhino.Commands;
+using Rhino.UI;
 using Serilog;
 
 
@@ -42,10 +43,10 @@ namespace Ape
 
             RhinoApp.WriteLine("Testing Update dialog...");
 
-            // Nothing reassigns this, so the command always returns Cancel after printing its
-            // line.
+            // Always returned as Cancel. The dialog's result is not read.
             Result ret = Result.Cancel;
 
+            new RequestLicense().ShowModal(RhinoEtoApp.MainWindow);
 
             return ret;
         }

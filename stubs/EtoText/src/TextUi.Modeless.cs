@@ -6,8 +6,9 @@ namespace EtoText
     public static partial class TextUi
     {
         /// <summary>
-        /// Run once a form shown with Show is up, before its first line is read. The host gives it its idle: in Rhino
-        /// the command that shows a modeless window returns and idle passes before the window is clicked.
+        /// Run once a form shown with Show is up, before its first line is read, and after each line it takes. The host
+        /// gives it its idle: in Rhino the command that shows a modeless window returns and idle passes before the
+        /// window is clicked, and again between a user's actions in it.
         /// </summary>
         public static Action ModelessShown { get; set; }
     }

@@ -120,6 +120,8 @@ namespace EtoText
                         break;
                     }
                     Guard(() => Apply(window, line.Trim()));
+                    if (!(window is Dialog))
+                        Guard(() => ModelessShown?.Invoke());
                     if (Shown(window) && line.Trim() != "?")
                         Print(window);
                 }

@@ -73,6 +73,8 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Analysis
         /// <summary>
         /// The message, at Error level for a finding that blocks a build (see
         /// GHAnalysisReport.CheckForBuild) and at Warning level otherwise; written from its caller.
+        /// A component finding holds the component's instance id (see GHFileAnalysis), so its
+        /// message names the component found by that id in the open documents.
         /// </summary>
         public string GetErrorMessage(out GH_RuntimeMessageLevel level)
         {
@@ -80,7 +82,12 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Analysis
             report.Append(this);
             report.CheckForBuild();
             level = report.OKForBuild ? GH_RuntimeMessageLevel.Warning : GH_RuntimeMessageLevel.Error;
-            return ErrorMessage;
+            if (errorType is not (AnalysisFindingType.ComponentWithWarnings or AnalysisFindingType.ComponentWithErrors or AnalysisFindingType.InputComponentsWithWarning) || !Guid.TryParse(ErrorMessage, out var id))
+                return ErrorMessage;
+            var component = global::Grasshopper.Instances.DocumentServer.Select(d => d.FindObject(id, true)).FirstOrDefault(o => o != null) as GH_ActiveObject;
+            var kind = errorType == AnalysisFindingType.InputComponentsWithWarning ? "Adaptive Parts Environment Input Component" : "Component";
+            var messages = component?.RuntimeMessageLevel == GH_RuntimeMessageLevel.Error ? "errors" : "warnings";
+            return $"{kind} '{component?.Name ?? ErrorMessage}' has {messages}";
         }
     }
 

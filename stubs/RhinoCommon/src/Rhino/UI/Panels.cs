@@ -74,11 +74,11 @@ namespace Rhino.UI
       uint sn = RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0;
       var previous = s_showing;
       s_showing = panelId;
-      var window = new Dialog { Title = s_panels[panelId].Caption, Content = control };
+      var window = new Form { Title = s_panels[panelId].Caption, Content = control };
       try
       {
         (control as IPanel)?.PanelShown(sn, ShowPanelReason.Active);
-        window.ShowModal();
+        window.Show();
       }
       finally
       {
