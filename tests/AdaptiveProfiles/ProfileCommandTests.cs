@@ -113,7 +113,22 @@ namespace Soltavex.Tests.AdaptiveProfiles
                 var extrusion = start.Added(() => start.Command("ExtrudeCrv", start.Rectangle(20, 10).ToString(), "30"));
                 var block = start.Added(() => Assert.Equal(Result.Success, start.Command("apeConvertExtrusionToProfile3D", extrusion.ToString())));
                 Assert.Equal(30, start.Element<Profile3D>(block).AxisLength, 6);
+                Assert.NotNull(start.Doc.Objects.FindId(extrusion));
                 Assert.Equal(Result.Cancel, start.Command("apeConvertExtrusionToProfile3D", "cancel"));
+            }
+        }
+
+        [Fact]
+        public void ConvertExtrusionToProfile3DDeletesTheExtrusionOnYesAndKeepsTheChoice()
+        {
+            using (var start = ProfilesStart.Licensed())
+            {
+                var first = start.Added(() => start.Command("ExtrudeCrv", start.Rectangle(20, 10).ToString(), "30"));
+                start.Added(() => start.Command("apeConvertExtrusionToProfile3D", "DeleteInput=Yes", first.ToString()));
+                Assert.Null(start.Doc.Objects.FindId(first));
+                var second = start.Added(() => start.Command("ExtrudeCrv", start.Rectangle(20, 10).ToString(), "40"));
+                start.Added(() => start.Command("apeConvertExtrusionToProfile3D", second.ToString()));
+                Assert.Null(start.Doc.Objects.FindId(second));
             }
         }
 

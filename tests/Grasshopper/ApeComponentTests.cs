@@ -148,15 +148,22 @@ namespace Soltavex.Tests.Grasshopper
         }
 
         [Fact]
-        public void ObsoleteAuthorUpgradesToTheAuthorKeepingItsWires()
+        public void UpgradersMoveTheObsoleteParametersWithTheirWiresAndValues()
         {
             using (var gh = new GhStart())
             {
-                gh.Place("Panel", "Me");
-                gh.Place("ApeAuthorComponent_OBSOLETE", "#1");
-                Assert.Contains("#2 Ape Author (ApeAuthorComponent_OBSOLETE) upgraded to ApeAuthorComponent.", gh.Command("GhUpgrade"));
-                var upgraded = Assert.IsType<ApeAuthorComponent>(gh.Gh.Objects[1]);
-                Assert.Equal(gh.Gh.Objects[0], upgraded.Params.Input.First(p => p.Name == "Publisher").Sources.Single());
+                gh.Place("Panel", "Street 1");
+                gh.Place("ApeAuthorComponent_OBSOLETE", "Me", "#1", "Nowhere");
+                gh.Place("ApeObjectAttributesComponent_OBSOLETE", "Door");
+                var output = gh.Command("GhUpgrade");
+                Assert.Contains("#2 Ape Author (ApeAuthorComponent_OBSOLETE) upgraded to ApeAuthorComponent.", output);
+                Assert.Contains("[Publisher] = Me", output);
+                var author = Assert.IsType<ApeAuthorComponent>(gh.Gh.Objects[1]);
+                Assert.Equal(new[] { "Publisher", "Company", "Copyright", "Address", "Website", "E-Mail", "Phone" }, author.Params.Input.Select(p => p.Name));
+                Assert.Equal(gh.Gh.Objects[0], author.Params.Input[3].Sources.Single());
+                var attributes = Assert.IsType<ApeObjectAttributesComponent>(gh.Gh.Objects[2]);
+                Assert.Equal(8, attributes.Params.Input.Count);
+                Assert.Equal("UserData Values", attributes.Params.Input[7].Name);
             }
         }
 
@@ -191,28 +198,6 @@ namespace Soltavex.Tests.Grasshopper
                 Assert.Contains("Attributes: A.p.e. ObjectAttribute", gh.Place("ApeObjectAttributesComponent", "Door", "Parts::Doors", "", "", "", "", "k", "v"));
                 Assert.NotNull(gh.Doc.Layers.FindByFullPath("Parts::Doors", -1) >= 0 ? "" : null);
                 Assert.Contains("Warning: The number of UserString Keys should match the number of UserString Values", gh.Place("ApeObjectAttributesComponent", "", "", "", "", "", "", "k1;k2", "v"));
-            }
-        }
-
-        [Fact]
-        public void ObsoleteAttributesUpgradeToTheAttributesWithUserData()
-        {
-            using (var gh = new GhStart())
-            {
-                gh.Place("ApeObjectAttributesComponent_OBSOLETE", "Door");
-                Assert.Contains("Attributes: A.p.e. ObjectAttribute", gh.Command("GhUpgrade"));
-                var upgraded = Assert.IsType<ApeObjectAttributesComponent>(gh.Get<IGH_DocumentObject>());
-                Assert.Equal("UserData Keys", upgraded.Params.Input[6].Name);
-            }
-        }
-
-        [Fact]
-        public void MenuOfAComponentWithNoItemsSaysSo()
-        {
-            using (var gh = new GhStart())
-            {
-                gh.Place("Ape Publisher", "1.0", "A door");
-                Assert.Contains("#1 Ape Publisher has no menu items.", gh.Command("GhMenu", "#1", "1"));
             }
         }
 

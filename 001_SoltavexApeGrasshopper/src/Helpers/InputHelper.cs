@@ -49,9 +49,12 @@ namespace Soltavex.Ape.Grasshopper.Helpers
             return (index % length + length) % length;
         }
 
-        internal static string GenerateTooltip(this GHValueListInput input) => GenerateTooltip(input.Name, input.ValueItems.Select(item => item.Name));
+        internal static string GenerateTooltip(this GHValueListInput input)
+        {
+            return GenerateTooltip(input.Name, input.ValueItems.Select(item => item.Name));
+        }
 
-        static string GenerateTooltip(string name, IEnumerable<object> items)
+        private static string GenerateTooltip(string name, IEnumerable<object> items)
         {
             // The header is followed by one "index: name" line per item, in list order, e.g. "0:
             // Low".

@@ -97,7 +97,9 @@ namespace AdaptiveProfiles.Commands
                 Profile.Profile3D prof3D = Profiles.Core.Profile.Profile3D.Create(prof2D, Plane.WorldXY, start, end, doc.ModelUnitSystem);
                 
                 prof3D.AddToDocument(doc, xform, doc.CreateDefaultAttributes(), null);
-                
+                if (optionDeleteInput.CurrentValue)
+                    doc.Objects.Delete(rhObj, true);
+                Settings.SetBool("DeleteInput", optionDeleteInput.CurrentValue);
             }
 
             

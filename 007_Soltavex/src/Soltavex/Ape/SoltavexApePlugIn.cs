@@ -131,8 +131,19 @@ namespace Soltavex.Ape
         static SoltavexLicense FetchApeLicense(LicenseMode mode)
         {
             var keys = LicenseManager.ApeProducts.SelectMany(LicenseManager.GetAvailableLicenseKeys);
-            return LicenseManager.FetchLicense(keys.Where(k => mode == LicenseMode.Creator || mode == LicenseMode.Internal ? LicenseManager.IsCreatorKey(k)
-                : mode == LicenseMode.Designer || string.Equals(LicenseManager.GetLicenseDetails(k)?.Edition, mode.ToString(), StringComparison.OrdinalIgnoreCase)).ToList());
+            switch (mode)
+            {
+                case LicenseMode.Creator:
+                case LicenseMode.Internal:
+                    keys = keys.Where(LicenseManager.IsCreatorKey);
+                    break;
+                case LicenseMode.Designer:
+                    break;
+                default:
+                    keys = keys.Where(k => string.Equals(LicenseManager.GetLicenseDetails(k)?.Edition, mode.ToString(), StringComparison.OrdinalIgnoreCase));
+                    break;
+            }
+            return LicenseManager.FetchLicense(keys.ToList());
         }
 
         /// <summary>

@@ -102,7 +102,8 @@ namespace Grasshopper.Kernel
     {
         /// <summary>
         /// Puts a new component of the given type in place of the old one, keeping its instance
-        /// id, nickname and the wires of parameters found under the same names.
+        /// id and nickname, and moves the old component's parameters (with their wires and typed
+        /// values) to the new one in place of its own.
         /// </summary>
         public static IGH_Component SwapComponents(IGH_Component oldComponent, Guid newComponentId)
         {
@@ -113,8 +114,20 @@ namespace Grasshopper.Kernel
             newComponent.NewInstanceGuid(oldComponent.InstanceGuid);
             newComponent.NickName = oldComponent.NickName;
             newComponent.Attributes.Pivot = oldComponent.Attributes.Pivot;
-            Rewire(oldComponent.Params.Input, newComponent.Params.Input, true);
-            Rewire(oldComponent.Params.Output, newComponent.Params.Output, false);
+            foreach (var param in newComponent.Params.Input.ToList())
+                newComponent.Params.UnregisterInputParameter(param);
+            foreach (var param in newComponent.Params.Output.ToList())
+                newComponent.Params.UnregisterOutputParameter(param);
+            foreach (var param in oldComponent.Params.Input.ToList())
+            {
+                oldComponent.Params.UnregisterInputParameter(param, false);
+                newComponent.Params.RegisterInputParam(param);
+            }
+            foreach (var param in oldComponent.Params.Output.ToList())
+            {
+                oldComponent.Params.UnregisterOutputParameter(param, false);
+                newComponent.Params.RegisterOutputParam(param);
+            }
 
             var document = oldComponent.OnPingDocument();
             if (document != null)
@@ -124,29 +137,6 @@ namespace Grasshopper.Kernel
                 document.AddObject(newComponent, false, index);
             }
             return newComponent;
-        }
-
-        private static void Rewire(List<IGH_Param> oldParams, List<IGH_Param> newParams, bool inputs)
-        {
-            foreach (var oldParam in oldParams)
-            {
-                var newParam = newParams.FirstOrDefault(p => p.Name == oldParam.Name) ?? newParams.FirstOrDefault(p => p.NickName == oldParam.NickName);
-                if (newParam == null)
-                    continue;
-                if (inputs)
-                {
-                    foreach (var source in oldParam.Sources.ToList())
-                        newParam.AddSource(source);
-                }
-                else
-                {
-                    foreach (var recipient in oldParam.Recipients.ToList())
-                    {
-                        recipient.RemoveSource(oldParam);
-                        recipient.AddSource(newParam);
-                    }
-                }
-            }
         }
     }
 }
