@@ -190,6 +190,30 @@ namespace Soltavex.Tests.GrasshopperFlow
         }
 
         [Fact]
+        public void IndexWiredToAPlacedDropdownSelectsItsItemInTheBakedBlock()
+        {
+            using (var start = new ApeStart())
+            {
+                var host = Host(start);
+                var doc = host.Document;
+                Licensed(start, host, () =>
+                {
+                    // A part with an A.P.E. dropdown (#4), placed by the definition component (#7) with index 1 from a panel (#8).
+                    Author(start, host, Authoring.Take(3).Concat(new[] { new[] { "Ape Dropdown", "red;green;blue", "Tint", "" },
+                        new[] { "Ape Object", "#2" }, new[] { "Ape Bake", "#5", "Tinted", "", "" } }).ToArray());
+                    Command(start, host, "GhBake", "#6");
+                    var block = doc.Objects.OfType<InstanceObject>().Single();
+                    Author(start, host, new[] { "Ape Place" }, new[] { "Panel", "1" });
+                    Command(start, host, "GhMenu", "#7", "1", block.Id.ToString());
+                    Command(start, host, "GhSet", "#7", "", "#8");
+                    Command(start, host, "GhBake", "#7");
+                    var placed = doc.Objects.OfType<InstanceObject>().Single(b => b.Id != block.Id);
+                    Assert.Contains("DropDown = \"green\"", Typed(start, host, "SelID", placed.Id.ToString(), "apeShowPanel", "cancel", "Exit"));
+                });
+            }
+        }
+
+        [Fact]
         public void ScriptsTrustedAtImportAreTrustedByThePlugIn()
         {
             using (var start = new ApeStart())

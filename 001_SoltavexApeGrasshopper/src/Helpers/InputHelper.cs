@@ -265,10 +265,16 @@ namespace Soltavex.Ape.Grasshopper.Helpers
             {
                 if (concerningElement.Inputs[index] is GHValueListInput valueList)
                 {
-                    // Value-list inputs take an integer as a selection index, not as a value; it
-                    // is wrapped into range before updating the selection, so any integer selects
-                    // some item.
+                    // Value-list and Ape Dropdown inputs take an integer as a selection index, not
+                    // as a value; it is wrapped into range before updating the selection, so any
+                    // integer selects some item.
                     valueList.UpdateSelectedItem(valueList.ClampInputIndex(intGoo.Value));
+                }
+                else if (concerningElement.Inputs[index] is GHDropDownInput dropDown)
+                {
+                    var length = dropDown.OptionsList.Count;
+                    dropDown.DropDownComponent.SelectItem((intGoo.Value % length + length) % length);
+                    dropDown.SelectedIndex = dropDown.DropDownComponent.GetCurrentIndex();
                 }
                 else
                 {
