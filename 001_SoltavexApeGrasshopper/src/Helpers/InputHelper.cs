@@ -42,7 +42,11 @@ namespace Soltavex.Ape.Grasshopper.Helpers
 
         internal static int ClampInputIndex(this GHValueListInput input, int index)
         {
-            var length = input.GetLength();
+            return ClampInputIndex(index, input.GetLength());
+        }
+
+        private static int ClampInputIndex(int index, int length)
+        {
             // Maps any index, including negative or past-the-end ones, into the range 0 to
             // length-1 by wrapping, e.g. length 3: 4 gives 1 and -1 gives 2. An empty list has
             // length 0, so the modulo throws DivideByZeroException.
@@ -275,8 +279,7 @@ namespace Soltavex.Ape.Grasshopper.Helpers
                 }
                 else if (concerningElement.Inputs[index] is GHDropDownInput dropDown)
                 {
-                    var length = dropDown.OptionsList.Count;
-                    dropDown.DropDownComponent.SelectItem((intGoo.Value % length + length) % length);
+                    dropDown.DropDownComponent.SelectItem(ClampInputIndex(intGoo.Value, dropDown.OptionsList.Count));
                     dropDown.SelectedIndex = dropDown.DropDownComponent.GetCurrentIndex();
                 }
                 else
