@@ -179,6 +179,7 @@ namespace Soltavex.Ape.Grasshopper
             BlockTransform.TryGetInverse(out Transform inverseBlockTransform);
 
             NestedElements.Clear();
+            GeometryList = GeometryList.Duplicate();
             foreach (var obj in GeometryList)
             {
                 if (obj is ApeGeometryObjectGoo apeGeometry)
@@ -190,8 +191,8 @@ namespace Soltavex.Ape.Grasshopper
                         GeometryBase geo = apeGeometry.Value.Geometry.Duplicate();
                         geo.Transform(inverseBlockTransform);
                         // The tree sent to output E holds this localized geometry, not the input
-                        // positions.
-                        apeGeometry.Value.Geometry = geo;
+                        // positions; a new object keeps the shared input object unchanged.
+                        apeGeometry.Value = new ApeGeometryObject { Geometry = geo, Attributes = apeGeometry.Value.Attributes };
                     }
                     else if (!apeGeometry.IsElementNull())
                     {
