@@ -1,4 +1,5 @@
 using Grasshopper.Kernel;
+using Grasshopper.Kernel.Parameters;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -170,6 +171,11 @@ namespace Soltavex.Ape.Grasshopper.Components
 				//Input parameters
 				for (int i = 0; i < definition.Inputs.Count; i++)
 				{
+					if (definition.Inputs[i].LoadState != GHComponentLoadState.Loaded)
+					{
+						continue;
+					}
+
 					switch (definition.Inputs[i].ParamAccess)
 					{
 						case GH_ParamAccess.item:
@@ -243,7 +249,7 @@ namespace Soltavex.Ape.Grasshopper.Components
 			{
 				ClearInputs();
 				ExpireSolution(true);
-			} else
+			} else if (definition != null)
 			{
 				UpdateInputParams();
 			}
@@ -370,11 +376,13 @@ namespace Soltavex.Ape.Grasshopper.Components
 			for (int i = 0; i < definition.Inputs.Count; i++)
 			{
 				GHInputBase defInputBase = definition.Inputs[i];
-				// Inputs that failed to load are skipped but keep their index, so later parameters
-				// are registered at i + STATIC_INPUTS_COUNT without compacting.
+				// Inputs that failed to load get an optional placeholder parameter so they keep their
+				// index, and later parameters are registered at i + STATIC_INPUTS_COUNT.
 				if (defInputBase.LoadState != GHComponentLoadState.Loaded)
 				{
 					Serilog.Log.Error($"Failed to load input '{defInputBase.Name}' for definition {definition.Id}");
+					Params.RegisterInputParam(new Param_GenericObject { Name = defInputBase.Name, NickName = defInputBase.Name, Optional = true }, i + STATIC_INPUTS_COUNT);
+					Params.OnParametersChanged();
 				}
 				else
 				{
