@@ -6,6 +6,7 @@ using Soltavex.Ape.Core.Elements.Hopper.Analysis;
 using Soltavex.Ape.Grasshopper.Properties;
 using Grasshopper;
 using Grasshopper.Kernel;
+using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
 using GH_IO.Serialization;
 using Rhino;
@@ -136,13 +137,12 @@ public class ApeImportFileComponent : GH_Component, IGH_VariableParameterCompone
                     return;
                 }
 
-                Element = aptFile.ElementBase;
+                ElementBase element = aptFile.ElementBase;
 
-                // A failed load leaves Element set to the unloaded part, so later solves still run
-                // against it.
-                if(!Element.Loaded) {
+                // A failed load leaves the current element as it was.
+                if(!element.Loaded) {
                     try {
-                        Element.Load();
+                        element.Load();
                     } catch(Exception ex) {
                         Dialogs.ShowMessage("Couldnt load given part", "Warning");
                         Serilog.Log.Error(ex, "Element load Error");
@@ -150,13 +150,17 @@ public class ApeImportFileComponent : GH_Component, IGH_VariableParameterCompone
                     }
                 }
 
+                Element = element;
+
                 UpdateOutput();
 
                 // Non-GH elements always get their inputs rebuilt, which only clears them. A GH
-                // element keeps its old inputs when the check fails on missing plugins or
+                // element has its inputs cleared when the check fails on missing plugins or
                 // untrusted scripts.
                 if(Element is not GHElement ghElement || CheckValidityOfGHElement(ghElement)) {
                     UpdateInputs();
+                } else {
+                    ClearInputs();
                 }
 
                 Params.OnParametersChanged();
@@ -218,14 +222,15 @@ public class ApeImportFileComponent : GH_Component, IGH_VariableParameterCompone
             return;
         }
 
-        // Parameters are registered at i + 1 to keep the offset after the plane. Inputs that are
-        // skipped or that convert to null leave later inputs shifted down, so a parameter position
-        // may no longer match the element input index.
+        // Parameters are registered at i + 1 to keep the offset after the plane. Inputs that fail
+        // to load or that convert to null get a generic placeholder, so each parameter position
+        // matches the element input index.
         for(int i = 0; i < ghElement.Inputs.Count; i++) {
             var input = ghElement.Inputs[i];
 
             if(input.LoadState != GHComponentLoadState.Loaded) {
                 Serilog.Log.Error($"Failed to load input '{input.Name}' for definition {ghElement.Id}");
+                Params.RegisterInputParam(CreatePlaceholderParam(input.Name, input.ParamAccess), i + 1);
                 continue;
             }
 
@@ -233,11 +238,16 @@ public class ApeImportFileComponent : GH_Component, IGH_VariableParameterCompone
             
             if(param is not null) {
                 Params.RegisterInputParam(param, i + 1);
+            } else {
+                Params.RegisterInputParam(CreatePlaceholderParam(input.Name, input.ParamAccess), i + 1);
             }
         }
 
         ExpireSolution(true);
     }
+
+    private static IGH_Param CreatePlaceholderParam(string name, GH_ParamAccess access) =>
+        new Param_GenericObject { Name = name, NickName = name, Description = name, Optional = true, Access = access };
 
     // Check element for its validity
     private bool CheckValidityOfGHElement(GHElement ghElement) {
@@ -331,10 +341,10 @@ public class ApeImportFileComponent : GH_Component, IGH_VariableParameterCompone
             for(int i = 0; i < ghElement.Inputs.Count; i++) {
                 object data = null;
 
-                // Stops the whole solve, including output, when the component has fewer inputs
-                // than the element, for example after invalid inputs were dropped.
+                // Stops reading inputs, while still producing output, when the component has fewer
+                // inputs than the element, for example after a document restored fewer parameters.
                 if(i + 1 >= Params.Input.Count) {
-                    return;
+                    break;
                 }
 
                 switch(ghElement.Inputs[i].ParamAccess) {
@@ -371,7 +381,9 @@ public class ApeImportFileComponent : GH_Component, IGH_VariableParameterCompone
             } else {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Resulting geometry is invalid");
             }
-        } catch {
+        } catch(Exception ex) {
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Failed to create geometry: " + ex.Message);
+            Serilog.Log.Error(ex, "Element geometry Error");
         }
     }
 
@@ -401,10 +413,14 @@ public class ApeImportFileComponent : GH_Component, IGH_VariableParameterCompone
                 // the inputs are not rebuilt here; the saved parameters come back from the base
                 // Read.
                 if(!Element.Loaded) {
-                    Element.Load();
+                    try {
+                        Element.Load();
 
-                    if(Element is GHElement ghElement) {
-                        CheckValidityOfGHElement(ghElement);
+                        if(Element is GHElement ghElement) {
+                            CheckValidityOfGHElement(ghElement);
+                        }
+                    } catch(Exception ex) {
+                        Serilog.Log.Error(ex, "Element load Error");
                     }
                 }
             }
