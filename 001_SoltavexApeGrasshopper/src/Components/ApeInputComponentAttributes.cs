@@ -81,9 +81,9 @@ namespace Soltavex.Ape.Grasshopper.Components
             // grows by another 22 px here.
             compBoundsI.Height += 22;                // Increase height of bounds by 22px
             Rectangle rec = compBoundsI;                // Create checkbox reactangle
-            // The new bottom is 22 px below the Is Global strip, so 44 px up lands exactly one
-            // strip above it.
-            rec.Y = rec.Bottom - 44;                // Move checkbox to position it above the bottom checkbox
+            // The new bottom is 22 px below the Is Global strip, so 22 px up lands exactly one
+            // strip below it.
+            rec.Y = rec.Bottom - 22;                // Move checkbox to position it below the Is Global checkbox
             rec.Height = 15;                      // Adjust height of checkbox
             rec.Inflate(-2, -2);                    // Inflate it a little to for actual bounds
             Bounds = compBoundsI;                     // Set component bounds to increased values
@@ -118,9 +118,9 @@ namespace Soltavex.Ape.Grasshopper.Components
         protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)
         {
             base.Render(canvas, graphics, channel);
-            // Boxes are drawn in the Wires channel, which the canvas renders before the objects,
-            // so the component body may paint over parts of them.
-            if (channel == GH_CanvasChannel.Wires)
+            // Boxes are drawn in the Objects channel after the base render,
+            // so they sit on top of the component body.
+            if (channel == GH_CanvasChannel.Objects)
             {
                 DrawIsGlobalCheckBox(graphics, Checked);
                 // Both boxes show the same flag, so they always look alike.
