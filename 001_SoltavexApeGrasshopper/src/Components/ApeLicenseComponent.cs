@@ -123,10 +123,10 @@ namespace Soltavex.Ape.Grasshopper.Components
             // Check if user is in allowed groups.
             if (allowableGroups != null && allowableGroups.Count > 0)
             {
-                // Every group SID is translated to an account name. Translate throws if a SID
-                // cannot be mapped.
+                // Every group SID is translated to an account name. A SID that cannot be mapped
+                // stays a SID and matches no entry.
                 List<WindowsGroup> userGroups = windowsIdentity.Groups
-                    .Select(x => new System.Security.Principal.SecurityIdentifier(x.Value).Translate(typeof(System.Security.Principal.NTAccount)))
+                    .Translate(typeof(System.Security.Principal.NTAccount), false)
                     .Select(x => new WindowsGroup(x))
                     .ToList();
 
