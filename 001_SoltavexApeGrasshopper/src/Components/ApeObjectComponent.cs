@@ -73,7 +73,7 @@ namespace Soltavex.Ape.Grasshopper.Components
 
                     // Unlike the bake component, a null attribute item is not replaced with
                     // default attributes here.
-                    ObjectAttributes attr = attributes[attributeTreeIndex].Value;
+                    ObjectAttributes attr = attributeTreeIndex >= 0 ? attributes[attributeTreeIndex].Value : null;
 
                     object value = global::Grasshopper.Utility.InvokeGetterSafe(geo, "Value");
 
