@@ -73,7 +73,7 @@ namespace Soltavex.Ape.Grasshopper.Components
                     IGH_GeometricGoo geo = geometries[j];
 
                     // A null attribute item falls back to default object attributes.
-                    ObjectAttributes attr = attributes[attributeTreeIndex]?.Value ?? new ObjectAttributes();
+                    ObjectAttributes attr = (attributeTreeIndex >= 0 ? attributes[attributeTreeIndex]?.Value : null) ?? new ObjectAttributes();
 
                     object value = global::Grasshopper.Utility.InvokeGetterSafe(geo, "Value");
 
@@ -83,14 +83,15 @@ namespace Soltavex.Ape.Grasshopper.Components
                         var baseGeo =  GetGeometryBase(value);
 
                         // A value that can't be converted only raises an error while a canvas is
-                        // open, and it still adds a null geometry, so the geometry and attribute
-                        // lists stay the same length and index-aligned.
+                        // open, and it is skipped along with its attributes, so the geometry and
+                        // attribute lists stay the same length and index-aligned.
                         if(value != null && baseGeo == null)
                         {
                             if (global::Grasshopper.Instances.ActiveCanvas != null)
                             {
                                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Cannot convert {value?.GetType()} to {typeof(GeometryBase)}");
                             }
+                            continue;
                         }
 
                         _trigger.Geometry.Add(baseGeo);
