@@ -34,7 +34,7 @@ namespace Soltavex.Ape.Grasshopper.Components
             pManager.AddTextParameter("Header", "H", "The header row of the data", GH_ParamAccess.list);
 
             // add text
-            pManager.AddTextParameter("Values", "V", "The values to write", GH_ParamAccess.list);
+            pManager.AddTextParameter("Values", "V", "The values to write", GH_ParamAccess.tree);
 
             pManager.AddTextParameter("Delimiter", "D", "(option) The delimiter to use for writing, default is ','", GH_ParamAccess.list);
             // The offset counts the inputs the base class registers first, so the delimiter is the
