@@ -173,6 +173,11 @@ namespace Soltavex.Ape.Grasshopper.Components
                     colors.Add(fill_color); // Fill colors to match the number of points
                 }
             }
+            else if (colors.Count < gh_pts.Count)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Fewer colors than points were provided. Please provide a single color or one color per point.");
+                return;
+            }
 
             // Use ValueTuple for RGB values
             List<(int r, int g, int b)> colorRGBs = new List<(int, int, int)>();
@@ -303,28 +308,27 @@ namespace Soltavex.Ape.Grasshopper.Components
                 new Point3d(bbox.Max.X + padding, bbox.Max.Y + padding, bbox.Max.Z + padding)
             );
 
-            // Get grid dimensions in terms of grid count for each axis (rounded down)
-            int xCount = (int)Math.Floor(paddedBBox.Diagonal.X / stepSize);
-            int yCount = (int)Math.Floor(paddedBBox.Diagonal.Y / stepSize);
-            int zCount = (int)Math.Floor(paddedBBox.Diagonal.Z / stepSize);
+            // Get grid dimensions in terms of grid count for each axis (largest snapped index plus one)
+            int xCount = (int)Math.Round(bbox.Diagonal.X / stepSize, MidpointRounding.AwayFromZero) + 1;
+            int yCount = (int)Math.Round(bbox.Diagonal.Y / stepSize, MidpointRounding.AwayFromZero) + 1;
+            int zCount = (int)Math.Round(bbox.Diagonal.Z / stepSize, MidpointRounding.AwayFromZero) + 1;
 
             // Use a dictionary to map grid points to their corresponding color
             var gridPointColorDict = new Dictionary<Tuple<int, int, int>, int>();
 
-            double minX = paddedBBox.Min.X;
-            double minY = paddedBBox.Min.Y;
-            double minZ = paddedBBox.Min.Z;
+            double minX = bbox.Min.X;
+            double minY = bbox.Min.Y;
+            double minZ = bbox.Min.Z;
 
             // Iterate over each point (using for loop instead of Select)
             for (int i = 0; i < pts.Length; i++)
             {
                 var pt = pts[i];
 
-                // Indices are measured from the padded minimum, so the bbox minimum snaps to index
-                // round(0.5), which is 0 under .NET banker's rounding.
-                int gridX = (int)Math.Round((pt.X - minX) / stepSize);
-                int gridY = (int)Math.Round((pt.Y - minY) / stepSize);
-                int gridZ = (int)Math.Round((pt.Z - minZ) / stepSize);
+                // Indices are measured from the bbox minimum, so the bbox minimum snaps to index 0.
+                int gridX = (int)Math.Round((pt.X - minX) / stepSize, MidpointRounding.AwayFromZero);
+                int gridY = (int)Math.Round((pt.Y - minY) / stepSize, MidpointRounding.AwayFromZero);
+                int gridZ = (int)Math.Round((pt.Z - minZ) / stepSize, MidpointRounding.AwayFromZero);
 
                 Tuple<int, int, int> gridIndex = Tuple.Create(gridX, gridY, gridZ);
 
