@@ -117,9 +117,20 @@ public abstract class ApeSparkFileExportComponentBase<T> : ApeSparkComponentBase
             
             return string.Empty;
         }
-        // The setter assumes the trigger exists. It does not run the lazy initialisation that the
-        // getter does.
-        set => _trigger.FileName = value;
+        // The setter runs the same lazy initialisation as the getter before assigning.
+        set
+        {
+            if (_trigger == null)
+            {
+                CollectData();
+                ComputeData();
+            }
+
+            if (_trigger != null)
+            {
+                _trigger.FileName = value;
+            }
+        }
     }
 
     public string Filter => FileFilter;
