@@ -39,8 +39,13 @@ namespace Soltavex.Ape.Grasshopper.Components
         {
             base.AfterSolveInstance();
             // Expiring after the solve lets the output components see the new results.
-            if (OnPingDocument() is not null)
-                ExpireOutputComponents(OnPingDocument());
+            var document = OnPingDocument();
+            if (document is not null)
+                document.ScheduleSolution(1, doc =>
+                {
+                    foreach (var outputComponent in GetOutputComponentsInDoc(doc))
+                        outputComponent.ExpireSolution(false);
+                });
         }
 
         private List<IGH_DocumentObject> GetOutputComponentsInDoc(GH_Document document)

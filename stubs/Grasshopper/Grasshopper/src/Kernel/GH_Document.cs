@@ -49,6 +49,7 @@ namespace Grasshopper.Kernel
     public delegate void GH_DocObjectEventHandler(object sender, GH_DocObjectEventArgs e);
     public delegate void GH_DocContextEventHandler(object sender, GH_DocContextEventArgs e);
     public delegate void GH_SolutionEventHandler(object sender, GH_SolutionEventArgs e);
+    public delegate void GH_ScheduleDelegate(GH_Document doc);
 
     public partial class GH_Document : GH_ISerializable, IDisposable
     {
@@ -232,6 +233,31 @@ namespace Grasshopper.Kernel
                 SolutionState = GH_SolutionState.Idle;
             }
             SolutionEnd?.Invoke(this, new GH_SolutionEventArgs(this));
+            if (scheduled.Count > 0)
+                RunScheduled();
+        }
+
+        private readonly List<GH_ScheduleDelegate> scheduled = new List<GH_ScheduleDelegate>();
+
+        /// <summary>
+        /// The callback runs once the current solution has ended (at once when none runs), and a
+        /// new solution follows it. There is no timer here, so the delay is not waited.
+        /// </summary>
+        public void ScheduleSolution(int delay, GH_ScheduleDelegate callback)
+        {
+            if (callback != null)
+                scheduled.Add(callback);
+            if (SolutionState != GH_SolutionState.Computing)
+                RunScheduled();
+        }
+
+        private void RunScheduled()
+        {
+            var callbacks = scheduled.ToList();
+            scheduled.Clear();
+            foreach (var callback in callbacks)
+                callback(this);
+            NewSolution(false);
         }
 
         #endregion
