@@ -351,6 +351,18 @@ namespace Soltavex.Ape.Grasshopper.Helpers
                 // Faces[0].
                 concerningElement.Inputs[index].Value = !isListInput ? surface.Value.Faces[0].Brep : new List<Brep>(){surface.Value.Faces[0].Brep};
             }
+            else if (input is GH_Point point)
+            {
+                concerningElement.Inputs[index].Value = !isListInput ? point.Value : new List<Point3d>(){point.Value};
+            }
+            else if (input is GH_Vector vector)
+            {
+                concerningElement.Inputs[index].Value = !isListInput ? vector.Value : new List<Vector3d>(){vector.Value};
+            }
+            else if (input is GH_Transform transform)
+            {
+                concerningElement.Inputs[index].Value = !isListInput ? transform.Value : new List<Transform>(){transform.Value};
+            }
         }
         
         /// <summary>
