@@ -239,8 +239,15 @@ namespace Soltavex.Acapulco
 
                     // Use ClippingBox layer to add the wireframe
                     var att = new ObjectAttributes();
-                    // This assumes the layer exists; it is made only when the first box is
-                    // created, so deleting it later makes this lookup return null.
+                    // The layer is made again here if it was removed or renamed after the first
+                    // box was created.
+                    if (doc.Layers.FindName("00ClippingBox") == null)
+                    {
+                        Layer clippingBoxLayerNew = new Layer();
+                        clippingBoxLayerNew.Name = "00ClippingBox";
+                        clippingBoxLayerNew.Color = System.Drawing.Color.FromArgb(105, 105, 105);
+                        doc.Layers.Add(clippingBoxLayerNew);
+                    }
                     att.LayerIndex = doc.Layers.FindName("00ClippingBox").Index;
 
                     var clippingBox = new ClippingBoxObject(boxBrep, doc, att);
@@ -297,10 +304,29 @@ namespace Soltavex.Acapulco
 
                     doc.Views.Redraw();
 
-                    // The user string holds the 1-based box number; subtracting 1 gives its place
-                    // in clippingBoxes, e.g. "2" gives 1. This holds only when no lower number was
-                    // skipped as deleted.
-                    int index = int.Parse(rhinoObject.Attributes.GetUserString("clippingBox")) - 1;
+                    // The user string holds the box number; its place in clippingBoxes is found
+                    // by matching it against the objects read during the search.
+                    string boxNumber = rhinoObject.Attributes.GetUserString("clippingBox");
+                    int index = -1;
+                    for (int i = 0; i < rhinoObjects.Count; i++)
+                    {
+                        if (boxNumber != null && rhinoObjects[i].Attributes.GetUserString("clippingBox") == boxNumber)
+                        {
+                            index = i;
+                            break;
+                        }
+                    }
+
+                    if (index < 0)
+                    {
+                        for (int i = 0; i < clippingBoxesGroup.Count; i++)
+                        {
+                            clippingBoxes[i].HideClippingPlanes(doc);
+                            clippingBoxes[i].Deactivate(doc);
+                        }
+                        doc.Views.Redraw();
+                        return Result.Nothing;
+                    }
 
                     if (rhinoObject.HasUserData && rhinoObject.Attributes.UserData.Find(typeof(ClippingBoxObject)) is ClippingBoxObject cuData)
                     {
