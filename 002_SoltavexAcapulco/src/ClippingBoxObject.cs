@@ -200,8 +200,8 @@ namespace Soltavex.Acapulco
                 //simply copy the plane location to the existing one
                 planesID = original.planesID.GetRange(0, original.planesID.Count);
 
-                //reference the brep
-                BrepBounds = original.BrepBounds;
+                //copy the brep
+                BrepBounds = original.BrepBounds?.DuplicateBrep();
 
                 //set active state
                 Active = bool.Parse(original.Active.ToString());
@@ -228,8 +228,8 @@ namespace Soltavex.Acapulco
 
             if (this.BrepBounds != null)
                 {
-                // The brep is transformed in place, and a duplicate made by OnDuplicate refers to
-                // this same brep instance.
+                // The brep is transformed in place, and a duplicate made by OnDuplicate holds its
+                // own copy of the brep.
                 this.BrepBounds.Transform(transform);
 
                 }
