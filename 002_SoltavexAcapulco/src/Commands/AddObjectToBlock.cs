@@ -73,14 +73,14 @@ namespace Soltavex.Acapulco.Commands
                     {
                         InstanceObject instance = rhObject as InstanceObject;
 
-                        // A nested block's placement is rebuilt as a plane: first its own
+                        // A nested block's placement combines first its own
                         // transform, then the inverse of the base instance.
                         Plane p = Plane.WorldXY;  // get instance xform
                         p.Transform(instance.InstanceXform); // transform it
                         p.Transform(transform); // transform it again
 
                         Plane placedPlane = p;
-                        Transform t = Transform.PlaneToPlane(Plane.WorldXY, placedPlane);
+                        Transform t = transform * instance.InstanceXform;
 
                         // Adds a new instance rather than transforming the picked one, so the
                         // picked instance stays where it is.
