@@ -141,17 +141,18 @@ namespace Soltavex.Acapulco.Commands
             // Task 3: Get Options
 
             GetResult getOptResult;
-            // Each pass handles one option click and returns to the prompt. Enter, Cancel or any
+            // Each pass handles one option click and returns to the prompt. Enter or another
             // non-option result ends the loop, and the values gathered so far are then applied.
+            // A cancel reported below ends the command without applying anything.
             while (true)
             {
                 getOptResult = go_Options.Get();
 
                 //check if Get is canceled
-                if (!isVisible && getOptResult == GetResult.Cancel)
+                if (getOptResult == GetResult.Cancel)
                 {
                     RhinoApp.WriteLine("User Cancelled");
-                    break;
+                    return Result.Cancel;
                 }
 
                 if (getOptResult != GetResult.Option)
@@ -553,6 +554,7 @@ namespace Soltavex.Acapulco.Commands
             //create get option
             GetOption go_Options = new GetOption();
             go_Options.SetCommandPrompt("Alphabetic Scheme: Please Input Options");
+            go_Options.AcceptNothing(true);
 
             //out values
             OutPrefix = prefix;
