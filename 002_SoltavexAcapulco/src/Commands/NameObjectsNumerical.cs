@@ -136,6 +136,10 @@ namespace Soltavex.Acapulco.Commands
             while (true)
             {
                 var result = opt.Get();
+                if (result == GetResult.Cancel)
+                {
+                    return Result.Cancel;
+                }
                 if (result != GetResult.Option)
                 {
                     break;
@@ -482,6 +486,7 @@ namespace Soltavex.Acapulco.Commands
 
             GetOption go = new GetOption();
             go.SetCommandPrompt("Input Options");
+            go.AcceptNothing(true);
 
             OutPrefix = sharedPrefix;
             OutSuffix = sharedSuffix;
