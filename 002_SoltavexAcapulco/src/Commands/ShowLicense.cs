@@ -30,11 +30,20 @@ namespace Soltavex.Acapulco.Commands
 
             string version = updateManager.CurrentVersion;
 
-            // Sets the thread culture to en-US so the month name in the build date is always
+            // Temporarily sets the thread culture to en-US so the month name in the build date is always
             // English.
+            CultureInfo previousCulture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
             // For example a build date of 5 March 2024 renders as "05, March 2024".
-            string creationDate = updateManager.CreationDate.ToString("dd, MMMM yyyy");
+            string creationDate;
+            try
+            {
+                creationDate = updateManager.CreationDate.ToString("dd, MMMM yyyy");
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = previousCulture;
+            }
 
             ShowLicenseTxt licenseWindow = new ShowLicenseTxt(version, creationDate);
             licenseWindow.ShowModal(RhinoEtoApp.MainWindow);
