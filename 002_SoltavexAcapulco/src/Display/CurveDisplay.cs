@@ -114,6 +114,11 @@ namespace Soltavex.Acapulco.Display
             {
                 e.Display.DrawCurve(c, Color, Thickness);
             }
+            if (curves != null && curves.Count > 2)
+            {
+                e.Display.DrawCurve(curves[1], Color.Blue, Thickness);
+                e.Display.DrawCurve(curves[2], Color.Red, Thickness);
+            }
         }
 
         protected override void PostDrawObjects(DrawEventArgs e)
