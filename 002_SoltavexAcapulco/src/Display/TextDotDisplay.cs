@@ -33,6 +33,8 @@ namespace Soltavex.Acapulco.Display
             // The color fills the dot and draws its border; the text is always black. With the
             // default color, fill and text are both black.
             e.Display.DrawDot(textDot, color, Color.Black, color);
+            e.Display.PopDepthTesting();
+            e.Display.PopDepthWriting();
         }
 
         protected override void CalculateBoundingBox(CalculateBoundingBoxEventArgs e)

@@ -46,6 +46,8 @@ namespace Rhino.Display
     public void DrawDot(TextDot dot, Color fillColor, Color textColor, Color borderColor) { }
     public void PushDepthTesting(bool enable) { }
     public void PushDepthWriting(bool enable) { }
+    public void PopDepthTesting() { }
+    public void PopDepthWriting() { }
   }
 
   /// <summary>Rhino's standard display modes.</summary>
