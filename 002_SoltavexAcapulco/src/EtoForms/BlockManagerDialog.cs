@@ -603,13 +603,13 @@ namespace Soltavex.Acapulco.EtoForms
         {
             try
             {
+                IEnumerable<object> selection = blocksDataGridView.SelectedItems.ToList();
                 ObservableCollection<BlockProperties> results = FindBlocksByName(searchBlockBox.Text, allBlocks, out bool found);
                 blocksDataGridView.DataStore = results;
                 // Earlier document selection is cleared so the result holds only the blocks picked
                 // this time.
                 RhinoDoc.ActiveDoc.Objects.UnselectAll();
                 InstanceObject[] temp; // defintion of an array that holds geometry information of the block definitions
-                IEnumerable<object> selection = blocksDataGridView.SelectedItems;
 
                 // An empty box or the placeholder means no filter, and the rows shown are all the
                 // blocks.
@@ -984,16 +984,16 @@ namespace Soltavex.Acapulco.EtoForms
                         if (e.Data.GetObject(g_drag_type) is int[] sourceIndexes)
                         {
                             var selectedItems = new List<BlockProperties>();
+                            var shownBlocks = (ObservableCollection<BlockProperties>)blocksDataGridView.DataStore;
 
                             // remove items from the list in reverse order to preserve correct indexes
                             foreach (var sourceIndex in sourceIndexes.OrderByDescending(r => r))
                             {
-                                // The indexes from the drag data are applied to allBlocks. They
-                                // only point at the dragged rows while the grid is showing
-                                // allBlocks itself, unfiltered and unsorted.
-                                var item = allBlocks[sourceIndex];
+                                // The indexes from the drag data are applied to the collection the
+                                // grid is showing.
+                                var item = shownBlocks[sourceIndex];
                                 selectedItems.Add(item);
-                                allBlocks.RemoveAt(sourceIndex);
+                                shownBlocks.RemoveAt(sourceIndex);
                                 // Every removed row that sat above the drop point moves the drop
                                 // point up by one. Dragging rows 1 and 3 to insert index 6 removes
                                 // two rows above it, so they are inserted starting at index 4.
@@ -1010,7 +1010,7 @@ namespace Soltavex.Acapulco.EtoForms
                             // rows are reinserted in reverse of their old top-to-bottom order.
                             foreach (var item in selectedItems)
                             {
-                                allBlocks.Insert(targetIndex++, item);
+                                shownBlocks.Insert(targetIndex++, item);
                             }
 
                             // select the new items
