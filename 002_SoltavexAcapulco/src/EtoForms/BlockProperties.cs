@@ -115,9 +115,9 @@ namespace Soltavex.Acapulco.EtoForms
             {
                 if (value == blockNameTxt) blockNameTxt = value;
 
-                // Looked up by the current name before it is replaced; geo supplies the index and
+                // Looked up by Id before the name is replaced; geo supplies the index and
                 // the description that Modify keeps.
-                var geo = Rhino.RhinoDoc.ActiveDoc.InstanceDefinitions.Find(blockNameTxt);
+                var geo = Rhino.RhinoDoc.ActiveDoc.InstanceDefinitions.Find(Id, true);
 
                 // Check if new name is not null nor the name is used already
                 if (!string.IsNullOrWhiteSpace(value) && Rhino.RhinoDoc.ActiveDoc.InstanceDefinitions.Find(value) is null)
