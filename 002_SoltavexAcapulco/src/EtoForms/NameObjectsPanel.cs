@@ -97,9 +97,17 @@ namespace Soltavex.Acapulco.EtoForms
             {
                 NameGenerator.GetAlphaNumerical(ref prefix, ref suffix, ref aphStart, ref defaultStart, ref aphChar, ref count, out names, out lastName);
             }
-            // Any ArgumentOutOfRangeException from a short list is not caught on this key-driven
+            // A list shorter than two entries lands in the catch below, as on the event-driven
             // path.
-            TextDisplay.Text = names[names.Count - 2];
+            try
+            {
+                TextDisplay.Text = names[names.Count - 2];
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+                TextDisplay.Text = SharedParameters.GetString(SharedParameters.keyPrefix, SharedParameters.defPrefix) + "000" +
+                    SharedParameters.defAphStartString + SharedParameters.GetString(SharedParameters.keySuffix, SharedParameters.defSuffix);
+            }
         }
 
         /// <summary>
@@ -395,22 +403,37 @@ namespace Soltavex.Acapulco.EtoForms
             etoMasked_aphStart.Bind<string>("Text", ViewModelSingleton, "AphStart", DualBindingMode.TwoWay);
 
 
-            // The validator is chosen once, from the stored setting at construction. Toggling the
-            // segmented button later does not swap it.
+            // The validator is chosen from the stored setting at construction, and swapped when
+            // the segmented button is toggled.
+            // For this validator the Tag tuple is (message, default start string, maximum
+            // length 6), not a numeric range.
+            var errAphStartAph = Tuple.Create("Please Only Use Uppercase Letters or Numbers for A-Z, 0-9 option. Please do not use symbols or other special characters.", SharedParameters.defAphStartString, 6);
+            var errAphStart = Tuple.Create("Please Only Use UpperCase Letters for A-Z option.", SharedParameters.defAphStartString, 6);
             if (aphBoolToggle == true)
             {
-                // For this validator the Tag tuple is (message, default start string, maximum
-                // length 6), not a numeric range.
-                var errAphStartAph = Tuple.Create("Please Only Use Uppercase Letters or Numbers for A-Z, 0-9 option. Please do not use symbols or other special characters.", SharedParameters.defAphStartString, 6);
                 this.etoMasked_aphStart.Tag = errAphStartAph;
                 this.etoMasked_aphStart.TextChanged += EtoUtilities.EtoAlphanumericalValidator;
             }
             else
             {
-                var errAphStart = Tuple.Create("Please Only Use UpperCase Letters for A-Z option.", SharedParameters.defAphStartString, 6);
                 this.etoMasked_aphStart.Tag = errAphStart;
                 this.etoMasked_aphStart.TextChanged += EtoUtilities.EtoAlphabeticValidator;
             }
+            eto_aphNum.SelectedIndexChanged += delegate (object c, EventArgs e)
+            {
+                this.etoMasked_aphStart.TextChanged -= EtoUtilities.EtoAlphanumericalValidator;
+                this.etoMasked_aphStart.TextChanged -= EtoUtilities.EtoAlphabeticValidator;
+                if (eto_aphNum.SelectedIndex == 1)
+                {
+                    this.etoMasked_aphStart.Tag = errAphStartAph;
+                    this.etoMasked_aphStart.TextChanged += EtoUtilities.EtoAlphanumericalValidator;
+                }
+                else
+                {
+                    this.etoMasked_aphStart.Tag = errAphStart;
+                    this.etoMasked_aphStart.TextChanged += EtoUtilities.EtoAlphabeticValidator;
+                }
+            };
             //Character Count Panel
             var aphCharCountName = NameObjectsEtoElements.GetLabel("Character Count");
             etoMasked_aphChar.Bind<int>("Text", ViewModelSingleton, "AphChar", DualBindingMode.TwoWay);
@@ -495,13 +518,13 @@ namespace Soltavex.Acapulco.EtoForms
             };
 
             // Check settings for command change/start
-            string numericCommand = "_-acNameObjectsNumeric " + ViewModelSingleton.Prefix + " " + ViewModelSingleton.Suffix + 
+            Func<string> numericCommand = () => "_-acNameObjectsNumeric " + ViewModelSingleton.Prefix + " " + ViewModelSingleton.Suffix + 
                                          " " + Convert.ToString(ViewModelSingleton.Lock) + " " + Convert.ToString(ViewModelSingleton.Hide) + " " + Convert.ToString(ViewModelSingleton.Dot) + " " + 
                                          Convert.ToString(ViewModelSingleton.Group) + " " + Convert.ToString(ViewModelSingleton.Overwrite) + " " + Convert.ToString(ViewModelSingleton.Append) + 
                                          " " + Convert.ToString(ViewModelSingleton.Ignore) + " " + Convert.ToString(ViewModelSingleton.NumStart) + " " + Convert.ToString(ViewModelSingleton.NumDigits) + " _Enter";
             // The argument order must match what the alphabetical command prompts for: prefix,
             // suffix, the seven flags, start name, character count, then the 0/1 numbering choice.
-            string alphabeticCommand = "_-acNameObjectsAlphabetical " + ViewModelSingleton.Prefix + " " + ViewModelSingleton.Suffix +
+            Func<string> alphabeticCommand = () => "_-acNameObjectsAlphabetical " + ViewModelSingleton.Prefix + " " + ViewModelSingleton.Suffix +
                 " " + Convert.ToString(ViewModelSingleton.Lock) + " " + Convert.ToString(ViewModelSingleton.Hide) + " " + Convert.ToString(ViewModelSingleton.Dot) + " " +
                 Convert.ToString(ViewModelSingleton.Group) + " " + Convert.ToString(ViewModelSingleton.Overwrite) + " " + Convert.ToString(ViewModelSingleton.Append) +
                 " " + Convert.ToString(ViewModelSingleton.Ignore) + " " + Convert.ToString(ViewModelSingleton.AphStart) + " " + Convert.ToString(ViewModelSingleton.AphChar) + " " + Convert.ToString(ViewModelSingleton.AphNum) + " _Enter";
@@ -523,11 +546,11 @@ namespace Soltavex.Acapulco.EtoForms
                 {
                     if (ViewModelSingleton.Type == 0)
                     {
-                        RhinoApp.RunScript(numericCommand, false);
+                        RhinoApp.RunScript(numericCommand(), false);
                     }
                     else if (ViewModelSingleton.Type == 1)
                     {
-                        RhinoApp.RunScript(alphabeticCommand, false);
+                        RhinoApp.RunScript(alphabeticCommand(), false);
                     }
                 }
                 else
@@ -538,11 +561,11 @@ namespace Soltavex.Acapulco.EtoForms
                     RhinoApp.RunScript("_acNameObjectsGetObj", true);
                     if (ViewModelSingleton.Type == 0)
                     {
-                        RhinoApp.RunScript(numericCommand, false);
+                        RhinoApp.RunScript(numericCommand(), false);
                     }
                     else if (ViewModelSingleton.Type == 1)
                     {
-                        RhinoApp.RunScript(alphabeticCommand, false);
+                        RhinoApp.RunScript(alphabeticCommand(), false);
                     }
                 } 
                 // Reset after each run, so the next click starts with the flag cleared unless a
