@@ -104,9 +104,9 @@ namespace Soltavex.Acapulco
                 }
 
             var objRef1 = go.Object(0);
-            // Face 0 is read on the reference's brep; the flag is passed to the extension so it
+            // The picked face is read from the reference; the flag is passed to the extension so it
             // keeps the face orientation.
-            var flippedNormals1 = objRef1.Brep().Faces[0].OrientationIsReversed;
+            var flippedNormals1 = objRef1.Face().OrientationIsReversed;
             Surface surface1 = objRef1.Surface();
 
             //cull log statement
@@ -185,7 +185,7 @@ namespace Soltavex.Acapulco
                 }
 
             var objRef2 = go.Object(0);
-            var flippedNormals2 = objRef2.Brep().Faces[0].OrientationIsReversed;
+            var flippedNormals2 = objRef2.Face().OrientationIsReversed;
             Surface surface2 = objRef2.Surface();
 
             //cull log statement
