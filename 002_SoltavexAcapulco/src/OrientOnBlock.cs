@@ -144,7 +144,7 @@ namespace Soltavex.Acapulco
                             InstanceObject instanceObject = rhinoObject as InstanceObject;
                           
                             // For a block instance the result is an instance placement rather than
-                            // transformed geometry: its plane is taken from base-block space into
+                            // transformed geometry: its placement is taken from base-block space into
                             // each target space.
                             Plane basePlaneInWCS = Plane.WorldXY;
                             basePlaneInWCS.Transform(instanceObject.InstanceXform);
@@ -155,7 +155,7 @@ namespace Soltavex.Acapulco
                             {
                                 Plane plane = basePlaneInWCS;
                                 plane.Transform(targetPlane);
-                                var transform = Rhino.Geometry.Transform.PlaneToPlane(Plane.WorldXY, plane);
+                                var transform = targetPlane * inverse * instanceObject.InstanceXform;
                                 doc.Objects.AddInstanceObject(instanceObject.InstanceDefinition.Index, transform, rhinoObject.Attributes.Duplicate());
                             }
 
