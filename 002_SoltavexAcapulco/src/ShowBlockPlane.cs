@@ -283,8 +283,10 @@ namespace Soltavex.Acapulco
             // Copies the attributes so axis colours do not change the shared surface attributes.
             ObjectAttributes xaxisAttributes = attributes.Duplicate();
             xaxisAttributes.ObjectColor = Color.DarkRed;
+            xaxisAttributes.ColorSource = ObjectColorSource.ColorFromObject;
             ObjectAttributes yaxisAttributes = attributes.Duplicate();
             yaxisAttributes.ObjectColor = Color.ForestGreen;
+            yaxisAttributes.ColorSource = ObjectColorSource.ColorFromObject;
 
             if (style == AddToDocumentStyle.Grouped)
             {
