@@ -183,7 +183,7 @@ namespace Soltavex.Operators
                 double trimmingParam1 = inters[0];
 
                 //or shortened now
-                shortened = shortened.Trim(new Interval(trimmingParam1, 0));
+                shortened = shortened.Trim(new Interval(trimmingParam1, shortened.Domain.Max));
             }
             #endregion
             return shortened;
@@ -233,7 +233,7 @@ namespace Soltavex.Operators
                 double trimmingParam2 = inters2[0];
 
                 //or shortened now
-                shortened = shortened.Trim(new Interval(1, trimmingParam2));
+                shortened = shortened.Trim(new Interval(shortened.Domain.Min, trimmingParam2));
             }
             #endregion
             return shortened;
@@ -399,9 +399,9 @@ namespace Soltavex.Operators
             // The end cut is applied to the start-shortened curve (index 0), so both planes are
             // measured from the ends of the curve as it stands at that step.
             List<Curve> sectionStart = LeftOverStartByTangent(shortened, _shortValAtStart, tolerance);
-            List<Curve> sectionEnd = LeftOverEndByTangent(sectionStart[0], _shortValAtEnd, tolerance);
+            List<Curve> sectionEnd = sectionStart.Count > 1 ? LeftOverEndByTangent(sectionStart[0], _shortValAtEnd, tolerance) : null;
 
-            if (sectionStart != null && sectionEnd != null)
+            if (sectionStart != null && sectionEnd != null && sectionEnd.Count > 1)
             {
                 // The result list is reassembled as [final curve, start slice, end slice], the
                 // same order the other leftover methods use.
