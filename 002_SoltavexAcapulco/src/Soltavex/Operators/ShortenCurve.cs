@@ -135,6 +135,8 @@ namespace Soltavex.Operators
                 }
                 foreach (CurveObject curveObj in curves)
                 {
+                    if (!isClosed && curveObj.CurveGeometry.IsClosed)
+                        continue;
                     double tolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
 
                     // The preview runs the same leftover cut that is applied on commit, so the
@@ -180,6 +182,8 @@ namespace Soltavex.Operators
 
         private static void CutAndAdd(CurveObject curveObj, PersistentSettings settings, RhinoDoc doc)
         {
+            if (!settings.GetBool(closedCrvKey) && curveObj.CurveGeometry.IsClosed)
+                return;
             double tolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
             if (ShortenActualCurve(curveObj.CurveGeometry, settings.GetDouble(shortenStartKey), settings.GetDouble(shortenEndKey),
                 settings.GetInteger(styleKey), tolerance, out List<Curve> resultingCurves))
