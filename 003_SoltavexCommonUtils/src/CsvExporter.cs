@@ -20,9 +20,9 @@ namespace Soltavex.CommonUtils
                     for (int j = 0; j < dataToWrite[i].Count; j++)
                     {
                         var otherElement = dataToWrite[i][j];
-                        if (otherElement.Contains(","))
+                        if (otherElement.Contains(",") || otherElement.Contains(delimiter) || otherElement.Contains("\"") || otherElement.Contains("\n") || otherElement.Contains("\r"))
                         {
-                            otherElement = "\"" + otherElement + "\"";
+                            otherElement = "\"" + otherElement.Replace("\"", "\"\"") + "\"";
                         }
                         newLine = newLine + otherElement + delimiter;
                     }
