@@ -153,7 +153,7 @@ namespace Soltavex.CommonUtils
 
             if (sub.Length == 1)
             {
-                return version.Remove(version.Length - 1, 1) + "3";
+                return version + ".3";
             }
             else
             {
