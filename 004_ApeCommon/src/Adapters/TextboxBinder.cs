@@ -34,9 +34,9 @@ namespace ApeCommon.Adapters
 					}
 					catch
 					{
-						// On failed conversion, the default value of DataType is used as a string,
-						// so a bad double entry becomes "0".
-						valueToSet = Activator.CreateInstance(DataType).ToString();
+						// On failed conversion, the default value of DataType is used,
+						// so a bad double entry becomes 0.
+						valueToSet = Activator.CreateInstance(DataType);
 					}
 
 				}
