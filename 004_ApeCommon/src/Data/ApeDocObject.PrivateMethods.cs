@@ -125,16 +125,16 @@ namespace ApeCommon.Data
 				{
 					for (int i = 0; i < uIAdapter.ControlBinders.Count; i++)
 					{
-						uIAdapter.ControlBinders[i].Expanded = copyAdapter.ControlBinders[i].Expanded;
-						uIAdapter.ControlBinders[i].NeedsUpdate = copyAdapter.ControlBinders[i].NeedsUpdate;
+						copyAdapter.ControlBinders[i].Expanded = uIAdapter.ControlBinders[i].Expanded;
+						copyAdapter.ControlBinders[i].NeedsUpdate = uIAdapter.ControlBinders[i].NeedsUpdate;
 						if (copyAdapter.ControlBinders[i].NeedsUpdate)
 						{
 							copyAdapter.ControlBinders[i].CopyValue(uIAdapter.ControlBinders[i]);
 						}
 					}
 				}
-				uIAdapter.PauseUpdate = copyAdapter.PauseUpdate;
-				uIAdapter.PendingUpdate = copyAdapter.PendingUpdate;
+				copyAdapter.PauseUpdate = uIAdapter.PauseUpdate;
+				copyAdapter.PendingUpdate = uIAdapter.PendingUpdate;
 				return copyAdapter;
 			}
 			return null;
