@@ -46,7 +46,7 @@ namespace ApeCommon.Data
 		public void TransformCutter()
 		{
 			// Only orientation-preserving moves are applied; mirrored transforms are ignored.
-			if (this.Transform.SimilarityType == TransformSimilarityType.OrientationPreserving)
+			if (RecentTransform.SimilarityType == TransformSimilarityType.OrientationPreserving)
 			{
 				TransformCutterCommand transformCutterCommand = new TransformCutterCommand(Cutter, GetRelativeTransform(RecentTransform));
 				transformCutterCommand.Execute();
