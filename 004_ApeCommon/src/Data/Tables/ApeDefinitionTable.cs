@@ -170,12 +170,12 @@ namespace ApeCommon.Data.Tables
                 if (block.IsDeleted)
                 {
                     // Deleted blocks are kept so a later restore can bring their definitions back.
-                    // ReadFromBlock returns null for blocks that are not ape elements, and that
-                    // null is added to the list too.
+                    // ReadFromBlock returns null for blocks that are not ape elements, and those
+                    // are not added to the list.
                     ApeDefinition deletedDefinition = ReadFromBlock(block);
 
                     //Add to deleted definitions
-                    deletedApeDefinitions.Add(deletedDefinition);
+                    if (deletedDefinition != null) { deletedApeDefinitions.Add(deletedDefinition); }
                     continue;
                 }
                 blockDefs.Add(block);
@@ -1042,6 +1042,7 @@ namespace ApeCommon.Data.Tables
             if (e.Merge) { return; }
 
             apeDefinitions.Clear();
+            deletedApeDefinitions.Clear();
             activeUnitsystem = e.Document.ModelUnitSystem;
         }
 
