@@ -111,8 +111,7 @@ namespace ApeCommon.Elements.Features.DrillRow
 			SetPoints();
 		}
 		/// <summary>
-		/// The curve is not read back here, so DrillRowCurve stays null after deserialization until
-		/// it is assigned again.
+		/// The curve is read back here together with the face and the row settings.
 		/// </summary>
 		protected DrillRow(SerializationInfo info, StreamingContext context) : base(info, context)
 		{
@@ -124,6 +123,9 @@ namespace ApeCommon.Elements.Features.DrillRow
 				{
 					case "drillFace":
 						drillFace = General.GetValue<Brep>(info, entry.Name);
+						break;
+					case "drillRowCurve":
+						drillRowCurve = General.GetValue<Curve>(info, entry.Name);
 						break;
 					case "spacing":
 						spacing = info.GetDouble(entry.Name);
@@ -202,13 +204,13 @@ namespace ApeCommon.Elements.Features.DrillRow
 
 		#region Serialization
 		/// <summary>
-		/// The curve and the derived planes come from the base, but the curve itself is not
-		/// written.
+		/// The derived planes come from the base; the curve itself is written here.
 		/// </summary>
 		protected override void GetObjectData(SerializationInfo info, StreamingContext context)
 		{
 			base.GetObjectData(info, context);
 			info.AddValue("drillFace", drillFace);
+			info.AddValue("drillRowCurve", drillRowCurve);
 			info.AddValue("spacing", Spacing);
 			info.AddValue("includeStartPoint", IncludeStartPoint);
 			info.AddValue("includeEndPoint", IncludeEndPoint);
