@@ -104,6 +104,7 @@ namespace ApeCommon.Elements.Features.DrillRow
 				Transform xform = Rhino.Geometry.Transform.PlaneToPlane(Hole.Plane, plane);
 				Brep brep = Hole.CutterBrep.DuplicateBrep();
 				brep.Transform(xform);
+				if (cutterBreps is null) cutterBreps = new List<Brep>();
 				cutterBreps.Add(brep);
 			}
 		}
