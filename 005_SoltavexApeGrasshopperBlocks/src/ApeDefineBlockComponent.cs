@@ -99,7 +99,8 @@ namespace Soltavex.Ape.Grasshopper.Blocks
       UpdateMenu();
       // Linked modes add the path input as the sixth input, index 5, which SolveInstance reads by
       // that index.
-      Params.RegisterInputParam(folderPath, 5);
+      if (!Params.Input.Contains(folderPath))
+        Params.RegisterInputParam(folderPath, 5);
       Params.OnParametersChanged();
       ExpireSolution(true);
     }
@@ -108,7 +109,8 @@ namespace Soltavex.Ape.Grasshopper.Blocks
       RecordUndoEvent("Linked");
       this.state = toggleState.Linked;
       UpdateMenu();
-      Params.RegisterInputParam(folderPath, 5);
+      if (!Params.Input.Contains(folderPath))
+        Params.RegisterInputParam(folderPath, 5);
       Params.OnParametersChanged();
       ExpireSolution(true);
     }
@@ -287,8 +289,12 @@ namespace Soltavex.Ape.Grasshopper.Blocks
         {
           if (instanceDefinition == null)
           {
-            rhinoDoc.InstanceDefinitions.AddInstanceDefinition(geometryBaseList, objectAttributesList1, name, worldXy.Origin);
+            rhinoDoc.InstanceDefinitions.AddInstanceDefinition(geometryBaseList, objectAttributesList1, name, Point3d.Origin);
             instanceDefinition = rhinoDoc.InstanceDefinitions.Find(name);
+          }
+          else if (flag)
+          {
+            rhinoDoc.InstanceDefinitions.ModifyGeometry(this.instanceDefinition.Index, geometryBaseList, objectAttributesList1);
           }
           File3dm file = File3dm.Read(fPath);
           // A definition missing from the file is written into it; in Linked mode the document
@@ -306,7 +312,7 @@ namespace Soltavex.Ape.Grasshopper.Blocks
           }
           // With Overwrite true any same-named definition in the file is replaced and the file
           // written again.
-          if (flag)
+          else if (flag)
           {
             if (file.AllInstanceDefinitions.FindName(name) != null)
             {
