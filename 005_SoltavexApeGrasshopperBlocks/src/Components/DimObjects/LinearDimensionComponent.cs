@@ -74,9 +74,11 @@ namespace Soltavex.Ape.Grasshopper.Blocks.Components.DimObjects
             if (dimPlane == Plane.Unset)
             {
                 autoAlign = true;
-                // X runs from A to B and Y is perpendicular to it and world Z, so the measured
-                // line lies on the X axis of this plane.
-                dimPlane = new Plane(ptA, ptB - ptA, Vector3d.CrossProduct(ptB - ptA, Vector3d.ZAxis));
+                // X runs from A to B and Y is perpendicular to it and world Z (world X when the
+                // points are vertically aligned), so the measured line lies on the X axis of this plane.
+                var yDir = Vector3d.CrossProduct(ptB - ptA, Vector3d.ZAxis);
+                if (yDir.IsTiny()) { yDir = Vector3d.XAxis; }
+                dimPlane = new Plane(ptA, ptB - ptA, yDir);
             }
 
             // Both points are reduced to their plane coordinates, because the dimension is defined
