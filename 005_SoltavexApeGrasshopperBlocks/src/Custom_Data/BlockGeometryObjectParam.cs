@@ -104,8 +104,10 @@ namespace Soltavex.Ape.Grasshopper.Blocks.Custom_Data
 				{
 
 					// Geometry of a nested block comes back already placed by the nested
-					// instance's transform; only that transform is applied to it here.
+					// instance's transform; this instance's transform is then applied on top.
 					GetInternalBlockGeometries(nestedInstance , out List<GeometryBase> nestedGeometries , out List<ObjectAttributes> nestedAttributes);
+					foreach( GeometryBase nestedGeometry in nestedGeometries )
+						nestedGeometry.Transform(instanceObject.InstanceXform);
 					geometries.AddRange(nestedGeometries);
 					attributes.AddRange(nestedAttributes);
 				}
