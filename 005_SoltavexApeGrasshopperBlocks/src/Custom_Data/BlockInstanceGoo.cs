@@ -57,8 +57,8 @@ namespace Soltavex.Ape.Grasshopper.Blocks.Custom_Data
 		public BlockInstanceGoo ( BlockInstanceGoo blockInstanceGoo )
 		{
 			blockID = blockInstanceGoo.blockID;
-			m_value = new InstanceReferenceGeometry(blockInstanceGoo.InstanceObject.InstanceDefinition.Id , blockInstanceGoo.InstanceObject.InstanceXform);
-			defID = blockInstanceGoo.InstanceObject.InstanceDefinition.Id;
+			m_value = new InstanceReferenceGeometry(blockInstanceGoo.defID , blockInstanceGoo.xForm);
+			defID = blockInstanceGoo.defID;
 			xForm = blockInstanceGoo.xForm;
 			this.previewDatas = new List<IGH_PreviewData>();
 			foreach( IGH_PreviewData pD in blockInstanceGoo.previewDatas )
@@ -98,8 +98,8 @@ namespace Soltavex.Ape.Grasshopper.Blocks.Custom_Data
 		}
 
 		/// <summary>
-		/// Unlike DuplicateGeometry, this copy shares the same InstanceObject and leaves m_value
-		/// and the preview cache unset.
+		/// Unlike DuplicateGeometry, this copy shares the same InstanceObject and leaves the
+		/// preview cache unset.
 		/// </summary>
 		public override IGH_Goo Duplicate ()
 		{
@@ -109,6 +109,7 @@ namespace Soltavex.Ape.Grasshopper.Blocks.Custom_Data
 				defID = this.defID ,
 				InstanceObject = this.InstanceObject ,
 				xForm = this.xForm ,
+				m_value = new InstanceReferenceGeometry(this.defID , this.xForm) ,
 			};
 		}
 
@@ -138,14 +139,15 @@ namespace Soltavex.Ape.Grasshopper.Blocks.Custom_Data
 
 		public override IGH_GeometricGoo Transform ( Transform xform )
 		{
-			// Referenced goo is never moved; only its preview is rebuilt, and null is returned.
+			// Referenced goo is never moved; a copy without the reference is transformed and returned.
 			if (IsReferencedGeometry )
 			{
-				SetPreviewData();
-				return null;
+				var copy = new BlockInstanceGoo(this) { ReferenceID = Guid.Empty };
+				return copy.Transform(xform);
 			}
 
 			m_value.Transform(xform);
+			xForm = m_value.Xform;
 			SetPreviewData();
 
 			return this;
@@ -270,6 +272,7 @@ namespace Soltavex.Ape.Grasshopper.Blocks.Custom_Data
 			}
 
 			m_value = new InstanceReferenceGeometry(defID, xf);
+			xForm = xf;
 			
 			return true;
         }
