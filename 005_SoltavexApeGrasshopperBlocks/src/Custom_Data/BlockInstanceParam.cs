@@ -90,8 +90,8 @@ namespace Soltavex.Ape.Grasshopper.Blocks.Custom_Data
 							return GH_GetterResult.success;
 						}
 
-						RhinoApp.WriteLine("Block was selected");
-						return GH_GetterResult.success;
+						RhinoApp.WriteLine("Selected object is not a block");
+						return GH_GetterResult.cancel;
 
 					}
 					return GH_GetterResult.cancel;
