@@ -170,8 +170,8 @@ namespace AdaptiveProfiles.Commands
                 }
                 else
                 {
-                    getPoint.AddOptionList("HoleType", options, holeType);
-                    AddHolePickCommandOptions(getPoint, (HoleType)holeType, ref diameterOption, ref headDiameterOption,
+                    getPoint.AddOptionList("HoleType", options, (int)drillHoleType - 1);
+                    AddHolePickCommandOptions(getPoint, drillHoleType, ref diameterOption, ref headDiameterOption,
                         ref sinkAngle, ref depth, ref boreDepth);
 
                     getPoint.Get();
@@ -251,7 +251,7 @@ namespace AdaptiveProfiles.Commands
                         ref sinkAngle, ref depth, ref boreDepth);
 
                     getObject.Get();
-                    if (getObject.CommandResult() != Result.Success) return;
+                    if (getObject.CommandResult() != Result.Success) { block.Document.Objects.Show(block, true); return; }
                     res = getObject.Result();
                     while (res == GetResult.Option)
                     {
@@ -284,6 +284,7 @@ namespace AdaptiveProfiles.Commands
                         }
                         res = getObject.Get();
                     }
+                    block.Document.Objects.Show(block, true);
                     if (res == GetResult.Object)
                     {
                         var curve = getObject.Object(0)?.Curve();
