@@ -257,7 +257,7 @@ namespace AdaptiveProfiles.Commands
                     _updateDiameter(cut);
                 }
             }
-            else
+            else if (DrillSet != null)
             {
                 _updateDiameter(DrillSet.Hole);
             }
@@ -272,7 +272,7 @@ namespace AdaptiveProfiles.Commands
                     _updateDepth(cut);
                 }
             }
-            else
+            else if (DrillSet != null)
             {
                 _updateDepth(DrillSet.Hole);
             }
@@ -287,7 +287,7 @@ namespace AdaptiveProfiles.Commands
                     _updateHeadDiameter(cut);
                 }
             }
-            else
+            else if (DrillSet != null)
             {
                 _updateHeadDiameter(DrillSet.Hole);
             }
@@ -302,7 +302,7 @@ namespace AdaptiveProfiles.Commands
                     _updateSinkAngle(cut);
                 }
             }
-            else
+            else if (DrillSet != null)
             {
                 _updateSinkAngle(DrillSet.Hole);
             }
@@ -317,7 +317,7 @@ namespace AdaptiveProfiles.Commands
                     _updateBoreDepth(cut);
                 }
             }
-            else
+            else if (DrillSet != null)
             {
                 _updateBoreDepth(DrillSet.Hole);
             }
@@ -332,7 +332,7 @@ namespace AdaptiveProfiles.Commands
                     _updateThroughAll(cut);
                 }
             }
-            else
+            else if (DrillSet != null)
             {
                 _updateThroughAll(DrillSet.Hole);
             }
@@ -542,7 +542,7 @@ namespace AdaptiveProfiles.Commands
                         
                 }
             }
-            else if(DrillType == DrillType.DrillSet || DrillType == DrillType.DrillRow)
+            else if((DrillType == DrillType.DrillSet || DrillType == DrillType.DrillRow) && DrillSet != null)
             {
                 foreach (var cutters in DrillSet.CutterBreps)
                 {
