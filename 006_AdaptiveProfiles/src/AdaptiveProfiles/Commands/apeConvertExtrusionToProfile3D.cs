@@ -40,8 +40,8 @@ namespace AdaptiveProfiles.Commands
             OptionToggle optionDeleteInput = new OptionToggle(deleteInput, "No", "Yes");
             go.AddOptionToggle("DeleteInput", ref optionDeleteInput);
 
-            // Loop until the user stops toggling options; the selection made here is only checked
-            // for success and is not used afterwards.
+            // Loop until the user stops toggling options; the extrusions selected here are the ones
+            // converted.
             go.GetMultiple(1, 0);
 
             while (go.Result() == Rhino.Input.GetResult.Option)
@@ -53,9 +53,10 @@ namespace AdaptiveProfiles.Commands
             if (go.CommandResult() != Result.Success)
                 return go.CommandResult();
 
-            // The extrusion actually converted comes from this second pick; only one is converted
-            // per run.
-            RhinoObject rhObj = Soltavex.Ape.RhinoUtils.Utilities.Get.GetObject(doc, "Select Extrusion to Convert", ObjectType.Extrusion, true, true, false, null)?.Object();
+            // Each extrusion from the selection above is converted in turn.
+            for (int objIndex = 0; objIndex < go.ObjectCount; objIndex++)
+            {
+            RhinoObject rhObj = go.Object(objIndex).Object();
             if (rhObj == null)
                 return Result.Failure;
 
@@ -103,6 +104,8 @@ namespace AdaptiveProfiles.Commands
             }
 
             
+            }
+
             return Result.Success;
         }
     }
