@@ -197,10 +197,11 @@ namespace AdaptiveProfiles.UI
                 Guid guid = profile2D.AddToDocument(doc, toWorldXY, new Rhino.DocObjects.ObjectAttributes());
                 return guid != Guid.Empty;
             }
-            catch
+            catch (Exception ex)
             {
                 // Any exception counts as a failed creation, so the dialog closes with the inputs
                 // kept.
+                Rhino.UI.Dialogs.ShowMessage(ex.Message, "Error");
                 return false;
             }
         }
