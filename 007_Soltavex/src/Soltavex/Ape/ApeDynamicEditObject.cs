@@ -179,6 +179,8 @@ namespace Soltavex.Ape
                     SoltavexApePlugIn.Doc.Objects.Purge(obj);
                 }
             }
+            editObjectIDs.Clear();
+            userDataIDs.Clear();
             if (purge)
             {
                 foreach (uint item in serialsOfAllEditObjectsEverAdded) //all edit objects that ever existed
@@ -750,7 +752,10 @@ namespace Soltavex.Ape
                                 }
                                 continue;
                             }
-                            objects.Value[i].Attributes.UserData.Remove(customUD);
+                            if (objects.Value[i].Attributes.UserData.Find(typeof(ApeCustomUserData)) is ApeCustomUserData copyUD)
+                            {
+                                objects.Value[i].Attributes.UserData.Remove(copyUD);
+                            }
                             ApeDynED.RemoveDisplay(objects.Value[i].Id);
                         }
                         if (callDelete)
@@ -853,6 +858,8 @@ namespace Soltavex.Ape
             if (blockGuid == Guid.Empty)
             {
                 blockGuid = priorId;
+                RhinoApp.Idle += OnIdle;
+                ApeDefinitionTable.Modified += ApeDefinitionTable_OnModify;
                 return;
             }
 
