@@ -53,14 +53,13 @@ namespace Soltavex.Ape
                 ScrollSize = new Size(250, -1);
 
                 // Without edit permission, the warning is followed by the bricks built read-only,
-                // and this collection goes straight into MiddleBorder rather than into
-                // blockBricks.
+                // and this collection is added to blockBricks like the others.
                 if (!adpterStatus.Permission.EditAllowed)
                 {
                     Bricks.Rows.Add(GetPermissionWarning(adpterStatus.Permission));
                     AddBricks(Bricks, contentProviders, adapter, BricksNew, !adpterStatus.Permission.EditAllowed);
                     Bricks.Rows.Add(null);
-                    MiddleBorder.Rows.Add(Bricks);
+                    blockBricks.Add(Bricks);
 
                     continue;
                 }
