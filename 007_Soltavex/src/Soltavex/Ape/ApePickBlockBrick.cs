@@ -7,6 +7,7 @@ using Rhino.Geometry;
 using Rhino.Input.Custom;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 
 namespace Soltavex.Ape
@@ -24,10 +25,10 @@ namespace Soltavex.Ape
             get => tempInstance;
             set
             {
-                // A new list is taken only when it is not null and either side is empty or the
-                // first instances differ. A list that starts with the current first instance is
-                // ignored and raises no change.
-                if (value != null && (tempInstance == null || tempInstance.Count == 0 || value.Count == 0 || tempInstance[0] != value[0]))
+                // A new list is taken only when it is not null and either it is empty or its
+                // instances differ from the current ones. A list with the same instances in the
+                // same order is ignored and raises no change.
+                if (value != null && (tempInstance == null || value.Count == 0 || !tempInstance.SequenceEqual(value)))
                 {
                     tempInstance = value;
                     if (!suspendPropertyUpdate) OnPropertyChanged();
@@ -96,7 +97,7 @@ namespace Soltavex.Ape
                     }
 
                 }
-                // Assigned through the property so the first-item check and change notification
+                // Assigned through the property so the sequence check and change notification
                 // both apply.
                 BrickInstance = instances;
             }
