@@ -67,15 +67,14 @@ namespace Soltavex.Ape.BlockEdit.CustomObjects
         }
 
         /// <summary>
-        /// Copies share the binder and the brep instance with the source, so editing either copy
-        /// changes both.
+        /// Copies share the binder with the source but get their own copy of the brep instance.
         /// </summary>
         protected override void OnDuplicate(RhinoObject source)
         {
             if (source is ApeCustomBrep srcPtOb)
             {
                 ctrlBinder = srcPtOb.ctrlBinder;
-                geomBrep = srcPtOb.geomBrep;
+                geomBrep = srcPtOb.geomBrep?.DuplicateBrep();
             }
 
             base.OnDuplicate(source);
