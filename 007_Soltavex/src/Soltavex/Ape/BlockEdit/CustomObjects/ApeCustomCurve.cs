@@ -60,14 +60,14 @@ namespace Soltavex.Ape.BlockEdit.CustomObjects
         }
 
         /// <summary>
-        /// Copies share the binder and the curve instance with the source.
+        /// Copies share the binder with the source and hold their own copy of the curve.
         /// </summary>
         protected override void OnDuplicate(RhinoObject source)
         {
             if (source is ApeCustomCurve srcPtOb)
             {
                 ctrlBinder = srcPtOb.ctrlBinder;
-                geomCurve = srcPtOb.geomCurve;
+                geomCurve = srcPtOb.geomCurve?.DuplicateCurve();
             }
 
             base.OnDuplicate(source);
