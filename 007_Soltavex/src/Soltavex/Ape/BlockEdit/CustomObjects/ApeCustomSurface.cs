@@ -28,8 +28,8 @@ namespace Soltavex.Ape.BlockEdit.CustomObjects
         }
 
         /// <summary>
-        /// Attributes are changed by base.Id through the plug-in document, so the object must
-        /// already be known there for the change to land.
+        /// Attributes are set on the object itself, so they are carried when it is added to the
+        /// document.
         /// </summary>
         public ApeCustomSurface(Surface binderSurface, SurfacePickerBinder binderSrf, Guid guidParent) : base(binderSurface.ToBrep())
         {
@@ -48,7 +48,7 @@ namespace Soltavex.Ape.BlockEdit.CustomObjects
             newAttrib.SetUserString(geomKey, parentID.ToString());
             newAttrib.UserData.Add(customSurfaceData);
 
-            Soltavex.Ape.SoltavexApePlugIn.Doc.Objects.ModifyAttributes(base.Id, newAttrib, true);
+            Attributes = newAttrib;
 
             // These handlers are attached per instance and never detached, so each constructed
             // surface keeps receiving document add and delete events.
@@ -107,7 +107,7 @@ namespace Soltavex.Ape.BlockEdit.CustomObjects
         }
 
         /// <summary>
-        /// Copies share the binder and the surface instance; parentID and the custom data are not
+        /// Copies share the binder and get their own copy of the surface; parentID and the custom data are not
         /// copied here.
         /// </summary>
         protected override void OnDuplicate(RhinoObject source)
@@ -115,7 +115,7 @@ namespace Soltavex.Ape.BlockEdit.CustomObjects
             if (source is ApeCustomSurface srcPtOb)
             {
                 ctrlBinder = srcPtOb.ctrlBinder;
-                geomSurface = srcPtOb.geomSurface;
+                geomSurface = srcPtOb.geomSurface?.Duplicate() as Surface;
             }
 
             base.OnDuplicate(source);
