@@ -130,9 +130,9 @@ namespace Soltavex.Ape
             FillPackageEto(this);
 
             // EtoControl stays null unless the binder is a SparkBinder set to be shown, and in
-            // that case Bind would throw.
+            // that case no binding is made.
             EtoSparkBrick brick = EtoControl as EtoSparkBrick;
-            brick.Bind<bool>("IsBrickExpanded", this, "IsExpanded", Eto.Forms.DualBindingMode.TwoWay);
+            brick?.Bind<bool>("IsBrickExpanded", this, "IsExpanded", Eto.Forms.DualBindingMode.TwoWay);
             PropertyChanged += (object o, PropertyChangedEventArgs e) => { };
         }
 
