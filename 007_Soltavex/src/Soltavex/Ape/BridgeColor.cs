@@ -252,6 +252,10 @@ namespace Soltavex.Ape
             var senderBox = sender as TextBox;
             if (senderBox == null) return;
 
+            // Starts from the colour stored in the binder so rejected input falls back to the
+            // committed value, not a stale local one.
+            colorValue = ((ColorPickerBinder)ControlBinder).Value[0];
+
             this.Hex = senderBox.Text;
 
             // Rewrites the box when the input was normalised or rejected, e.g. "red" becomes
