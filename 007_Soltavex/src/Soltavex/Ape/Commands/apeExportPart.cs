@@ -68,8 +68,8 @@ namespace Soltavex.Ape.Commands
                 if (!GetStringOption(ref path)) return Result.Failure;
             }
 
-            // Definition is dereferenced here, so a missing definition throws before the
-            // interactive null check below.
+            // A registered block whose table entry has no definition cannot be exported.
+            if (doc_obj.Definition == null) return Result.Failure;
             var savefile = new ApePartFile(doc_obj.Definition.ElementBase);
 
             if (mode == RunMode.Interactive)
