@@ -58,6 +58,8 @@ namespace Soltavex.Ape.Data
                 //Check if clicked Element is currently displayed
                 if (CurrentDisplayedElement == null || CurrentDisplayedElement.Id != element.Id)
                 {
+                    old = null;
+
                     //Get definition from element
                     var bdef = ApeDefinitionTable.GetFromGeometryID(element.Id);
 
@@ -73,7 +75,7 @@ namespace Soltavex.Ape.Data
                     }
                 }
 
-                // The snapshot is taken only on the first Display call after ClearAndUpdate, so it
+                // The snapshot is taken only on the first Display call for an element, so it
                 // holds the state before any edit.
                 if (old == null)
                 {
