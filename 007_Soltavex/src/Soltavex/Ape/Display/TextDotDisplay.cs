@@ -25,10 +25,12 @@ namespace Soltavex.Ape.Display
 
         protected override void PostDrawObjects(DrawEventArgs e)
         {
-            // These pushes have no matching pops in this method.
+            // These pushes are matched by pops after drawing.
             e.Display.PushDepthWriting(false);
             e.Display.PushDepthTesting(false);
             e.Display.DrawDot(textDot, color, System.Drawing.Color.Black, color);
+            e.Display.PopDepthTesting();
+            e.Display.PopDepthWriting();
         }
 
         protected override void CalculateBoundingBox(CalculateBoundingBoxEventArgs e)
