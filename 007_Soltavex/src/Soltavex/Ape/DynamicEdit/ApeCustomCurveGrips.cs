@@ -52,6 +52,7 @@ namespace Soltavex.Ape.DynamicEdit
         private Curve oldCurve;
         private Curve newCurve;
         private Plane transformPlane;
+        private bool gripsAdded;
         public ApeCustomCurveGrips(ApeCustomCurve inputCurve)
         {
 
@@ -79,9 +80,13 @@ namespace Soltavex.Ape.DynamicEdit
             activeGrips[1].OriginalLocation = inputCurve.geomCurve.PointAtEnd;
             activeGrips[0].Active = true;
             activeGrips[1].Active = true;
-            foreach (ApeCustomGrip grip in activeGrips)
+            if (!gripsAdded)
             {
-                AddGrip(grip);
+                foreach (ApeCustomGrip grip in activeGrips)
+                {
+                    AddGrip(grip);
+                }
+                gripsAdded = true;
             }
             return true;
         }
