@@ -327,7 +327,8 @@ namespace Soltavex.Ape.DynamicEdit.CustomObjects
             {
                 display = new CustomMeshDisplay(mesh);
             }
-            display.Enabled = true;
+            if (display != null)
+                display.Enabled = true;
             return display;
         }
         #endregion
