@@ -26,6 +26,7 @@ namespace Soltavex.Ape.EditMode
         public CutterBrepCustomObject(ApeCommon.Elements.Features.Cutter cutter)
             : base(cutter.CutterBrep?.DuplicateBrep())
         {
+            Cutter = cutter;
         }
     }
 }
