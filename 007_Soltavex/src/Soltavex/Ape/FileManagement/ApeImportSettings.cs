@@ -25,7 +25,7 @@ namespace Soltavex.Ape.FileManagement
         {
             // Loaded lazily. If GetSettings returns null because the file cannot be read, the
             // cache stays null and the next access tries again.
-            get { return apeImportSettings ?? (apeImportSettings = GetSettings()); }
+            get { return apeImportSettings ?? (apeImportSettings = GetSettings()) ?? new ApeImportSettings(); }
         }
 
         private bool _editParamsOnInsert { get; set; }
