@@ -38,10 +38,10 @@ namespace Soltavex.Ape.Helpers
             plugin.Settings.TryGetBool("Agreed", out agreed);
             if (!agreed)
             {
-                // Sets the culture to en-US so the month name in the creation date is always
+                // Formats with the en-US culture so the month name in the creation date is always
                 // English, e.g. "05, March 2024".
-                CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
-                var dialog = new AgreementDialog(ApeVersionConfig.Instance.Version, ApeVersionConfig.Instance.CreationDate.ToString("dd, MMMM yyyy")) { Topmost = true };
+                var culture = CultureInfo.GetCultureInfo("en-US");
+                var dialog = new AgreementDialog(ApeVersionConfig.Instance.Version, ApeVersionConfig.Instance.CreationDate.ToString("dd, MMMM yyyy", culture)) { Topmost = true };
                 dialog.ShowModal(RhinoEtoApp.MainWindow);
 
                 if (dialog.Result == Rhino.Commands.Result.Success)
