@@ -1,5 +1,6 @@
 using Eto.Drawing;
 using Eto.Forms;
+using Label = Eto.Forms.Label;
 using System.Runtime.InteropServices;
 using Rhino.UI;
 using Soltavex.Ape.CommonUtils;
