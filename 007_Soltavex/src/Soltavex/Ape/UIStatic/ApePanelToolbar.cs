@@ -82,22 +82,30 @@ namespace Soltavex.Ape.UIStatic
 
                     int half = firstHalf.Count;
 
-                    for (int i = 0; i < firstHalf.Count; i++)
-                    {
-                        Control control = firstHalf[i];
+                    int rows = Math.Max(firstHalf.Count, secondHalf.Count);
 
-                        layout.Add(control, new Point(i, 0));
-                        layout.Add(null, new Point(i + half, 0));
+                    for (int i = 0; i < rows; i++)
+                    {
+                        if (i < firstHalf.Count)
+                        {
+                            Control control = firstHalf[i];
+
+                            layout.Add(control, new Point(i, 0));
+                        }
 
                         layout.SetColumnScale(i, true);
 
-                        // Only splitIndex items from the second half are placed, since the loop
-                        // runs over the first half; with 4 and 5, the fifth one stays at its old
-                        // single-row cell.
-                        Control control2 = secondHalf[i];
+                        // Every item of the second half is moved to the second row, even when it
+                        // holds more items than the first half.
+                        if (i < secondHalf.Count)
+                        {
+                            layout.Add(null, new Point(i + half, 0));
 
-                        layout.Add(control2, new Point(i, 1));
-                        layout.SetColumnScale(i + half, false);
+                            Control control2 = secondHalf[i];
+
+                            layout.Add(control2, new Point(i, 1));
+                            layout.SetColumnScale(i + half, false);
+                        }
 
                     }
 
