@@ -43,7 +43,7 @@ namespace Soltavex.Ape.UIStatic.Bricks
 
         /// <summary>
         /// Returns null when there is no instance or the block id has no ApeDocObject, which the
-        /// constructor then dereferences.
+        /// constructor then treats as an empty brick.
         /// </summary>
         ApeMetaDataPanelViewModel ExtractVM(InstanceObject instance)
         {
@@ -71,15 +71,14 @@ namespace Soltavex.Ape.UIStatic.Bricks
         #region initalization
         public ApeMetaDataBrick(InstanceObject selectedBlock)
         {
-            // The constructor assumes ExtractVM found a view model; vm.InstanceMetaData is read
-            // straight away.
+            // ExtractVM may find no view model; the brick then starts empty until VM is set.
             var vm = ExtractVM(selectedBlock);
             DataContext = vm;
 
             Label lbl = new Label() { Text = "MetaData", Style = "ApeLabel" };
             countLabel = new Label()
             {
-                Text = $"Count: {vm.InstanceMetaData.Count()}",
+                Text = $"Count: {vm?.InstanceMetaData.Count() ?? 0}",
                 TextAlignment = TextAlignment.Right
             };
 
@@ -87,10 +86,10 @@ namespace Soltavex.Ape.UIStatic.Bricks
 
             // CreateLayout must run before UpdateControlBindings, since it creates createNew,
             // removeSelected and grid.
-            this.expander = new EtoExpander(responsiveHeader, CreateLayout(vm.InstanceMetaData));
+            this.expander = new EtoExpander(responsiveHeader, CreateLayout(vm?.InstanceMetaData));
 
 
-            UpdateControlBindings();
+            if (vm != null) UpdateControlBindings();
             this.Content = expander;
         }
 
