@@ -74,9 +74,9 @@ namespace Soltavex.Ape.UIStatic.ViewModels
 
         private string GetFreeKeyName()
         {
-            // Keys are left-padded to the row count so longer numeric suffixes sort higher, e.g.
-            // "NewKey 10" ranks above "NewKey 9" when padded to the same width.
-            var ogKeyName = InstanceMetaData.Select(e => e.Key).Where(k => k.Contains(NEW_KEY_NAME)).OrderByDescending(k => k.PadLeft(InstanceMetaData.Count)).FirstOrDefault();
+            // Keys are ordered by their numeric suffix so larger numbers sort higher, e.g.
+            // "NewKey 10" ranks above "NewKey 9".
+            var ogKeyName = InstanceMetaData.Select(e => e.Key).Where(k => k.Contains(NEW_KEY_NAME)).OrderByDescending(k => int.TryParse(k.Split(' ').LastOrDefault(), out int n) ? n : 0).FirstOrDefault();
             if (ogKeyName == null)
                 ogKeyName = NEW_KEY_NAME + " 0";
             // A suffix that does not parse leaves the number at 0, so the result becomes suffix 1.
