@@ -181,8 +181,8 @@ namespace Soltavex.Ape
         }
 
         /// <summary>
-        /// This form has no version, so its message is formatted without arguments; any
-        /// placeholders in it are left unfilled and are not replaced.
+        /// This form has no version, so its message is formatted with the plugin name and an
+        /// empty version.
         /// </summary>
         public UpdateVersionDialog(string pluginName)
         {
@@ -212,7 +212,7 @@ namespace Soltavex.Ape
                 Rows = {
 		                                new TableRow(new TableCell[]{
 			                                new Label
-                                            { Text = string.Format(PromptMessages.NewerVersionPackageManager), TextAlignment = Eto.Forms.TextAlignment.Center, Wrap = WrapMode.Word}
+                                            { Text = string.Format(PromptMessages.NewerVersionPackageManager, pluginName, string.Empty), TextAlignment = Eto.Forms.TextAlignment.Center, Wrap = WrapMode.Word}
 			                             }),
 		                            }
             };
