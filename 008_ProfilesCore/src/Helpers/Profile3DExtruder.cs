@@ -180,7 +180,7 @@ namespace Profiles.Core.Helpers
             }
 
             // Get common angles between the creation datas
-            var groups = CreationDatas.GroupBy(x => new { AngleToWorldXY = x.AngleToWorldXY, AngleToWorldCD = x.AngleToWorldYZ, AngleToWorldDE = x.AngleToWorldZX }).Select(grp => grp.ToList()).ToList();
+            var groups = CreationDatas.GroupBy(x => new { AngleToWorldXY = x.AngleToWorldXY, AngleToWorldCD = x.AngleToWorldYZ, AngleToWorldDE = x.AngleToWorldZX, SideXY = NormalSideSign(x.Transform, 0), SideYZ = NormalSideSign(x.Transform, 1), SideZX = NormalSideSign(x.Transform, 2) }).Select(grp => grp.ToList()).ToList();
 
             // Find the most common plane
             List<Profile3DCreationData> mostCommonCreationDatas = new List<Profile3DCreationData>();
@@ -195,6 +195,14 @@ namespace Profiles.Core.Helpers
             CreationDatas = mostCommonCreationDatas;
             // The first kept section's transform stands for the whole group.
             CommonTransform = CreationDatas[0].Transform;
+        }
+
+        private static int NormalSideSign(Transform transform, int axis)
+        {
+            Vector3d normal = Vector3d.ZAxis;
+            normal.Transform(transform);
+            double product = axis == 0 ? normal.X * normal.Y : axis == 1 ? normal.Y * normal.Z : normal.Z * normal.X;
+            return Math.Abs(product) < Rhino.RhinoMath.ZeroTolerance ? 0 : Math.Sign(product);
         }
     }
 }
