@@ -18,9 +18,9 @@ namespace Profiles.Core.Profile.Adapters
 
         public override List<Surface> GetRepresentativeSurfaces()
         {
-            // This falls back to the base surfaces unless the owner is a Profile3D adapter on a
-            // valid section rectangle and every picked plane projects cleanly.
-            if (this.owner is Profile3DAdapter adapter)
+            // This falls back to the base surfaces unless the owner is a Profile3D adapter with a
+            // referenced block instance on a valid section rectangle and every picked plane projects cleanly.
+            if (this.owner is Profile3DAdapter adapter && adapter.ReferencedObject != null)
             {
                 // The section outline and axis are moved into the block instance's placement, so
                 // the projection happens where the plane was picked.
@@ -65,7 +65,7 @@ namespace Profiles.Core.Profile.Adapters
                             if (projectedCurves != null && projectedCurves.Length == 1)
                             {
                                 var obj = Brep.CreatePlanarBreps(projectedCurves[0], Instances.Doc.ModelAbsoluteTolerance);
-                                if(obj.Length ==1)
+                                if(obj != null && obj.Length ==1)
                                 {
                                 results.Add(obj[0].Faces[0]);
 
