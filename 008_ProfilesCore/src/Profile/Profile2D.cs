@@ -53,12 +53,12 @@ namespace Profiles.Core.Profile
         /// </summary>
         public Profile2D(Curve outlineCurve, List<Curve> innerCurves, LevelOfDetail lod)
         {
-            // AreaMassProperties.Compute can return null for an open or degenerate curve, which
-            // would throw on the next line.
+            // AreaMassProperties.Compute can return null for an open or degenerate curve, in
+            // which case no member is added.
             AreaMassProperties amp = AreaMassProperties.Compute(outlineCurve);
-            Point3d plineCen = amp.Centroid;
+            Point3d plineCen = amp?.Centroid ?? Point3d.Unset;
             CurrentLOD = lod;
-            if (outlineCurve.TryGetPlane(out Plane plane))
+            if (amp != null && outlineCurve.TryGetPlane(out Plane plane))
             {
                 outlineCurve.GetBoundingBox(plane, out Box bx);
 
