@@ -56,9 +56,9 @@ namespace ApeCommon.Grasshopper.Goo
                 // only the plane mapping is applied.
                 if (scaleFactor != 0)
                 {
-                    // Scales about the element plane's origin first, then maps world XY onto the
+                    // Scales about the world origin in element space first, then maps world XY onto the
                     // element plane.
-                    return Rhino.Geometry.Transform.PlaneToPlane(Plane.WorldXY, elementPlane) * Rhino.Geometry.Transform.Scale(ElementPlane.Origin, scaleFactor);
+                    return Rhino.Geometry.Transform.PlaneToPlane(Plane.WorldXY, elementPlane) * Rhino.Geometry.Transform.Scale(Point3d.Origin, scaleFactor);
                 }
                 else
                 {
