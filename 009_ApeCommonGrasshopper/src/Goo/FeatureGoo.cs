@@ -182,6 +182,10 @@ namespace ApeCommon.Grasshopper.Goo
         {
             // Only Cutter features can be transformed; for any other type the cast yields null.
             var newFeature = feature.Copy() as Cutter;
+            if (newFeature == null)
+            {
+                return DuplicateGeometry();
+            }
             newFeature.Transform(xform);
             return new FeatureGoo(newFeature);
         }
