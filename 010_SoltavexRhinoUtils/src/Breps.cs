@@ -46,10 +46,15 @@ namespace Soltavex.RhinoUtils
                     foreach (Curve c in outCurves)
                         lengths += c.GetLength();
 
-                    // isNewFace is set true when any edge matches, but is not reset on a later
-                    // edge that touches the cutter without matching it.
+                    // isNewFace is set true when an edge matches, and reset on any edge that
+                    // touches the cutter without matching it.
                     if (Math.Round(edgeCurve.GetLength()) == Math.Round(lengths))
                         isNewFace = true;
+                    else
+                    {
+                        isNewFace = false;
+                        break;
+                    }
 
                 }
 
