@@ -169,9 +169,9 @@ namespace Soltavex.RhinoUtils
             // Extend all four sides
             Surface extendedSrf = srf;
 
-            // Extend returns null on failure, and the next iteration would then throw.
+            // Extend returns null on failure; that side is then left as it was.
             for (int i = (int)IsoStatus.West;i <= (int)IsoStatus.North;i++)
-                extendedSrf = extendedSrf.Extend((IsoStatus)i,dist, true);
+                extendedSrf = extendedSrf.Extend((IsoStatus)i,dist, true) ?? extendedSrf;
 
             // Reverse returns a new surface; the direction-0 reversal assigned to nothing leaves
             // extendedSrf as it was.
