@@ -60,7 +60,7 @@ namespace Soltavex.RhinoUtils
 
         public void Unlock()
         {
-            foreach (Guid id in visibleObjsAtStart)
+            foreach (Guid id in visibleObjsAtStart.Except(lockedObjsAtStart))
                 RhinoDoc.ActiveDoc.Objects.Unlock(id, true);
         }
 
