@@ -30,6 +30,9 @@ namespace Soltavex.RhinoUtils
             if (extensionLength != 0)
                 intersectionCurve = crvs[0].Extend(CurveEnd.Both, extensionLength, CurveExtensionStyle.Smooth);
 
+            if (intersectionCurve == null)
+                return null;
+
             Point3d[] divPts;
             // DivideByCount with true includes the end points, so divisions segments give
             // divisions + 1 mitre lines.
