@@ -21,11 +21,11 @@ namespace Soltavex.RhinoUtils.Utilities
 
             try
             {
-                // Only FormatException is caught; input beyond the int range raises
-                // OverflowException, which escapes after finally runs.
+                // FormatException and OverflowException (input beyond the int range) are caught
+                // and reported the same way.
                 output = Convert.ToInt32(input);
             }
-            catch (FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
                 maskedTxtBox.TextColor = Colors.White;
                 maskedTxtBox.BackgroundColor = Colors.DarkRed;
