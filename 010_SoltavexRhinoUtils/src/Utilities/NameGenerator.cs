@@ -69,7 +69,7 @@ namespace Soltavex.RhinoUtils.Utilities
             bool hasNum = startString.Any(c => char.IsDigit(c) || (c < 'A' || c > 'Z'));
 
             // StartDefault is used as given and is not checked against these rules.
-            if (startString.Length > 6)
+            if (startString.Length > 6 || startString.Length == 0)
             {
                 startString = StartDefault;
             }
@@ -142,7 +142,7 @@ namespace Soltavex.RhinoUtils.Utilities
 
             // Leading zeros are not trimmed here, because '0' is a valid symbol in this alphabet.
             string startString = StartString.ToUpper();
-            if (startString.Length > 6)
+            if (startString.Length > 6 || startString.Length == 0)
             {
                 startString = StartDefault;
             }
@@ -170,7 +170,7 @@ namespace Soltavex.RhinoUtils.Utilities
                 }
                 num = num + i - 1;
                 string c1 = characters[0];
-                // With an empty start string, num is -1 at i = 0. The negative index throws, so
+                // If StartDefault is empty as well, num is -1 at i = 0. The negative index throws, so
                 // "A" is kept.
                 try
                 {
