@@ -1039,6 +1039,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper
                 CurrentArchive = this.SourceDefinition.OriginalArchive,
                 Document = copyProcessor.gH_Document,
                 inputs = copyProcessor.Inputs,
+                authenticators = copyProcessor.Authenticators,
                 Output = copyProcessor.Outputs[0],
                 MetaDataOutput = copyProcessor?.MetaData[0],
             };
