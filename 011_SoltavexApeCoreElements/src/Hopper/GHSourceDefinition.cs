@@ -127,6 +127,8 @@ namespace Soltavex.Ape.Core.Elements.Hopper
 
         public bool RefersToSameDefinition(GHSourceDefinition gHSourceDefinition)
         {
+            if (string.IsNullOrEmpty(this.FilePath) || string.IsNullOrEmpty(gHSourceDefinition.FilePath))
+                return ReferenceEquals(this, gHSourceDefinition);
             return Path.GetFullPath(this.FilePath).Equals(Path.GetFullPath(gHSourceDefinition.FilePath), StringComparison.InvariantCultureIgnoreCase);
         }
 
