@@ -64,7 +64,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                 go.SetCustomGeometryFilter((x, y, z) => (y is Curve c && c.IsCircle(doc.ModelAbsoluteTolerance)));
                 go.Get();
 
-                // An empty entry counts as not Success and is reported as cancelled.
+                // An empty entry counts as Success; it picks nothing and ends in Default.
                 if (go.CommandResult() != Result.Success) return CommandLineResult.Cancelled;
                 Curve curve = null;
 
@@ -85,13 +85,13 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                     catch (FormatException) { RhinoApp.WriteLine("Invalid Guid format"); return CommandLineResult.Failed; }
                     catch { return CommandLineResult.Failed; }
                 }
-                else curve = go.Object(0).Curve();
+                else if (go.Result() == GetResult.Object) curve = go.Object(0).Curve();
 
                 // Curves that are circular only within tolerance are converted; the command-line
-                // transform is not applied here.
+                // transform is applied to the result.
                 if (curve != null && curve.TryGetCircle(out Circle circle, doc.ModelAbsoluteTolerance))
                 {
-                    ParamValue = new List<Circle> { circle };
+                    ParamValue = new List<Circle> { GetTransformObject(circle, transform) };
                     return CommandLineResult.NewValue;
                 }
             }
