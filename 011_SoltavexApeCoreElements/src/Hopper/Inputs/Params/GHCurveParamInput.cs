@@ -119,7 +119,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                         return CommandLineResult.Failed;
                     }
                 }
-                else
+                else if (go.Result() == GetResult.Object)
                 {
                     //Otherwise the GetObject has retrieved the curve from viewport
                     curve = go.Object(0).Curve();
