@@ -104,13 +104,13 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
             // Only single values can be typed; a list with several paths is left alone.
             if (ParamAccess == GH_ParamAccess.item || ParamValue.Count == 1)
             {
-                string wanted_string = ParamValue[0];
+                string wanted_string = ParamValue.FirstOrDefault() ?? string.Empty;
                 if (RhinoGet.GetString("Enter " + Name + " value", true, ref wanted_string) == Result.Cancel)
                     return CommandLineResult.Cancelled;
 
                 // Input holding invalid path characters, or equal to the current path, is ignored
                 // and reported as the default result.
-                if (wanted_string.IndexOfAny(System.IO.Path.GetInvalidPathChars()) == -1 && wanted_string != ParamValue[0])
+                if (wanted_string.IndexOfAny(System.IO.Path.GetInvalidPathChars()) == -1 && wanted_string != (ParamValue.FirstOrDefault() ?? string.Empty))
                 {
                     ParamValue = new List<string> { wanted_string };
                     return CommandLineResult.NewValue;
