@@ -57,9 +57,8 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
 
             if (this.UntransformedValue != null)
             {
-                // Select(geo => geo) copies only the list; the list items are the same geometry
-                // objects as in UntransformedValue.
-                clone = this.UntransformedValue.Select(geo => geo).ToList(); // Deep copy, clone geometry list from UntransformedValue
+                // Duplicate copies each geometry object, so UntransformedValue is left as it was.
+                clone = this.UntransformedValue.Select(geo => (T)geo.Duplicate()).ToList(); // Deep copy, clone geometry list from UntransformedValue
             }
             else
             {
@@ -71,8 +70,8 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
             for (var i = 0; i < clone.Count; i++)
             {
                 var obj = clone[i];
-                // Transform mutates each shared object in place, so calling ApplyTransform twice
-                // applies the transform twice to the same objects.
+                // Transform mutates each object in place; with a snapshot these are duplicates, so
+                // each call starts from the untransformed geometry.
                 obj.Transform(transform);
                 clone[i] = obj;
             }
