@@ -64,23 +64,25 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
 
         public override CommandLineResult SetFromRhinoCommandLine(RhinoDoc doc, Transform transform)
         {
-            // ParamValue[0] requires at least one plane; with item access and an empty list, this
-            // line throws.
+            // With item access and an empty list, the prompt runs with no current plane.
             if (this.ParamAccess == GH_ParamAccess.item || this.ParamValue.Count == 1)
             {
-                // The out parameter overwrites this initial value, so it serves only as a
-                // placeholder.
-                Plane value = this.ParamValue[0];
+                // The out parameter sets the value.
+                Plane value;
                 
-                // Only Cancel is checked; other non-success results continue and are compared with
-                // the current plane.
-                if (RhinoGet.GetPlane(out value) == Result.Cancel)
+                // Cancel yields Cancelled; any other non-success result leaves the current value as it is.
+                var getResult = RhinoGet.GetPlane(out value);
+                if (getResult == Result.Cancel)
                 {
                     return CommandLineResult.Cancelled;
                 }
+                if (getResult != Result.Success)
+                {
+                    return CommandLineResult.Default;
+                }
 
                 // An unchanged plane yields Default and leaves the current value as it is.
-                if (value != this.ParamValue[0])
+                if (this.ParamValue.Count == 0 || value != this.ParamValue[0])
                 {
                     value.Transform(transform);
                     // Assigns ParamValue directly, so UntransformedValue keeps its previous
