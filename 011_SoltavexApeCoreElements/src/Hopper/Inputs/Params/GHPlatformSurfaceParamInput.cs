@@ -84,7 +84,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                         return CommandLineResult.Failed;
                     }
                 }
-                else
+                else if (getObject.Result() == GetResult.Object)
                     surface = getObject.Object(0).Surface();
 
                 // A lookup that found neither a single-face brep nor a surface leaves surface null
@@ -379,19 +379,19 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
 
         public override CommandLineResult SetFromRhinoCommandLine(RhinoDoc doc, Transform transform)
         {
-            // Only an item parameter or a single-value list is prompted for. ParamValue[0] throws
-            // on an empty list when the access is item.
+            // Only an item parameter or a single-value list is prompted for. An empty list offers
+            // the type's default value when the access is item.
             if (ParamAccess == GH_ParamAccess.item || ParamValue.Count == 1)
             {
-                int i = ParamValue[0];
+                int i = ParamValue.Count > 0 ? ParamValue[0] : default;
                 // The current value is offered as the default, and an empty entry is accepted.
                 // Only an explicit cancel aborts.
                 if (RhinoGet.GetInteger("Enter " + Name + " value", true, ref i) == Result.Cancel)
                     return CommandLineResult.Cancelled;
 
-                // Reassigns only when the number changed, so entering the same value returns
-                // Default and does not trigger recomputation.
-                if (i != ParamValue[0])
+                // Reassigns only when there was no value or the number changed, so entering the
+                // same value returns Default and does not trigger recomputation.
+                if (ParamValue.Count == 0 || i != ParamValue[0])
                 {
                     // Going through the ParamValue setter sets Value, which in turn stores the new
                     // list as persistent data.
