@@ -82,8 +82,8 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
             if (this.ParamAccess == GH_ParamAccess.item || this.ParamValue.Count == 1)
             {
                 // ParamValue[0] requires at least one entry; with item access and an empty list,
-                // this line throws.
-                string value = this.ParamValue[0];
+                // the prompt starts from an empty string.
+                string value = this.ParamValue.Count > 0 ? this.ParamValue[0] : "";
                 // The true argument allows an empty reply; only Cancel aborts.
                 if (RhinoGet.GetString("Enter " + this.Name + " value", true, ref value) == Result.Cancel)
                 {
@@ -91,7 +91,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                 }
 
                 // An unchanged string returns Default so the value is not set again.
-                if (value != this.ParamValue[0])
+                if (this.ParamValue.Count == 0 || value != this.ParamValue[0])
                 {
                     this.ParamValue = new List<string>() { value };
                     return CommandLineResult.NewValue;
