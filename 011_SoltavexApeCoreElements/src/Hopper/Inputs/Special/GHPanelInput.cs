@@ -156,7 +156,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Special
         public override CommandLineResult SetFromRhinoCommandLine(RhinoDoc doc, Transform transform)
         {
             // Only one line is edited at the prompt; multi-line list values are left as they are.
-            if (ParamAccess == GH_ParamAccess.item || StringValues.Count == 1)
+            if ((ParamAccess == GH_ParamAccess.item && !Multiline) || StringValues.Count == 1)
             {
                 var cur = StringValues[0];
                 var res = RhinoGet.GetString("Enter " + Name + " value", true, ref cur);
