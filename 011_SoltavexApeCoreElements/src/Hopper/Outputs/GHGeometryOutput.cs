@@ -42,7 +42,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Outputs
                     }
                     var goog = (ApeGeometryObject)Utility.InvokeGetter(item, "Value");
 
-                    if (goog.GetType() == typeof(ApeGeometryObject))//cant do this with ItemType so easier done like this
+                    if (goog?.GetType() == typeof(ApeGeometryObject))//cant do this with ItemType so easier done like this
                         apeObjs.Add(goog);
                 }
                 val.Add(apeObjs);
