@@ -38,7 +38,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Outputs
                 List<ApeMetaDataObject> apeObjs = new List<ApeMetaDataObject>();
                 foreach (var item in branch)
                 {
-                    apeObjs.Add((ApeMetaDataObject)Utility.InvokeGetter(item, "Value"));
+                    apeObjs.Add(item is null ? null : (ApeMetaDataObject)Utility.InvokeGetter(item, "Value"));
                 }
                 val.Add(apeObjs);
             }
@@ -52,7 +52,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Outputs
                 return null;
 
             
-            return ParamValue.SelectMany(l => l).Select(o => o.MetaData);
+            return ParamValue.SelectMany(l => l).Where(o => o != null).Select(o => o.MetaData);
         }
 
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
