@@ -36,7 +36,23 @@ namespace Soltavex.Ape.Core.Elements.UIAdapters
             // At this point no controls have been built yet, so this call changes no binder;
             // AssignTransform is called again after rebuilding in RefreshAdapter.
             AssignTransform();
-            GHElement.StateChanged += OnStageChanged;
+            SubscribeStateChanged(new WeakReference<GHElementAdapter>(this));
+        }
+        private static void SubscribeStateChanged(WeakReference<GHElementAdapter> weakAdapter)
+        {
+            // The static event holds only a weak reference, so a discarded adapter can be collected.
+            void Handler(object sender, GHElementStateChangedEvent e)
+            {
+                if (weakAdapter.TryGetTarget(out GHElementAdapter adapter))
+                {
+                    adapter.OnStageChanged(sender, e);
+                }
+                else
+                {
+                    GHElement.StateChanged -= Handler;
+                }
+            }
+            GHElement.StateChanged += Handler;
         }
         protected override bool SetUpdateAllInstances(bool value)
         {
