@@ -42,6 +42,7 @@ namespace Soltavex.Ape.UI
             this.colorButton.Height = 24;
             this.colorButton.BackgroundColor = Color.FromArgb(255, 255, 255);
             this.colorButton.Click += OnButtonClicked;
+            Content = this.colorButton;
         }
 
         public ApeColorPickerButtonNew(Color value)
