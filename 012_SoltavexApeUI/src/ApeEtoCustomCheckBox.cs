@@ -14,7 +14,9 @@ namespace Soltavex.Ape.UI
             CheckBox newCheck = new CheckBox();
 
             newCheck.Checked = isChecked;
-            newCheck.Bind<bool>("Value", this, "Checked", DualBindingMode.TwoWay);
+            // Value is set first, as the binding starts by writing Value into the box.
+            Value = isChecked;
+            newCheck.Bind<bool>("Checked", this, "Value", DualBindingMode.TwoWay);
 
             // Value is written from the event as well as through the binding, so a click always
             // ends with Value matching the box.
