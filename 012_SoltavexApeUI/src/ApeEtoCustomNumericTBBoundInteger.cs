@@ -24,18 +24,18 @@ namespace Soltavex.Ape.UI
             newTB.Bind<int>("Text", sourceObject, property.Name, DualBindingMode.OneWay);
             newTB.KeyDown += (o, e) =>
             {
-                // Unlike the double box, nothing catches here: an empty text makes Convert.ToInt32
-                // throw out of the key handler.
-                if (e.Key == Keys.Enter)
+                // Text that does not parse as an integer, such as an empty box, is not written.
+                if (e.Key == Keys.Enter && int.TryParse(newTB.Text, out int value))
                 {
-                    property.SetValue(sourceObject, Convert.ToInt32(newTB.Text));
+                    property.SetValue(sourceObject, value);
                 }
             };
 
             newTB.LostFocus += (o, e) =>
             {
-                // Also throws on an empty box when focus leaves.
-                property.SetValue(sourceObject, Convert.ToInt32(newTB.Text));
+                // Same when focus leaves: an empty box is not written.
+                if (int.TryParse(newTB.Text, out int value))
+                    property.SetValue(sourceObject, value);
             };
 
             Padding = new Padding(HorizontalPadding, MinPadding, 0, MinPadding);
