@@ -66,7 +66,7 @@ namespace Soltavex.Ape.UI.Bricks
       {
         // Builds the default caption from the extension without its dot, e.g. "out.csv" gives
         // "Export to CSV".
-        button.Text = "Export to " + Path.GetExtension(spark.FilePath).Remove(0, 1).ToUpper();
+        button.Text = "Export to " + Path.GetExtension(spark.FilePath).TrimStart('.').ToUpper();
       }
       button.ToolTip = spark.FilePath;
       Content = GetBrickBorderLayout(GetLayout());
