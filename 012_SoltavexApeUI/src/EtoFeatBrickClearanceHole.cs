@@ -52,6 +52,7 @@ namespace Soltavex.Ape.UI
         public void SetProperties()
         {
             diameterTextBox.Value = ClearanceHoleBinder.Value.Diameter;
+            Diameter = ClearanceHoleBinder.Value.Diameter;
             Depth = ClearanceHoleBinder.Value.Depth;
             ThroughAll = ClearanceHoleBinder.Value.ThroughAll;
             IsBrickExpanded = ClearanceHoleBinder.Expanded;

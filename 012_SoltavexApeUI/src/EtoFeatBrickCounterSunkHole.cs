@@ -90,6 +90,7 @@ namespace Soltavex.Ape.UI
         public void SetProperties()
         {
             diameterTextBox.Value = CountersunkBinder.Value.Diameter;
+            Diameter = CountersunkBinder.Value.Diameter;
             Depth = CountersunkBinder.Value.Depth;
             ThroughAll = CountersunkBinder.Value.ThroughAll;
             HeadDiameter = CountersunkBinder.Value.HeadDiameter;

@@ -97,8 +97,9 @@ namespace Soltavex.Ape.UI
 
         public void SetProperties()
         {
-            // The diameter box is set directly rather than through the Diameter property.
+            // The diameter box and the Diameter property both take the stored diameter.
             diameterTextBox.Value = SteppedHoleBinder.Value.Diameter;
+            this.Diameter = SteppedHoleBinder.Value.Diameter;
             
             this.Depth = SteppedHoleBinder.Value.Depth;
             this.ThroughAll = SteppedHoleBinder.Value.ThroughAll;

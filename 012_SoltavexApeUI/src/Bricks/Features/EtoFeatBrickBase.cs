@@ -63,7 +63,7 @@ namespace Soltavex.Ape.UI.Bricks.Features
       }
     }
     
-    private double tempDiameter;
+    private double tempDiameter = defaultDiameter;
 
     public double Diameter
     {
