@@ -304,6 +304,8 @@ namespace Soltavex.Ape.UI
                 // Passing true replaces the original object, and the returned id is selected
                 // again.
                 var id = RhinoDoc.ActiveDoc.Objects.Transform(RhinoObjID, xform, true);
+                if (id != Guid.Empty)
+                    UpdateBrickValue(id);
                 RhinoDoc.ActiveDoc.Objects.Select(id, true);
             }
             finally
