@@ -227,6 +227,8 @@ namespace Soltavex.Ape.UI
                             // restores the old box.
                             RhinoDoc.ActiveDoc.Objects.Delete(RhinoObjID, true);
                             var id = RhinoDoc.ActiveDoc.Objects.AddBox(Value[0], att);
+                            RhinoObjID = id;
+                            RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(id);
                             RhinoDoc.ActiveDoc.Objects.Select(id, true);
                         }
                         catch { }
@@ -382,6 +384,9 @@ namespace Soltavex.Ape.UI
             tempWidth = Math.Round(((BoxPickerBinder)Binder).Value[0].X.Length, UIStyles.etoPanelRounding);
             tempDepth = Math.Round(((BoxPickerBinder)Binder).Value[0].Y.Length, UIStyles.etoPanelRounding);
             tempHeight = Math.Round(((BoxPickerBinder)Binder).Value[0].Z.Length, UIStyles.etoPanelRounding);
+            OnPropertyChanged("BrickWidth");
+            OnPropertyChanged("BrickDepth");
+            OnPropertyChanged("BrickHeight");
             SuspendUpdate = false;
         }
 
@@ -505,7 +510,9 @@ namespace Soltavex.Ape.UI
                 // object's settings.
                 var att = RhinoObj.Attributes.Duplicate();
                 RhinoDoc.ActiveDoc.Objects.Delete(RhinoObjID, true);
-                RhinoDoc.ActiveDoc.Objects.AddBox(box, att);
+                var newId = RhinoDoc.ActiveDoc.Objects.AddBox(box, att);
+                RhinoObjID = newId;
+                RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(newId);
                 Value = new List<Box>() { box };
                 RhinoDoc.ActiveDoc.Views.Redraw();
                 RhinoDoc.ActiveDoc.Objects.Select(RhinoObjID, true);
