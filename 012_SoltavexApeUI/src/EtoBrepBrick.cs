@@ -113,8 +113,8 @@ namespace Soltavex.Ape.UI
                     Binder.Expanded = this.IsBrickExpanded;
                     var UIAdapter = (IRhinoUIAdapter)Adapter;
                     ApeDefinitionTable.Modify(Adapter, UIAdapter.UpdateAllInstances, true);
-                    // RefreshProperties sets the backing fields directly, so no PropertyChanged is
-                    // raised for the three display properties.
+                    // RefreshProperties sets the three display properties, which raise their own
+                    // PropertyChanged.
                     RefreshProperties();
                     Rhino.RhinoDoc.ActiveDoc.Views.Redraw();
                 }
@@ -126,7 +126,7 @@ namespace Soltavex.Ape.UI
             var breps = GeometryOps.GHGetMultipleObjects(Rhino.DocObjects.ObjectType.Brep);
             var listBreps = new List<Rhino.Geometry.Brep>();
             // Invalid breps are dropped, so the stored list can be shorter than the selection, and
-            // empty if none are valid.
+            // nothing is stored if none are valid.
             if (breps != null && breps.Count > 0)
             {
                 foreach (var item in breps)
@@ -136,8 +136,12 @@ namespace Soltavex.Ape.UI
                 }
                 // Value is set before ListDataStore, so the Value handler has already updated the
                 // binder when the list text changes.
-                Value = listBreps;
-                ListDataStore = UIStringOperations.GetBrepListStrings(listBreps);
+                if (listBreps.Count > 0)
+                {
+                    Value = listBreps;
+                    ListDataStore = UIStringOperations.GetBrepListStrings(listBreps);
+                }
+                else Rhino.RhinoApp.WriteLine(PromptMessages.etoErrors_NoSelectionGetGeometry);
             }
 
             else Rhino.RhinoApp.WriteLine(PromptMessages.etoErrors_NoSelectionGetGeometry);
@@ -195,6 +199,7 @@ namespace Soltavex.Ape.UI
                             Rhino.RhinoDoc.ActiveDoc.Objects.Delete(RhinoObjID, true);
                             Guid crvID = Rhino.RhinoDoc.ActiveDoc.Objects.AddBrep(Value[0], attributes);
                             Rhino.RhinoDoc.ActiveDoc.Objects.Select(crvID);
+                            RhinoObjID = crvID;
                         }
                         catch
                         { }
@@ -267,9 +272,9 @@ namespace Soltavex.Ape.UI
         }
         public void RefreshProperties()
         {
-            tempBrepFaceCount = Value[0].Faces.Count().ToString();
-            tempBrepIsClosed = Value[0].IsSolid.ToString();
-            tempBrepNakedEdgeCount = Value[0].DuplicateNakedEdgeCurves(true,true).Count().ToString();
+            BrepFaceCount = Value[0].Faces.Count().ToString();
+            BrepIsClosed = Value[0].IsSolid.ToString();
+            BrepNakedEdgeCount = Value[0].DuplicateNakedEdgeCurves(true,true).Count().ToString();
         }
 
         Control GetQuickEditLayout()
