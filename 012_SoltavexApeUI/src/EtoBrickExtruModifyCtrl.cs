@@ -111,9 +111,11 @@ namespace Soltavex.Ape.UI
                 // afterwards.
                 ObjectAttributes attr = RhinoObj.Attributes.Duplicate();
                 RhinoDoc.ActiveDoc.Objects.Delete(id, true);
-                // AddExtrusion returns a new id; RhinoObjID is not updated here, so later calls
-                // that use RhinoObjID still refer to the deleted object.
+                // AddExtrusion returns a new id, which is stored in RhinoObjID so later calls
+                // refer to the new object.
                 Guid targGUID = RhinoDoc.ActiveDoc.Objects.AddExtrusion(newExt, attr);
+                RhinoObjID = targGUID;
+                RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(targGUID);
                 RhinoDoc.ActiveDoc.Objects.Select(targGUID, true);
                 RhinoDoc.ActiveDoc.Views.Redraw();
             }
@@ -134,9 +136,9 @@ namespace Soltavex.Ape.UI
         {
             try
             {
-                // The outer radius comes from OuterProfile, not OuterRadius, so typing a new
-                // OuterRadius does not by itself change the cylinder built here.
-                Cylinder c = new Cylinder(OuterProfile, ExtrusionHeight);
+                // The outer circle takes its plane from OuterProfile and its radius from
+                // OuterRadius, so typing a new OuterRadius changes the cylinder built here.
+                Cylinder c = new Cylinder(new Circle(OuterProfile.Plane, OuterRadius), ExtrusionHeight);
                 Extrusion newTube = Extrusion.CreatePipeExtrusion(c, InnerRadius, CapTop, CapBottom);
                 ReplaceTube(RhinoObjID, newTube);
             }
@@ -163,8 +165,10 @@ namespace Soltavex.Ape.UI
             // so a non-round tube shows empty profiles.
             Value[0].Profile3d(0,0).TryGetCircle(out var t0);
             _outerProfile = t0;
+            _outerRadius = t0.Radius;
             Value[0].Profile3d(1,0).TryGetCircle(out var t1);
             _innerProfile = t1;
+            _innerRadius = t1.Radius;
             SuspendUpdate = false;
             Content = GetLayout();
 
