@@ -259,8 +259,15 @@ namespace Soltavex.Ape.UI
                         straight.Add(cir);
                     }
                 }
-                Value = straight;
-                ListDataStore = UIStringOperations.GetCircleListStrings(straight);
+                if (straight.Count > 0)
+                {
+                    Value = straight;
+                    ListDataStore = UIStringOperations.GetCircleListStrings(straight);
+                }
+                else
+                {
+                    RhinoApp.WriteLine(PromptMessages.etoErrors_NoSelectionGetGeometry);
+                }
             }
             else
             {
@@ -460,13 +467,13 @@ namespace Soltavex.Ape.UI
 
         public void RefreshProperties()
         {
-            // Fields are written directly, so no PropertyChanged is raised and no circle is
+            // SuspendUpdate is set, so the setters raise PropertyChanged but no circle is
             // rebuilt.
             SuspendUpdate = true;
 
-            _circleOrigin = Binder.Value[0].Center;
-            _originCoordinates = UIStringOperations.GetCoordinateString(Binder.Value[0].Center);
-            _circleRadius = Math.Round(Binder.Value[0].Radius, UIStyles.etoPanelRounding);
+            Origin = Binder.Value[0].Center;
+            OriginCoordinates = UIStringOperations.GetCoordinateString(Binder.Value[0].Center);
+            CircleRadius = Math.Round(Binder.Value[0].Radius, UIStyles.etoPanelRounding);
 
             SuspendUpdate = false;
         }
