@@ -56,6 +56,8 @@ namespace Soltavex.Ape.UI
                 {
                     if (Value[0].IsValid)
                     {
+                        Value[0].Surfaces[0].TryGetCone(out Cone newCone);
+                        ConeBrep = newCone;
                         uint undoRecord = RhinoDoc.ActiveDoc.BeginUndoRecord("Updating Brep Object");
                         try
                         {
@@ -346,10 +348,9 @@ namespace Soltavex.Ape.UI
                     Value[0].Edges[2].TryGetCircle(out Circle apexCircle);
 
                     axis = new Line(baseCircle.Center, apexCircle.Center);
-                    // Absolute coordinate differences are used, so the direction always points
-                    // into the positive octant; e.g. centres (0,0,5) and (0,0,0) give (0,0,1),
-                    // scaled to (0,0,newHeight).
-                    axisVector = new Vector3d(Math.Abs(baseCircle.Center.X - apexCircle.Center.X), Math.Abs(baseCircle.Center.Y - apexCircle.Center.Y), Math.Abs(baseCircle.Center.Z - apexCircle.Center.Z));
+                    // The direction runs from the base centre to the top centre; e.g. centres
+                    // (0,0,0) and (0,0,5) give (0,0,1), scaled to (0,0,newHeight).
+                    axisVector = apexCircle.Center - baseCircle.Center;
                     axisVector.Unitize();
                     axisVector *= newHeight;
 
@@ -371,7 +372,7 @@ namespace Soltavex.Ape.UI
                     Value[0].Surfaces[0].TryGetCone(out Cone cone);
                     Point3d apexPt = ConeBrep.ApexPoint;
 
-                    axisVector = new Vector3d(Math.Abs(baseCircle.Center.X - apexPt.X), Math.Abs(baseCircle.Center.Y - apexPt.Y), Math.Abs(baseCircle.Center.Z - apexPt.Z));
+                    axisVector = apexPt - baseCircle.Center;
                     axisVector.Unitize();
                     axisVector *= newHeight;
                     // The new apex is the base centre moved by axisVector, so its distance from
