@@ -34,7 +34,7 @@ public class EtoCoordinateTextbox : ApeEtoCustomBase<string>
             Height = ControlHeight,
         };
 
-        tbNewColumn.Bind<string>("Value", this, "Text");
+        tbNewColumn.Bind<string>("Text", this, "Value", DualBindingMode.OneWay);
 
         // F3 commits only non-blank text; a bad match turns the text red and leaves Value
         // unchanged.
