@@ -260,7 +260,7 @@ namespace Soltavex.Ape.UI
             if (Value[0].IsClosed)
             {
                 this.tempStatus = PromptMessages.etoProp_StatusClosed;
-                this.tempArea = Math.Round(AreaMassProperties.Compute(Value[0]).Area, UIStyles.etoPanelRounding).ToString();
+                this.tempArea = Math.Round(AreaMassProperties.Compute(Value[0])?.Area ?? 0, UIStyles.etoPanelRounding).ToString();
             }
             else
             {
@@ -286,8 +286,9 @@ namespace Soltavex.Ape.UI
                         // be found by this id afterwards.
                         RhinoDoc.ActiveDoc.Objects.Delete(RhinoObjID, true);
                         var newID = RhinoDoc.ActiveDoc.Objects.AddCurve(Value[0], rhObjAttr);
-                        // The new object gets a new id, but RhinoObjID keeps the old one, so a
-                        // second edit deletes by an id that no longer exists.
+                        // The new object gets a new id, so RhinoObjID is moved to it and the next
+                        // edit deletes the current object.
+                        RhinoObjID = newID;
                         RhinoDoc.ActiveDoc.Objects.Select(newID, true);
 
                     }
