@@ -46,9 +46,9 @@ namespace Soltavex.Ape.UI
                     ButtonColor = _buttonColor;
                 else
                 {
-                    // Stores the current background before the hover colour is shown, so that
+                    // Stores the current button colour before the hover colour is shown, so that
                     // checking again restores it.
-                    _buttonColor = BackgroundColor;
+                    _buttonColor = ButtonColor;
                     ButtonColor = HoverColor;
                 }
 
