@@ -85,9 +85,10 @@ namespace Soltavex.Ape.UI
                             var oldObjectAttributes = RhinoDoc.ActiveDoc.Objects.FindId(RhinoObjID).Attributes.Duplicate();
                             // The attributes are copied before the delete because the old object
                             // cannot be looked up by its id afterwards. The new object gets a new
-                            // id, and RhinoObjID still holds the old one.
+                            // id, which is then stored in RhinoObjID.
                             RhinoDoc.ActiveDoc.Objects.Delete(RhinoObjID, true);
                             Guid obGuid = RhinoDoc.ActiveDoc.Objects.AddExtrusion(Value[0], oldObjectAttributes);
+                            RhinoObjID = obGuid;
                             RhinoDoc.ActiveDoc.Objects.Select(obGuid);
                         }
                         catch
