@@ -53,6 +53,8 @@ namespace Soltavex.Ape.UI
                             RhinoDoc.ActiveDoc.Objects.Delete(RhinoObjID, true);
                             Guid newGUID = RhinoDoc.ActiveDoc.Objects.AddExtrusion(Value[0], atts);
                             RhinoDoc.ActiveDoc.Objects.Select(newGUID, true);
+                            RhinoObjID = newGUID;
+                            RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(newGUID);
 
                         }
                         catch { }
@@ -215,8 +217,8 @@ namespace Soltavex.Ape.UI
         }
 
         /// <summary>
-        /// Replaces the object directly rather than through Value, so Value and RhinoObjID still
-        /// point to the old object afterwards.
+        /// Replaces the object directly rather than through Value, so Value still
+        /// holds the old geometry afterwards.
         /// </summary>
         private void ReplaceCylinder(Extrusion newExt)
         {
@@ -226,6 +228,8 @@ namespace Soltavex.Ape.UI
                 RhinoDoc.ActiveDoc.Objects.Delete(RhinoObjID, true);
                 Guid newGUID = RhinoDoc.ActiveDoc.Objects.AddExtrusion(newExt, attributes);
                 RhinoDoc.ActiveDoc.Objects.Select(newGUID, true);
+                RhinoObjID = newGUID;
+                RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(newGUID);
                 RhinoDoc.ActiveDoc.Views.Redraw();
             }
             else
