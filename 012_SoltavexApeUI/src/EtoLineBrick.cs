@@ -27,6 +27,7 @@ namespace Soltavex.Ape.UI
         private string _startCoordinate;
         private string _endCoordinate;
         private string _length;
+        private bool _pickingEnd;
         /// <summary>
         /// These PropertyInfo entries are handed to the coordinate text boxes, so the quoted names
         /// must match the StartCoordinate and EndCoordinate properties exactly, or GetProperty
@@ -227,6 +228,8 @@ namespace Soltavex.Ape.UI
             // restores the previous geometry.
             PropertyChanged += (o, e) => { if (e.PropertyName == "Value")
                 {
+                    _start = Value[0].From;
+                    _end = Value[0].To;
                     // An invalid first line, such as a zero-length line with equal endpoints, is
                     // reported on the command line and never written to the document.
                     if (Value[0].IsValid)
@@ -306,9 +309,9 @@ namespace Soltavex.Ape.UI
             Binder.ReadOnly);
 
             var StartPointButton = new ApeEtoCustomButton(PromptMessages.etoPropLineStart);
-            ((Container)StartPointButton).Children.ToList()[0].MouseDown += (o, e) => { GetPoint(o, e, new Point3d(Start)); };
+            ((Container)StartPointButton).Children.ToList()[0].MouseDown += (o, e) => { _pickingEnd = false; GetPoint(o, e, new Point3d(Start)); };
             var EndPointButton = new ApeEtoCustomButton(PromptMessages.etoPropLineEnd);
-            ((Container)EndPointButton).Children.ToList()[0].MouseDown += (o, e) => { GetPoint(o, e, new Point3d(End)); };
+            ((Container)EndPointButton).Children.ToList()[0].MouseDown += (o, e) => { _pickingEnd = true; GetPoint(o, e, new Point3d(End)); };
 
             // The start button goes into the label column and the end button into the input
             // column, so both appear on one row.
@@ -454,11 +457,14 @@ namespace Soltavex.Ape.UI
                 pt = defaultPt;
             }
 
-            // Start is assigned only when the pick reports isStart; otherwise the prompt reports
-            // no selection.
+            // The picked point is assigned only when the pick reports isStart; otherwise the
+            // prompt reports no selection.
             if (pt.IsValid && isStart)
             {
-                Start = pt;
+                if (_pickingEnd)
+                    End = pt;
+                else
+                    Start = pt;
                 return;
             }
             RhinoApp.WriteLine(PromptMessages.etoErrors_NoSelectionGetGeometry);
