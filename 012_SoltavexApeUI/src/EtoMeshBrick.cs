@@ -171,6 +171,7 @@ namespace Soltavex.Ape.UI
                         ObjectAttributes attributes = RhinoDoc.ActiveDoc.Objects.FindId(RhinoObjID).Attributes.Duplicate();
                         RhinoDoc.ActiveDoc.Objects.Delete(RhinoObjID, true);
                         var newID = RhinoDoc.ActiveDoc.Objects.AddMesh(Value[0], attributes);
+                        RhinoObjID = newID;
                         RhinoDoc.ActiveDoc.Objects.Select(newID);
                         // On a failure partway the old object may already be deleted; the finally
                         // block still closes the undo record so the document stays undoable.
