@@ -68,9 +68,9 @@ namespace Soltavex.Ape.UI
             // computed over the whole brep, while the centre point uses only the first face.
             _area = Math.Round(AreaMassProperties.Compute(Value[0]).Area, UIStyles.etoPanelRounding).ToString();
 
-            // Any trim counts, so a plain untrimmed face that still has its boundary trims shows
-            // as trimmed.
-            _isTrimmed = (Value[0].Trims.Count > 0).ToString();
+            // The brep counts as trimmed unless its single face matches its underlying surface,
+            // so a plain face with only its boundary trims shows as untrimmed.
+            _isTrimmed = (!Value[0].IsSurface).ToString();
             _centerCoordinates = UIStringOperations.GetCoordinateString(AreaMassProperties.Compute(Value[0].Faces[0]).Centroid);
 
             Content = GetQuickEditLayout();

@@ -34,6 +34,17 @@ namespace Rhino.Geometry
     public BrepSurfaceList Surfaces => new BrepSurfaceList(this);
     public override bool IsValid => m_faces.Count > 0 && m_surfaces.All(s => s.IsValid);
     public bool IsSolid => m_faces.Count > 0 && m_edges.Count > 0 && m_edges.All(e => e.m_trims.Count == 2);
+    /// <summary>One face whose only loop runs through the four corners of its surface, so its trims are the surface's own edges.</summary>
+    public bool IsSurface
+    {
+      get
+      {
+        if (m_faces.Count != 1 || m_faces[0].m_loops.Count != 1 || m_vertices.Count != 4) return false;
+        var surface = m_faces[0].UnderlyingSurface(); Interval u = surface.Domain(0), v = surface.Domain(1);
+        var corners = new[] { surface.PointAt(u.T0, v.T0), surface.PointAt(u.T1, v.T0), surface.PointAt(u.T1, v.T1), surface.PointAt(u.T0, v.T1) };
+        return corners.All(c => m_vertices.Any(x => x.Location.DistanceTo(c) <= 1e-6));
+      }
+    }
     public BrepSolidOrientation SolidOrientation => !IsSolid ? BrepSolidOrientation.None : (SignedVolume() >= 0 ? BrepSolidOrientation.Outward : BrepSolidOrientation.Inward);
 
     internal override IEnumerable<Point3d> BoundingPoints()
