@@ -225,18 +225,18 @@ namespace Soltavex.Ape.UI
         }
 
         /// <summary>
-        /// Writes the backing fields directly under SuspendUpdate so the setters' rebuild logic
+        /// Sets the properties under SuspendUpdate so the setters' rebuild logic
         /// does not fire again and loop through Value.
         /// </summary>
         public void RefreshProperties()
         {
 
             SuspendUpdate = true;
-            this.planeOriginCoordinates = UIStringOperations.GetCoordinateString(Binder.Value[0].Origin);
+            this.PlaneOriginCoordinates = UIStringOperations.GetCoordinateString(Binder.Value[0].Origin);
             // Unlike SetProperties, the normal is formatted as a point coordinate string here.
-            this.planeNormalCoordinates = UIStringOperations.GetCoordinateString(new Point3d(Binder.Value[0].Normal));
-            this.planeOrigin = Binder.Value[0].Origin;
-            this.planeNormal = Binder.Value[0].Normal;
+            this.PlaneNormalCoordinates = UIStringOperations.GetCoordinateString(new Point3d(Binder.Value[0].Normal));
+            this.PlaneOrigin = Binder.Value[0].Origin;
+            this.PlaneNormal = Binder.Value[0].Normal;
             SuspendUpdate = false;
 
         }
