@@ -363,6 +363,16 @@ namespace Soltavex.Ape.UI
             // rotated surface they differ from the width and length.
             double side1 = corners[0].DistanceTo(corners[1]);
             double side2 = corners[1].DistanceTo(corners[2]);
+            double side3 = corners[0].DistanceTo(corners[4]);
+            if (side1 < RhinoMath.ZeroTolerance)
+            {
+                side1 = side3;
+            }
+
+            if (side2 < RhinoMath.ZeroTolerance)
+            {
+                side2 = side3;
+            }
 
             Plane plane;
             // The return value is ignored. If the face is not planar, plane keeps its default
@@ -396,8 +406,8 @@ namespace Soltavex.Ape.UI
         /// </summary>
         private void FlipSurface()
         {
-            // This flips the cached Brep in place without first reloading it from the document,
-            // unlike the other actions.
+            // This reloads the Brep from the document, like the other actions, and flips it in place.
+            this.UpdateBrickValue(this.RhinoObjID);
             this.Value[0].Flip();
 
             // Replace the Surface.
