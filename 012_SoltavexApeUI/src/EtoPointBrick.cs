@@ -111,10 +111,11 @@ namespace Soltavex.Ape.UI
 							// keeps the original object's layer, colour and other settings.
 							Rhino.DocObjects.ObjectAttributes rebuildAttributes = RhinoDoc.ActiveDoc.Objects.FindId(RhinoObjID).Attributes.Duplicate();
 							// The point is replaced by deleting and adding a new one, so its
-							// object ID changes. RhinoObjID still holds the deleted ID, so a
-							// second edit will find nothing and end in the catch.
+							// object ID changes. RhinoObjID is moved to the new ID so that a
+							// later edit finds the replacement point.
 							RhinoDoc.ActiveDoc.Objects.Delete(RhinoObjID, true);
 							Guid ptId = RhinoDoc.ActiveDoc.Objects.AddPoint(Value[0], rebuildAttributes);
+							RhinoObjID = ptId;
 							RhinoDoc.ActiveDoc.Objects.Select(ptId,true);
 						}
 						catch
