@@ -103,8 +103,8 @@ namespace Soltavex.Ape.UI
         // Should always be followed by resetting the value to the current rhino object state
         private void ReplaceGeometry()
         {
-            // The object is deleted and added again under a new id, while RhinoObjID keeps the old
-            // one, so a second call finds nothing and logs an error.
+            // The object is deleted and added again under a new id, which then replaces the bound
+            // ids, so a second call finds the current object.
             var polyline = RhinoDoc.ActiveDoc.Objects.FindId(RhinoObjID);
 
             if (polyline == null)
@@ -120,6 +120,9 @@ namespace Soltavex.Ape.UI
             RhinoDoc.ActiveDoc.Objects.Delete(RhinoObjID, true);
 
             var id = RhinoDoc.ActiveDoc.Objects.AddPolyline(Value, attributes);
+            GeometryId = id;
+            RhinoObjID = id;
+            RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(id);
             RhinoDoc.ActiveDoc.Objects.Select(id);
             RhinoDoc.ActiveDoc.Views.Redraw();
         }
@@ -508,8 +511,8 @@ namespace Soltavex.Ape.UI
 
         private void ReplaceObjectHelper(string undoName)
         {
-            // Looked up by GeometryId, which is never updated after an add, so once the object has
-            // been replaced, later edits made through this panel cannot find it.
+            // Looked up by GeometryId, which is updated after each add, so later edits made through
+            // this panel find the replaced object.
             var obj = RhinoDoc.ActiveDoc.Objects.FindId(GeometryId);
 
             if (obj == null)
@@ -532,6 +535,9 @@ namespace Soltavex.Ape.UI
 
                 var id = doc.Objects.AddPolyline(Value, atts);
                 doc.Objects.Select(id);    
+                GeometryId = id;
+                RhinoObjID = id;
+                RhinoObj = doc.Objects.FindId(id);
             });
 
              doc.Views.Redraw();
@@ -633,10 +639,23 @@ namespace Soltavex.Ape.UI
         /// </summary>
         public void DeleteSelectedSegment()
         {
+            bool wasClosed = Value.IsClosed;
             Point3d newPoint = Value.SegmentAt(SelectedSegmentIndex).PointAt(0.5);
             Value.Insert(SelectedSegmentIndex + 1, newPoint);
             Value.RemoveAt(SelectedSegmentIndex);
             Value.RemoveAt(SelectedSegmentIndex + 1);
+
+            if (wasClosed && !Value.IsClosed)
+            {
+                if (SelectedSegmentIndex == 0)
+                {
+                    Value[Value.Count - 1] = Value[0];
+                }
+                else
+                {
+                    Value[0] = Value[Value.Count - 1];
+                }
+            }
 
             ReplaceObjectHelper("Delete polyline segment");
         }
@@ -670,8 +689,8 @@ namespace Soltavex.Ape.UI
                 switch (BBoxComputationIndex)
                 {
                     case 0:
-                        // RhinoObj was captured when the panel was built; after an edit replaces
-                        // the object, this still measures the old geometry.
+                        // RhinoObj is refreshed whenever ReplaceObjectHelper replaces the object,
+                        // so this measures the current geometry.
                         minBBox = new RhiUtils.MinimalBBox(RhinoObj.Geometry as PolylineCurve, true, 5).MinimalBoundingBox;
                         break;
                     case 1:
