@@ -95,13 +95,13 @@ namespace Soltavex.Ape.UI
             bool change = false;
 
             // check if we are in the slider
-            if (e.Location.X >= innerSlider.Bounds.BottomLeft.X &&
-               e.Location.X <= innerSlider.Bounds.BottomRight.X)
+            if (e.Location.X >= 0 &&
+               e.Location.X <= innerSlider.Width)
             {
                 // we clicked on the slider itself, quickly change it's value to fit the cursor
                 // if there is more than a small difference (3) between the values 
-                var left = innerSlider.Bounds.BottomLeft.X;
-                var right = innerSlider.Bounds.BottomRight.X;
+                var left = 0;
+                var right = innerSlider.Width;
                 // Converts the pointer X position to a 0–100 position. Example: a click at 40% of
                 // the width gives 40.
                 var val = (int)Remap(e.Location.X, left, right, innerSlider.MinValue, innerSlider.MaxValue);
