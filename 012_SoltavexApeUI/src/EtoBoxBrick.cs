@@ -169,10 +169,10 @@ namespace Soltavex.Ape.UI
         {
             var boxes = GeometryOps.GHGetBoxList();
             List<Box> validBoxes = new List<Box>();
-            // A single returned box is reported as no selection.
-            if (boxes != null && boxes.Count > 1)
+            // No returned box is reported as no selection.
+            if (boxes != null && boxes.Count > 0)
             {
-                for (int i = 0; i < boxes.Count - 1; i++)
+                for (int i = 0; i < boxes.Count; i++)
                 {
                     Box box = boxes[i];
                     if (box.IsValid)

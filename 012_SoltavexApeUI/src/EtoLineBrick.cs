@@ -182,9 +182,9 @@ namespace Soltavex.Ape.UI
             List<Line> lines = GeometryOps.GHGetLineList();
             List<Line> newLines = new List<Line>();
 
-            // Only a selection of more than one line is accepted here; a single line or none is
-            // reported as no selection.
-            if( lines != null && lines.Count > 1)
+            // A selection of at least one line is accepted here; none is reported as no
+            // selection.
+            if( lines != null && lines.Count > 0)
             {
                 foreach (var line in lines)
                 {

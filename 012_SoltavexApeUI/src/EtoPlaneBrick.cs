@@ -80,8 +80,8 @@ namespace Soltavex.Ape.UI
         private void MultiSelect(object sender, MouseEventArgs e)
         {
             var planes = GeometryOps.GHGetPlaneList();
-            // Needs more than one plane; picking a single plane counts as no selection.
-            if (planes != null && planes.Count > 1)
+            // Needs at least one plane; picking none counts as no selection.
+            if (planes != null && planes.Count > 0)
             {
                 List<Plane> newPlanes = new List<Plane>();
                 foreach (var plane in planes)

@@ -95,9 +95,9 @@ namespace Soltavex.Ape.UI
         private void MultiSelect(object sender, MouseEventArgs e)
         {
             var geomList = GeometryOps.GHGetVectorList();
-            // A multi-pick needs more than one vector; a single vector or an empty or null result
-            // only prints the no-selection message and leaves Value unchanged.
-            if (geomList != null && geomList.Count > 1)
+            // A multi-pick needs at least one vector; a null result only prints the no-selection
+            // message and leaves Value unchanged.
+            if (geomList != null && geomList.Count > 0)
             {
                 var vectorList = new List<Vector3d>();
                 // Invalid vectors are skipped, so the stored list can hold fewer entries than were

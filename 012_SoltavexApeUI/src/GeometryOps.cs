@@ -56,7 +56,7 @@ namespace Soltavex.Ape.UI
         public static Circle inputGetCircle ()
         {
             var objRef = inputGetObj(CircleFilter); 
-            if (objRef.Geometry() == null)
+            if (objRef == null || objRef.Geometry() == null)
             {
                 return Circle.Unset;
             }
@@ -231,9 +231,13 @@ namespace Soltavex.Ape.UI
             //Select Coordinate
             else if (option == 1)
             {
-                // This is only reached in coordinate mode, and it checks the result of the first
-                // prompt.
-                if (getResult == Rhino.Input.GetResult.Cancel || getResult == Rhino.Input.GetResult.Nothing)
+                // This is only reached in coordinate mode. If the option was chosen, the point is
+                // asked for again before the result is checked.
+                if (getResult == Rhino.Input.GetResult.Option)
+                {
+                    getResult = gp.Get();
+                }
+                if (getResult == Rhino.Input.GetResult.Cancel || getResult == Rhino.Input.GetResult.Nothing || getResult == Rhino.Input.GetResult.Option)
                 {
                     Log.Information(noSelectionLog);
                     success = false;
@@ -441,7 +445,13 @@ namespace Soltavex.Ape.UI
                 display.Clear(); 
 
                 var p = new Point3d();
-                RhinoGet.GetPoint(promptList[i], false, out p); 
+                if (RhinoGet.GetPoint(promptList[i], false, out p) != Rhino.Commands.Result.Success)
+                {
+                    Log.Information(noSelectionLog);
+                    display.Clear();
+                    display.Dispose();
+                    return null;
+                }
 
 
                 //Setting the plane 
@@ -585,7 +595,8 @@ namespace Soltavex.Ape.UI
                 result = RhinoGet.GetLine(out Line line);
                 var vector = line.UnitTangent;
                 vector = Vector3d.Multiply(line.Length, vector);
-                vectors.Add(vector); 
+                if (result == Rhino.Commands.Result.Success)
+                    vectors.Add(vector); 
             } while (result != Rhino.Commands.Result.Cancel && result != Rhino.Commands.Result.Nothing);
 
 
@@ -609,7 +620,8 @@ namespace Soltavex.Ape.UI
             do
             {
                 result = RhinoGet.GetLine(out Line line);
-                lines.Add(line);
+                if (result == Rhino.Commands.Result.Success)
+                    lines.Add(line);
             } while (result != Rhino.Commands.Result.Cancel && result != Rhino.Commands.Result.Nothing);
 
             if (lines.Count == 0)
@@ -632,7 +644,8 @@ namespace Soltavex.Ape.UI
             do
             {
                 result = RhinoGet.GetPlane(out Plane plane);
-                planes.Add(plane);
+                if (result == Rhino.Commands.Result.Success)
+                    planes.Add(plane);
             } while (result != Rhino.Commands.Result.Cancel && result != Rhino.Commands.Result.Nothing);
 
             if(planes.Count == 0)
@@ -657,7 +670,8 @@ namespace Soltavex.Ape.UI
             do
             {
                 result = RhinoGet.GetBox(out Box box);
-                boxes.Add(box);
+                if (result == Rhino.Commands.Result.Success)
+                    boxes.Add(box);
 
             } while (result != Rhino.Commands.Result.Cancel && result != Rhino.Commands.Result.Nothing);
 
