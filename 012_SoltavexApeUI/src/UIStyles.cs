@@ -178,20 +178,20 @@ namespace Soltavex.Ape.UI
         /// </summary>
         public static List<Color> brickGroupEtoColors { get; } = new List<Color>
         {
-            new Color(100,149,237,1.0f),
-            new Color(255,153,51,1.0f),
-            new Color(0,171,189,1.0f),
-            new Color(255,145,105,1.0f),
-            new Color(56,59,115,1.0f),
-            new Color(245,88,49,1f),
-            new Color(217,230,41,1f),
-            new Color(230,23,85,1f),
-            new Color(74,129,217,1f),
-            new Color(156,42,42,1f),
-            new Color(52,69,125,1f),
-            new Color(189,250,97,1f),
-            new Color(126,74,158,1),
-            new Color(255,145,105,1f)
+            Color.FromArgb(100,149,237,255),
+            Color.FromArgb(255,153,51,255),
+            Color.FromArgb(0,171,189,255),
+            Color.FromArgb(255,145,105,255),
+            Color.FromArgb(56,59,115,255),
+            Color.FromArgb(245,88,49,255),
+            Color.FromArgb(217,230,41,255),
+            Color.FromArgb(230,23,85,255),
+            Color.FromArgb(74,129,217,255),
+            Color.FromArgb(156,42,42,255),
+            Color.FromArgb(52,69,125,255),
+            Color.FromArgb(189,250,97,255),
+            Color.FromArgb(126,74,158,255),
+            Color.FromArgb(255,145,105,255)
         };
         #endregion
 
