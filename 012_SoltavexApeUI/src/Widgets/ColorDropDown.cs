@@ -40,6 +40,8 @@ namespace Soltavex.Ape.UI.Widgets
             List<Color> defaultColors = new List<Color>() { Color.Red, Color.Green, Color.Blue, Color.Orange, Color.Yellow, Color.Violet };
             // The input colour goes last among the presets so that it starts selected.
             defaultColors.Add(inputColor);
+            SelectedColor = inputColor;
+            List<Color> addedColors = new List<Color>();
 
             for (int i = 0; i < defaultColors.Count; i++)
             {
@@ -69,6 +71,14 @@ namespace Soltavex.Ape.UI.Widgets
             dropDown.SelectedIndexChanged += (o, e) =>
             {
                 RhinoApp.WriteLine("hello");
+                if (dropDown.SelectedIndex >= 0 && dropDown.SelectedIndex < defaultColors.Count)
+                {
+                    SelectedColor = defaultColors[dropDown.SelectedIndex];
+                }
+                else if (dropDown.SelectedIndex > defaultColors.Count && dropDown.SelectedIndex - defaultColors.Count - 1 < addedColors.Count)
+                {
+                    SelectedColor = addedColors[dropDown.SelectedIndex - defaultColors.Count - 1];
+                }
                 if (dropDown.SelectedIndex == defaultColors.Count)
                 {
                     var result = PopupDialog.ShowDialog(this);
@@ -78,6 +88,7 @@ namespace Soltavex.Ape.UI.Widgets
                         // ints, e.g. 0.5 becomes 127.
                         SelectedColor = Color.FromArgb((int)(PopupDialog.Color.A * 255f), (int)(PopupDialog.Color.R * 255f), (int)(PopupDialog.Color.G * 255f), (int)(PopupDialog.Color.B * 255f));
                         dropDown.SuspendLayout();
+                        addedColors.Add(SelectedColor);
                         dropDown.Items.Add(new CustomDropdownOption(GetEtoSolidColorImage(SelectedColor), SelectedColor.Name));
                         dropDown.ResumeLayout();
                     }
