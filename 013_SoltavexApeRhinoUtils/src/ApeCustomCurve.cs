@@ -30,6 +30,7 @@ namespace Soltavex.Ape.RhinoUtils
       {
         if (_refresh != value)
         {
+          _refresh = value;
           OnPropertyChanged();
         }
       }
@@ -62,7 +63,7 @@ namespace Soltavex.Ape.RhinoUtils
     }
 
     /// <summary>
-    /// A duplicate made by the document takes the source's Geometry reference, but only when the
+    /// A duplicate made by the document takes a copy of the source's Geometry, but only when the
     /// source is an ApeCustomCurve.
     /// </summary>
     protected override void OnDuplicate(Rhino.DocObjects.RhinoObject source)
@@ -70,7 +71,7 @@ namespace Soltavex.Ape.RhinoUtils
       var other = source as ApeCustomCurve;
       if (other != null)
       {
-        Geometry = other.Geometry;
+        Geometry = other.Geometry?.Duplicate();
       }
 
       base.OnDuplicate(source);

@@ -208,6 +208,9 @@ namespace Soltavex.Tests.ApeParts
                 var curve = s.Doc.Objects.OfType<ApeCustomCurve>().Single();
                 Assert.Equal(new Point3d(0, 0, 200), ((Curve)curve.Geometry).PointAtStart);
                 s.Type("Move", curve.Id.ToString(), "0,0,0", "0,0,-100");
+                // The move replaces the object with a moved copy; the original keeps its own curve.
+                Assert.Equal(new Point3d(0, 0, 200), ((Curve)curve.Geometry).PointAtStart);
+                curve = s.Doc.Objects.OfType<ApeCustomCurve>().Single();
                 Assert.Equal(new Point3d(0, 0, 100), ((Curve)curve.Geometry).PointAtStart);
             }
         }
