@@ -112,15 +112,19 @@ namespace Soltavex.Ape.RhinoUtils
       }
       var eqA = plane.GetPlaneEquation();
       var eqB = testPlane.GetPlaneEquation();
-      // Comparing absolute values lets a plane with a reversed normal count as coplanar, since its
-      // equation has every sign flipped.
+      // Also comparing against the negated equation lets a plane with a reversed normal count as
+      // coplanar, since its equation has every sign flipped.
       if (ignoreFlipped)
       {
         return
-            Math.Abs(Math.Abs(eqA[0]) - Math.Abs(eqB[0])) < tolerance &&
-            Math.Abs(Math.Abs(eqA[1]) - Math.Abs(eqB[1])) < tolerance &&
-            Math.Abs(Math.Abs(eqA[2]) - Math.Abs(eqB[2])) < tolerance &&
-            Math.Abs(Math.Abs(eqA[3]) - Math.Abs(eqB[3])) < tolerance;
+            (Math.Abs(eqA[0] - eqB[0]) < tolerance &&
+            Math.Abs(eqA[1] - eqB[1]) < tolerance &&
+            Math.Abs(eqA[2] - eqB[2]) < tolerance &&
+            Math.Abs(eqA[3] - eqB[3]) < tolerance) ||
+            (Math.Abs(eqA[0] + eqB[0]) < tolerance &&
+            Math.Abs(eqA[1] + eqB[1]) < tolerance &&
+            Math.Abs(eqA[2] + eqB[2]) < tolerance &&
+            Math.Abs(eqA[3] + eqB[3]) < tolerance);
       }
       else
       {
