@@ -60,7 +60,7 @@ namespace Soltavex.Ape.RhinoUtils.Extensions
                         guid = file3dm.Objects.AddExtrusion(rObject.Geometry as Extrusion, attributes);
                         break;
                     case ObjectType.Hatch:
-                        guid = file3dm.Objects.AddPoint((rObject.Geometry as Rhino.Geometry.Point).Location, attributes);
+                        guid = file3dm.Objects.AddHatch(rObject.Geometry as Hatch, attributes);
                         break;
                     default:
                         throw new System.Exception("Cannot write this object type to File3dm: " + rObject.ObjectType);
@@ -149,13 +149,14 @@ namespace Soltavex.Ape.RhinoUtils.Extensions
 
             var layer = file.AllLayers.FindIndex(rObject.Attributes.LayerIndex);
 
-            // The file layer is added to the document as is. A return of -1 is passed on as the
-            // layer index after the warning.
+            // The file layer is added to the document as is. On a return of -1 the existing
+            // document layer with the same full path is used after the warning.
             int layerIndex = doc.Layers.Add(layer);
 
             if (layerIndex == -1)
             {
                 RhinoApp.WriteLine("The layer called " + layer.FullPath + " already exists in the document. " + layer.FullPath + " might be different from the homonimous layer of the file the block is imported from");
+                layerIndex = doc.Layers.FindByFullPath(layer.FullPath, -1);
             }
             attributes.LayerIndex = layerIndex;
             return attributes;

@@ -69,6 +69,7 @@ namespace Rhino.FileIO
     public Guid AddBrep(Brep brep, ObjectAttributes attributes) => Add(brep, attributes);
     public Guid AddMesh(Mesh mesh, ObjectAttributes attributes) => Add(mesh, attributes);
     public Guid AddTextDot(TextDot dot, ObjectAttributes attributes) => Add(dot, attributes);
+    public Guid AddHatch(Hatch hatch, ObjectAttributes attributes) => Add(hatch, attributes);
     public Guid AddInstanceObject(int instanceDefinitionIndex, Transform instanceXform, ObjectAttributes attributes)
     {
       var def = m_file.AllInstanceDefinitions.FindIndex(instanceDefinitionIndex);
