@@ -25,10 +25,11 @@ namespace Soltavex.Ape.RhinoUtils.Extensions
         /// <param name="tolerance">This is the tolerance used for determining uniform scale.</param>
         public static double GetUniformScaleFactor(this Transform xForm, double tolerance)
         {
-            // The number of decimal places is taken from the length of the fractional part's
-            // string. For example, 0.01 gives "0.01", which has length 4, so values are rounded to
-            // 4 places.
-            int precisionFromTolerance = (tolerance - Math.Floor(tolerance)).ToString().Length;
+            // The number of decimal places is taken from the magnitude of the fractional part,
+            // limited to the 0 to 15 range that Math.Round accepts. For example, 0.01 gives 2, so
+            // values are rounded to 2 places.
+            double placesFromTolerance = Math.Ceiling(-Math.Log10(tolerance - Math.Floor(tolerance)));
+            int precisionFromTolerance = (int)Math.Max(0, Math.Min(15, placesFromTolerance));
             double xScale = Math.Round(new Vector3d(xForm.M00, xForm.M10, xForm.M20).Length, precisionFromTolerance);
             double yScale = Math.Round(new Vector3d(xForm.M01, xForm.M11, xForm.M21).Length, precisionFromTolerance);
             double zScale = Math.Round(new Vector3d(xForm.M02, xForm.M12, xForm.M22).Length, precisionFromTolerance);
