@@ -59,9 +59,9 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
           {
             intersecetionCurveLength += intCrv.GetLength();
           }
-          // Lengths are rounded to whole units so that small differences from the intersection
-          // tolerance are ignored. For example, 9.6 and 10.4 both become 10.
-          if (Math.Round(edge.GetLength()) == Math.Round(intersecetionCurveLength))
+          // Lengths are compared within the given tolerance so that small differences from the
+          // intersection are ignored.
+          if (Math.Abs(edge.GetLength() - intersecetionCurveLength) <= tolerance)
           {
             hasEdgeInPlaneOfOtherBrep = true;
           }
@@ -111,7 +111,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
       var rectCorner = gp.Point();
       // the Rectangle is not drawn with a Basepoint as Basepoints can only make the rectangle rotate, not stretch.
       var baseRectangle = Curves.RectangleCenterCorner(boxCenter, rectCorner);
-      // Stays Box.Empty if the last previewed height was zero.
+      // Stays Box.Empty if the picked height was zero.
       var box = Box.Empty;
 
       // 3.1 Set the base point for drawing our rectangle.
@@ -125,8 +125,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
       gp.Constrain(axisLine);
       gp.DynamicDraw += (sender, e) =>
       {
-        // Each redraw overwrites box, so after Get the last previewed box is the one that gets
-        // built.
+        // Each redraw overwrites box for the preview; the built box comes from the picked point.
         DrawBoxRectangleHeight(baseRectangle, e, out box);
       };
       gp.Get();
@@ -137,6 +136,8 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
       }
 
       // 3.2 Choose a given box.
+      var z = gp.Point().Z - baseRectangle.Plane.OriginZ;
+      box = z != 0 ? new Box(Surface.CreateExtrusion(baseRectangle.ToNurbsCurve(), new Vector3d(0, 0, z)).GetBoundingBox(false)) : Box.Empty;
       if (box.IsValid)
       {
         return box.ToBrep();
