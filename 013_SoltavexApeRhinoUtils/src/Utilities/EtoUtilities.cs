@@ -27,6 +27,10 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
       {
         lastCorrectValue = Convert.ToInt32(text);
       }
+      catch (OverflowException)
+      {
+        lastCorrectValue = text.TrimStart().StartsWith("-") ? int.MinValue : int.MaxValue;
+      }
       catch (FormatException)
       {
         textBox.TextColor = Eto.Drawing.Colors.White;
@@ -121,7 +125,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
         {
           textUpper = textUpper.PadLeft(textUpper.Length + (numberCharacters - textUpper.Length), '0');
         }
-        messageBox.Text = textUpper;
+        messageBox.Text = lastCorrectValue;
       }
     }
   }
