@@ -94,11 +94,11 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
             if (newCurve.IsPlanar())
             {
                 RhinoApp.WriteLine("Curve is planar. Resulting Bounding Box will have 0 height.");
-                arcConvert = true;
+                arcConvert = false;
             }
 
-            // Arcs, and planar curves (forced true above), skip the whole search, so
-            // MinimalBoundingBox keeps the default Box value.
+            // Planar curves, arcs included, are reset above and go through the search, so
+            // MinimalBoundingBox gets a flat box.
             if (!arcConvert)
             {
                 var bboxes = MinimalBBoxMethods.GetCurveBBoxes(newCurve, out var refBBox);
@@ -197,6 +197,14 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
 
             
             var newBBox = new List<Box>();
+            foreach (var plane in planes)
+            {
+                brep.GetBoundingBox(plane, out var planeBBox);
+                if (planeBBox.IsValid)
+                {
+                    newBBox.Add(planeBBox);
+                }
+            }
             try
             {
                 var sortedList = newBBox
