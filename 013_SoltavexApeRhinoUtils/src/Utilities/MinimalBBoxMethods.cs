@@ -84,6 +84,10 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
                 Point3d pts2 = line.PointAt(0.5);
 
                 transformPlane = new Plane(pts2, pts0, pts1);
+                if (!transformPlane.IsValid)
+                {
+                    transformPlane = new Plane(pts2, line.Direction);
+                }
             }
 
             var transform = Transform.ChangeBasis(Plane.WorldXY, transformPlane);
@@ -202,6 +206,10 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
                 Point3d pts2 = line.PointAt(0.5);
 
                 transformPlane = new Plane(pts2, pts0, pts1);
+                if (!transformPlane.IsValid)
+                {
+                    transformPlane = new Plane(pts2, line.Direction);
+                }
             }
 
             var transform = Transform.ChangeBasis(Plane.WorldXY, transformPlane);
