@@ -153,13 +153,13 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
             {
                 char[] chars = Start.ToCharArray();
 
-                int number = 0;
+                long number = 0;
                 for (int j = 0; j < chars.Length; j++)
                 {
                     //c[str] character     ---- Integer to Base 36 character
                     int digit = charList.IndexOf(chars[j].ToString()) + 1;
-                    // Same bijective reading with A=1, in base 36. int arithmetic: six characters
-                    // reach at most about 2.2e9, which can go past int.MaxValue.
+                    // Same bijective reading with A=1, in base 36. long arithmetic: six characters
+                    // reach at most about 2.2e9, which fits without overflow.
                     number = (number*baseVal) + digit;
                 }
 
@@ -170,7 +170,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
                 {
                     // A negative number, for example from an empty Start at i 0, makes this index
                     // throw; the catch keeps "A".
-                    outstr = charList[(number%baseVal)];
+                    outstr = charList[(int)(number%baseVal)];
                 }
                 catch (ArgumentOutOfRangeException)
                 {
@@ -182,7 +182,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
 
                     number = (number/baseVal) - 1;
 
-                    outstr = charList[(number%baseVal)] + outstr;
+                    outstr = charList[(int)(number%baseVal)] + outstr;
                 }
 
                 if (outstr.Length < CharCount)
