@@ -123,7 +123,8 @@ namespace Soltavex.Tests.RhinoUtils
                 using (var context = new UnitContext(s.Doc, UnitSystem.Millimeters))
                 {
                     Assert.Equal(UnitSystem.Millimeters, s.Doc.ModelUnitSystem);
-                    Assert.Equal(0.00001, s.Doc.ModelAbsoluteTolerance, 12);
+                    // The tolerance is only reduced: 0.01 m is 10 mm, so 0.01 stays.
+                    Assert.Equal(0.01, s.Doc.ModelAbsoluteTolerance, 12);
                     context.ScaleInContext(new[] { curve }, Point3d.Origin);
                 }
                 Assert.Equal(1, curve.GetLength(), 9);

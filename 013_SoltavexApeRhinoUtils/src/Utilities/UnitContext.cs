@@ -35,7 +35,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
                 // false means no geometry is scaled here. Only the unit label changes, so callers
                 // scale through ScaleInContext.
                 doc.AdjustModelUnitSystem(contextUnitSystem, false);
-                var scale = RhinoMath.UnitScale(contextUnitSystem, rhinoUnitSystem);
+                var scale = RhinoMath.UnitScale(rhinoUnitSystem, contextUnitSystem);
                 // Tolerance is only reduced, never increased. For example, going from mm to m
                 // gives a scale of 0.001, so a 0.01 tolerance becomes 0.00001.
                 if (scale < 1)
