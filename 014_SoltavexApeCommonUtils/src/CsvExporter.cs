@@ -22,7 +22,7 @@ namespace Soltavex.Ape.CommonUtils
                     {
                         sbField.Replace("\"", "\"\"");
                     }
-                    if (escapeAll || field.Contains(delimiter) || field.Contains("\""))
+                    if (escapeAll || field.Contains(delimiter) || field.Contains("\"") || field.Contains("\n") || field.Contains("\r"))
                     {
                         sbField.Insert(0, "\"");
                         sbField.Append("\"");
