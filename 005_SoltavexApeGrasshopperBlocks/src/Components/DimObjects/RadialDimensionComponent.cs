@@ -83,8 +83,11 @@ namespace Soltavex.Ape.Grasshopper.Blocks.Components.DimObjects
             if (dimPlane == Plane.Unset)
             {
                 // X runs from the center to the radius point and Y is perpendicular to it and
-                // world Z, giving a vertical plane that contains both points.
-                dimPlane = new Plane(ptA, ptB - ptA, Vector3d.CrossProduct(ptB - ptA, Vector3d.ZAxis));
+                // world Z (world X when the points are vertically aligned), giving a vertical plane
+                // that contains both points.
+                var yDir = Vector3d.CrossProduct(ptB - ptA, Vector3d.ZAxis);
+                if (yDir.IsTiny()) { yDir = Vector3d.XAxis; }
+                dimPlane = new Plane(ptA, ptB - ptA, yDir);
             }
 
             var dim = RadialDimension.Create(dimStyle, dimType, dimPlane, ptA, ptB, ptLocation);
