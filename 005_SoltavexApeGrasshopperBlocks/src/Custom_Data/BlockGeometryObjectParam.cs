@@ -51,8 +51,8 @@ namespace Soltavex.Ape.Grasshopper.Blocks.Custom_Data
 
 				default:
 
-					// A picked object that is not a block still returns success with value left
-					// unchanged, so the plural loop adds that unchanged value to its list.
+					// A picked object that is not a block cancels, so no empty value reaches the
+					// plural loop's list.
 					if(gr == GetResult.Object)
 					{
 						instanceObject = go.Object(0).Object() as InstanceObject;
@@ -79,10 +79,12 @@ namespace Soltavex.Ape.Grasshopper.Blocks.Custom_Data
 
 
 
+							RhinoApp.WriteLine("Block was selected");
+							return GH_GetterResult.success;
 						}
 
-						RhinoApp.WriteLine("Block was selected");
-						return GH_GetterResult.success;
+						RhinoApp.WriteLine("Selected object is not a block");
+						return GH_GetterResult.cancel;
 					}
 					return GH_GetterResult.cancel;
 			}
