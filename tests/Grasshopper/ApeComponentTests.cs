@@ -4,6 +4,8 @@ using System.Linq;
 using ApeCommon.ApeIO;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
+using Rhino.Geometry;
+using Soltavex.Ape.Core.Elements.Hopper.CustomData;
 using Soltavex.Ape.Core.Elements.Hopper;
 using Soltavex.Ape.Core.Elements.Trigger;
 using Soltavex.Ape.Grasshopper.Components;
@@ -54,6 +56,21 @@ namespace Soltavex.Tests.Grasshopper
                 var output = gh.Place("Ape Bake", "#3", "Part");
                 Assert.Contains("Error: Adaptive Parts Environment Input Component 'Ape Input' has warnings", output);
                 Assert.Contains("Warning: Component 'Ape Input' has warnings", output);
+            }
+        }
+
+        [Fact]
+        public void ApeBakeSolvedAgainKeepsItsGeometryOnThePlane()
+        {
+            using (var gh = new GhStart())
+            {
+                gh.Place("ApeObjectAttributesComponent");
+                gh.Place("Ape Object", "1,1,1", "#1");
+                gh.Place("Ape Bake", "#2", "Part", "10,0,0");
+                Point3d Placed() => ((Point)((ApeGeometryObjectGoo)gh.Get<IGH_Component>(3).Params.Output[1].VolatileData.AllData(true).Single()).Value.Geometry).Location;
+                Assert.Equal(new Point3d(-9, 1, 1), Placed());
+                gh.Command("GhSet", "#3", "", "", "", "");
+                Assert.Equal(new Point3d(-9, 1, 1), Placed());
             }
         }
 
