@@ -295,6 +295,16 @@ namespace Soltavex.Tests.Grasshopper
         }
 
         [Fact]
+        public void SparkVoxExportKeepsPointsOneStepApartInCellsOfTheirOwn()
+        {
+            using (var gh = new GhStart())
+            {
+                var output = gh.Place("Spark export .vox", "Vox", "", Temp(".vox"), "0,0,0;1,0,0;2,0,0;3,0,0", "255,0,0", (3 / 254.0).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                Assert.DoesNotContain("Duplicate voxels", output);
+            }
+        }
+
+        [Fact]
         public void ColorSourceTakesItsValueByName()
         {
             using (var gh = new GhStart())
