@@ -69,6 +69,21 @@ namespace Soltavex.Tests.Acapulco
         }
 
         [Fact]
+        public void ModifyOnAnObjectThatIsNoBoxTurnsTheBoxesOff()
+        {
+            using (var s = AcapulcoStart.Accepted())
+            {
+                var doc = s.Host.Document;
+                s.Command("acClippingBoxFull", BoxAt0);
+                s.Command("Box", "30,0,0", "32,2,0", "1");
+                doc.Objects.UnselectAll();
+                var plainBox = doc.Objects.MostRecentObject().Id.ToString();
+                Assert.NotEqual(Result.Failure, s.Command("acClippingBoxFull", "Modify", plainBox));
+                Assert.All(Planes(doc, Box(doc, 1)), p => Assert.True(p.IsHidden && !Clips(doc, p)));
+            }
+        }
+
+        [Fact]
         public void LiteBoxMakesPlanesOnAHiddenLayer()
         {
             using (var s = AcapulcoStart.Accepted())

@@ -103,6 +103,18 @@ namespace Soltavex.Tests.Acapulco
         }
 
         [Fact]
+        public void EscapeAtTheOptionsLeavesTheObjectsAsTheyWere()
+        {
+            using (var s = WithLineAndCircle())
+            {
+                Assert.Equal(Result.Cancel, s.Command("acNameObjectsNumeric", "all", "Prefix", "P-", "cancel"));
+                Assert.Equal(Result.Cancel, s.Command("acNameObjectsAlphabetical", "all", "StartString", "Q", "cancel"));
+                Assert.Equal(new string[] { null, null }, CurveNames(s.Host.Document));
+                Assert.Empty(DotTexts(s.Host.Document));
+            }
+        }
+
+        [Fact]
         public void StartStringWithOtherThanCapitalsFallsBackToTheDefault()
         {
             using (var s = WithLineAndCircle())
