@@ -37,12 +37,15 @@ namespace Soltavex.Acapulco
 
       if (acceptAgreement == false)
       {
-        // Forces the English culture so the creation date below is formatted as "dd, MMMM yyyy" in
-        // English month names.
+        // Sets the English culture while the creation date below is formatted as "dd, MMMM yyyy",
+        // so the month name is English, then puts the user's culture back.
+        CultureInfo previousCulture = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("en-US");
+        string creationDate = updateManager.CreationDate.ToString("dd, MMMM yyyy");
+        CultureInfo.CurrentCulture = previousCulture;
 
         // Show License Agreement
-        var agreementDialog = new AgreementDialog(updateManager.CurrentVersion, updateManager.CreationDate.ToString("dd, MMMM yyyy")) { Topmost = true };
+        var agreementDialog = new AgreementDialog(updateManager.CurrentVersion, creationDate) { Topmost = true };
         agreementDialog.ShowModal(RhinoEtoApp.MainWindow);
 
         if (agreementDialog.Result == Rhino.Commands.Result.Success)
