@@ -119,6 +119,20 @@ namespace Soltavex.Tests.AdaptiveProfiles
         }
 
         [Fact]
+        public void ConvertExtrusionToProfile3DConvertsEveryExtrusionPicked()
+        {
+            using (var start = ProfilesStart.Licensed())
+            {
+                start.Command("ExtrudeCrv", start.Rectangle(20, 10).ToString(), "30");
+                start.Command("ExtrudeCrv", start.Rectangle(20, 10).ToString(), "40");
+                var before = start.Doc.Objects.OfType<InstanceObject>().Select(b => b.Id).ToList();
+                Assert.Equal(Result.Success, start.Command("apeConvertExtrusionToProfile3D", "all"));
+                var blocks = start.Doc.Objects.OfType<InstanceObject>().Where(b => !before.Contains(b.Id)).ToList();
+                Assert.Equal(new[] { 30.0, 40 }, blocks.Select(b => System.Math.Round(start.Element<Profile3D>(b.Id).AxisLength, 6)).OrderBy(l => l));
+            }
+        }
+
+        [Fact]
         public void ConvertExtrusionToProfile3DDeletesTheExtrusionOnYesAndKeepsTheChoice()
         {
             using (var start = ProfilesStart.Licensed())

@@ -67,5 +67,16 @@ namespace Soltavex.Tests.AdaptiveProfiles
             Assert.Equal(5, row.CutterBreps.Count);
             Assert.Equal(3, new DrillRow(face, line, 30, false, false, hole).DrillCount);
         }
+
+        [Fact]
+        public void DrillRowReadBackKeepsItsCurveAndTakesANewSpacing()
+        {
+            var face = Brep.CreateFromBox(new BoundingBox(0, 0, 0, 100, 10, 10)).Faces.First(f => f.NormalAt(0.5, 0.5).Z > 0.5);
+            var line = new LineCurve(new Point3d(0, 5, 10), new Point3d(100, 5, 10));
+            var row = (DrillRow)new DrillRow(face, line, 30, true, true, new ClearanceHole(Plane.WorldXY, 4, 8, false)).Copy();
+
+            row.Spacing = 40;
+            Assert.Equal(new[] { 0.0, 40, 80, 100 }, row.Planes.Select(p => p.Origin.X).Select(x => System.Math.Round(x, 6)));
+        }
     }
 }
