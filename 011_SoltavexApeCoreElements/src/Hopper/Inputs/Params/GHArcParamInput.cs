@@ -67,8 +67,8 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                 go.SetCustomGeometryFilter((x, y, z) => (y is Curve c && c.IsArc(doc.ModelAbsoluteTolerance)));
                 go.Get();
 
-                // Pressing Enter with nothing, allowed by AcceptNothing, is not Success here, so
-                // it is reported as cancelled.
+                // Pressing Enter with nothing, allowed by AcceptNothing, counts as Success; it
+                // picks nothing and ends in Default.
                 if (go.CommandResult() != Result.Success) return CommandLineResult.Cancelled;
                 Curve curve = null;
 
@@ -91,13 +91,12 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                     catch (FormatException) { RhinoApp.WriteLine("Invalid Guid format"); return CommandLineResult.Failed; }
                     catch { return CommandLineResult.Failed; }
                 }
-                else curve = go.Object(0).Curve();
+                else if (go.Result() == GetResult.Object) curve = go.Object(0).Curve();
 
-                // Unlike the polysurface input, the command-line transform is not applied to the
-                // arc.
+                // As with the polysurface input, the command-line transform is applied to the arc.
                 if (curve != null && curve.TryGetArc(out Arc arc, doc.ModelAbsoluteTolerance))
                 {
-                    ParamValue = new List<Arc> { arc };
+                    ParamValue = new List<Arc> { GetTransformObject(arc, transform) };
                     return CommandLineResult.NewValue;
                 }
             }
