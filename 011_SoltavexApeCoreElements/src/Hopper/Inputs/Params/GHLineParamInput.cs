@@ -125,7 +125,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                         return CommandLineResult.Failed;
                     }
                 }
-                else
+                else if (go.Result() == GetResult.Object)
                 {
                     //Otherwise the GetObject has retrieved the curve from viewport
                     curve = go.Object(0).Curve();
@@ -134,9 +134,8 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                 // Finished with selecting in rhino viewport, return back to window
                 if (curve != null)
                 {
-                    // Only the endpoints are kept; the transform argument is not applied, and
-                    // setting ParamValue directly does not refresh UntransformedValue.
-                    this.ParamValue = new List<Line>() { new Line(curve.PointAtStart, curve.PointAtEnd) };
+                    // Only the endpoints are kept; the command-line transform is applied to the line.
+                    this.ParamValue = new List<Line>() { GetTransformObject(new Line(curve.PointAtStart, curve.PointAtEnd), transform) };
                     return CommandLineResult.NewValue;
                 }
             }
