@@ -76,7 +76,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                     catch (FormatException) { RhinoApp.WriteLine("Invalid Guid format"); return CommandLineResult.Failed; }
                     catch { return CommandLineResult.Failed; }
                 }
-                else brep = go.Object(0).Brep();
+                else if (go.Result() == GetResult.Object) brep = go.Object(0).Brep();
 
                 if (brep != null)
                 {
