@@ -115,7 +115,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                         return CommandLineResult.Failed;
                     }
                 }
-                else
+                else if (go.Result() == GetResult.Object)
                 {
                     //Otherwise the GetObject has retrieved the Mesh from viewport
                     Mesh = go.Object(0).Mesh();
