@@ -48,7 +48,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
             {
                 // Alpha is not asked for; the new colour is built from RGB and so comes out
                 // opaque.
-                var current = ParamValue[0];
+                var current = ParamValue.Count > 0 ? ParamValue[0] : default;
                 int r = current.R;
                 int g = current.G;
                 int b = current.B;
@@ -65,7 +65,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                 // Each channel must lie within -255 to 255 and at least one must differ; negatives
                 // are turned positive, so entering -10 gives 10. A value of 256 makes the whole
                 // entry ignored.
-                if ((r != current.R || g != current.G || b != current.B) && (Math.Abs(r) <= 255 && Math.Abs(g) <= 255 && Math.Abs(b) <= 255))
+                if ((ParamValue.Count == 0 || r != current.R || g != current.G || b != current.B) && (Math.Abs(r) <= 255 && Math.Abs(g) <= 255 && Math.Abs(b) <= 255))
                 {
                     ParamValue = new List<Color> { Color.FromArgb(Math.Abs(r), Math.Abs(g), Math.Abs(b)) };
                     return CommandLineResult.NewValue;
