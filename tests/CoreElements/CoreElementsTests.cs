@@ -5,6 +5,8 @@ using System.Linq;
 using ApeCommon.Adapters;
 using ApeCommon.Data.Tables;
 using ApeCommon.Elements;
+using Grasshopper.Kernel.Parameters;
+using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;
@@ -73,6 +75,20 @@ namespace Soltavex.Tests.CoreElements
             Assert.Equal(7.0, copy.Inputs[0].Value);
             Assert.Equal(5, ((GHCircleParamInput)copy.Inputs[1]).ParamValue.Single().Radius, 6);
             Assert.Equal(5, Radius(copy), 6);
+        }
+
+        [Fact]
+        public void AGeometryInputMovedTwiceIsPlacedFromItsOwnGeometryEachTime()
+        {
+            var param = new Param_Curve { NickName = "Path" };
+            param.SetPersistentData(new GH_Curve(new LineCurve(new Point3d(0, 0, 0), new Point3d(1, 0, 0))));
+            var input = new GHCurveParamInput(param);
+
+            input.ApplyTransform(Transform.Translation(10, 0, 0));
+            input.ApplyTransform(Transform.Translation(10, 0, 0));
+            Assert.Equal(new Point3d(10, 0, 0), input.ParamValue.Single().PointAtStart);
+            input.ApplyTransform(Transform.Identity);
+            Assert.Equal(new Point3d(0, 0, 0), input.ParamValue.Single().PointAtStart);
         }
 
         [Fact]
