@@ -172,8 +172,8 @@ namespace Soltavex.Ape.CommonUtils
             var splitVersion = version.Split('-');
             if (splitVersion.Length == 1)
             {
-                // Example: "1.2.0" becomes "1.2.3".
-                return (version.Remove(version.Length - 1, 1)) + "3"; //3 indicates final build
+                // Example: "1.2.0" becomes "1.2.0.3".
+                return version + ".3"; //3 indicates final build
             }
 
             string phase = splitVersion[splitVersion.Length - 1];
