@@ -22,7 +22,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
     /// <returns></returns>
     public static List<BrepFace> GetNewlyCreatedCutFaces(Brep brepAfterBooleanDifference, Brep cutterBrepUsed, double tolerance)
     {
-      // A face is kept when one of its edges lies entirely on the cutter brep.
+      // A face is kept when every edge it has lies entirely on the cutter brep.
       var newFaces = new List<BrepFace>();
       
       // 1. For every face in the result
@@ -64,6 +64,11 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
           if (Math.Abs(edge.GetLength() - intersecetionCurveLength) <= tolerance)
           {
             hasEdgeInPlaneOfOtherBrep = true;
+          }
+          else
+          {
+            hasEdgeInPlaneOfOtherBrep = false;
+            break;
           }
         }
 
