@@ -39,8 +39,8 @@ namespace Soltavex.RhinoUtils
                         break;
                     }
 
-                    // Lengths of overlap curves are summed per edge and compared rounded to whole
-                    // units, e.g. 9.6 and 10.4 both give 10.
+                    // Lengths of overlap curves are summed per edge and compared within the
+                    // tolerance.
                     double lengths = 0;
 
                     foreach (Curve c in outCurves)
@@ -48,7 +48,7 @@ namespace Soltavex.RhinoUtils
 
                     // isNewFace is set true when an edge matches, and reset on any edge that
                     // touches the cutter without matching it.
-                    if (Math.Round(edgeCurve.GetLength()) == Math.Round(lengths))
+                    if (Math.Abs(edgeCurve.GetLength() - lengths) <= tolerance)
                         isNewFace = true;
                     else
                     {
