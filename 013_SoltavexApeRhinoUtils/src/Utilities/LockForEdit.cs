@@ -10,7 +10,7 @@ using Rhino.DocObjects.Tables;
 namespace Soltavex.Ape.RhinoUtils.Utilities {
     /// <summary>
     /// Edit session: records the visible and locked objects at start, refuses BlockEdit while
-    /// active, and on Dispose unlocks everything and deletes objects and block definitions added
+    /// active, and on Dispose unlocks what was not locked at start and deletes objects and block definitions added
     /// during the session.
     /// </summary>
     public class LockForEdit : IDisposable {
@@ -58,7 +58,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities {
             }
         }
         public void Unlock() {
-            foreach (var idObj in VisibleObjectsAtStart) {
+            foreach (var idObj in VisibleObjectsAtStart.Except(LockedObjectsAtStart)) {
                 Doc.Objects.Unlock(idObj, true);
             }
         }
