@@ -208,10 +208,11 @@ namespace Soltavex.Ape.RhinoUtils
     {
       var extSrf = srf;
       // Steps through the IsoStatus values from West to North, extending one side per step. Each
-      // step works on the previous result.
+      // step works on the previous result. Extend returns null on failure; that side is then left
+      // as it was.
       for (int i = (int)IsoStatus.West; i < (int)IsoStatus.North + 1; i++)
       {
-        extSrf = extSrf.Extend((IsoStatus)i, dist, true);
+        extSrf = extSrf.Extend((IsoStatus)i, dist, true) ?? extSrf;
       }
 
       if (flipped)
