@@ -8,8 +8,8 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
     {
         /// <summary>
         /// Builds a miter surface halfway between two intersecting surfaces. It returns null when
-        /// they do not intersect, when a division point has no closest point on either surface, or
-        /// when the loft fails.
+        /// they do not intersect, when extending the intersection curve fails, when a division point
+        /// has no closest point on either surface, or when the loft fails.
         /// </summary>
         public static Surface GetMidAngleSurface(Surface srf1, Surface srf2, double tol, double miterLength, int divisions, double extensionLength)
         {
@@ -22,6 +22,8 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
             var crv = curves[0];
             if (extensionLength != 0)
                 crv = curves[0].Extend(CurveEnd.Both, extensionLength, CurveExtensionStyle.Smooth);
+            if (crv == null)
+                return null;
             // Passing true includes both ends. Open curves give divisions + 1 points, so each
             // miter line lines up with a section of the loft.
             crv.DivideByCount(divisions, true, out var divisionPoints);
