@@ -88,9 +88,7 @@ namespace Soltavex.RhinoUtils.Utilities
             if (output.Any(c => char.IsDigit(c) || (c < 'A' || c > 'Z')))
             {
                 RhinoApp.WriteLine(tagData.Item2);
-                output = textInputCache;
-                while (output.Length < stringLength) output = output.PadLeft(output.Length + (stringLength - output.Length), '0');
-                maskedTextBox.Text = output;
+                maskedTextBox.Text = textInputCache;
             }
         }
     }
