@@ -60,10 +60,10 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
             // falls back to StartDefault.
             Start = Start.TrimStart('0');
 
-            // Only A to Z are accepted, and more than six letters falls back to StartDefault;
-            // StartDefault itself is not checked.
+            // Only A to Z are accepted, and an empty start or more than six letters falls back to
+            // StartDefault; StartDefault itself is not checked.
             bool case2Check = Start.Any(c => (Char.IsDigit(c) || (c < 'A' || c > 'Z')));
-            if (Start.Length > 6)
+            if (Start.Length > 6 || Start.Length == 0)
             {
                 Start = StartDefault;
             }
