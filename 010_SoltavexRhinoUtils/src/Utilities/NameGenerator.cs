@@ -160,7 +160,7 @@ namespace Soltavex.RhinoUtils.Utilities
             {
                 char[] characterStr = startString.ToCharArray();
                 List<char> charlist = characterStr.ToList();
-                int num = 0;
+                long num = 0;
                 for (int j = 0; j < characterStr.Length; j++)
                 {
                     // Each symbol's value is its index plus 1, in bijective base 36. For example,
@@ -174,7 +174,7 @@ namespace Soltavex.RhinoUtils.Utilities
                 // "A" is kept.
                 try
                 {
-                    c1 = characters[num % ALPHABET_CHARACTERS_NUM];
+                    c1 = characters[(int)(num % ALPHABET_CHARACTERS_NUM)];
                 }
                 catch (ArgumentOutOfRangeException)
                 {
@@ -183,7 +183,7 @@ namespace Soltavex.RhinoUtils.Utilities
                 while (num >= ALPHABET_CHARACTERS_NUM)
                 {
                     num = (num / ALPHABET_CHARACTERS_NUM) - 1;
-                    c1 = characters[num % ALPHABET_CHARACTERS_NUM] + c1;
+                    c1 = characters[(int)(num % ALPHABET_CHARACTERS_NUM)] + c1;
                 }
 
                 // Left-padding uses 'A'. For example, "5" with CharCount 2 becomes "A5".
