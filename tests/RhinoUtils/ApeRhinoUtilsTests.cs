@@ -136,6 +136,22 @@ namespace Soltavex.Tests.RhinoUtils
         }
 
         [Fact]
+        public void UnitContextReducesTheToleranceFromMillimetersToMeters()
+        {
+            using (var s = new RhinoSession())
+            {
+                s.Doc.ModelUnitSystem = UnitSystem.Millimeters;
+                s.Doc.ModelAbsoluteTolerance = 0.01;
+                using (new UnitContext(s.Doc, UnitSystem.Meters))
+                {
+                    Assert.Equal(UnitSystem.Meters, s.Doc.ModelUnitSystem);
+                    Assert.Equal(0.00001, s.Doc.ModelAbsoluteTolerance, 12);
+                }
+                Assert.Equal(0.01, s.Doc.ModelAbsoluteTolerance, 12);
+            }
+        }
+
+        [Fact]
         public void NestedBlockGeometryIsCollectedAndExported()
         {
             using (var s = new RhinoSession())
