@@ -298,15 +298,6 @@ namespace Soltavex.Ape.Grasshopper.Components
 
             // Calculate the step size based on the resolution
             double stepSize = maxGrid / Math.Round(resolution * 254);
-            // Half a step of padding keeps the outermost points inside the padded box once they
-            // are snapped to the grid.
-            double padding = 0.5 * stepSize;
-
-            // Expand the bounding box by half the step size on all sides
-            BoundingBox paddedBBox = new BoundingBox(
-                new Point3d(bbox.Min.X - padding, bbox.Min.Y - padding, bbox.Min.Z - padding),
-                new Point3d(bbox.Max.X + padding, bbox.Max.Y + padding, bbox.Max.Z + padding)
-            );
 
             // Get grid dimensions in terms of grid count for each axis (largest snapped index plus one)
             int xCount = (int)Math.Round(bbox.Diagonal.X / stepSize, MidpointRounding.AwayFromZero) + 1;
