@@ -441,15 +441,15 @@ namespace Soltavex.Ape.Grasshopper.Helpers
         /// </summary>
         private static  void ExtractAndAssignDataList<T>(GH_Component owner,IGH_DataAccess dataAccess, GHElement ghElement, int accessIndex, int assignIndex)
         {
-            var strings = new List<T>();
-            dataAccess.GetDataList(accessIndex, strings);
+            var values = new List<T>();
+            dataAccess.GetDataList(accessIndex, values);
             var element = ghElement.Inputs[assignIndex];
-            if (element is GHSliderInput slider && strings.Select(v => Convert.ToDouble(v)).Where(d=>d < slider.MinValue | d > slider.MaxValue).Any())
+            if (element is GHSliderInput slider && values.Select(v => Convert.ToDouble(v)).Where(d=>d < slider.MinValue | d > slider.MaxValue).Any())
                 owner.AddRuntimeMessage(GH_RuntimeMessageLevel.Error,
                     $"Some value(s) for input {assignIndex} where outside of the allowed range");
             // The stored value is always a List<T>, so later single values will be wrapped to
             // match.
-            ghElement.Inputs[assignIndex].Value = strings;
+            ghElement.Inputs[assignIndex].Value = values;
         }
         
         private static bool IsList(object o)
