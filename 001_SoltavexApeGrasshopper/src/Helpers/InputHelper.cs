@@ -222,19 +222,19 @@ namespace Soltavex.Ape.Grasshopper.Helpers
 
             // Nickname falls back to the first character of the name, or "_" when the name is
             // blank, unless full canvas names are switched on.
-            var hints = string.IsNullOrWhiteSpace(input.Name) ? "_" : input.Name[0].ToString();
+            var shortNickName = string.IsNullOrWhiteSpace(input.Name) ? "_" : input.Name[0].ToString();
             param.Access = input.ParamAccess;
             // Name is read after the switch so that any default assigned by
             // setDefaultNamebyDataType is already applied.
             param.Name = input.Name;
-            param.NickName = CentralSettings.CanvasFullNames ? param.Name : hints;
+            param.NickName = CentralSettings.CanvasFullNames ? param.Name : shortNickName;
             return param;
         }
         
-        private static void setDefaultNamebyDataType(GHInputBase input, string tempname)
+        private static void setDefaultNamebyDataType(GHInputBase input, string defaultName)
         {
             if (String.IsNullOrEmpty(input.Name))
-                input.Name = tempname;
+                input.Name = defaultName;
         }
 
         private static string GetSliderDescription(GHSliderInput slider)
