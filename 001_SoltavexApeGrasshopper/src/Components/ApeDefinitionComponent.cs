@@ -479,11 +479,11 @@ namespace Soltavex.Ape.Grasshopper.Components
 					InstanceObject instanceObject = doc.Objects.FindId(objectId) as InstanceObject;
 					if(instanceObject != null)
 					{
-						GHMetaDataOutput element = elementToBake.MetaDataOutput as GHMetaDataOutput;
-						if(element != null)
+						GHMetaDataOutput metaDataOutput = elementToBake.MetaDataOutput as GHMetaDataOutput;
+						if(metaDataOutput != null)
 						{
-							ApeMetaDataTable data2 = new ApeMetaDataTable(element.ReadValues());
-							data2.AddInformationTo(instanceObject);
+							ApeMetaDataTable metaDataTable = new ApeMetaDataTable(metaDataOutput.ReadValues());
+							metaDataTable.AddInformationTo(instanceObject);
 						}
 					}
 				}
