@@ -150,7 +150,7 @@ namespace Soltavex.Ape.Grasshopper.Components
 
             // From here on the code assumes one branch; an empty Points tree would fail here.
             gh_pts = pointsTree.Branches[0];
-            colors = colorsTree.Branches[0].Select(x => (Color)x.Value).ToList();
+            colors = colorsTree.Branches[0].Select(x => x.Value).ToList();
             if (!DA.GetData("Resolution", ref resolution))
                 return;
             // Resolution is a fraction of 254 cells along the longest edge; for example 0.5 gives
