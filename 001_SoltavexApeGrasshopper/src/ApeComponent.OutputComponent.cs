@@ -228,9 +228,9 @@ namespace Soltavex.Ape.Grasshopper
                 if (result == null) continue;
                 var activeObject = comp as IGH_ActiveObject;
                 if (activeObject == null) continue;
-                var downStremComponents = doc.FindAllDownstreamObjects(activeObject);
-                var outPutComponents = downStremComponents.Where(x => x.ComponentGuid == GHElement.OutputComponentID)?.FirstOrDefault();
-                if (outPutComponents != null)
+                var downstreamComponents = doc.FindAllDownstreamObjects(activeObject);
+                var outputComponent = downstreamComponents.Where(x => x.ComponentGuid == GHElement.OutputComponentID)?.FirstOrDefault();
+                if (outputComponent != null)
                 {
                     return result;
                 }
