@@ -96,8 +96,8 @@ namespace Soltavex.Ape.Grasshopper.Helpers
                     {
                         // The member is read through dynamic binding, so a type without a boolean
                         // AutoCompute throws at run time and the catch turns that into false.
-                        dynamic json = gH_Component;
-                        return json.AutoCompute;
+                        dynamic component = gH_Component;
+                        return component.AutoCompute;
                     }
                     catch
                     {
