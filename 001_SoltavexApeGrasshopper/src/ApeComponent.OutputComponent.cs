@@ -323,12 +323,12 @@ namespace Soltavex.Ape.Grasshopper
 
             if (this.RuntimeMessageLevel != GH_RuntimeMessageLevel.Error && this.RuntimeMessageLevel != GH_RuntimeMessageLevel.Warning)
             {
-                var downstreamObjects = OnPingDocument();
-                var authorComponent = GetAuthorComponentInDoc(downstreamObjects);
+                var document = OnPingDocument();
+                var authorComponent = GetAuthorComponentInDoc(document);
                 // Author data is persisted before GHElement.Create reads the document, so the
                 // element captures it.
                 authorComponent?.MakeDataPersistent();
-                var element = GHElement.Create(downstreamObjects);
+                var element = GHElement.Create(document);
                 element.TrustScriptComponents();
 
                 element.BaseBlockPlane = BasePlane;
@@ -370,11 +370,11 @@ namespace Soltavex.Ape.Grasshopper
             }
             if (this.RuntimeMessageLevel != GH_RuntimeMessageLevel.Error && this.RuntimeMessageLevel != GH_RuntimeMessageLevel.Warning)
             {
-                var downstreamObjects = OnPingDocument();
-                var authorComponent = GetAuthorComponentInDoc(downstreamObjects);
+                var document = OnPingDocument();
+                var authorComponent = GetAuthorComponentInDoc(document);
                 authorComponent?.MakeDataPersistent();
 
-                var element = GHElement.Create(downstreamObjects);
+                var element = GHElement.Create(document);
                 element.TrustScriptComponents();
 
                 element.BaseBlockPlane = BasePlane;
