@@ -110,10 +110,10 @@ namespace Soltavex.Ape.Grasshopper.Components
         /// </summary>
         private GeometryBase GetGeometryBase(object obj)
         {
-            if(obj is GeometryBase goo)
+            if(obj is GeometryBase geometry)
             {
                 // already a geometry base, just return it
-                return goo;
+                return geometry;
             }
             else if(obj is Arc arc)
             {
