@@ -151,7 +151,7 @@ namespace Soltavex.Ape.Grasshopper.Components
     {
       for (int i = 0; i < DropDownValues.Count; i++)
       {
-        System.Windows.Forms.ToolStripMenuItem item = GH_DocumentObject.Menu_AppendItem(menu, (string)DropDownValues[i].ToString(), delegate (object sender, EventArgs e)
+        System.Windows.Forms.ToolStripMenuItem item = GH_DocumentObject.Menu_AppendItem(menu, DropDownValues[i].ToString(), delegate (object sender, EventArgs e)
         {
           System.Windows.Forms.ToolStripMenuItem senderItem = sender as System.Windows.Forms.ToolStripMenuItem;
 
