@@ -101,7 +101,7 @@ namespace Soltavex.Ape.Grasshopper.Components
             // defaults that is Right + 0 and 12 + 5 = 17 units wide.
             RightArrowBounds = new RectangleF(Bounds.Right + (ArrowDistanceFromText - SideAdjustment), Bounds.Y, ArrowLength + SideAdjustment, Bounds.Height);
             // With the defaults the left arrow starts 12 + 5 = 17 units left of the text. Its
-            // extra width of 5 is taken up by the drawing offset in DrawTopArrow.
+            // extra width of 5 is taken up by the drawing offset in DrawLeftArrow.
             LeftArrowBounds = new RectangleF(Bounds.Left - ArrowLength - ArrowDistanceFromText, Bounds.Y, ArrowLength + SideAdjustment, Bounds.Height);
             // Bounds becomes the union of both arrows and the text. Hit testing and the capsule
             // use this union, while the text is drawn in ColorSourceBounds.
@@ -133,8 +133,8 @@ namespace Soltavex.Ape.Grasshopper.Components
                 if (GH_Canvas.ZoomFadeLow > 0)
                 {
                     graphics.DrawString(currentColorSource.ToString(), GH_FontServer.StandardAdjusted, Brushes.Black, ColorSourceBounds, GH_TextRenderingConstants.CenterCenter);
-                    DrawBottomArrow(canvas, graphics, RightArrowBounds, Color.Black);
-                    DrawTopArrow(canvas, graphics, LeftArrowBounds, Color.Black);
+                    DrawRightArrow(canvas, graphics, RightArrowBounds, Color.Black);
+                    DrawLeftArrow(canvas, graphics, LeftArrowBounds, Color.Black);
                 }
             }
         }
@@ -144,7 +144,7 @@ namespace Soltavex.Ape.Grasshopper.Components
         /// bounds parameter. Its tip is at half of BoundHeight, for example 11 when the height is
         /// 22.
         /// </summary>
-        private void DrawBottomArrow(GH_Canvas canvas, Graphics graphics, RectangleF bounds, Color color)
+        private void DrawRightArrow(GH_Canvas canvas, Graphics graphics, RectangleF bounds, Color color)
         {
             float arrowX = RightArrowBounds.X;
             float arrowY = RightArrowBounds.Y;
@@ -173,7 +173,7 @@ namespace Soltavex.Ape.Grasshopper.Components
         /// Draws the left-pointing triangle, shifted right by SideAdjustment so it sits inside
         /// LeftArrowBounds.
         /// </summary>
-        private void DrawTopArrow(GH_Canvas canvas, Graphics graphics, RectangleF bounds, Color color)
+        private void DrawLeftArrow(GH_Canvas canvas, Graphics graphics, RectangleF bounds, Color color)
         {
             float arrowX = LeftArrowBounds.X + SideAdjustment;
             float arrowY = LeftArrowBounds.Y;
