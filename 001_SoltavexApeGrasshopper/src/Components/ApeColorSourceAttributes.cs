@@ -154,8 +154,6 @@ namespace Soltavex.Ape.Grasshopper.Components
                 new PointF(arrowX, arrowY + BoundHeight - ArrowDistanceFromTopAndBottomEdges),
                 new PointF(arrowX + ArrowLength, arrowY + BoundHeight / 2f)
             };
-            RectangleF arrowBounds = new RectangleF(arrowX, arrowY, ArrowLength, BoundHeight - ArrowDistanceFromTopAndBottomEdges * 2);
-            arrowBounds.Inflate(1f, 1f);
             // The gradient fill is skipped below the medium zoom threshold, leaving only the
             // outline.
             if (GH_Canvas.ZoomFadeMedium > 0)
@@ -183,7 +181,6 @@ namespace Soltavex.Ape.Grasshopper.Components
                 new PointF(arrowX + ArrowLength, arrowY + ArrowDistanceFromTopAndBottomEdges),
                 new PointF(arrowX + ArrowLength, arrowY + BoundHeight - ArrowDistanceFromTopAndBottomEdges)
             };
-            RectangleF arrowBounds = new RectangleF(arrowX, arrowY, 8f, 8f);
             if (GH_Canvas.ZoomFadeMedium > 0)
             {
                 LinearGradientBrush linearGradientBrush = new LinearGradientBrush(arrowPath[1], arrowPath[0], Color.Gray, Color.Black);
