@@ -113,10 +113,10 @@ namespace Soltavex.Ape.Grasshopper.Components
         /// </summary>
         private GeometryBase GetGeometryBase(object obj)
         {
-            if (obj is GeometryBase goo)
+            if (obj is GeometryBase geometry)
             {
                 // already a geometry base, just return it
-                return goo;
+                return geometry;
             }
             else if (obj is Arc arc)
             {
@@ -169,10 +169,10 @@ namespace Soltavex.Ape.Grasshopper.Components
                 // Convert Rectangle -> PolylineCurve
                 return new PolylineCurve(((Rectangle3d)obj).ToPolyline());
             }
-            else if (obj is IGH_GeometricGoo goo2)
+            else if (obj is IGH_GeometricGoo goo)
             {
                 // attempt convert the type to base
-                if(goo2.CastTo(out GeometryBase baseGeo))
+                if(goo.CastTo(out GeometryBase baseGeo))
                 {
                     return baseGeo;
                 }
