@@ -30,12 +30,12 @@ namespace Soltavex.Ape.Grasshopper.Blocks
     /// most recent solve produced.
     /// </summary>
     private InstanceDefinition instanceDefinition;
-    private bool flag;
+    private bool overwrite;
     private string name;
     private string fPath;
-    private Plane worldXy;
+    private Plane blockPlane;
     private List<GeometryBase> geometryBaseList;
-    private List<ObjectAttributes> objectAttributesList1;
+    private List<ObjectAttributes> objectAttributesList;
 
     public override GH_Exposure Exposure => GH_Exposure.secondary;
 
@@ -166,24 +166,24 @@ namespace Soltavex.Ape.Grasshopper.Blocks
       // Inputs
       #region Inputs
       name = "";
-      List<IGH_GeometricGoo> geo1 = new List<IGH_GeometricGoo>();
+      List<IGH_GeometricGoo> geometryGoos = new List<IGH_GeometricGoo>();
       geometryBaseList = new List<GeometryBase>();
 
-      objectAttributesList1 = new List<ObjectAttributes>();
+      objectAttributesList = new List<ObjectAttributes>();
 
-      worldXy = Plane.WorldXY;
+      blockPlane = Plane.WorldXY;
 
-      flag = true;
+      overwrite = true;
 
       RhinoDoc rhinoDoc = RhinoDoc.ActiveDoc;
 
       if (!DA.GetData("Name", ref name)) return;
       // Name and geometry are required; without either the solve stops and no block is output.
-      if (!DA.GetDataList("Geometry", geo1)) return;
+      if (!DA.GetDataList("Geometry", geometryGoos)) return;
 
       #region Handling Geometry Input
 
-      foreach (IGH_GeometricGoo ighGeometricGoo in geo1)
+      foreach (IGH_GeometricGoo ighGeometricGoo in geometryGoos)
       {
         GeometryBase geometryBase = GH_Convert.ToGeometryBase(ighGeometricGoo);
         geometryBaseList.Add(geometryBase);
@@ -193,47 +193,47 @@ namespace Soltavex.Ape.Grasshopper.Blocks
       #region Handling attribute input
 
       // With no attributes given, each geometry gets the document default attributes.
-      if (!DA.GetDataList("Attributes", objectAttributesList1))
+      if (!DA.GetDataList("Attributes", objectAttributesList))
       {
         foreach (GeometryBase geo in geometryBaseList)
         {
-          objectAttributesList1.Add(rhinoDoc.CreateDefaultAttributes());
+          objectAttributesList.Add(rhinoDoc.CreateDefaultAttributes());
         }
       }
       #endregion
 
-      if (!DA.GetData("Block Origin", ref worldXy)) return;
+      if (!DA.GetData("Block Origin", ref blockPlane)) return;
 
-      if (!DA.GetData("Overwrite", ref flag)) return;
+      if (!DA.GetData("Overwrite", ref overwrite)) return;
 
       instanceDefinition = rhinoDoc.InstanceDefinitions.Find(name);
 
       // Attributes are repeated cyclically to match the geometry count, so 2 attributes over 5
       // geometries give the order 0,1,0,1,0.
-      if (objectAttributesList1.Count != geometryBaseList.Count)
+      if (objectAttributesList.Count != geometryBaseList.Count)
       {
         List<ObjectAttributes> attList = new List<ObjectAttributes>();
         for (int i = 0; i < geometryBaseList.Count; i++)
         {
-          attList.Add(objectAttributesList1[i % this.objectAttributesList1.Count]);
+          attList.Add(objectAttributesList[i % this.objectAttributesList.Count]);
         }
-        objectAttributesList1 = attList;
+        objectAttributesList = attList;
       }
 
       foreach (GeometryBase geometryBase in geometryBaseList)
       {
         // Moves the geometry from the base plane into world coordinates about the origin, so the
         // plane's origin becomes the block's insertion point.
-        geometryBase.Transform(Transform.ChangeBasis(Plane.WorldXY, worldXy));
+        geometryBase.Transform(Transform.ChangeBasis(Plane.WorldXY, blockPlane));
       }
 
 
       BlockGeometryObjectGoo block = new BlockGeometryObjectGoo(new BlockGeometryObject
       {
-        BlockAttributes = objectAttributesList1,
+        BlockAttributes = objectAttributesList,
         BlockGeometry = geometryBaseList,
         BlockName = name,
-        BlockPlane = worldXy,
+        BlockPlane = blockPlane,
       });
 
       DA.SetData("Block", block);
@@ -261,15 +261,15 @@ namespace Soltavex.Ape.Grasshopper.Blocks
         {
           // The geometry is already relative to the base plane, so the definition base point is
           // the world origin.
-          rhinoDoc.InstanceDefinitions.Add(name, "", Point3d.Origin, geometryBaseList, objectAttributesList1);
+          rhinoDoc.InstanceDefinitions.Add(name, "", Point3d.Origin, geometryBaseList, objectAttributesList);
         }
         else
         {
           // An existing definition is replaced only when Overwrite is true; otherwise baking only
           // warns.
-          if (flag)
+          if (overwrite)
           {
-            rhinoDoc.InstanceDefinitions.ModifyGeometry(this.instanceDefinition.Index, geometryBaseList, objectAttributesList1);
+            rhinoDoc.InstanceDefinitions.ModifyGeometry(this.instanceDefinition.Index, geometryBaseList, objectAttributesList);
           }
           else
           {
@@ -289,12 +289,12 @@ namespace Soltavex.Ape.Grasshopper.Blocks
         {
           if (instanceDefinition == null)
           {
-            rhinoDoc.InstanceDefinitions.AddInstanceDefinition(geometryBaseList, objectAttributesList1, name, Point3d.Origin);
+            rhinoDoc.InstanceDefinitions.AddInstanceDefinition(geometryBaseList, objectAttributesList, name, Point3d.Origin);
             instanceDefinition = rhinoDoc.InstanceDefinitions.Find(name);
           }
-          else if (flag)
+          else if (overwrite)
           {
-            rhinoDoc.InstanceDefinitions.ModifyGeometry(this.instanceDefinition.Index, geometryBaseList, objectAttributesList1);
+            rhinoDoc.InstanceDefinitions.ModifyGeometry(this.instanceDefinition.Index, geometryBaseList, objectAttributesList);
           }
           File3dm file = File3dm.Read(fPath);
           // A definition missing from the file is written into it; in Linked mode the document
@@ -312,7 +312,7 @@ namespace Soltavex.Ape.Grasshopper.Blocks
           }
           // With Overwrite true any same-named definition in the file is replaced and the file
           // written again.
-          else if (flag)
+          else if (overwrite)
           {
             if (file.AllInstanceDefinitions.FindName(name) != null)
             {
