@@ -70,13 +70,13 @@ namespace Soltavex.Ape.Grasshopper.Blocks
 
     protected override void AppendAdditionalComponentMenuItems(System.Windows.Forms.ToolStripDropDown menu)
     {
-      Menu_AppendItem(menu, "Use Full Paths", new EventHandler(menu_explodeAll), true, this.enableFullPath).ToolTipText = "When checked, the component will create attributes based on full layer paths, otherwise it will search all layers for a matching name.";
+      Menu_AppendItem(menu, "Use Full Paths", new EventHandler(menu_toggleFullPath), true, this.enableFullPath).ToolTipText = "When checked, the component will create attributes based on full layer paths, otherwise it will search all layers for a matching name.";
     }
 
     /// <summary>
     /// Toggles between full-path and name-only layer lookup, records undo and re-solves.
     /// </summary>
-    private void menu_explodeAll(object sender, System.EventArgs e)
+    private void menu_toggleFullPath(object sender, System.EventArgs e)
     {
       RecordUndoEvent("Explode");
       this.enableFullPath = !enableFullPath;
