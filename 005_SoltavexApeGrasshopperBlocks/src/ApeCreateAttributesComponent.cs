@@ -142,13 +142,13 @@ namespace Soltavex.Ape.Grasshopper.Blocks
     {
       RhinoDoc rhinoDoc = RhinoDoc.ActiveDoc;
 
-      ObjectAttributes _obj_at = new ObjectAttributes();
+      ObjectAttributes objectAttributes = new ObjectAttributes();
 
-      string cre_name = "";
+      string objectName = "";
       // Inputs are read by parameter name, so the names registered above must not change.
-      if (DA.GetData("Name", ref cre_name))
+      if (DA.GetData("Name", ref objectName))
       {
-        _obj_at.Name = cre_name;
+        objectAttributes.Name = objectName;
       }
       string _layer_name = "";
       if (DA.GetData("Layer Name", ref _layer_name))
@@ -170,29 +170,29 @@ namespace Soltavex.Ape.Grasshopper.Blocks
         }
         else
         {
-          _obj_at.LayerIndex = layerIndex;
+          objectAttributes.LayerIndex = layerIndex;
         }
       }
 
       Color obj_col = Color.Black;
       if (DA.GetData("Color", ref obj_col))
       {
-        _obj_at.ObjectColor = obj_col;
+        objectAttributes.ObjectColor = obj_col;
         // Setting a colour alone would not show; the source must be switched to the object.
-        _obj_at.ColorSource = ObjectColorSource.ColorFromObject;
+        objectAttributes.ColorSource = ObjectColorSource.ColorFromObject;
       }
 
       Color plot_col = Color.Black;
       if (DA.GetData("Plot Color", ref plot_col))
       {
-        _obj_at.PlotColor = plot_col;
-        _obj_at.PlotColorSource = ObjectPlotColorSource.PlotColorFromObject;
+        objectAttributes.PlotColor = plot_col;
+        objectAttributes.PlotColorSource = ObjectPlotColorSource.PlotColorFromObject;
       }
 
       bool visible = true;
       if (DA.GetData("Visibility", ref visible))
       {
-        _obj_at.Visible = visible;
+        objectAttributes.Visible = visible;
       }
 
       string matName = "";
@@ -206,8 +206,8 @@ namespace Soltavex.Ape.Grasshopper.Blocks
         }
         else
         {
-          _obj_at.MaterialIndex = mat.Index;
-          _obj_at.MaterialSource = ObjectMaterialSource.MaterialFromObject;
+          objectAttributes.MaterialIndex = mat.Index;
+          objectAttributes.MaterialSource = ObjectMaterialSource.MaterialFromObject;
         }
       }
 
@@ -222,8 +222,8 @@ namespace Soltavex.Ape.Grasshopper.Blocks
         }
         else
         {
-          _obj_at.LinetypeIndex = linetypeIndex;
-          _obj_at.LinetypeSource = ObjectLinetypeSource.LinetypeFromObject;
+          objectAttributes.LinetypeIndex = linetypeIndex;
+          objectAttributes.LinetypeSource = ObjectLinetypeSource.LinetypeFromObject;
         }
       }
 
@@ -239,7 +239,7 @@ namespace Soltavex.Ape.Grasshopper.Blocks
           {
             rhinoDoc.Groups.Add();
           }
-          _obj_at.AddToGroup(group);
+          objectAttributes.AddToGroup(group);
         }
 
       }
@@ -247,8 +247,8 @@ namespace Soltavex.Ape.Grasshopper.Blocks
       double plotWeight = 0.00;
       if (DA.GetData("Plot Weight", ref plotWeight))
       {
-        _obj_at.PlotWeight = plotWeight;
-        _obj_at.PlotWeightSource = ObjectPlotWeightSource.PlotWeightFromObject;
+        objectAttributes.PlotWeight = plotWeight;
+        objectAttributes.PlotWeightSource = ObjectPlotWeightSource.PlotWeightFromObject;
       }
 
       List<string> keys = new List<string>();
@@ -265,12 +265,12 @@ namespace Soltavex.Ape.Grasshopper.Blocks
         {
           for (int i = 0; i < keys.Count; i++)
           {
-            _obj_at.SetUserString(keys[i], values[i]);
+            objectAttributes.SetUserString(keys[i], values[i]);
           }
         }
       }
 
-      DA.SetData("Attributes", _obj_at);
+      DA.SetData("Attributes", objectAttributes);
     }
 
     /// <summary>
