@@ -54,9 +54,9 @@ namespace Soltavex.Ape.Grasshopper.Blocks
     /// to store data in output parameters.</param>
     protected override void SolveInstance(IGH_DataAccess DA)
     {
-      BlockGeometryObjectGoo object1 = new BlockGeometryObjectGoo();
+      BlockGeometryObjectGoo blockGoo = new BlockGeometryObjectGoo();
       // Without a block input the solve stops and all outputs stay empty.
-      if (!DA.GetData(0, ref object1)) return;
+      if (!DA.GetData(0, ref blockGoo)) return;
 
       List<IGH_GeometricGoo> geo = new List<IGH_GeometricGoo>();
 
@@ -66,30 +66,30 @@ namespace Soltavex.Ape.Grasshopper.Blocks
 
       // The attribute list is passed through as stored in the block object, one entry per geometry
       // when built by Define Block.
-      attributes = object1.blockGeometryObject.BlockAttributes;
+      attributes = blockGoo.blockGeometryObject.BlockAttributes;
       #endregion
 
       #region Output 1
 
-      for (int i = 0; i < object1.blockGeometryObject.BlockGeometry.Count(); i++)
+      for (int i = 0; i < blockGoo.blockGeometryObject.BlockGeometry.Count(); i++)
       {
         // Each stored geometry is wrapped for Grasshopper output, keeping the stored order so
         // geometry and attributes stay paired by index.
-        IGH_GeometricGoo ghGeometri = GH_Convert.ToGeometricGoo(object1.blockGeometryObject.BlockGeometry[i]);
+        IGH_GeometricGoo ghGeometri = GH_Convert.ToGeometricGoo(blockGoo.blockGeometryObject.BlockGeometry[i]);
         geo.Add(ghGeometri);
       }
       #endregion
 
       #region Output 3
 
-      GH_String name = new GH_String(object1.blockGeometryObject.BlockName);
+      GH_String name = new GH_String(blockGoo.blockGeometryObject.BlockName);
       #endregion
 
       #region Output 4
 
       // The plane is the origin chosen at definition time; the stored geometry is already
       // expressed relative to it.
-      GH_Plane basePlane = new GH_Plane(object1.blockGeometryObject.BlockPlane);
+      GH_Plane basePlane = new GH_Plane(blockGoo.blockGeometryObject.BlockPlane);
       #endregion
 
       DA.SetDataList(0, geo);
