@@ -420,8 +420,8 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Analysis
             // Component type IDs whose code is read through ScriptSource.
             var componentGuids = new List<string>
             {
-                "a9a8ebd2-fff5-4c44-a8f5-739736d129ba",
-                "079bd9bd-54a0-41d4-98af-db999015f63d"
+                GHElement.cSharpComponentID,
+                GHElement.vbComponentID
             };
 
             try
@@ -438,7 +438,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Analysis
                 }
                 // This type exposes only Code. Storing "" as the additional code lets Equals
                 // compare "" with "".
-                if (activeObject.ComponentGuid.ToString() == "410755b1-224a-4c1e-a407-bf32fb45ea7e")
+                if (activeObject.ComponentGuid.ToString() == GHElement.pythonComponentID)
                 {
                     dynamic scriptObject = activeObject;
                     scriptCode = scriptObject.Code;
