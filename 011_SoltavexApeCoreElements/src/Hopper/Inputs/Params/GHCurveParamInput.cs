@@ -141,9 +141,6 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
 
         public override GHInputDataTypeHint GetDataType() => GHInputDataTypeHint.Curve;
 
-        /// <summary>
-        /// Each entry is cast to Curve, so ParamValue must contain only curves.
-        /// </summary>
-        public override IEnumerable<IGH_Goo> GetGooCollection() => ParamValue.Select(pv => new GH_Curve((Curve)pv));
+        public override IEnumerable<IGH_Goo> GetGooCollection() => ParamValue.Select(pv => new GH_Curve(pv));
     }
 }

@@ -147,9 +147,6 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
             /// </summary>
             public override GHInputDataTypeHint GetDataType() => GHInputDataTypeHint.Line;
 
-        /// <summary>
-        /// Each entry is cast to Line, so the list must hold only lines.
-        /// </summary>
-        public override IEnumerable<IGH_Goo> GetGooCollection() => ParamValue.Select(pv => new GH_Line((Line)pv));
+        public override IEnumerable<IGH_Goo> GetGooCollection() => ParamValue.Select(pv => new GH_Line(pv));
     }
 }

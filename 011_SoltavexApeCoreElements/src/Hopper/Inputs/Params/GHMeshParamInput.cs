@@ -137,9 +137,6 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
 
         public override GHInputDataTypeHint GetDataType() => GHInputDataTypeHint.Mesh;
 
-        /// <summary>
-        /// Each entry is cast to Mesh; a non-mesh entry throws when the collection is enumerated.
-        /// </summary>
-        public override IEnumerable<IGH_Goo> GetGooCollection() => ParamValue.Select(pv => new GH_Mesh((Mesh)pv));
+        public override IEnumerable<IGH_Goo> GetGooCollection() => ParamValue.Select(pv => new GH_Mesh(pv));
     }
 }

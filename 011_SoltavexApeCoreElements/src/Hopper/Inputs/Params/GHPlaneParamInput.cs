@@ -96,9 +96,6 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
 
         public override GHInputDataTypeHint GetDataType() => GHInputDataTypeHint.Plane;
 
-        /// <summary>
-        /// Each entry is cast to Plane, so the list must hold only planes.
-        /// </summary>
-        public override IEnumerable<IGH_Goo> GetGooCollection() => ParamValue.Select(pv => new GH_Plane((Plane)pv));
+        public override IEnumerable<IGH_Goo> GetGooCollection() => ParamValue.Select(pv => new GH_Plane(pv));
     }
 }

@@ -77,9 +77,6 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
 
         public override GHInputDataTypeHint GetDataType() => GHInputDataTypeHint.Rectangle;
 
-        /// <summary>
-        /// Each entry is cast to Rectangle3d, so the list must hold only rectangles.
-        /// </summary>
-        public override IEnumerable<IGH_Goo> GetGooCollection() => ParamValue.Select(pv => new GH_Rectangle((Rectangle3d)pv));
+        public override IEnumerable<IGH_Goo> GetGooCollection() => ParamValue.Select(pv => new GH_Rectangle(pv));
     }
 }
