@@ -64,7 +64,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.CustomData
             }
             set
             {
-                this.apeGeometryObject = (ApeGeometryObject)value;
+                this.apeGeometryObject = value;
             }
         }
 
