@@ -15,13 +15,11 @@ using Soltavex.Ape.Core.Elements.Hopper.Inputs.Params;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GHBrep = Rhino.Geometry.Brep;
-using GHSurface = Rhino.Geometry.Surface;
 
 namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
 {
     [Serializable]
-    public class GHSurfaceParamInput : GHGeometryInput<GHBrep>
+    public class GHSurfaceParamInput : GHGeometryInput<Brep>
     {
         public GHSurfaceParamInput(Param_Surface param_Surface) : base(param_Surface)
         {
@@ -54,7 +52,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                 if (getObject.CommandResult() != Result.Success)
                     return CommandLineResult.Cancelled;
 
-                GHSurface surface = null;
+                Surface surface = null;
                 // A typed string is taken as the id of an existing document object. A brep counts
                 // only if it has exactly one face, and that face is used as the surface.
                 if (getObject.Result() == GetResult.String)
@@ -69,9 +67,9 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                             RhinoApp.WriteLine($"Object with Id {id} not found in document");
                             return CommandLineResult.Failed;
                         }
-                        if (rhinoObject.Geometry is GHBrep brep && brep.Faces.Count == 1)
+                        if (rhinoObject.Geometry is Brep brep && brep.Faces.Count == 1)
                             surface = brep.Faces[0];
-                        else if (rhinoObject.Geometry is GHSurface surf)
+                        else if (rhinoObject.Geometry is Surface surf)
                             surface = surf;
                     }
                     catch (FormatException)
