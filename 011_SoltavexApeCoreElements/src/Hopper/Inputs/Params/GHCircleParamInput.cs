@@ -26,8 +26,8 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
         /// <summary>
         /// Constructor for GHCircleParamInput, creates a new instance of the class with the specified Param_Circle object.
         /// </summary>
-        /// <param name="gHCircleParamInput">The Param_Circle object to be used in the constructor.</param>
-        public GHCircleParamInput(Param_Circle gHCircleParamInput) : base(gHCircleParamInput) { }
+        /// <param name="paramCircle">The Param_Circle object to be used in the constructor.</param>
+        public GHCircleParamInput(Param_Circle paramCircle) : base(paramCircle) { }
 
         /// <summary>
         /// Deserialising constructor for GHCircleParamInput

@@ -23,7 +23,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
         public Param_Point ParamPoint => GrasshopperComponent as Param_Point;
 
         #region "Constructors"
-        public GHPointParamInput(Param_Point gHPointParamInput) : base(gHPointParamInput) { }
+        public GHPointParamInput(Param_Point paramPoint) : base(paramPoint) { }
 
         protected GHPointParamInput(SerializationInfo info, StreamingContext context) : base(info, context) { }
         #endregion
