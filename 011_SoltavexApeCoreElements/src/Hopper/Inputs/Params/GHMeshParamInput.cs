@@ -81,7 +81,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                     return CommandLineResult.Cancelled;
                 }
 
-                Mesh Mesh = null;
+                Mesh mesh = null;
 
                 // Check if we have already a result from the GetObject (if input directly a GUID)
                 if (go.Result() == GetResult.String)
@@ -98,9 +98,9 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                         var geom = obj.Geometry;
                         // A GUID naming a non-mesh object leaves the mesh null and results in
                         // Default.
-                        if (geom is Mesh crv)
+                        if (geom is Mesh m)
                         {
-                            Mesh = crv;
+                            mesh = m;
                         }
                     }
                     catch (FormatException)
@@ -118,16 +118,16 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                 else if (go.Result() == GetResult.Object)
                 {
                     //Otherwise the GetObject has retrieved the Mesh from viewport
-                    Mesh = go.Object(0).Mesh();
+                    mesh = go.Object(0).Mesh();
                 }
 
                 // Finished with selecting in rhino viewport, return back to window
-                if (Mesh != null)
+                if (mesh != null)
                 {
                     // Mutates the picked mesh before storing; AssignValue then snapshots the
                     // already-transformed mesh as untransformed.
-                    Mesh.Transform(transform);
-                    this.AssignValue(Mesh);
+                    mesh.Transform(transform);
+                    this.AssignValue(mesh);
                     return CommandLineResult.NewValue;
                 }
             }
