@@ -1628,15 +1628,15 @@ namespace Soltavex.Ape.Core.Elements.Hopper
             /// For one output object, builds its geometry output and, when the object is a
             /// component, its metadata output. Both stay null for any other object.
             /// </summary>
-            void GetParams(IGH_DocumentObject gH_DocumentObject, out GHOutputBase outputParam, out GHOutputBase inputParam)
+            void GetParams(IGH_DocumentObject gH_DocumentObject, out GHOutputBase geoOutput, out GHOutputBase metaDataOutput)
             {
-                outputParam = null;
-                inputParam = null;
+                geoOutput = null;
+                metaDataOutput = null;
 
                 // Geo Related
                 if (gH_DocumentObject is IGH_Param param) // GH_Params
                 {
-                    outputParam = new GHGeometryOutput(param);
+                    geoOutput = new GHGeometryOutput(param);
                 }
                 else if (gH_DocumentObject is GH_Component component)
                 {
@@ -1647,10 +1647,10 @@ namespace Soltavex.Ape.Core.Elements.Hopper
                     // geometry and input 3 carries the metadata. A component with fewer params
                     // throws here.
                     IGH_Param geoParam = component.Params.Output[1];
-                    outputParam = new GHGeometryOutput(geoParam);
+                    geoOutput = new GHGeometryOutput(geoParam);
 
                     IGH_Param metaDataParam = component.Params.Input[3];
-                    inputParam = new GHMetaDataOutput(metaDataParam);
+                    metaDataOutput = new GHMetaDataOutput(metaDataParam);
                 }
 
             }
