@@ -796,15 +796,15 @@ namespace Soltavex.Ape.Core.Elements.Hopper
                                             if (nameItem.InternalData is string componentName)
                                             {
                                                 // Add or initialize the assembly
-                                                GHMissingPluginItem item1 = gHMissingPluginItems.Where(x => x.PluginId == libID).FirstOrDefault();
-                                                if (item1 == null)
+                                                GHMissingPluginItem missingPluginItem = gHMissingPluginItems.Where(x => x.PluginId == libID).FirstOrDefault();
+                                                if (missingPluginItem == null)
                                                 {
-                                                    item1 = new GHMissingPluginItem(libID, assemblyInfo.Item1, assemblyInfo.Item2, assemblyInfo.Item3);
-                                                    this.gHMissingPluginItems.Add(item1);
+                                                    missingPluginItem = new GHMissingPluginItem(libID, assemblyInfo.Item1, assemblyInfo.Item2, assemblyInfo.Item3);
+                                                    this.gHMissingPluginItems.Add(missingPluginItem);
                                                 }
 
                                                 // Add the component name to the assembly
-                                                item1.ComponentNames.Add(componentName);
+                                                missingPluginItem.ComponentNames.Add(componentName);
                                             }
                                         }
                                     }
