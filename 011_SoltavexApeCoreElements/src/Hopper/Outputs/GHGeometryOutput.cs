@@ -29,9 +29,9 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Outputs
 
             base.LoadValues();
             dynamic treeValue = GHParam.VolatileData;
-            var need = Utilities.GetListFromStructure(treeValue);
+            var branches = Utilities.GetListFromStructure(treeValue);
             List<List<ApeGeometryObject>> val = new List<List<ApeGeometryObject>>();
-            foreach (var branch in need)
+            foreach (var branch in branches)
             {
                 List<ApeGeometryObject> apeObjs = new List<ApeGeometryObject>();
                 foreach (var item in branch)
@@ -40,10 +40,10 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Outputs
                     {
                         apeObjs.Add(null); continue;
                     }
-                    var goog = (ApeGeometryObject)Utility.InvokeGetter(item, "Value");
+                    var geometryObject = (ApeGeometryObject)Utility.InvokeGetter(item, "Value");
 
-                    if (goog?.GetType() == typeof(ApeGeometryObject))//cant do this with ItemType so easier done like this
-                        apeObjs.Add(goog);
+                    if (geometryObject?.GetType() == typeof(ApeGeometryObject))//cant do this with ItemType so easier done like this
+                        apeObjs.Add(geometryObject);
                 }
                 val.Add(apeObjs);
             }

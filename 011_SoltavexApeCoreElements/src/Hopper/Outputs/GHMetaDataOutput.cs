@@ -31,9 +31,9 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Outputs
 
             base.LoadValues();
             dynamic treeValue = GHParam.VolatileData;
-            var need = Utilities.GetListFromStructure(treeValue);
+            var branches = Utilities.GetListFromStructure(treeValue);
             List<List<ApeMetaDataObject>> val = new List<List<ApeMetaDataObject>>();
-            foreach (var branch in need)
+            foreach (var branch in branches)
             {
                 List<ApeMetaDataObject> apeObjs = new List<ApeMetaDataObject>();
                 foreach (var item in branch)
