@@ -40,7 +40,7 @@ namespace Soltavex.Ape.Core.Elements.UIAdapters
             {
                 // The method receives the selected index, not the item text; its return value is
                 // not used.
-                var data = MethodInfo.Invoke(ConcerningObject, new object[] { this.Value });
+                MethodInfo.Invoke(ConcerningObject, new object[] { this.Value });
                 NeedsUpdate = false;
             }
         }

@@ -49,7 +49,7 @@ namespace Soltavex.Ape.Core.Elements.UIAdapters
         {
             if (NeedsUpdate)
             {
-                var data = MethodInfo.Invoke(ConcerningObject, new object[] { this.Value });
+                MethodInfo.Invoke(ConcerningObject, new object[] { this.Value });
                 NeedsUpdate = false;
             }
         }
