@@ -100,7 +100,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Custom
             var methodName = nameof(SelectItem);
             var method = typeof(GHDropDownInput).GetMethod(methodName, BindingFlags.NonPublic | BindingFlags.Instance);
 
-            var binder = new DropDownListBinder(
+            return new DropDownListBinder(
                     Name,
                     Group,
                     SelectedItemIndex(),
@@ -113,7 +113,6 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Custom
                     OptionsList.Select(x => x.ToString()).ToList(),
                     owner
                 );
-            return binder;
         }
 
         public override GHInputDataTypeHint GetDataType()

@@ -86,7 +86,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Custom
             var methodName = nameof(PullTrigger);
             var method = typeof(GHSparkInput).GetMethod(methodName, BindingFlags.Instance | BindingFlags.NonPublic);
 
-            var binder = new SparkBinder(
+            return new SparkBinder(
                     Name,
                     Group,
                     true,
@@ -98,8 +98,6 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Custom
                     method,
                     owner
                 );
-
-            return binder;
         }
 
         public override GHInputDataTypeHint GetDataType()

@@ -42,7 +42,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
         /// </summary>
         public override ApeCommon.Adapters.IControlBinder GetControlBinder(int displayOrder, ApeCommon.Adapters.IUIAdapter owner)
         {
-            var curvePickerBinder = new ApeCommon.Adapters.CurvePickerBinder(
+            return new ApeCommon.Adapters.CurvePickerBinder(
                 name: this.Name,
                 controlGroup: this.Group,
                 value: this.valueForBinder,
@@ -54,8 +54,6 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                 pInfo: typeof(GHInputBase).GetProperty(nameof(this.Value)), // Can't use this.getPropertyInfo as 'set' is not accessible
                 owner: owner
                 );
-
-            return curvePickerBinder;
         }
 
         public override CommandLineResult SetFromRhinoCommandLine(RhinoDoc doc, Transform transform)

@@ -35,7 +35,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
 
         public override ApeCommon.Adapters.IControlBinder GetControlBinder(int displayOrder, ApeCommon.Adapters.IUIAdapter owner)
         {
-            var linePickerBinder = new ApeCommon.Adapters.LinePickerBinder(
+            return new ApeCommon.Adapters.LinePickerBinder(
                 name: this.Name,
                 controlGroup: this.Group,
                 value: this.valueForBinder,
@@ -47,8 +47,6 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                 pInfo: typeof(GHInputBase).GetProperty(nameof(this.Value)), // Can't use this.getPropertyInfo as 'set' is not accessible
                 owner: owner
                 );
-
-            return linePickerBinder;
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
         /// </summary>
         public override ApeCommon.Adapters.IControlBinder GetControlBinder(int displayOrder, ApeCommon.Adapters.IUIAdapter owner)
         {
-            var meshPickerBinder = new ApeCommon.Adapters.MeshPickerBinder(
+            return new ApeCommon.Adapters.MeshPickerBinder(
                 name: this.Name,
                 controlGroup: this.Group,
                 value: this.valueForBinder,
@@ -52,8 +52,6 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                 pInfo: typeof(GHInputBase).GetProperty(nameof(this.Value)), // Can't use this.getPropertyInfo as 'set' is not accessible
                 owner: owner
                 );
-
-            return meshPickerBinder;
         }
 
         public override CommandLineResult SetFromRhinoCommandLine(RhinoDoc doc, Transform transform)

@@ -36,7 +36,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
 
         public override ApeCommon.Adapters.IControlBinder GetControlBinder(int displayOrder, ApeCommon.Adapters.IUIAdapter owner)
         {
-            var planePickerBinder = new ApeCommon.Adapters.PlanePickerBinder(
+            return new ApeCommon.Adapters.PlanePickerBinder(
                 name: this.Name,
                 controlGroup: this.Group,
                 value: this.valueForBinder,
@@ -48,8 +48,6 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                 pInfo: typeof(GHInputBase).GetProperty(nameof(this.Value)), // Can't use this.getPropertyInfo as 'set' is not accessible
                 owner: owner
                 );
-
-            return planePickerBinder;
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
         public override IControlBinder GetControlBinder(int displayOrder, IUIAdapter owner)
         {
             var property = typeof(GHInputBase).GetProperty("Value");
-            var binder = new PointPickerBinder(
+            return new PointPickerBinder(
                     Name,
                     Group,
                     valueForBinder,
@@ -44,8 +44,6 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                     property,
                     owner
                 );
-
-            return binder;
         }
 
         protected override Point3d GetTransformObject(Point3d obj, Transform xForm)

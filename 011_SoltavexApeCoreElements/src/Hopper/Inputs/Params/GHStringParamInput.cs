@@ -63,7 +63,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                 }
             }
 
-            var textboxBinder = new ApeCommon.Adapters.TextboxBinder(
+            return new ApeCommon.Adapters.TextboxBinder(
                 name: this.Name,
                 controlGroup: this.Group,
                 value: text,
@@ -73,8 +73,6 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
                 pInfo: typeof(GHInputBase).GetProperty(nameof(this.Value)), // Can't use this.getPropertyInfo as 'set' is not accessible
                 owner: owner
                 );
-
-            return textboxBinder;
         }
 
         public override CommandLineResult SetFromRhinoCommandLine(RhinoDoc doc, Rhino.Geometry.Transform transform)
