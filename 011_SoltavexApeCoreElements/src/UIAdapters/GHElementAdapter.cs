@@ -45,7 +45,7 @@ namespace Soltavex.Ape.Core.Elements.UIAdapters
             {
                 if (weakAdapter.TryGetTarget(out GHElementAdapter adapter))
                 {
-                    adapter.OnStageChanged(sender, e);
+                    adapter.OnStateChanged(sender, e);
                 }
                 else
                 {
@@ -64,7 +64,7 @@ namespace Soltavex.Ape.Core.Elements.UIAdapters
             }
             return value;
         }
-        private void OnStageChanged(object sender, GHElementStateChangedEvent e)
+        private void OnStateChanged(object sender, GHElementStateChangedEvent e)
         {
             // StateChanged is a static event shared by all elements; the id check keeps other
             // elements' changes from rebuilding these controls.
