@@ -216,7 +216,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
             return ParamValue.Select(pv => new GH_Vector(pv));
         }
 
-        public List<List<Vector3d>> CurvesValue
+        public List<List<Vector3d>> VectorValue
         {
             get
             {
