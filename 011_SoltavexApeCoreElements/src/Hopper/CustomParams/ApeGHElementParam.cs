@@ -16,9 +16,9 @@ namespace Soltavex.Ape.Core.Elements.Hopper.CustomParams
 
         protected override ApeGHElementGoo PreferredCast(object data)
         {
-            var objectType = data as ApeGHElementObject;
-            if (objectType != null)
-                return new ApeGHElementGoo(objectType);
+            var elementObject = data as ApeGHElementObject;
+            if (elementObject != null)
+                return new ApeGHElementGoo(elementObject);
             return null;
         }
     }

@@ -16,9 +16,9 @@ namespace Soltavex.Ape.Core.Elements.Hopper.CustomParams
 
         protected override ApeMetaDataGoo PreferredCast(object data)
         {
-            var objectType = data as ApeMetaDataObject;
-            if (objectType != null)
-                return new ApeMetaDataGoo(objectType);
+            var metaDataObject = data as ApeMetaDataObject;
+            if (metaDataObject != null)
+                return new ApeMetaDataGoo(metaDataObject);
             return null;
         }
     }
