@@ -64,10 +64,10 @@ namespace Soltavex.Ape.Core.Elements.Hopper
                 var node = OriginalArchive.GetRootNode.FindChunk("Definition");
                 if (node is not null)
                 {
-                    var _node = node.FindChunk("DocumentHeader");
-                    if (_node is not null)
+                    var headerNode = node.FindChunk("DocumentHeader");
+                    if (headerNode is not null)
                     {
-                        var id = _node.FindItem("DocumentID");
+                        var id = headerNode.FindItem("DocumentID");
                         if (id is not null)
                         {
                             if(id.InternalData is Guid docID)
