@@ -54,8 +54,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.CustomData
                         }
                         else if (sEntry.Value is IApeMetaData)
                         {
-                            var data = sEntry.Value as IApeMetaData;
-                            MetaData = data;
+                            MetaData = sEntry.Value as IApeMetaData;
                             continue;
                         }
 
