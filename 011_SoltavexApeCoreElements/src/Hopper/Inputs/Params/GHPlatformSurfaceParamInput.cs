@@ -346,8 +346,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Inputs.Params
         protected object GetGH_Goo(T t)
         {
             var typeArgs = typeof(T);
-            var ghGoo = GHParam.Type.GetConstructor(new Type[] { typeArgs }).Invoke(new object[] { t });
-            return ghGoo;
+            return GHParam.Type.GetConstructor(new Type[] { typeArgs }).Invoke(new object[] { t });
         }
 
         public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
