@@ -694,10 +694,10 @@ namespace Soltavex.Ape
         {
             bool itWorked = false;
             ext = new Extrusion();
-            Extrusion prosexc = null;
+            Extrusion extrusion = null;
             try
             {
-                prosexc = obj.Geometry as Extrusion;
+                extrusion = obj.Geometry as Extrusion;
             }
             catch
             {
@@ -707,9 +707,9 @@ namespace Soltavex.Ape
             {
 
 
-                if (obj.Geometry is Extrusion && !prosexc.IsMiteredAtEnd && !prosexc.IsMiteredAtStart && !ExtIsBox(obj))
+                if (obj.Geometry is Extrusion && !extrusion.IsMiteredAtEnd && !extrusion.IsMiteredAtStart && !ExtIsBox(obj))
                 {
-                    ext = (Extrusion)prosexc;
+                    ext = (Extrusion)extrusion;
                     itWorked = true;
                 }
             }
