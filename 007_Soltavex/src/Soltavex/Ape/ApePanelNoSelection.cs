@@ -709,7 +709,7 @@ namespace Soltavex.Ape
 
                 if (obj.Geometry is Extrusion && !extrusion.IsMiteredAtEnd && !extrusion.IsMiteredAtStart && !ExtIsBox(obj))
                 {
-                    ext = (Extrusion)extrusion;
+                    ext = extrusion;
                     itWorked = true;
                 }
             }
