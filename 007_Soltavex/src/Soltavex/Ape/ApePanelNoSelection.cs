@@ -737,7 +737,7 @@ namespace Soltavex.Ape
         /// <summary>
         /// Treats a closed, planar curve that yields a polyline as rectangle-like when edge 1 to 2
         /// equals edge 0 to 3 exactly. It reads points 0 to 3, so the polyline needs at least four
-        /// points. The other computed distances do not affect the result.
+        /// points.
         /// </summary>
         public bool CurveIsRect(RhinoObject obj)
         {
@@ -756,10 +756,6 @@ namespace Soltavex.Ape
                     {
                         //now do point checks
                         var pointsOfRect = pln.ToArray();
-                        var checkDist1 = pointsOfRect[0].DistanceTo(pointsOfRect[2]);
-                        var checkDist2 = pointsOfRect[1].DistanceTo(pointsOfRect[3]);
-                        var checkDist3 = pointsOfRect[0].DistanceTo(pointsOfRect[1]);
-                        var checkDist4 = pointsOfRect[2].DistanceTo(pointsOfRect[3]);
                         if (pointsOfRect[1].DistanceTo(pointsOfRect[2]) != pointsOfRect[0].DistanceTo(pointsOfRect[3]))
                             correctType = false;
 
