@@ -602,7 +602,7 @@ namespace Soltavex.Ape
         {
             pline = null;
 
-            if (CheckRectangle(obj, out Rectangle3d recTodo))
+            if (CheckRectangle(obj, out _))
             {
                 return false;
             }
