@@ -541,8 +541,8 @@ namespace Soltavex.Ape
                     }
                     else if (b.Faces.Count > 1)
                     {
-                        var brp2 = new EtoBrepBrick(new List<Brep>() { b }, obj.Id);
-                        masterLayout.Rows.Add(brp2);
+                        var brep = new EtoBrepBrick(new List<Brep>() { b }, obj.Id);
+                        masterLayout.Rows.Add(brep);
                         BlockTitle.Text = "Brep";
                     }
                 }
