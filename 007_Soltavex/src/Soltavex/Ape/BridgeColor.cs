@@ -243,8 +243,7 @@ namespace Soltavex.Ape
 
         private static Color Convert(Eto.Drawing.Color color)
         {
-            var clr = Color.FromArgb(color.ToArgb());
-            return clr;
+            return Color.FromArgb(color.ToArgb());
         }
 
         private void HexBox_Edited(object sender, EventArgs e)
@@ -304,8 +303,7 @@ namespace Soltavex.Ape
 
         private static Eto.Drawing.Color Convert(Color color)
         {
-            var clr = Eto.Drawing.Color.FromArgb(color.ToArgb());
-            return clr;
+            return Eto.Drawing.Color.FromArgb(color.ToArgb());
         }
         #endregion
     }
