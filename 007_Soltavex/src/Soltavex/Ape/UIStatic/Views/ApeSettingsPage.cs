@@ -489,8 +489,7 @@ namespace Soltavex.Ape.UIStatic.Views
             // Single throws if no resource name matches or if more than one does, so two embedded
             // files with the same trailing name would break the page on construction.
             var resource = System.Linq.Enumerable.Single(resourceName, str => str.EndsWith(name));
-            var busTypeBitmap = Bitmap.FromResource(resource);
-            return busTypeBitmap;
+            return Bitmap.FromResource(resource);
         }
 
         /// <summary>
