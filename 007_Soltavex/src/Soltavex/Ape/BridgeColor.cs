@@ -261,7 +261,6 @@ namespace Soltavex.Ape
             // "#FF0000".
             if (this.Hex != senderBox.Text) senderBox.Text = this.Hex;
 
-            var binder = (ColorPickerBinder)ControlBinder;
             this.picker.Value = Convert(this.colorValue);
         }
 
