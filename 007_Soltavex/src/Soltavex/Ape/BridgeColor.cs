@@ -196,8 +196,6 @@ namespace Soltavex.Ape
         }
         private void getColorContentEto(BridgeColor bridge)
         {
-            var ex = bridge.IsExpanded;
-
             var picker = new ApeColorBrick(Adapter, BinderIndex);
             bridge.EtoControl = picker;
         }

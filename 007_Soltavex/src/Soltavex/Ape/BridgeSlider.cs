@@ -161,8 +161,6 @@ namespace Soltavex.Ape
         }
         static private void getSliderContentEto(BridgeSlider bridge)
         {
-            var ex = bridge.IsExpanded;
-
             var sliderLayout = new EtoSliderBrick(bridge.Adapter, bridge.BinderIndex);
             bridge.EtoControl = sliderLayout;
         }
