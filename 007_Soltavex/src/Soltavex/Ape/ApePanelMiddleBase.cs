@@ -195,7 +195,7 @@ namespace Soltavex.Ape
                         // Non-brick controls in these sections are never added to the layout.
                         if (provider.EtoControl is IEtoApeBrick iEtoBrick)
                         {
-                            bricksNew.Add(iEtoBrick as IEtoApeBrick);
+                            bricksNew.Add(iEtoBrick);
                             middle.Rows.Add(provider.EtoControl);
 
                         }
