@@ -91,7 +91,7 @@ namespace Soltavex.Ape
                                     }
             };
 
-            TableLayout scroller1 = new TableLayout
+            TableLayout contentLayout = new TableLayout
             {
                 Padding = new Padding(5),
                 Spacing = new Size(5, 5),
@@ -103,7 +103,7 @@ namespace Soltavex.Ape
                                     new TableRow(buttonLayout)
                                     },
             };
-            Content = scroller1;
+            Content = contentLayout;
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace Soltavex.Ape
                                     }
             };
 
-            TableLayout scroller1 = new TableLayout
+            TableLayout contentLayout = new TableLayout
             {
                 Padding = new Padding(5),
                 Spacing = new Size(5, 5),
@@ -177,7 +177,7 @@ namespace Soltavex.Ape
                                     },
             };
 
-            Content = scroller1;
+            Content = contentLayout;
         }
 
         /// <summary>
@@ -237,7 +237,7 @@ namespace Soltavex.Ape
                                     }
             };
 
-            TableLayout scroller1 = new TableLayout
+            TableLayout contentLayout = new TableLayout
             {
                 Padding = new Padding(5),
                 Spacing = new Size(5, 5),
@@ -249,7 +249,7 @@ namespace Soltavex.Ape
                                     },
             };
 
-            Content = scroller1;
+            Content = contentLayout;
         }
 
         /// <summary>
