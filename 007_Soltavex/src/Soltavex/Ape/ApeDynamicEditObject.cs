@@ -296,9 +296,9 @@ namespace Soltavex.Ape
             // Handlers are detached so the deletions below are not queued in deletedObjects and
             // undeleted again by this object.
             DeregisterEvents();
-            foreach (Guid current2 in editObjectIDs)
+            foreach (Guid editObjID in editObjectIDs)
             {
-                RhinoObject rhinoObject = SoltavexApePlugIn.Doc.Objects.FindId(current2);
+                RhinoObject rhinoObject = SoltavexApePlugIn.Doc.Objects.FindId(editObjID);
                 if (rhinoObject != null)
                 {
                     // Helpers are deleted from the document being saved so they are not written to
