@@ -31,7 +31,6 @@ namespace Soltavex.RhinoUtils
             Assembly assembly = plugin.GetType().Assembly;
             // Passing true makes GetType throw if the type name is not present in that assembly.
             editorType = assembly.GetType("BlockEdit.Editor", true);
-            MethodInfo[] methods = editorType.GetMethods();
             methodTryGet = editorType.GetMethod("TryGet", new Type[] { typeof(RhinoDoc) });
             propertyIsInplace = editorType.GetProperty("InPlaceEditIsRunning");
             return true;

@@ -25,7 +25,6 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
                 return false;
             // Throws if the type is missing, because throwOnError is true.
             editorType = plugin.GetType().Assembly.GetType("BlockEdit.Editor", true);
-            editorType.GetMethods();
             methodTryGet = editorType.GetMethod("TryGet", new Type[] { typeof(RhinoDoc) });
             propertyIsInplace = editorType.GetProperty("InPlaceEditIsRunning");
             return true;
