@@ -128,8 +128,6 @@ namespace Soltavex.RhinoUtils
             if (heightPointGet.CommandResult() != Result.Success)
                 return returnBrep;
 
-            Point3d heightPoint = heightPointGet.Point();
-
             // box stays empty when the height was zero or no preview was drawn.
             if (box.IsValid)
                 return box.ToBrep();

@@ -82,7 +82,6 @@ namespace Soltavex.RhinoUtils.Utilities
             string input = maskedTextBox.Text;
             maskedTextBox.MaxLength = tagData.Item3;
             string output = input.ToUpper();
-            int stringLength = input.Length;
             // Only A–Z passes after upper-casing; the IsDigit check is already covered by the
             // range test.
             if (output.Any(c => char.IsDigit(c) || (c < 'A' || c > 'Z')))
