@@ -29,7 +29,7 @@ namespace Soltavex.RhinoUtils.Utilities
 
             if (Count > 0)
             {
-                int panelcount = Convert.ToInt32(StartNumber.ToString());
+                int panelcount;
 
                 for (int i = 0; i < Count; i++)
                 {
@@ -132,9 +132,6 @@ namespace Soltavex.RhinoUtils.Utilities
         /// <param name="ProcLastStringNumeric">Last processed alphanumeric string</param>
         public static void GetAlphaNumerical(in string Prefix, in string Suffix, in string StartString, in string StartDefault, in int CharCount, in int Count, out List<string> AlphaNumericOutput, out string ProcLastStringNumeric)
         {
-            string prefix = Prefix;
-            string suffix = Suffix;
-
             // This ordering puts letters before digits, so "Z" is followed by "0", and "9" is
             // followed by "AA".
             List<string> characters = new List<string>() { "A", "B", "C", "D", "E", "F", "G", "H", "I", "J", "K", "L", "M", "N", "O", "P", "Q", "R", "S", "T", "U", "V", "W", "X", "Y", "Z", "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
@@ -159,7 +156,6 @@ namespace Soltavex.RhinoUtils.Utilities
             for (int i = 0; i < Count + 1; i++)
             {
                 char[] characterStr = startString.ToCharArray();
-                List<char> charlist = characterStr.ToList();
                 long num = 0;
                 for (int j = 0; j < characterStr.Length; j++)
                 {
@@ -191,7 +187,7 @@ namespace Soltavex.RhinoUtils.Utilities
                 {
                     c1 = c1.PadLeft(c1.Length + (CharCount - c1.Length), 'A');
                 }
-                string outc1 = prefix + c1 + suffix;
+                string outc1 = Prefix + c1 + Suffix;
                 AlphaNumericOutput.Add(outc1);
                 temp = c1;
             }
