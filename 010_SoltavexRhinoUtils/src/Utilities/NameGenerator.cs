@@ -29,15 +29,15 @@ namespace Soltavex.RhinoUtils.Utilities
 
             if (Count > 0)
             {
-                int panelcount;
+                int currentNumber;
 
                 for (int i = 0; i < Count; i++)
                 {
-                    panelcount = StartNumber + i;
+                    currentNumber = StartNumber + i;
                     // LastNumber ends as the next unused number, not the last one emitted. For
                     // example, StartNumber 7 and Count 3 give 7, 8 and 9, and LastNumber is 10.
-                    LastNumber = panelcount + 1;
-                    string numberPaddedOut = panelcount.ToString();
+                    LastNumber = currentNumber + 1;
+                    string numberPaddedOut = currentNumber.ToString();
 
                     // Numbers already as long as DigitNumber or longer are left as they are. For
                     // example, DigitNumber 3 turns 7 into "007" but leaves 1234 unchanged.
@@ -80,7 +80,7 @@ namespace Soltavex.RhinoUtils.Utilities
 
             AlphabeticalOutput = new List<string>();
 
-            string temp = "temp";
+            string lastLabel = "temp";
             // The loop runs Count + 1 times, so the output holds Count + 1 names from the start
             // string through start plus Count.
             for (int i = 0; i < Count + 1; i++)
@@ -97,26 +97,26 @@ namespace Soltavex.RhinoUtils.Utilities
                 // Subtracting 1 makes the value zero-based, so at i = 0 the start string itself is
                 // emitted.
                 num = num + i - 1;
-                string c1 = Convert.ToString((char)('A' + num % 26));
+                string label = Convert.ToString((char)('A' + num % 26));
                 // This converts back to bijective base 26. The -1 on each step is what makes "Z"
                 // (25 zero-based) move to "AA" at 26, rather than to "BA".
                 while (num >= 26)
                 {
                     num = (num / 26) - 1;
-                    c1 = Convert.ToString((char)('A' + num % 26)) + c1;
+                    label = Convert.ToString((char)('A' + num % 26)) + label;
                 }
 
-                if (c1.Length < CharCount)
+                if (label.Length < CharCount)
                 {
                     // Left-padding uses 'A'. For example, "C" with CharCount 3 becomes "AAC".
-                    c1 = c1.PadLeft(c1.Length + (CharCount - c1.Length), 'A');
+                    label = label.PadLeft(label.Length + (CharCount - label.Length), 'A');
                 }
-                string outc1 = Prefix + c1 + Suffix;
-                AlphabeticalOutput.Add(outc1);
-                temp = c1;
+                string name = Prefix + label + Suffix;
+                AlphabeticalOutput.Add(name);
+                lastLabel = label;
             }
             // ProcLastString is the last generated label without the prefix or suffix.
-            ProcLastString = temp;
+            ProcLastString = lastLabel;
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace Soltavex.RhinoUtils.Utilities
 
             AlphaNumericOutput = new List<string>();
 
-            string temp = "temp";
+            string lastLabel = "temp";
             // As in GetAlphabetical, Count + 1 names are produced, starting with the start string
             // itself.
             for (int i = 0; i < Count + 1; i++)
@@ -165,12 +165,12 @@ namespace Soltavex.RhinoUtils.Utilities
                     num = num * ALPHABET_CHARACTERS_NUM + val;
                 }
                 num = num + i - 1;
-                string c1 = characters[0];
+                string label = characters[0];
                 // If StartDefault is empty as well, num is -1 at i = 0. The negative index throws, so
                 // "A" is kept.
                 try
                 {
-                    c1 = characters[(int)(num % ALPHABET_CHARACTERS_NUM)];
+                    label = characters[(int)(num % ALPHABET_CHARACTERS_NUM)];
                 }
                 catch (ArgumentOutOfRangeException)
                 {
@@ -179,20 +179,20 @@ namespace Soltavex.RhinoUtils.Utilities
                 while (num >= ALPHABET_CHARACTERS_NUM)
                 {
                     num = (num / ALPHABET_CHARACTERS_NUM) - 1;
-                    c1 = characters[(int)(num % ALPHABET_CHARACTERS_NUM)] + c1;
+                    label = characters[(int)(num % ALPHABET_CHARACTERS_NUM)] + label;
                 }
 
                 // Left-padding uses 'A'. For example, "5" with CharCount 2 becomes "A5".
-                if (c1.Length < CharCount)
+                if (label.Length < CharCount)
                 {
-                    c1 = c1.PadLeft(c1.Length + (CharCount - c1.Length), 'A');
+                    label = label.PadLeft(label.Length + (CharCount - label.Length), 'A');
                 }
-                string outc1 = Prefix + c1 + Suffix;
-                AlphaNumericOutput.Add(outc1);
-                temp = c1;
+                string name = Prefix + label + Suffix;
+                AlphaNumericOutput.Add(name);
+                lastLabel = label;
             }
             // ProcLastStringNumeric is the last generated label without the prefix or suffix.
-            ProcLastStringNumeric = temp;
+            ProcLastStringNumeric = lastLabel;
         }
     }
 }
