@@ -45,10 +45,10 @@ namespace Soltavex.RhinoUtils.Utilities
                 
             }
 
-            bool test = doc.InstanceDefinitions.ModifyGeometry(instanceDefinition.Index, 
+            bool modified = doc.InstanceDefinitions.ModifyGeometry(instanceDefinition.Index, 
                 newGeometryBases, newObjectAttributes);
 
-            if (test == false)
+            if (modified == false)
             {
                 // If the change fails, the original geometry is written back; whether that restore
                 // succeeds is not checked.
@@ -62,13 +62,13 @@ namespace Soltavex.RhinoUtils.Utilities
 
         public static bool AddGeometryToInstanceDefinition(InstanceDefinition instanceDefinition, GeometryBase geometryBase, ObjectAttributes objectAttributes, RhinoDoc doc)
         {
-            List<GeometryBase> oldGeometryBase = new List<GeometryBase>();
-            oldGeometryBase.Add(geometryBase);
-            List<ObjectAttributes> oldAttrs = new List<ObjectAttributes>();
-            oldAttrs.Add(objectAttributes);
+            List<GeometryBase> geometryBases = new List<GeometryBase>();
+            geometryBases.Add(geometryBase);
+            List<ObjectAttributes> attributesList = new List<ObjectAttributes>();
+            attributesList.Add(objectAttributes);
 
-            return AddGeometryToInstanceDefinition(instanceDefinition, oldGeometryBase,
-                oldAttrs, doc);
+            return AddGeometryToInstanceDefinition(instanceDefinition, geometryBases,
+                attributesList, doc);
         }
 
         public static bool AddGeometryToInstanceDefinition(InstanceDefinition instanceDefinition, RhinoObject rhinoObject, RhinoDoc doc)
