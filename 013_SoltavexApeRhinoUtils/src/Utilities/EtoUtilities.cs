@@ -65,14 +65,14 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
     /// <param name="e"></param>
     public static void EtoAlphanumericalValidator(object sender, EventArgs e)
     {
-      var messageBox = (MaskedTextBox)sender;
+      var textBox = (MaskedTextBox)sender;
       // Tag must be a Tuple of last valid text, message and character limit.
-      var tag = (Tuple<string, string, int>)messageBox.Tag;
+      var tag = (Tuple<string, string, int>)textBox.Tag;
       var lastCorrectValue = tag.Item1;
-      var text = messageBox.Text;
+      var text = textBox.Text;
 
       // Limit text to charaterLimit
-      messageBox.MaxLength = tag.Item3;
+      textBox.MaxLength = tag.Item3;
 
       // 1. Get upper case of the input
       var textUpper = text.ToUpper();
@@ -90,7 +90,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
         {
           textUpper = textUpper.PadLeft(textUpper.Length + (numberCharacters - textUpper.Length), '0');
         }
-        messageBox.Text = textUpper;
+        textBox.Text = textUpper;
       }
     }
 
@@ -103,13 +103,13 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
     /// <param name="e"></param>
     public static void EtoAlphabeticValidator(object sender, EventArgs e)
     {
-      var messageBox = (MaskedTextBox)sender;
-      var tag = (Tuple<string, string, int>)messageBox.Tag;
+      var textBox = (MaskedTextBox)sender;
+      var tag = (Tuple<string, string, int>)textBox.Tag;
       var lastCorrectValue = tag.Item1;
-      var text = messageBox.Text;
+      var text = textBox.Text;
 
       // Limit text to charaterLimit
-      messageBox.MaxLength = tag.Item3;
+      textBox.MaxLength = tag.Item3;
 
       // 1. Get upper case of the input
       var textUpper = text.ToUpper();
@@ -125,7 +125,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
         {
           textUpper = textUpper.PadLeft(textUpper.Length + (numberCharacters - textUpper.Length), '0');
         }
-        messageBox.Text = lastCorrectValue;
+        textBox.Text = lastCorrectValue;
       }
     }
   }
