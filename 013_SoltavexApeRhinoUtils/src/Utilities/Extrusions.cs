@@ -34,7 +34,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities {
             Vector3d vector3d = plane.YAxis;
             Vector3d deltaVector = line.To - line.From;
             deltaVector.Unitize();
-            if (!vector3d.IsValid || !vector3d.IsUnitVector || Math.Abs(vector3d * deltaVector) > 1.490116119385E-08) {
+            if (!vector3d.IsValid || !vector3d.IsUnitVector || Math.Abs(vector3d * deltaVector) > RhinoMath.SqrtEpsilon) {
                 return null;
             }
 
@@ -100,7 +100,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities {
             Vector3d direction = line.Direction;
             Vector3d deltaVector = line.To - line.From;
             deltaVector.Unitize();
-            if (!vector3d.IsValid || !vector3d.IsUnitVector || Math.Abs(vector3d * deltaVector) > 1.490116119385E-08) {
+            if (!vector3d.IsValid || !vector3d.IsUnitVector || Math.Abs(vector3d * deltaVector) > RhinoMath.SqrtEpsilon) {
                 return null;
             }
 
