@@ -49,18 +49,17 @@ namespace Soltavex.Ape.RhinoUtils.Utilities {
 
             // Throws if innerProfiles is null. Inner curves that are not planar are skipped
             // silently.
-            Curve[] curveArray = innerProfiles;
-            for (int i = 0; i < curveArray.Length; i++) {
-                if (curveArray[i].TryGetPlane(out Plane plane1)) {
+            for (int i = 0; i < innerProfiles.Length; i++) {
+                if (innerProfiles[i].TryGetPlane(out Plane plane1)) {
                     // A non-coplanar inner curve is reversed once and checked again, because a
                     // reversed normal can make the planes coplanar; if it still fails, the whole
                     // extrusion fails.
-                    if (!plane.IsCoplanar(plane1, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false) && curveArray[i].Reverse()) {
-                        if (curveArray[i].TryGetPlane(out plane1) && !plane.IsCoplanar(plane1, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false)) {
+                    if (!plane.IsCoplanar(plane1, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false) && innerProfiles[i].Reverse()) {
+                        if (innerProfiles[i].TryGetPlane(out plane1) && !plane.IsCoplanar(plane1, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false)) {
                             return null;
                         }
                     }
-                    curve = curveArray[i].DuplicateCurve();
+                    curve = innerProfiles[i].DuplicateCurve();
                     curve.Transform(transform);
                     curve.ChangeDimension(2);
                     extrusion1.AddInnerProfile(curve);
@@ -75,15 +74,12 @@ namespace Soltavex.Ape.RhinoUtils.Utilities {
         }
 
         /// <summary>
-        /// Same as the overload above, but the ends are cut by miterStart and miterEnd. The 2000 x
-        /// 2000 plane surfaces are built here but never read afterwards.
+        /// Same as the overload above, but the ends are cut by miterStart and miterEnd.
         /// </summary>
         public static Extrusion CreateExtrusion(Curve outerProfile, Curve[] innerProfiles, double height, Plane miterStart, Plane miterEnd) {
             if (outerProfile == null || height <= 1E-12) {
                 return null;
             }
-            PlaneSurface planeSurface = new PlaneSurface(miterStart, new Interval(-1000, 1000), new Interval(-1000,1000));
-            PlaneSurface planeSurface1 = new PlaneSurface(miterEnd, new Interval(-1000, 1000), new Interval(-1000,1000));
             if (!outerProfile.TryGetPlane(out Plane plane)) {
                 return null;
             }
@@ -97,7 +93,6 @@ namespace Soltavex.Ape.RhinoUtils.Utilities {
             }
 
             Vector3d vector3d = plane.YAxis;
-            Vector3d direction = line.Direction;
             Vector3d deltaVector = line.To - line.From;
             deltaVector.Unitize();
             if (!vector3d.IsValid || !vector3d.IsUnitVector || Math.Abs(vector3d * deltaVector) > RhinoMath.SqrtEpsilon) {
@@ -156,15 +151,14 @@ namespace Soltavex.Ape.RhinoUtils.Utilities {
             }
             extrusion1.SetOuterProfile(curve, true);
 
-            Curve[] curveArray = innerProfiles;
-            for (int i = 0; i < curveArray.Length; i++) {
-                if (curveArray[i].TryGetPlane(out Plane plane3)) {
-                    if (!plane.IsCoplanar(plane3, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false) && curveArray[i].Reverse()) {
-                        if (curveArray[i].TryGetPlane(out plane3) && !plane.IsCoplanar(plane3, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false)) {
+            for (int i = 0; i < innerProfiles.Length; i++) {
+                if (innerProfiles[i].TryGetPlane(out Plane plane3)) {
+                    if (!plane.IsCoplanar(plane3, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false) && innerProfiles[i].Reverse()) {
+                        if (innerProfiles[i].TryGetPlane(out plane3) && !plane.IsCoplanar(plane3, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false)) {
                             return null;
                         }
                     }
-                    curve = curveArray[i].DuplicateCurve();
+                    curve = innerProfiles[i].DuplicateCurve();
                     curve.Transform(transform);
                     curve.ChangeDimension(2);
                     extrusion1.AddInnerProfile(curve);
