@@ -31,10 +31,10 @@ namespace Soltavex.Ape.RhinoUtils.Utilities {
             // The plane's Y axis is the extrusion's up vector and must be a unit vector
             // perpendicular to the path; the tolerance is roughly the square root of double
             // epsilon.
-            Vector3d vector3d = plane.YAxis;
+            Vector3d upVector = plane.YAxis;
             Vector3d deltaVector = line.To - line.From;
             deltaVector.Unitize();
-            if (!vector3d.IsValid || !vector3d.IsUnitVector || Math.Abs(vector3d * deltaVector) > RhinoMath.SqrtEpsilon) {
+            if (!upVector.IsValid || !upVector.IsUnitVector || Math.Abs(upVector * deltaVector) > RhinoMath.SqrtEpsilon) {
                 return null;
             }
 
@@ -44,30 +44,30 @@ namespace Soltavex.Ape.RhinoUtils.Utilities {
             Curve curve = outerProfile.DuplicateCurve();
             curve.Transform(transform);
             curve.ChangeDimension(2);
-            Extrusion extrusion1 = new Extrusion();
-            extrusion1.SetOuterProfile(curve, true);
+            Extrusion extrusion = new Extrusion();
+            extrusion.SetOuterProfile(curve, true);
 
             // Throws if innerProfiles is null. Inner curves that are not planar are skipped
             // silently.
             for (int i = 0; i < innerProfiles.Length; i++) {
-                if (innerProfiles[i].TryGetPlane(out Plane plane1)) {
+                if (innerProfiles[i].TryGetPlane(out Plane innerPlane)) {
                     // A non-coplanar inner curve is reversed once and checked again, because a
                     // reversed normal can make the planes coplanar; if it still fails, the whole
                     // extrusion fails.
-                    if (!plane.IsCoplanar(plane1, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false) && innerProfiles[i].Reverse()) {
-                        if (innerProfiles[i].TryGetPlane(out plane1) && !plane.IsCoplanar(plane1, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false)) {
+                    if (!plane.IsCoplanar(innerPlane, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false) && innerProfiles[i].Reverse()) {
+                        if (innerProfiles[i].TryGetPlane(out innerPlane) && !plane.IsCoplanar(innerPlane, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false)) {
                             return null;
                         }
                     }
                     curve = innerProfiles[i].DuplicateCurve();
                     curve.Transform(transform);
                     curve.ChangeDimension(2);
-                    extrusion1.AddInnerProfile(curve);
+                    extrusion.AddInnerProfile(curve);
                 }
             }
-            extrusion1.SetPathAndUp(line.From, line.To, vector3d);
-            if (extrusion1.IsValid) {
-                return extrusion1;
+            extrusion.SetPathAndUp(line.From, line.To, upVector);
+            if (extrusion.IsValid) {
+                return extrusion;
             }
 
             return null;
@@ -92,10 +92,10 @@ namespace Soltavex.Ape.RhinoUtils.Utilities {
                 return null;
             }
 
-            Vector3d vector3d = plane.YAxis;
+            Vector3d upVector = plane.YAxis;
             Vector3d deltaVector = line.To - line.From;
             deltaVector.Unitize();
-            if (!vector3d.IsValid || !vector3d.IsUnitVector || Math.Abs(vector3d * deltaVector) > RhinoMath.SqrtEpsilon) {
+            if (!upVector.IsValid || !upVector.IsUnitVector || Math.Abs(upVector * deltaVector) > RhinoMath.SqrtEpsilon) {
                 return null;
             }
 
@@ -105,69 +105,70 @@ namespace Soltavex.Ape.RhinoUtils.Utilities {
             curve.Reverse();
             curve.Transform(transform);
             curve.ChangeDimension(2);
-            Extrusion extrusion1 = new Extrusion();
+            Extrusion extrusion = new Extrusion();
             Point3d from = line.From, to = line.To;
             // Clips the path to the miter planes. If either plane is parallel to the path, that
             // endpoint stays at the unmitered end.
-            if (Rhino.Geometry.Intersect.Intersection.LinePlane(line, miterStart, out double num)) {
-                from = line.PointAt(num);
+            if (Rhino.Geometry.Intersect.Intersection.LinePlane(line, miterStart, out double startParameter)) {
+                from = line.PointAt(startParameter);
             }
-            if (Rhino.Geometry.Intersect.Intersection.LinePlane(line, miterEnd, out double num1)) {
-                to = line.PointAt(num1);
+            if (Rhino.Geometry.Intersect.Intersection.LinePlane(line, miterEnd, out double endParameter)) {
+                to = line.PointAt(endParameter);
             }
 
-            Plane plane1 = miterStart;
-            Plane plane2 = miterEnd;
+            Plane startMiterPlane = miterStart;
+            Plane endMiterPlane = miterEnd;
             // Keeps the path running upward in world Z by swapping which miter plane belongs to
-            // which end. This relies on num and num1 having been set by the intersections above.
+            // which end. This relies on startParameter and endParameter having been set by the
+            // intersections above.
             if (from.Z > to.Z) {
-                plane1 = miterEnd;
-                plane2 = miterStart;
-                from = line.PointAt(num1);
-                to = line.PointAt(num);
+                startMiterPlane = miterEnd;
+                endMiterPlane = miterStart;
+                from = line.PointAt(endParameter);
+                to = line.PointAt(startParameter);
             }
 
             // Miter normals are expressed in the same WorldXY frame as the profile.
-            plane1.Transform(transform);
-            plane2.Transform(transform);
-            extrusion1.MiterPlaneNormalAtStart = plane1.Normal;
+            startMiterPlane.Transform(transform);
+            endMiterPlane.Transform(transform);
+            extrusion.MiterPlaneNormalAtStart = startMiterPlane.Normal;
             // A normal more than about 0.001 rad off Z that the extrusion still reports as
             // unmitered is flipped once; if it is still rejected, the result is null.
-            if (Math.Round(Vector3d.VectorAngle(plane1.Normal, Plane.WorldXY.ZAxis), 3) != 0 && !extrusion1.IsMiteredAtStart) {
-                plane1.Flip();
-                extrusion1.MiterPlaneNormalAtStart = plane1.Normal;
-                if (Math.Round(Vector3d.VectorAngle(plane1.Normal, Plane.WorldXY.ZAxis), 3) != 0 && !extrusion1.IsMiteredAtStart) {
+            if (Math.Round(Vector3d.VectorAngle(startMiterPlane.Normal, Plane.WorldXY.ZAxis), 3) != 0 && !extrusion.IsMiteredAtStart) {
+                startMiterPlane.Flip();
+                extrusion.MiterPlaneNormalAtStart = startMiterPlane.Normal;
+                if (Math.Round(Vector3d.VectorAngle(startMiterPlane.Normal, Plane.WorldXY.ZAxis), 3) != 0 && !extrusion.IsMiteredAtStart) {
                     return null;
                 }
             }
 
-            extrusion1.MiterPlaneNormalAtEnd = plane2.Normal;
-            if (Math.Round(Vector3d.VectorAngle(plane2.Normal, Plane.WorldXY.ZAxis), 3) != 0 && !extrusion1.IsMiteredAtEnd) {
-                plane2.Flip();
-                extrusion1.MiterPlaneNormalAtEnd = plane2.Normal;
-                if (Math.Round(Vector3d.VectorAngle(plane2.Normal, Plane.WorldXY.ZAxis), 3) != 0 && !extrusion1.IsMiteredAtEnd) {
+            extrusion.MiterPlaneNormalAtEnd = endMiterPlane.Normal;
+            if (Math.Round(Vector3d.VectorAngle(endMiterPlane.Normal, Plane.WorldXY.ZAxis), 3) != 0 && !extrusion.IsMiteredAtEnd) {
+                endMiterPlane.Flip();
+                extrusion.MiterPlaneNormalAtEnd = endMiterPlane.Normal;
+                if (Math.Round(Vector3d.VectorAngle(endMiterPlane.Normal, Plane.WorldXY.ZAxis), 3) != 0 && !extrusion.IsMiteredAtEnd) {
                     return null;
                 }
             }
-            extrusion1.SetOuterProfile(curve, true);
+            extrusion.SetOuterProfile(curve, true);
 
             for (int i = 0; i < innerProfiles.Length; i++) {
-                if (innerProfiles[i].TryGetPlane(out Plane plane3)) {
-                    if (!plane.IsCoplanar(plane3, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false) && innerProfiles[i].Reverse()) {
-                        if (innerProfiles[i].TryGetPlane(out plane3) && !plane.IsCoplanar(plane3, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false)) {
+                if (innerProfiles[i].TryGetPlane(out Plane innerPlane)) {
+                    if (!plane.IsCoplanar(innerPlane, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false) && innerProfiles[i].Reverse()) {
+                        if (innerProfiles[i].TryGetPlane(out innerPlane) && !plane.IsCoplanar(innerPlane, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false)) {
                             return null;
                         }
                     }
                     curve = innerProfiles[i].DuplicateCurve();
                     curve.Transform(transform);
                     curve.ChangeDimension(2);
-                    extrusion1.AddInnerProfile(curve);
+                    extrusion.AddInnerProfile(curve);
                 }
             }
 
-            extrusion1.SetPathAndUp(from, to, vector3d);
-            if (extrusion1.IsValid) {
-                return extrusion1;
+            extrusion.SetPathAndUp(from, to, upVector);
+            if (extrusion.IsValid) {
+                return extrusion;
             }
             return null;
         }
