@@ -15,18 +15,12 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
         {
             int trackingnumb;
 
-            int startnum = StartNumber;
-
-            trackingnumb = Convert.ToInt32(startnum.ToString());
-
             NumericOutput = new List<string>();
             LastNumber = 0;
 
             for (var i = 0; i < Count; i++)
             {
-                int increm = i;
-
-                trackingnumb = StartNumber + increm;
+                trackingnumb = StartNumber + i;
                 // Passes the number after the last one used, so a later call can continue from it;
                 // it stays 0 when Count is 0.
                 LastNumber = trackingnumb + 1;
@@ -124,9 +118,6 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
         public static void GetAlphaNumerical(in string Prefix, in string Suffix, in string StartString, in string StartDefault, in int CharCount, in int Count, out List<string> AlphaNumericOutput, out string ProcLastStringNumeric)
         {
 
-            var prefix = Prefix;
-            var suffix = Suffix;
-
             // A base-36 alphabet with letters before digits, so '0' follows 'Z'.
             List<string> charList = new List<string> { "A", "B", "C", "D", "E", "F", "G", "H", "I", "J", "K", "L", "M", "N", "O", "P", "Q", "R", "S", "T", "U", "V", "W", "X", "Y", "Z", "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
             int baseVal = charList.Count;
@@ -191,7 +182,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
                     outstr = outstr.PadLeft(outstr.Length + (CharCount - outstr.Length), 'A');
                 }
 
-                var output = prefix + outstr + suffix;
+                var output = Prefix + outstr + Suffix;
                 AlphaNumericOutput.Add(output);
 
 
