@@ -56,13 +56,13 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
 
             // Only A to Z are accepted, and an empty start or more than six letters falls back to
             // StartDefault; StartDefault itself is not checked.
-            bool case2Check = Start.Any(c => (Char.IsDigit(c) || (c < 'A' || c > 'Z')));
+            bool hasInvalidCharacter = Start.Any(c => (Char.IsDigit(c) || (c < 'A' || c > 'Z')));
             if (Start.Length > 6 || Start.Length == 0)
             {
                 Start = StartDefault;
             }
 
-            if (case2Check)
+            if (hasInvalidCharacter)
             {
                 Start = StartDefault;
             }
@@ -130,8 +130,8 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
                 Start = StartDefault;
             }
 
-            bool case2Check = Start.Any(c => ((c < '0' || c > '9') && (c < 'A' || c > 'Z')));
-            if (case2Check)
+            bool hasInvalidCharacter = Start.Any(c => ((c < '0' || c > '9') && (c < 'A' || c > 'Z')));
+            if (hasInvalidCharacter)
             {
                 Start = StartDefault;
             }
