@@ -6,10 +6,10 @@ namespace Soltavex.Ape.RhinoUtils.Utilities {
         public static Mesh GetfromBrep(Brep brep, MeshingParameters meshingParameters) {
             // Joins all the per-face meshes into one. Returns null when meshing fails or yields
             // nothing.
-            Mesh[] parametricTentBottom = Mesh.CreateFromBrep(brep, meshingParameters);
-            if (parametricTentBottom != null && parametricTentBottom.Length != 0) {
+            Mesh[] faceMeshes = Mesh.CreateFromBrep(brep, meshingParameters);
+            if (faceMeshes != null && faceMeshes.Length != 0) {
                 Mesh tot = new Mesh();
-                foreach (Mesh mesh in parametricTentBottom) {
+                foreach (Mesh mesh in faceMeshes) {
                     tot.Append(mesh);
                 }
                 return tot;
