@@ -195,10 +195,8 @@ namespace Soltavex.Ape.RhinoUtils
         return false;
       }
 
-      var resultNormal = srf.NormalAt(u, v);
-      var resultCentroid = srf.PointAt(u, v);
-      normal = resultNormal;
-      centroid = resultCentroid;
+      normal = srf.NormalAt(u, v);
+      centroid = srf.PointAt(u, v);
 
       return true;
     }
