@@ -31,8 +31,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
 
       // The result fits all collected corners, aligned to the plane. An empty corner list gives no
       // usable box.
-      var result = new Box(plane, corners);
-      return result;
+      return new Box(plane, corners);
     }
 
     public static Box GetBox(Plane plane, List<RhinoObject> objList)
@@ -49,8 +48,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
         }
       }
 
-      var resultingBox = new Box(plane, corners);
-      return resultingBox;
+      return new Box(plane, corners);
     }
     /// <summary>
     /// Tries turns about the plane's Z axis and builds the box at the turn with the smallest
@@ -67,8 +65,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
       plane.Rotate(RhinoMath.ToRadians(rotation), plane.ZAxis);
       var geomBaseList = new List<GeometryBase>();
       geomBaseList.Add(geometry);
-      var resultingBox = GetBox(plane, geomBaseList);
-      return resultingBox;
+      return GetBox(plane, geomBaseList);
     }
 
     private static double GetRotationAtMinimumVolume(GeometryBase geo, Plane start_plane, Vector3d rotation_axis, int minimumRotations, bool bothDirections, double dividingFactor = 1)
@@ -157,8 +154,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
       plane.Rotate(RhinoMath.ToRadians(rotation), plane.ZAxis);
       var geomBaseList = new List<GeometryBase>();
       geomBaseList.Add(geometry);
-      var resultingBox = GetBox(plane, geomBaseList);
-      return resultingBox;
+      return GetBox(plane, geomBaseList);
     }
 
     /// <summary>
@@ -248,9 +244,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
       // 4. Find the index of the smallest volume/surface 
       var index = MinVolumeIndex(rotated_volumes);
       // planes must not be empty. The winning plane is used as is, with no further rotation.
-      var box = GetBox(planes[index], new List<GeometryBase>() { geometry });
-
-      return box;
+      return GetBox(planes[index], new List<GeometryBase>() { geometry });
     }
     #endregion
   }

@@ -156,9 +156,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities {
 
             var vectorX = ptXaxis - origin;
             var vectorY = ptYaxis - origin;
-            Plane newplane = new Plane(origin, vectorX, vectorY);
-
-            return newplane;
+            return new Plane(origin, vectorX, vectorY);
         }
     }
 }

@@ -18,9 +18,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
 
         public static Plane PlaneFromNormal(Point3d origin, Vector3d normal)
         {
-            var plane = new Plane(origin, normal);
-
-            return plane;
+            return new Plane(origin, normal);
         }
         /// <summary>
         /// Builds a new plane from a normal and an x-axis direction.
@@ -36,9 +34,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
             xAxis.Unitize();
 
             var yAxis = Vector3d.CrossProduct(normal, xAxis);
-            var plane = new Plane(origin, xAxis, yAxis);
-
-            return plane;
+            return new Plane(origin, xAxis, yAxis);
         }
 
         public static Plane MovePlane(Plane plane, Point3d origin)
