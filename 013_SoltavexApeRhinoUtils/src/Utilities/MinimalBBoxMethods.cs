@@ -180,8 +180,6 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
         /// </summary>
         public static List<Box> GetCurveBBoxes(Curve curve, out Box initialMinBBox)
         {
-            var planes = new List<Plane>();
-
             var geometry = curve;
 
             ////First transform the geometry so that the first three centroids are at world Coordinate System
@@ -216,22 +214,6 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
             // Same round trip as in TryGetCurveBBoxPlanes: the caller's curve is moved to the
             // local frame and then moved back below.
             geometry.Transform(transform);
-
-            List<Continuity> ordering = new List<Continuity>();
-            ordering.Add(Continuity.None);
-            ordering.Add(Continuity.C0_continuous);
-            ordering.Add(Continuity.C0_locus_continuous);
-            ordering.Add(Continuity.C1_continuous);
-            ordering.Add(Continuity.C1_locus_continuous);
-            ordering.Add(Continuity.C2_continuous);
-            ordering.Add(Continuity.C2_locus_continuous);
-            ordering.Add(Continuity.Cinfinity_continuous);
-            ordering.Add(Continuity.G1_continuous);
-            ordering.Add(Continuity.G1_locus_continuous);
-            ordering.Add(Continuity.G2_continuous);
-            ordering.Add(Continuity.G2_locus_continuous);
-            ordering.Add(Continuity.Gsmooth_continuous);
-
 
             //find the centroids of the Curve.
             double t0 = geometry.Domain.Min;
@@ -275,8 +257,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
             var bboxesCurve = new List<Box>();
             // Computed after the curve is back in place, so this box is aligned to the local frame
             // and measured in the original coordinates.
-            geometry.GetBoundingBox(transformPlane, out Box initialminBBox);
-            initialMinBBox = initialminBBox;
+            geometry.GetBoundingBox(transformPlane, out initialMinBBox);
 
 
             if (points.Count >= 3)
@@ -297,7 +278,6 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
                         // just the segment around the corner.
                         geometry.GetBoundingBox(plane, out Box bbox);
                         bboxesCurve.Add(bbox);
-                        planes.Add(plane);
                     }
 
                     pointA = pointB;
