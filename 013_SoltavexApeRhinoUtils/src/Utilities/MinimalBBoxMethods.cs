@@ -53,8 +53,6 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
 
             planes = new List<Plane>();
 
-            var geometry = curve;
-
             ////First transform the geometry so that the first three centroids are at world Coordinate System
             // This is to eliminate the big number problem.
 
@@ -62,13 +60,13 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
 
             // Builds a local frame on the curve near its start, end and middle so the
             // discontinuity search runs near the origin rather than at large coordinates.
-            if (geometry.IsClosed)
+            if (curve.IsClosed)
             {
                 // Points at 10% and 90% of the arc length; the frame's origin is the midpoint by
                 // length on a closed curve and the midpoint of the start-end chord on an open one.
-                var pts0 = geometry.PointAtLength(geometry.GetLength()/10);
-                var pts1 = geometry.PointAtLength(geometry.GetLength() - geometry.GetLength()/10);
-                var pts2 = geometry.PointAtLength(geometry.GetLength()/2);
+                var pts0 = curve.PointAtLength(curve.GetLength()/10);
+                var pts1 = curve.PointAtLength(curve.GetLength() - curve.GetLength()/10);
+                var pts2 = curve.PointAtLength(curve.GetLength()/2);
 
                 // If the three points are collinear, such as on a straight segment, this plane is
                 // invalid and the change of basis below is not meaningful.
@@ -77,10 +75,10 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
 
             else
             {
-                Line line = new Line(geometry.PointAtStart, geometry.PointAtEnd);
+                Line line = new Line(curve.PointAtStart, curve.PointAtEnd);
 
-                Point3d pts0 = geometry.PointAtLength(geometry.GetLength()/10);
-                Point3d pts1 = geometry.PointAtLength(geometry.GetLength() - geometry.GetLength()/10);
+                Point3d pts0 = curve.PointAtLength(curve.GetLength()/10);
+                Point3d pts1 = curve.PointAtLength(curve.GetLength() - curve.GetLength()/10);
                 Point3d pts2 = line.PointAt(0.5);
 
                 transformPlane = new Plane(pts2, pts0, pts1);
@@ -93,11 +91,11 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
             var transform = Transform.ChangeBasis(Plane.WorldXY, transformPlane);
             // This modifies the caller's curve; it is only restored by the inverse transform
             // further down.
-            geometry.Transform(transform);
+            curve.Transform(transform);
 
             //find the centroids of the Curve.
-            double t0 = geometry.Domain.Min;
-            double t1 = geometry.Domain.Max;
+            double t0 = curve.Domain.Min;
+            double t1 = curve.Domain.Max;
 
             List<double> discontinuities = new List<double>();
 
@@ -108,7 +106,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
             {
                 // Find the next discontinuity
                 var d = Continuity.G2_locus_continuous; //it found kinks with normal type discontibuities.
-                keepGoing = geometry.GetNextDiscontinuity(d, t0, t1, out double t);
+                keepGoing = curve.GetNextDiscontinuity(d, t0, t1, out double t);
 
                 // A false result or an invalid parameter ends or skips the step; the discontinuity
                 // is recorded only when the call succeeded.
@@ -130,13 +128,13 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
             transform = Transform.ChangeBasis(transformPlane, Plane.WorldXY);
             // Puts the caller's curve back in its original place; parameters are unchanged by a
             // transform, so the recorded values still apply.
-            geometry.Transform(transform);
+            curve.Transform(transform);
 
             List<Point3d> points = new List<Point3d>();
 
             foreach (double discontinuity in discontinuities)
             {
-                points.Add(geometry.PointAt(discontinuity));
+                points.Add(curve.PointAt(discontinuity));
             }
 
 
@@ -180,27 +178,25 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
         /// </summary>
         public static List<Box> GetCurveBBoxes(Curve curve, out Box initialMinBBox)
         {
-            var geometry = curve;
-
             ////First transform the geometry so that the first three centroids are at world Coordinate System
             // This is to eliminate the big number problem.
 
             Plane transformPlane;
 
-            if (geometry.IsClosed)
+            if (curve.IsClosed)
             {
-                var pts0 = geometry.PointAtLength(geometry.GetLength()/10);
-                var pts1 = geometry.PointAtLength(geometry.GetLength() - geometry.GetLength()/10);
-                var pts2 = geometry.PointAtLength(geometry.GetLength()/2);
+                var pts0 = curve.PointAtLength(curve.GetLength()/10);
+                var pts1 = curve.PointAtLength(curve.GetLength() - curve.GetLength()/10);
+                var pts2 = curve.PointAtLength(curve.GetLength()/2);
 
                 transformPlane = new Plane(pts2, pts0, pts1);
             }
             else
             {
-                Line line = new Line(geometry.PointAtStart, geometry.PointAtEnd);
+                Line line = new Line(curve.PointAtStart, curve.PointAtEnd);
 
-                Point3d pts0 = geometry.PointAtLength(geometry.GetLength()/10);
-                Point3d pts1 = geometry.PointAtLength(geometry.GetLength() - geometry.GetLength()/10);
+                Point3d pts0 = curve.PointAtLength(curve.GetLength()/10);
+                Point3d pts1 = curve.PointAtLength(curve.GetLength() - curve.GetLength()/10);
                 Point3d pts2 = line.PointAt(0.5);
 
                 transformPlane = new Plane(pts2, pts0, pts1);
@@ -213,11 +209,11 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
             var transform = Transform.ChangeBasis(Plane.WorldXY, transformPlane);
             // Same round trip as in TryGetCurveBBoxPlanes: the caller's curve is moved to the
             // local frame and then moved back below.
-            geometry.Transform(transform);
+            curve.Transform(transform);
 
             //find the centroids of the Curve.
-            double t0 = geometry.Domain.Min;
-            double t1 = geometry.Domain.Max;
+            double t0 = curve.Domain.Min;
+            double t1 = curve.Domain.Max;
 
             List<double> discontinuities = new List<double>();
 
@@ -226,7 +222,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
             {
                 // Find the next discontinuity
                 var d = Continuity.G2_locus_continuous;
-                keepGoing = geometry.GetNextDiscontinuity(d, t0, t1, out double t);
+                keepGoing = curve.GetNextDiscontinuity(d, t0, t1, out double t);
 
                 if (RhinoMath.IsValidDouble(t))
                 {
@@ -244,20 +240,20 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
 
             //transform back to original space
             transform = Transform.ChangeBasis(transformPlane, Plane.WorldXY);
-            geometry.Transform(transform);
+            curve.Transform(transform);
 
             List<Point3d> points = new List<Point3d>();
 
             foreach (double discontinuity in discontinuities)
             {
 
-                points.Add(geometry.PointAt(discontinuity));
+                points.Add(curve.PointAt(discontinuity));
             }
 
             var bboxesCurve = new List<Box>();
             // Computed after the curve is back in place, so this box is aligned to the local frame
             // and measured in the original coordinates.
-            geometry.GetBoundingBox(transformPlane, out initialMinBBox);
+            curve.GetBoundingBox(transformPlane, out initialMinBBox);
 
 
             if (points.Count >= 3)
@@ -276,7 +272,7 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
                     {
                         // Box aligned to this corner's plane; it encloses the whole curve, not
                         // just the segment around the corner.
-                        geometry.GetBoundingBox(plane, out Box bbox);
+                        curve.GetBoundingBox(plane, out Box bbox);
                         bboxesCurve.Add(bbox);
                     }
 
