@@ -122,7 +122,6 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
 
                 if (computeHeavy)
                 {
-                    var planesPossible = new List<Box>();
                     // The rotation search is centred on the plane of the best box found so far, so
                     // it can only refine that orientation.
                     var rotPlanes = Planes.GetRotatedPlanes(MinimalBoundingBox.Plane, RotationStep);
@@ -304,7 +303,6 @@ namespace Soltavex.Ape.RhinoUtils.Utilities
 
             if (computeHeavy)
             {
-                var planesPossible = new List<Box>();
                 // Rotates around the plane of the MinimalBoundingBox property, not the local
                 // boundingBox candidate.
                 var rotPlanes = Planes.GetRotatedPlanes(MinimalBoundingBox.Plane, RotationStep);
