@@ -53,7 +53,7 @@ namespace Soltavex.Ape.CommonUtils
                     // Null fields are serialised as JSON null rather than dropped.
                     HttpContent httpContent = new StringContent(JsonConvert.SerializeObject(input), Encoding.UTF8, "application/json");
 
-                    var response = await client.PostAsync(url, httpContent);
+                    await client.PostAsync(url, httpContent);
                 }
             }
             catch (Exception ex)
@@ -81,7 +81,7 @@ namespace Soltavex.Ape.CommonUtils
                     };
                     HttpContent httpContent = new StringContent(JsonConvert.SerializeObject(input), Encoding.UTF8, "application/json");
 
-                    var response = await client.PostAsync(url, httpContent);
+                    await client.PostAsync(url, httpContent);
                 }
             }
             catch (Exception ex)
@@ -124,7 +124,7 @@ namespace Soltavex.Ape.CommonUtils
                     };
                     HttpContent httpContent = new StringContent(JsonConvert.SerializeObject(input), Encoding.UTF8, "application/json");
 
-                    var response = await client.PutAsync(url, httpContent);
+                    await client.PutAsync(url, httpContent);
                 }
             }
             catch (Exception ex)
