@@ -180,7 +180,7 @@ namespace Profiles.Core.Helpers
             }
 
             // Get common angles between the creation datas
-            var groups = CreationDatas.GroupBy(x => new { AngleToWorldXY = x.AngleToWorldXY, AngleToWorldCD = x.AngleToWorldYZ, AngleToWorldDE = x.AngleToWorldZX, SideXY = NormalSideSign(x.Transform, 0), SideYZ = NormalSideSign(x.Transform, 1), SideZX = NormalSideSign(x.Transform, 2) }).Select(grp => grp.ToList()).ToList();
+            var groups = CreationDatas.GroupBy(x => new { AngleToWorldXY = x.AngleToWorldXY, AngleToWorldYZ = x.AngleToWorldYZ, AngleToWorldZX = x.AngleToWorldZX, SideXY = NormalSideSign(x.Transform, 0), SideYZ = NormalSideSign(x.Transform, 1), SideZX = NormalSideSign(x.Transform, 2) }).Select(grp => grp.ToList()).ToList();
 
             // Find the most common plane
             List<Profile3DCreationData> mostCommonCreationDatas = new List<Profile3DCreationData>();
