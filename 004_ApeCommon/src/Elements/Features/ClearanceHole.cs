@@ -79,8 +79,7 @@ namespace ApeCommon.Elements.Features
 		{
 			if (this.Plane.IsValid && diameter > 0)
 			{
-				var holeCircle = new Circle(Plane, Plane.Origin, Diameter/2);
-				this.holeCircle = holeCircle;
+				this.holeCircle = new Circle(Plane, Plane.Origin, Diameter/2);
 			}
 			else
 			{

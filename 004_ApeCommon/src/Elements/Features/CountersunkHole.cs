@@ -124,8 +124,7 @@ namespace ApeCommon.Elements.Features
                 HoleCircle = Circle.Unset;
                 return;
             }
-            Circle circle = new Circle(Plane, Plane.Origin, Diameter / 2);
-            holeCircle = circle;
+            holeCircle = new Circle(Plane, Plane.Origin, Diameter / 2);
 
         }
 
@@ -136,8 +135,7 @@ namespace ApeCommon.Elements.Features
                 HeadCircle = Circle.Unset;
                 return;
             }
-            Circle circle = new Circle(Plane, Plane.Origin, HeadDiameter / 2);
-            headCircle = circle;
+            headCircle = new Circle(Plane, Plane.Origin, HeadDiameter / 2);
         }
 
         private double GetSinkDepth()

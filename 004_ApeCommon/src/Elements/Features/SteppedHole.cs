@@ -112,8 +112,7 @@ namespace ApeCommon.Elements.Features
             {
                 return;
             }
-            Circle circle = new Circle(Plane, Plane.Origin, Diameter / 2);
-            holeCircle = circle;
+            holeCircle = new Circle(Plane, Plane.Origin, Diameter / 2);
 
         }
 
@@ -123,8 +122,7 @@ namespace ApeCommon.Elements.Features
             {
                 return;
             }
-            Circle circle = new Circle(Plane, Plane.Origin, HeadDiameter / 2);
-            headCircle = circle;
+            headCircle = new Circle(Plane, Plane.Origin, HeadDiameter / 2);
         }
 
         internal protected override void CreateCutterBrep()
