@@ -92,10 +92,10 @@ namespace ApeCommon.Elements.Features
 			if (this.IsValid)
 			{
 
-				var crcle = new Circle(this.holeCircle.Plane, this.holeCircle.Center, this.holeCircle.Radius);
-				crcle.Translate(this.plane.ZAxis * -this.headExtension);
+				var circle = new Circle(this.holeCircle.Plane, this.holeCircle.Center, this.holeCircle.Radius);
+				circle.Translate(this.plane.ZAxis * -this.headExtension);
 
-				var brep = Brep.CreateFromOffsetFace(Brep.CreatePlanarBreps(crcle.ToNurbsCurve(), 0.001)[0].Faces[0], this.depthToUse + this.headExtension, 0.001, false, true);
+				var brep = Brep.CreateFromOffsetFace(Brep.CreatePlanarBreps(circle.ToNurbsCurve(), 0.001)[0].Faces[0], this.depthToUse + this.headExtension, 0.001, false, true);
 
 				if (brep.SolidOrientation == BrepSolidOrientation.Inward)
 				{
