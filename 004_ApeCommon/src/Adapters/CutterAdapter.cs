@@ -64,9 +64,9 @@ namespace ApeCommon.Adapters
         /// </summary>
         public void RefreshAdapter(ElementBase elementBase, InstanceObject referenceObject)
         {
-            if (elementBase is CutterProxy drill)
+            if (elementBase is CutterProxy cutterProxy)
             {
-                wrappedObject = drill;
+                wrappedObject = cutterProxy;
                 var oldControls = controlBinders;
                 controlBinders = new List<IControlBinder>();
                 GetControls();
@@ -85,8 +85,8 @@ namespace ApeCommon.Adapters
                     }
                 }
                 ReferencedObject = referenceObject;
-                BasePlane = drill.BaseBlockPlane;
-                UnitSystem = drill.ElementUnitSystem;
+                BasePlane = cutterProxy.BaseBlockPlane;
+                UnitSystem = cutterProxy.ElementUnitSystem;
                 if (ReferencedObject != null)
                 { Transform = referenceObject.InstanceXform; }
                 return;
