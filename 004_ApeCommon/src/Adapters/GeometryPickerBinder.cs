@@ -36,9 +36,9 @@ namespace ApeCommon.Adapters
                 List<T> outputValue = new List<T>();
                 foreach (T geometry in value)
                 {
-                    T duplicateCurve = geometry.Duplicate() as T;
-                    duplicateCurve.Transform(LocalTransform);
-                    outputValue.Add(duplicateCurve);
+                    T duplicateGeometry = geometry.Duplicate() as T;
+                    duplicateGeometry.Transform(LocalTransform);
+                    outputValue.Add(duplicateGeometry);
                 }
                 //Set the value to input object
                 value = outputValue;
@@ -62,9 +62,9 @@ namespace ApeCommon.Adapters
 
                 foreach (T geometry in value)
                 {
-                    T duplicateCurve = geometry.Duplicate() as T;
-                    duplicateCurve.Transform(worldToPlaneTransform * localToWorldTransform);
-                    outputValue.Add(duplicateCurve);
+                    T duplicateGeometry = geometry.Duplicate() as T;
+                    duplicateGeometry.Transform(worldToPlaneTransform * localToWorldTransform);
+                    outputValue.Add(duplicateGeometry);
                 }
                 //Set the value to input object
                 value = outputValue;
