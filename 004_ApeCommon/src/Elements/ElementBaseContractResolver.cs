@@ -12,9 +12,7 @@ namespace ApeCommon.Elements
 			{
 				return CreateISerializableContract(objectType);
 			}
-			var contract = base.CreateContract(objectType);
-
-			return contract;
+			return base.CreateContract(objectType);
 		}
 	}
 }
