@@ -153,7 +153,7 @@ namespace Profiles.Core.Profile.Commands
             // check.
             go.SetCustomGeometryFilter((RhinoObject x, GeometryBase y, ComponentIndex z) =>
             {
-                return (y is Curve c && (y as Curve).IsPlanar(doc.ModelAbsoluteTolerance));
+                return (y is Curve c && c.IsPlanar(doc.ModelAbsoluteTolerance));
             });
 
             // GetMultiple(1, 0) asks for at least one object with no upper limit.
