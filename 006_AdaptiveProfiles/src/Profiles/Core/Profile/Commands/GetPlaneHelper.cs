@@ -22,10 +22,8 @@ namespace Profiles.Core.Profile.Commands
             doc.Views.Redraw();
             try
             {
-                bool currentPlaneValid = false;
-                // The flag is named as if it tracked validity, but here true means "Yes", the user
-                // wants a new plane.
-                var result = RhinoGet.GetBool("Do you want to choose new plane?", true, "No", "Yes", ref currentPlaneValid);
+                bool chooseNewPlane = false;
+                var result = RhinoGet.GetBool("Do you want to choose new plane?", true, "No", "Yes", ref chooseNewPlane);
                 if (result != Result.Success)
                 {
                     //disable plane display
@@ -33,7 +31,7 @@ namespace Profiles.Core.Profile.Commands
                     return;
                 }
 
-                if (currentPlaneValid)
+                if (chooseNewPlane)
                 {
                     //Enter new plane
                     GetOption go;
