@@ -175,14 +175,14 @@ namespace AdaptiveProfiles.UI
             {
                 // The curves are moved into world XY so the profile is built flat, and the same
                 // transform places the block back on the section plane.
-                Transform toWorldXY = Transform.PlaneToPlane(Plane.WorldXY, ProfileSectionPlane);
-                Transform toGlobalPlane = toWorldXY.GetInverse();
+                Transform toSectionPlane = Transform.PlaneToPlane(Plane.WorldXY, ProfileSectionPlane);
+                Transform toWorldXY = toSectionPlane.GetInverse();
                 // These transforms change the curves obtained in GetObjects in place, so running
                 // CreateProfile a second time would transform them again.
-                OuterCurve.Transform(toGlobalPlane);
+                OuterCurve.Transform(toWorldXY);
                 foreach (var curve in InnerCurves)
                 {
-                    curve.Transform(toGlobalPlane);
+                    curve.Transform(toWorldXY);
                 }
                 // An empty name is not replaced: sectionName stays null until the text box
                 // changes, so the default text "profileSection" shown at start is never applied.
@@ -194,7 +194,7 @@ namespace AdaptiveProfiles.UI
                     return false;
                 }
                 profile2D.Name = sectionName;
-                Guid guid = profile2D.AddToDocument(doc, toWorldXY, new Rhino.DocObjects.ObjectAttributes());
+                Guid guid = profile2D.AddToDocument(doc, toSectionPlane, new Rhino.DocObjects.ObjectAttributes());
                 return guid != Guid.Empty;
             }
             catch (Exception ex)
