@@ -51,9 +51,6 @@ namespace AdaptiveProfiles.Commands
                 return Result.Failure;
 
 
-            // The inverse is computed, but revXform is not used afterwards.
-            profileInstance.InstanceXform.TryGetInverse(out Transform revXform);
-
             var currPersistentSettings = new apePTPersistentSettings(this);
 
             if(profileDef.ElementBase is Profile3D profile)
