@@ -152,9 +152,7 @@ namespace Profiles.Core.Helpers
                 return null;
             }
 
-            var brep = extrusionSrf.ToBrep();
-
-            return brep;
+            return extrusionSrf.ToBrep();
         }
 
         /// <summary>

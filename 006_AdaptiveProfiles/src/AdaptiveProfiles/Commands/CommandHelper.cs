@@ -65,9 +65,7 @@ namespace AdaptiveProfiles.Commands
             objs.ForEach(x => doc.Objects.Delete(x, true));
             if (brepP == null) return null;
             // Each temporary brep holds a single duplicated face, so index 0 is the picked face.
-            BrepFace pickedFace = brepP.Faces[0];
-
-            return pickedFace;
+            return brepP.Faces[0];
         }
 
         /// <summary>
