@@ -189,20 +189,20 @@ public abstract class ElementBase : ISerializable
 
 	public InstanceDefinition CreateInstanceDefinition(RhinoDoc doc, string blockName = null)
 	{
-		var temp = blockName;
+		var definitionName = blockName;
 
-		if (string.IsNullOrWhiteSpace(temp))
+		if (string.IsNullOrWhiteSpace(definitionName))
 		{
-			temp = BlockNameRoot ?? GetBlockNameRoot();
+			definitionName = BlockNameRoot ?? GetBlockNameRoot();
 		}
 
-		this.BlockNameRoot = string.Copy(temp);
+		this.BlockNameRoot = string.Copy(definitionName);
 
-		var instanceDefinition = doc.InstanceDefinitions.Find(temp);
+		var instanceDefinition = doc.InstanceDefinitions.Find(definitionName);
 
 		if (instanceDefinition is not null)
 		{
-			temp = doc.InstanceDefinitions.GetUnusedInstanceDefinitionName(temp);
+			definitionName = doc.InstanceDefinitions.GetUnusedInstanceDefinitionName(definitionName);
 		}
 
 		var instanceReferenceGeometry = new List<InstanceReferenceGeometry>();
@@ -219,7 +219,7 @@ public abstract class ElementBase : ISerializable
 		attributes.AddRange(instanceReferenceGeometry.Select(_ => new ObjectAttributes()));
 
 		var blockIndex =
-			doc.InstanceDefinitions.Add(temp, "Ape object", Plane.WorldXY.Origin, geometry, attributes);
+			doc.InstanceDefinitions.Add(definitionName, "Ape object", Plane.WorldXY.Origin, geometry, attributes);
 
 		if (blockIndex == -1)
 			return null;
