@@ -182,9 +182,7 @@ public abstract class ElementBase : ISerializable
 			return null;
 		}
 
-		var instanceDefinition = doc.InstanceDefinitions[instanceDefIndex];
-
-		return instanceDefinition;
+		return doc.InstanceDefinitions[instanceDefIndex];
 	}
 
 	public InstanceDefinition CreateInstanceDefinition(RhinoDoc doc, string blockName = null)
