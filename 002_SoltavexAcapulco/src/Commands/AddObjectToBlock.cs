@@ -75,11 +75,6 @@ namespace Soltavex.Acapulco.Commands
 
                         // A nested block's placement combines first its own
                         // transform, then the inverse of the base instance.
-                        Plane p = Plane.WorldXY;  // get instance xform
-                        p.Transform(instance.InstanceXform); // transform it
-                        p.Transform(transform); // transform it again
-
-                        Plane placedPlane = p;
                         Transform t = transform * instance.InstanceXform;
 
                         // Adds a new instance rather than transforming the picked one, so the
