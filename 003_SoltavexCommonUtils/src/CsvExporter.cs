@@ -19,12 +19,12 @@ namespace Soltavex.CommonUtils
 
                     for (int j = 0; j < dataToWrite[i].Count; j++)
                     {
-                        var otherElement = dataToWrite[i][j];
-                        if (otherElement.Contains(",") || otherElement.Contains(delimiter) || otherElement.Contains("\"") || otherElement.Contains("\n") || otherElement.Contains("\r"))
+                        var field = dataToWrite[i][j];
+                        if (field.Contains(",") || field.Contains(delimiter) || field.Contains("\"") || field.Contains("\n") || field.Contains("\r"))
                         {
-                            otherElement = "\"" + otherElement.Replace("\"", "\"\"") + "\"";
+                            field = "\"" + field.Replace("\"", "\"\"") + "\"";
                         }
-                        newLine = newLine + otherElement + delimiter;
+                        newLine = newLine + field + delimiter;
                     }
                     csv.AppendLine(newLine);
                 }
