@@ -58,8 +58,7 @@ namespace Soltavex.CommonUtils
                         { "InstallId",      setupId },
                         { "PluginVersion",  version }
                     }), Encoding.UTF8, "application/json");
-                    var response = await client.PostAsync(usageUri, content);
-                    var success = response.IsSuccessStatusCode;
+                    await client.PostAsync(usageUri, content);
                 }
             }
             catch (Exception)
