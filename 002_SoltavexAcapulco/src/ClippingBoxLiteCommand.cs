@@ -49,8 +49,6 @@ namespace Soltavex.Acapulco
 
             var currentLayer = doc.Layers.CurrentLayer;
             // The command name doubles as the layer name.
-            var clippingBoxLayer = doc.Layers.FindName(LAYERNAME);
-
             if (doc.Layers.FindName(LAYERNAME) == null)
             {
                 Layer clippingBoxLayerNew = new Layer();
