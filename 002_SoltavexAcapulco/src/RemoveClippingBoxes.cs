@@ -48,11 +48,11 @@ namespace Soltavex.Acapulco
                 {
                     // Only objects carrying ClippingBoxObject user data are counted; their group
                     // is named after the same number.
-                    ClippingBoxObject pt = rhinoObjects[0].Attributes.UserData.Find(typeof(ClippingBoxObject)) as ClippingBoxObject;
-                    if (pt != null)
+                    ClippingBoxObject clippingBox = rhinoObjects[0].Attributes.UserData.Find(typeof(ClippingBoxObject)) as ClippingBoxObject;
+                    if (clippingBox != null)
                     {
                         clippingBoxReferences.Add(rhinoObjects[0]);
-                        clippingBoxObjects.Add(pt);
+                        clippingBoxObjects.Add(clippingBox);
                         Groups.Add(doc.Groups.FindName($"clippingBox{i}"));
                         numberOfBoxes++;
                     }
