@@ -63,10 +63,10 @@ namespace Soltavex.Acapulco.EtoForms
                 Spacing = new Size(5, 5),
                 Rows =
                 {
-                    new TableRow( new TableCell((Control)new Label { Text = "Language" }), cbLanguage),
-                    new TableRow( new TableCell((Control)cbCheckforUpdates)),
-                    new TableRow( new TableCell((Control)cbReportErrors)),
-                    new TableRow( new TableCell((Control)cbParticipate)),
+                    new TableRow( new TableCell(new Label { Text = "Language" }), cbLanguage),
+                    new TableRow( new TableCell(cbCheckforUpdates)),
+                    new TableRow( new TableCell(cbReportErrors)),
+                    new TableRow( new TableCell(cbParticipate)),
                 }
             };
 
