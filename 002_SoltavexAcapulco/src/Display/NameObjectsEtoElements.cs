@@ -72,7 +72,7 @@ namespace Soltavex.Acapulco.Display
                 ////Add the TextField to the stackLayout
                 Items =
                     {
-                        UserControl as Control
+                        UserControl
                     },
                 ////Text are all aligned
                 AlignLabels = true,
