@@ -146,15 +146,8 @@ namespace Soltavex.Acapulco
                             // For a block instance the result is an instance placement rather than
                             // transformed geometry: its placement is taken from base-block space into
                             // each target space.
-                            Plane basePlaneInWCS = Plane.WorldXY;
-                            basePlaneInWCS.Transform(instanceObject.InstanceXform);
-                            basePlaneInWCS.Transform(inverse);
-
-
                             foreach (var targetPlane in targetPlanes)
                             {
-                                Plane plane = basePlaneInWCS;
-                                plane.Transform(targetPlane);
                                 var transform = targetPlane * inverse * instanceObject.InstanceXform;
                                 doc.Objects.AddInstanceObject(instanceObject.InstanceDefinition.Index, transform, rhinoObject.Attributes.Duplicate());
                             }
