@@ -112,12 +112,12 @@ namespace Soltavex.Acapulco
                     break;
                 }
             }
-                    List<Transform> targetPlanes = new List<Transform>();
+                    List<Transform> targetTransforms = new List<Transform>();
 
 
             foreach (var item in targetInstances )
             {
-                targetPlanes.Add(item.InstanceXform);
+                targetTransforms.Add(item.InstanceXform);
             }
 
 
@@ -146,9 +146,9 @@ namespace Soltavex.Acapulco
                             // For a block instance the result is an instance placement rather than
                             // transformed geometry: its placement is taken from base-block space into
                             // each target space.
-                            foreach (var targetPlane in targetPlanes)
+                            foreach (var targetTransform in targetTransforms)
                             {
-                                var transform = targetPlane * inverse * instanceObject.InstanceXform;
+                                var transform = targetTransform * inverse * instanceObject.InstanceXform;
                                 doc.Objects.AddInstanceObject(instanceObject.InstanceDefinition.Index, transform, rhinoObject.Attributes.Duplicate());
                             }
 
@@ -161,12 +161,12 @@ namespace Soltavex.Acapulco
                             // gets a fresh copy of it transformed by that target's placement.
                             GeometryBase geometryBase = rhinoObject.DuplicateGeometry();
                             geometryBase.Transform(inverse);
-                            foreach (var targetPlane in targetPlanes)
+                            foreach (var targetTransform in targetTransforms)
                             {
 
                                 GeometryBase duplicateGeometry = geometryBase.Duplicate();
 
-                                duplicateGeometry.Transform(targetPlane);
+                                duplicateGeometry.Transform(targetTransform);
                                 doc.Objects.Add(duplicateGeometry, rhinoObject.Attributes.Duplicate());
 
                             }
