@@ -60,26 +60,26 @@ namespace Soltavex.Acapulco
             }
 
 
-            GetObject gRefrenePlanes = new GetObject();
-            gRefrenePlanes.SetCommandPrompt("Select target block to orient objects");
-            gRefrenePlanes.SubObjectSelect = false;
-            gRefrenePlanes.AcceptNothing(true);
-            gRefrenePlanes.EnablePreSelect(true, true);
-            gRefrenePlanes.GeometryFilter = Rhino.DocObjects.ObjectType.InstanceReference;
+            GetObject getTargets = new GetObject();
+            getTargets.SetCommandPrompt("Select target block to orient objects");
+            getTargets.SubObjectSelect = false;
+            getTargets.AcceptNothing(true);
+            getTargets.EnablePreSelect(true, true);
+            getTargets.GeometryFilter = Rhino.DocObjects.ObjectType.InstanceReference;
             Rhino.UI.LocalizeStringPair targetOptionAll = new Rhino.UI.LocalizeStringPair("AllBlocksOfBaseType", "AllBlocksOfBaseType");
             Rhino.UI.LocalizeStringPair targetOptionSeletcion = new Rhino.UI.LocalizeStringPair("CustomSelection", "CustomSelection");
             OptionToggle targetOpt = new OptionToggle(false, targetOptionSeletcion, targetOptionAll);
-            gRefrenePlanes.AddOptionToggle("SelectionType", ref targetOpt);
+            getTargets.AddOptionToggle("SelectionType", ref targetOpt);
            
             List<InstanceObject> targetInstances = new List<InstanceObject>();
             for (; ; )
             {
-                GetResult res = gRefrenePlanes.GetMultiple(0, 0);
-                if (gRefrenePlanes.CommandResult() != Result.Success)
-                    return gRefrenePlanes.CommandResult();
+                GetResult res = getTargets.GetMultiple(0, 0);
+                if (getTargets.CommandResult() != Result.Success)
+                    return getTargets.CommandResult();
                 if (res == GetResult.Object || res == GetResult.Nothing)
                 {
-                    var objRefs = gRefrenePlanes.Objects();
+                    var objRefs = getTargets.Objects();
                     // With AllBlocksOfBaseType on, every other instance of the base definition
                     // becomes a target and the picked objects are ignored.
                     if (targetOpt.CurrentValue)
