@@ -115,15 +115,15 @@ namespace Soltavex.Acapulco.EtoForms
             {
                 if (value == blockNameTxt) blockNameTxt = value;
 
-                // Looked up by Id before the name is replaced; geo supplies the index and
+                // Looked up by Id before the name is replaced; definition supplies the index and
                 // the description that Modify keeps.
-                var geo = Rhino.RhinoDoc.ActiveDoc.InstanceDefinitions.Find(Id, true);
+                var definition = Rhino.RhinoDoc.ActiveDoc.InstanceDefinitions.Find(Id, true);
 
                 // Check if new name is not null nor the name is used already
                 if (!string.IsNullOrWhiteSpace(value) && Rhino.RhinoDoc.ActiveDoc.InstanceDefinitions.Find(value) is null)
                 {
                     // The last argument is the quiet flag, so Modify itself shows no message.
-                    Rhino.RhinoDoc.ActiveDoc.InstanceDefinitions.Modify(geo.Index, value, geo.Description, true);
+                    Rhino.RhinoDoc.ActiveDoc.InstanceDefinitions.Modify(definition.Index, value, definition.Description, true);
                     blockNameTxt = value;
                 }
                 else if (Rhino.RhinoDoc.ActiveDoc.InstanceDefinitions.Find(value) is not null && value != blockNameTxt)
