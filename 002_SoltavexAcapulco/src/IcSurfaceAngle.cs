@@ -131,14 +131,14 @@ namespace Soltavex.Acapulco
         /// <returns></returns>
         public Plane GetPlaneFromSurface(ObjRef objRef1, RhinoDoc RhinoDoc, string surfaceVal)
             {
-            var plane1 = objRef1.Surface();
+            var surface = objRef1.Surface();
 
             //get point of interest. otherwise if non planar surface then will get false plane
-            if (plane1.IsPlanar() == false)
+            if (surface.IsPlanar() == false)
                 {
                 // For a non-planar surface the angle holds only at the domain midpoint, so that
                 // point is printed for the user.
-                plane1.FrameAt(plane1.Domain(0).Mid, plane1.Domain(1).Mid, out Plane pointOfInterest);
+                surface.FrameAt(surface.Domain(0).Mid, surface.Domain(1).Mid, out Plane pointOfInterest);
                 RhinoApp.WriteLine(surfaceVal + " is not planar. Evaluating angle at point x: " + pointOfInterest.OriginX.ToString() +
                     " y: " + pointOfInterest.OriginY.ToString() + " z: " + pointOfInterest.OriginZ.ToString());
 
@@ -149,7 +149,7 @@ namespace Soltavex.Acapulco
                 }
             else
                 {
-                plane1.FrameAt(plane1.Domain(0).Mid, plane1.Domain(1).Mid, out Plane pointOfInterest);
+                surface.FrameAt(surface.Domain(0).Mid, surface.Domain(1).Mid, out Plane pointOfInterest);
 
                 RhinoDoc.Objects.UnselectAll();
                 RhinoDoc.Views.Redraw();
