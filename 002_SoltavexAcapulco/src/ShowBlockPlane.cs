@@ -181,7 +181,7 @@ namespace Soltavex.Acapulco
          return Result.Success;
       }
 
-      private GetOption PrepareConfiguration(out int optionIndexShortenStyle)
+      private GetOption PrepareConfiguration(out int optionIndexAddToDocument)
       {
          GetOption go = new GetOption();
          go.SetCommandPrompt("Options");
@@ -197,15 +197,15 @@ namespace Soltavex.Acapulco
             currentStyle = (AddToDocumentStyle)bakeStylePrevious;
          }
 
-         optionIndexShortenStyle = go.AddOptionEnumList("AddToDocument", currentStyle);
+         optionIndexAddToDocument = go.AddOptionEnumList("AddToDocument", currentStyle);
          return go;
       }
 
       private Result AddPlaneAsObject(RhinoDoc doc)
       {
          GetOption go;
-         int optionIndexShortenStyle;
-         go = PrepareConfiguration(out optionIndexShortenStyle);
+         int optionIndexAddToDocument;
+         go = PrepareConfiguration(out optionIndexAddToDocument);
          // Parses the stored integer name back to the enum, e.g. "1" gives Grouped.
          AddToDocumentStyle style = (AddToDocumentStyle)Enum.Parse(typeof(AddToDocumentStyle), bakeStylePrevious.ToString());
          while (true)
@@ -250,7 +250,7 @@ namespace Soltavex.Acapulco
                if (res != GetResult.Option)
                break;
             else
-            if (go.OptionIndex() == optionIndexShortenStyle)
+            if (go.OptionIndex() == optionIndexAddToDocument)
             {
                style = go.GetSelectedEnumValue<AddToDocumentStyle>();
             }
