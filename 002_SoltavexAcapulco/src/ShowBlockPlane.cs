@@ -70,8 +70,6 @@ namespace Soltavex.Acapulco
          BlockPlanes = new List<BlockPlane>();
 
 
-         List<GeometryBase> geometry = new List<GeometryBase>();
-
          GetObject get = new GetObject();
          get.SetCommandPrompt("Select blocks to show plane");
          get.GeometryFilter = ObjectType.InstanceReference;
@@ -129,7 +127,6 @@ namespace Soltavex.Acapulco
                   Interval yInterval = new Interval(0, planeLengthY);
 
                   Surface surfRect = new PlaneSurface(basePlane, xInterval, yInterval);
-                  geometry.Add(surfRect);
 
                   SurfaceDisplay srfDisp = new SurfaceDisplay(surfRect, Color.White, 0.5);
                   DisplayObjects.Add(srfDisp);
