@@ -216,8 +216,7 @@ namespace Soltavex.Acapulco
 
             if (UserTolerance == 0)
             {
-                var tol = doc.ModelAbsoluteTolerance;
-                UserTolerance = tol;
+                UserTolerance = doc.ModelAbsoluteTolerance;
             }
 
             // Ask the user to select the objects
