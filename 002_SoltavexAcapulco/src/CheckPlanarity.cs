@@ -299,14 +299,14 @@ namespace Soltavex.Acapulco
 
             // The working dot setting is held apart from the field, so it is stored only when the
             // command ends with success.
-            var previouseBoolAddTextDot = AddTextDot;
+            var currentAddTextDot = AddTextDot;
 
             if (facesToCheck != null)
             {
                 for (int i = 0; i < faceDisplayObjects.Count; i++)
                 {
                     faceDisplayObjects[i].Enabled = true;
-                    if (previouseBoolAddTextDot)
+                    if (currentAddTextDot)
                     {
                         textDotDisplayObjects[i].Enabled = true;
                     }
@@ -351,7 +351,7 @@ namespace Soltavex.Acapulco
                     break;
                 }
                 UserTolerance = plPlanarityTolerance.CurrentValue;
-                previouseBoolAddTextDot = plPlanarityAddDots.CurrentValue;
+                currentAddTextDot = plPlanarityAddDots.CurrentValue;
                 if (textDotDisplayObjects != null)
                 {
 
@@ -376,7 +376,7 @@ namespace Soltavex.Acapulco
                     for (int i = 0; i < faceDisplayObjects.Count; i++)
                     {
                         faceDisplayObjects[i].Enabled = true;
-                        if (previouseBoolAddTextDot)
+                        if (currentAddTextDot)
                         {
                             textDotDisplayObjects[i].Enabled = true;
                         }
@@ -389,12 +389,12 @@ namespace Soltavex.Acapulco
             // The Command has finished fine -> Addd the output to the layer
             if (go1.CommandResult() == Result.Success)
             {
-                if (previouseBoolAddTextDot)
+                if (currentAddTextDot)
                 {
                     AddDotsToDocument(doc, textDotDisplayObjects, UserTolerance);
                 }
 
-                AddTextDot = previouseBoolAddTextDot;
+                AddTextDot = currentAddTextDot;
             }
 
             //refrsesh the views with all the off data
