@@ -151,7 +151,6 @@ namespace Soltavex.Acapulco
 
                 // Use ClippingBox layer to add the wireframe
                 var currentLayer = doc.Layers.CurrentLayer;
-                var clippingBoxLayer = doc.Layers.FindName("00ClippingBox");
 
                 // The layer is created once and then reused; every later lookup by name relies on
                 // it being here.
