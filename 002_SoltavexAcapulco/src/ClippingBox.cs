@@ -176,14 +176,14 @@ namespace Soltavex.Acapulco
 
                 // The edges object carries both the number tag and the box data, which is how the
                 // search loop at the start of the command finds it again.
-                var _ = doc.Objects.FindId(clippingBox.EdgesID);
-                _.Attributes.SetUserString("clippingBox", "1");
-                _.Attributes.UserData.Add(clippingBox);
+                var edgesObject = doc.Objects.FindId(clippingBox.EdgesID);
+                edgesObject.Attributes.SetUserString("clippingBox", "1");
+                edgesObject.Attributes.UserData.Add(clippingBox);
 
                 int groupIndex = doc.Groups.Add("clippingBox1");
 
                 doc.Groups.AddToGroup(groupIndex, clippingBox.planesID);
-                doc.Groups.AddToGroup(groupIndex, _.Id);
+                doc.Groups.AddToGroup(groupIndex, edgesObject.Id);
 
                 // Set current layer back to original state
                 doc.Layers.SetCurrentLayerIndex(currentLayer.Index, true);
@@ -263,12 +263,12 @@ namespace Soltavex.Acapulco
                     var originalLayer = doc.Layers.CurrentLayer;
                     doc.Layers.SetCurrentLayerIndex(doc.Layers.FindName("00ClippingBox").Index, true);
 
-                    var _ = doc.Objects.FindId(clippingBox.EdgesID);
-                    _.Attributes.SetUserString("clippingBox", max.ToString());
-                    _.Attributes.UserData.Add(clippingBox);
+                    var edgesObject = doc.Objects.FindId(clippingBox.EdgesID);
+                    edgesObject.Attributes.SetUserString("clippingBox", max.ToString());
+                    edgesObject.Attributes.UserData.Add(clippingBox);
                     int groupIndex = doc.Groups.Add(string.Format("clippingBox{0}", max));
                     doc.Groups.AddToGroup(groupIndex, clippingBox.planesID);
-                    doc.Groups.AddToGroup(groupIndex, _.Id);
+                    doc.Groups.AddToGroup(groupIndex, edgesObject.Id);
 
                     // Set current layer back to original state
                     doc.Layers.SetCurrentLayerIndex(originalLayer.Index, true);
