@@ -327,7 +327,7 @@ namespace Soltavex.Acapulco
                         return Result.Nothing;
                     }
 
-                    if (rhinoObject.HasUserData && rhinoObject.Attributes.UserData.Find(typeof(ClippingBoxObject)) is ClippingBoxObject cuData)
+                    if (rhinoObject.HasUserData && rhinoObject.Attributes.UserData.Find(typeof(ClippingBoxObject)) is ClippingBoxObject)
                     {
                         RhinoApp.WriteLine("Clipping Box found");
                         doc.Views.Redraw();
