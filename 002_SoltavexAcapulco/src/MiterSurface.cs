@@ -225,14 +225,14 @@ namespace Soltavex.Acapulco
             var sliderExtWidth = new OptionDouble(extrWidth, true, 1);
             // The division count has a lower limit of 2 and the width a lower limit of 1.
             var sliderDivisions = new OptionInteger(divisions, true, 2);
-            var toggle1 = new OptionToggle(false, "Off", "On");
+            var flipToggle = new OptionToggle(false, "Off", "On");
 
             goLoop.AddOptionDouble("ExtrusionWidth", ref sliderExtWidth);
             goLoop.AddOptionInteger("NumberOfDivisions", ref sliderDivisions);
-            goLoop.AddOptionToggle("FlipSurface", ref toggle1);
+            goLoop.AddOptionToggle("FlipSurface", ref flipToggle);
             goLoop.AcceptNothing(true);
 
-            var extrusionPoints = new List<DisplayObject>();
+            var miterPreviews = new List<DisplayObject>();
 
             //the miter surface to add
             Surface miterSurface = null;
@@ -242,11 +242,11 @@ namespace Soltavex.Acapulco
             while (true)
                 {
                 //delete the previous items if they exist
-                if (extrusionPoints.Count != 0)
+                if (miterPreviews.Count != 0)
                     {
                     // Only the last preview is disabled on each pass; older previews were already
                     // turned off on earlier passes, and all are disabled at the end.
-                    extrusionPoints[extrusionPoints.Count - 1].Enabled = false;
+                    miterPreviews[miterPreviews.Count - 1].Enabled = false;
                     }
 
                 //get the miter surface between the two surfaces
@@ -267,7 +267,7 @@ namespace Soltavex.Acapulco
 
                 miterSurface = tempMiter;
                 var disExtrSurface = new BrepDisplay(tempMiter.ToBrep(), 0.5, Color.LawnGreen) { Enabled = true };
-                extrusionPoints.Add(disExtrSurface);
+                miterPreviews.Add(disExtrSurface);
 
                 //redraw the view
                 RhinoDoc.ActiveDoc.Views.Redraw();
@@ -278,7 +278,7 @@ namespace Soltavex.Acapulco
                 if (goLoop.CommandResult() != Result.Success)
                     {
                     RemoveDisplayObjects(displayObjects);
-                    RemoveDisplayObjects(extrusionPoints);
+                    RemoveDisplayObjects(miterPreviews);
                     RhinoDoc.ActiveDoc.Views.Redraw();
                     return goLoop.CommandResult();
                     }
@@ -296,13 +296,13 @@ namespace Soltavex.Acapulco
                     divisions = sliderDivisions.CurrentValue;
                     extrWidth = sliderExtWidth.CurrentValue;
 
-                    if (toggle1.CurrentValue != flippedBool)
+                    if (flipToggle.CurrentValue != flippedBool)
                         {
                         // The flip is applied only when the toggle changes, so surface1 is
                         // reversed in direction 0 at most once per change and the reversal is
                         // never stacked.
                         surface1 = surface1.Reverse(0, false);
-                        flippedBool = toggle1.CurrentValue;
+                        flippedBool = flipToggle.CurrentValue;
                         }
                     }
                 }
@@ -333,7 +333,7 @@ namespace Soltavex.Acapulco
 
 
             RemoveDisplayObjects(displayObjects);
-            RemoveDisplayObjects(extrusionPoints);
+            RemoveDisplayObjects(miterPreviews);
             RemoveDisplayObjects(displayObjects);
 
             return Result.Success;
