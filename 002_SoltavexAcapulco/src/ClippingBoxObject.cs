@@ -204,10 +204,10 @@ namespace Soltavex.Acapulco
                 BrepBounds = original.BrepBounds?.DuplicateBrep();
 
                 //set active state
-                Active = bool.Parse(original.Active.ToString());
+                Active = original.Active;
 
                 //set planes visible state
-                CPVisible = bool.Parse(original.CPVisible.ToString());
+                CPVisible = original.CPVisible;
 
                 //create a new Guid with the same values.
                 //otherwise EdgesID will contain the same reference as original object. 
