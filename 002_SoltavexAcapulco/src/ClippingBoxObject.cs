@@ -209,9 +209,7 @@ namespace Soltavex.Acapulco
                 //set planes visible state
                 CPVisible = original.CPVisible;
 
-                //create a new Guid with the same values.
-                //otherwise EdgesID will contain the same reference as original object. 
-                EdgesID = new Guid(original.EdgesID.ToString());
+                EdgesID = original.EdgesID;
                 }
             }
 
