@@ -136,8 +136,6 @@ namespace Soltavex.Acapulco.Commands
             //Variables
             double startVal = atStartOption.CurrentValue;
             double endVal = atEndOption.CurrentValue;
-            bool trimClosedCurves = keepCutsOption.CurrentValue;
-            bool processClosedCrvs = closedCurvesOption.CurrentValue;
             // The style is read back from settings separately from the option list index, and both
             // use the same key and default.
             ShortenCurveStyle style = Settings.GetEnumValue(keyShortenStyle, ShortenCurveStyle.AlongCurve);
@@ -268,8 +266,6 @@ namespace Soltavex.Acapulco.Commands
                 }
                 startVal = atStartOption.CurrentValue;
                 endVal = atEndOption.CurrentValue;
-                trimClosedCurves = keepCutsOption.CurrentValue;
-                processClosedCrvs = closedCurvesOption.CurrentValue;
 
 
                 conduit.Clear();
