@@ -166,7 +166,6 @@ namespace Soltavex.Acapulco.Commands
             conduit.Clear();
 
 
-            List<double> scaleFactors = new List<double>();
 
 
             foreach (RhinoObject selectedCurve in selCurves)
@@ -232,7 +231,6 @@ namespace Soltavex.Acapulco.Commands
             }
 
 
-            scaleFactors.Sort();
 
             RhinoDoc.ActiveDoc.Views.Redraw();
 
@@ -331,7 +329,6 @@ namespace Soltavex.Acapulco.Commands
 
 
 
-            scaleFactors.Clear();
 
 
 
