@@ -682,11 +682,11 @@ namespace Soltavex.Acapulco.Commands
             double startCurveLength = maxParameterRange;
             var startCurveFraction = ParamEnd;
 
-            Rhino.Geometry.Intersect.CurveIntersections StartFaceInt3 = Rhino.Geometry.Intersect.Intersection.CurvePlane(resultCurve, StartPlane, 0);
-            if (StartFaceInt3 != null)
+            Rhino.Geometry.Intersect.CurveIntersections startPlaneIntersections = Rhino.Geometry.Intersect.Intersection.CurvePlane(resultCurve, StartPlane, 0);
+            if (startPlaneIntersections != null)
             {
                 //get the biggest point parameter
-                foreach (var item in StartFaceInt3)
+                foreach (var item in startPlaneIntersections)
                 {
                     double pnParam = item.ParameterA;
 
@@ -708,11 +708,11 @@ namespace Soltavex.Acapulco.Commands
             double endCurveLength = maxParameterRange;
             var endCurveFraction = ParamStart;
 
-            Rhino.Geometry.Intersect.CurveIntersections StartFaceInt4 = Rhino.Geometry.Intersect.Intersection.CurvePlane(resultCurve, EndPlane, 0);
-            if (StartFaceInt4 != null)
+            Rhino.Geometry.Intersect.CurveIntersections endPlaneIntersections = Rhino.Geometry.Intersect.Intersection.CurvePlane(resultCurve, EndPlane, 0);
+            if (endPlaneIntersections != null)
             {
                 //get the biggest point parameter
-                foreach (var item in StartFaceInt4)
+                foreach (var item in endPlaneIntersections)
                 {
                     double pnParam = item.ParameterA;
 
