@@ -173,15 +173,15 @@ namespace Soltavex.Acapulco.Commands
                 //Work with selCrv
                 Tuple<Curve, Curve> cuts;
                 var selCrv = selectedCurve.Geometry as Curve;
-                var badStuff = false;
+                var curveError = false;
                 // This builds the preview once for the stored settings before the option prompt is
                 // shown. The loop below repeats the same work after each option change.
-                var result = Switcher(style, selCrv, startVal, endVal, closedCurvesOption.CurrentValue, out cuts, out badStuff);
+                var result = Switcher(style, selCrv, startVal, endVal, closedCurvesOption.CurrentValue, out cuts, out curveError);
 
 
                 // On overlap, the uncut curve is drawn in red with its length and the style's
                 // message at its midpoint. Nothing from this curve goes into the result lists.
-                if (badStuff)
+                if (curveError)
                 {
                     conduit.AddCurve(result, displaySettings.colWarning, displaySettings.crvThick);
 
@@ -274,10 +274,10 @@ namespace Soltavex.Acapulco.Commands
                     //Work with selCrv
                     Tuple<Curve, Curve> cuts;
                     var selCrv = selectedCurve.Geometry as Curve;
-                    var badStuff = false;
-                    var result = Switcher(style, selCrv, startVal, endVal, closedCurvesOption.CurrentValue, out cuts, out badStuff);
+                    var curveError = false;
+                    var result = Switcher(style, selCrv, startVal, endVal, closedCurvesOption.CurrentValue, out cuts, out curveError);
 
-                    if (badStuff)
+                    if (curveError)
                     {
                         conduit.AddCurve(result, displaySettings.colWarning, displaySettings.crvThick);
 
