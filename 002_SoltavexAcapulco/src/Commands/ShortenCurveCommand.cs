@@ -143,7 +143,7 @@ namespace Soltavex.Acapulco.Commands
             var resultCrvs = new List<Curve>();
             var startCrvEnds = new List<Curve>();
             var endCrvEnds = new List<Curve>();
-            var curveEndDots = new List<RhinoObject>();
+            var sourceCurves = new List<RhinoObject>();
 
 
 
@@ -209,10 +209,10 @@ namespace Soltavex.Acapulco.Commands
                     //Height the start
                     if (result != null)
                     {
-                        // resultCrvs and curveEndDots are always added together, so index ii in
+                        // resultCrvs and sourceCurves are always added together, so index ii in
                         // one matches index ii in the other when the replacement is done.
                         resultCrvs.Add(result);
-                        curveEndDots.Add(selectedCurve);
+                        sourceCurves.Add(selectedCurve);
                     }
                     if (cuts.Item1 != null)
                     {
@@ -255,7 +255,7 @@ namespace Soltavex.Acapulco.Commands
                 resultCrvs.Clear();
                 startCrvEnds.Clear();
                 endCrvEnds.Clear();
-                curveEndDots.Clear();
+                sourceCurves.Clear();
                 // Only the style entry needs reading here. The numeric and toggle options update
                 // their CurrentValue by reference.
                 if (go2.OptionIndex() == optionIndexShortenStyle)
@@ -304,7 +304,7 @@ namespace Soltavex.Acapulco.Commands
                         if (result != null)
                         {
                             resultCrvs.Add(result);
-                            curveEndDots.Add(selectedCurve);
+                            sourceCurves.Add(selectedCurve);
                         }
                         if (cuts.Item1 != null)
                         {
@@ -335,7 +335,7 @@ namespace Soltavex.Acapulco.Commands
             //Add curves on success (#2)
             for (int ii = 0; ii < resultCrvs.Count; ii++)
             {
-                RhinoObject relatedCrv = curveEndDots[ii];
+                RhinoObject relatedCrv = sourceCurves[ii];
                 // Replace keeps the object id, so the shortened curve takes the place of the
                 // selected one.
                 doc.Objects.Replace(relatedCrv.Id, resultCrvs[ii]);
