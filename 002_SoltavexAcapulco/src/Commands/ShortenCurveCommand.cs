@@ -332,7 +332,7 @@ namespace Soltavex.Acapulco.Commands
 
 
 
-            //Add curves on success (#2)
+            //Add curves on success
             for (int ii = 0; ii < resultCrvs.Count; ii++)
             {
                 RhinoObject relatedCrv = sourceCurves[ii];
