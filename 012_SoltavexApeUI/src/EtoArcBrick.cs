@@ -58,7 +58,7 @@ namespace Soltavex.Ape.UI
                     if (!SuspendUpdate)
                     {
                         RhiObjVMSingleton.GetInstance().vanillaArc_Radius = value;
-                        CentroiArcUpdate(_radius);
+                        RadiusArcUpdate(_radius);
                     }
                 }
             }
@@ -263,7 +263,7 @@ namespace Soltavex.Ape.UI
             }
         }
 
-        private void CentroiArcUpdate(double newRadius)
+        private void RadiusArcUpdate(double newRadius)
         {
             try
             {
