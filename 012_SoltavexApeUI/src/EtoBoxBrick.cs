@@ -143,7 +143,7 @@ namespace Soltavex.Ape.UI
                 // The header button is replaced after SetHeader, so the multi-pick handler is
                 // attached to this new button's first child.
                 HeaderButton = new ApeEtoCustomButton(PromptMessages.etoListInput_PickBox);
-                ((Container)HeaderButton).Children.ToList()[0].MouseDown += MultiSelect;
+                HeaderButton.Children.ToList()[0].MouseDown += MultiSelect;
                 Content = GetBrickBorderLayout(GetListLayout(this));
             }
 
@@ -331,13 +331,13 @@ namespace Soltavex.Ape.UI
             AddNumericTextBoxes(offsetLabels, offsetTextBoxes, this, offsetlabelNames, offsetProp, false);
 
             ApeEtoCustomButton dubBorderButton = new ApeEtoCustomButton("Dub Border");
-            ((Container)dubBorderButton).Children.ToList()[0].MouseDown += DubBorder;
+            dubBorderButton.Children.ToList()[0].MouseDown += DubBorder;
 
             ApeEtoCustomButton addCenterButton = new ApeEtoCustomButton("Add CenterPoint");
-            ((Container)addCenterButton).Children.ToList()[0].MouseDown += AddCenter;
+            addCenterButton.Children.ToList()[0].MouseDown += AddCenter;
 
             ApeEtoCustomButton offsetButton = new ApeEtoCustomButton("Offset Box Object");
-            ((Container)offsetButton).Children.ToList()[0].MouseDown += Offset;
+            offsetButton.Children.ToList()[0].MouseDown += Offset;
 
             offsetLabels.AddRange(new List<Control>() { dubBorderButton, addCenterButton });
             // The null pads the input column, so Dub Border sits beside an empty cell and Add
@@ -381,9 +381,9 @@ namespace Soltavex.Ape.UI
             // The backing fields are written directly rather than through the setters, so
             // refreshing the display never triggers a rebuild.
             SuspendUpdate = true;
-            tempWidth = Math.Round(((BoxPickerBinder)Binder).Value[0].X.Length, UIStyles.etoPanelRounding);
-            tempDepth = Math.Round(((BoxPickerBinder)Binder).Value[0].Y.Length, UIStyles.etoPanelRounding);
-            tempHeight = Math.Round(((BoxPickerBinder)Binder).Value[0].Z.Length, UIStyles.etoPanelRounding);
+            tempWidth = Math.Round(Binder.Value[0].X.Length, UIStyles.etoPanelRounding);
+            tempDepth = Math.Round(Binder.Value[0].Y.Length, UIStyles.etoPanelRounding);
+            tempHeight = Math.Round(Binder.Value[0].Z.Length, UIStyles.etoPanelRounding);
             OnPropertyChanged("BrickWidth");
             OnPropertyChanged("BrickDepth");
             OnPropertyChanged("BrickHeight");
@@ -396,7 +396,7 @@ namespace Soltavex.Ape.UI
             {
                 // In panel mode the binder's box is the source. In quick-edit mode, where Binder
                 // is null, the brick's own Value is used.
-                var box = Binder != null ? ((BoxPickerBinder)Binder).Value[0] : Value[0];
+                var box = Binder != null ? Binder.Value[0] : Value[0];
                 var plane = box.Plane;
                 var center = box.Center;
                 // Moving the plane origin to the centre lets symmetric intervals keep the box
@@ -419,7 +419,7 @@ namespace Soltavex.Ape.UI
         {
             try
             {
-                var box = Binder != null ? ((BoxPickerBinder)Binder).Value[0] : Value[0];
+                var box = Binder != null ? Binder.Value[0] : Value[0];
                 var plane = box.Plane;
                 var center = box.Center;
                 plane.Origin = center;
@@ -435,7 +435,7 @@ namespace Soltavex.Ape.UI
         {
             try
             {
-                var box = Binder != null ? ((BoxPickerBinder)Binder).Value[0] : Value[0];
+                var box = Binder != null ? Binder.Value[0] : Value[0];
                 var plane = box.Plane;
                 var center = box.Center;
                 plane.Origin = center;
