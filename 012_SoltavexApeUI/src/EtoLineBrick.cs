@@ -167,7 +167,7 @@ namespace Soltavex.Ape.UI
             else
             {
                 HeaderButton = new ApeEtoCustomButton(PromptMessages.etoListInput_PickLines);
-                ((Container)HeaderButton).Children.ToList()[0].MouseDown += MultiSelect;
+                HeaderButton.Children.ToList()[0].MouseDown += MultiSelect;
                 Content = GetBrickBorderLayout(GetListLayout(this));
             }
 
@@ -309,9 +309,9 @@ namespace Soltavex.Ape.UI
             Binder.ReadOnly);
 
             var StartPointButton = new ApeEtoCustomButton(PromptMessages.etoPropLineStart);
-            ((Container)StartPointButton).Children.ToList()[0].MouseDown += (o, e) => { _pickingEnd = false; GetPoint(o, e, new Point3d(Start)); };
+            StartPointButton.Children.ToList()[0].MouseDown += (o, e) => { _pickingEnd = false; GetPoint(o, e, new Point3d(Start)); };
             var EndPointButton = new ApeEtoCustomButton(PromptMessages.etoPropLineEnd);
-            ((Container)EndPointButton).Children.ToList()[0].MouseDown += (o, e) => { _pickingEnd = true; GetPoint(o, e, new Point3d(End)); };
+            EndPointButton.Children.ToList()[0].MouseDown += (o, e) => { _pickingEnd = true; GetPoint(o, e, new Point3d(End)); };
 
             // The start button goes into the label column and the end button into the input
             // column, so both appear on one row.
@@ -377,14 +377,14 @@ namespace Soltavex.Ape.UI
             ApeEtoCustomLabelExpanded ctcDivisionPtsNumberLabel = new ApeEtoCustomLabelExpanded("Number of Divisions");
             ApeEtoCustomNumericTBBoundInteger ctcDivisionPtsNumberInput = new ApeEtoCustomNumericTBBoundInteger(this, this.GetType().GetProperty(nameof(DivisionNumber)));
             ApeEtoCustomButton ctcDivisionPtsNumberButton = new ApeEtoCustomButton("Add Division Pts");
-            ((Container)ctcDivisionPtsNumberButton).Children.ToList()[0].MouseDown += (o, e) => { WrapInUndo(RhinoDoc.ActiveDoc, "Add Division Pts", () => { AddDivisionPoints(); }); };
+            ctcDivisionPtsNumberButton.Children.ToList()[0].MouseDown += (o, e) => { WrapInUndo(RhinoDoc.ActiveDoc, "Add Division Pts", () => { AddDivisionPoints(); }); };
 
             var StartPointButton = new ApeEtoCustomButton("Add Start Pt");
-            ((Container)StartPointButton).Children.ToList()[0].MouseDown += AddStartPoint;
+            StartPointButton.Children.ToList()[0].MouseDown += AddStartPoint;
             var EndPointButton = new ApeEtoCustomButton("Add End Pt");
-            ((Container)EndPointButton).Children.ToList()[0].MouseDown += AddEndPoint;
+            EndPointButton.Children.ToList()[0].MouseDown += AddEndPoint;
             var MidPointButton = new ApeEtoCustomButton("Add Mid Pt");
-            ((Container)MidPointButton).Children.ToList()[0].MouseDown += AddMidPoint;
+            MidPointButton.Children.ToList()[0].MouseDown += AddMidPoint;
 
             List<string> extensionModes = new List<string>()
             {
@@ -399,7 +399,7 @@ namespace Soltavex.Ape.UI
             ApeEtoCustomNumericTBBoundInteger ExtensionLengthInput = new ApeEtoCustomNumericTBBoundInteger(this, this.GetType().GetProperty(nameof(this.ExtensionLength)));
 
             ApeEtoCustomButton ExtenderButton = new ApeEtoCustomButton("Extend");
-            ((Container)ExtenderButton).Children.ToList()[0].MouseDown += ExtendLine;
+            ExtenderButton.Children.ToList()[0].MouseDown += ExtendLine;
             // The dropdown index is stored in ExtensionMode, and ExtendLine reads it as 0 for the
             // start, 1 for both ends and 2 for the end, matching the order of extensionModes.
             ApeEtoCustomValueList ExtensionDropDown = new ApeEtoCustomValueList(this, this.GetType().GetProperty(nameof(this.ExtensionMode)), extensionModes, ExtensionMode);
