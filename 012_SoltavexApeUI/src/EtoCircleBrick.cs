@@ -198,7 +198,7 @@ namespace Soltavex.Ape.UI
             {
                 if (e.PropertyName is nameof(Value))
                 {
-                    Binder.Value = (List<Circle>)Value;
+                    Binder.Value = Value;
                     Binder.Expanded = IsBrickExpanded;
                     var adapter = (IRhinoUIAdapter)Adapter;
                     ApeDefinitionTable.Modify(Adapter, adapter.UpdateAllInstances, true);
