@@ -449,11 +449,11 @@ namespace Soltavex.Ape.UI
             {
                  // The cast and the local copy refer to the same curve object, so SetStartPoint
                  // edits the curve already held in Value before Value is reassigned.
-                 Curve _crv = (Curve)Value[0];
+                 Curve _crv = Value[0];
                 // Text that does not parse makes this throw, and the empty catch leaves the curve
                 // unchanged.
                 Point3d _start = GeometryOps.stringToPts(new List<string> { coordinate })[0];
-                Curve temp = (Curve)_crv;
+                Curve temp = _crv;
                 if (_crv.SetStartPoint(_start))
                 {
                     temp.SetStartPoint(_start);
@@ -472,9 +472,9 @@ namespace Soltavex.Ape.UI
         {
             try
             {
-                Curve _crv = (Curve)Value[0];
+                Curve _crv = Value[0];
                 Point3d _end = GeometryOps.stringToPts(new List<string> { coordinate })[0];
-                Curve temp = (Curve)_crv;
+                Curve temp = _crv;
                 if (_crv.SetEndPoint(_end))
                 {
                     temp.SetEndPoint(_end);
@@ -491,8 +491,8 @@ namespace Soltavex.Ape.UI
         {
             try
             {
-                Curve _crv = (Curve)Value[0];
-                Curve temp = (Curve)_crv;
+                Curve _crv = Value[0];
+                Curve temp = _crv;
                 if (_crv.SetStartPoint(point))
                 {
                     temp.SetStartPoint(point);
@@ -508,8 +508,8 @@ namespace Soltavex.Ape.UI
         {
             try
             {
-                Curve _crv = (Curve)Value[0];
-                Curve temp = (Curve)_crv;
+                Curve _crv = Value[0];
+                Curve temp = _crv;
                 if (_crv.SetEndPoint(point))
                 {
                     temp.SetEndPoint(point);
