@@ -447,20 +447,19 @@ namespace Soltavex.Ape.UI
         {
             try
             {
-                 // The cast and the local copy refer to the same curve object, so SetStartPoint
-                 // edits the curve already held in Value before Value is reassigned.
+                 // The local refers to the curve object already held in Value, so SetStartPoint
+                 // edits that curve before Value is reassigned.
                  Curve _crv = Value[0];
                 // Text that does not parse makes this throw, and the empty catch leaves the curve
                 // unchanged.
                 Point3d _start = GeometryOps.stringToPts(new List<string> { coordinate })[0];
-                Curve temp = _crv;
                 if (_crv.SetStartPoint(_start))
                 {
-                    temp.SetStartPoint(_start);
+                    _crv.SetStartPoint(_start);
                 }
                 // Reassigning Value raises the Value change, which in the quick edit panel writes
                 // the curve back into the document.
-                Value = new List<Curve> { temp };
+                Value = new List<Curve> { _crv };
             }
             catch
             {
@@ -474,12 +473,11 @@ namespace Soltavex.Ape.UI
             {
                 Curve _crv = Value[0];
                 Point3d _end = GeometryOps.stringToPts(new List<string> { coordinate })[0];
-                Curve temp = _crv;
                 if (_crv.SetEndPoint(_end))
                 {
-                    temp.SetEndPoint(_end);
+                    _crv.SetEndPoint(_end);
                 }
-                Value = new List<Curve> { temp };
+                Value = new List<Curve> { _crv };
             }
             catch
             {
@@ -492,12 +490,11 @@ namespace Soltavex.Ape.UI
             try
             {
                 Curve _crv = Value[0];
-                Curve temp = _crv;
                 if (_crv.SetStartPoint(point))
                 {
-                    temp.SetStartPoint(point);
+                    _crv.SetStartPoint(point);
                 }
-                Value = new List<Curve> { temp };
+                Value = new List<Curve> { _crv };
             }
             catch
             {
@@ -509,12 +506,11 @@ namespace Soltavex.Ape.UI
             try
             {
                 Curve _crv = Value[0];
-                Curve temp = _crv;
                 if (_crv.SetEndPoint(point))
                 {
-                    temp.SetEndPoint(point);
+                    _crv.SetEndPoint(point);
                 }
-                Value = new List<Curve> { temp };
+                Value = new List<Curve> { _crv };
             }
             catch
             {
