@@ -449,7 +449,6 @@ namespace Soltavex.Ape.UI
 
         private void UpdateBrickValue(Guid id)
         {
-            ObjectAttributes att = RhinoObj.Attributes.Duplicate();
             var geo = RhinoDoc.ActiveDoc.Objects.FindId(id).Geometry;
             geo.GetBoundingBox(Value[0].Plane, out Box rebuiltBox);
             Value = new List<Box>() { rebuiltBox };

@@ -493,7 +493,6 @@ namespace Soltavex.Ape.UI
         }
         private void UpdateBrickValue(Guid id)
         {
-            ObjectAttributes attr = RhinoObj.Attributes.Duplicate();
             RhinoObject ro = RhinoDoc.ActiveDoc.Objects.FindId(id);
             Sphere newSphere = TryGetSphere(ro.Geometry as Brep);
             Value = new List<Brep>() { newSphere.ToBrep() };

@@ -593,7 +593,6 @@ namespace Soltavex.Ape.UI
         private void UpdateBrickValue(Guid id)
         {
             // Reads the curve back from the document by id and makes it the panel value.
-            var objAttributes = this.RhinoObj.Attributes.Duplicate();
             Curve curve = RhinoDoc.ActiveDoc.Objects.FindId(id).Geometry as Curve;
             Value = new List<Curve> { curve };
         }

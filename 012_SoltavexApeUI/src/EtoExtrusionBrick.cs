@@ -254,9 +254,6 @@ namespace Soltavex.Ape.UI
 
         private void UpdateBrickValue(Guid id)
         {
-            // The copied attributes are not used. Only the geometry found under the given id
-            // becomes the new value.
-            var t = RhinoObj.Attributes.Duplicate();
             var extrusion = RhinoDoc.ActiveDoc.Objects.FindId(id).Geometry as Extrusion;
             Value = new List<Extrusion> { extrusion };
         }

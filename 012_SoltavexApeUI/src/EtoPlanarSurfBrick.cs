@@ -272,9 +272,6 @@ namespace Soltavex.Ape.UI
 
         private void UpdateBrickValue(Guid id)
         {
-            // The copied attributes are not used. Only the geometry found under the given id
-            // becomes the new value.
-            var t = RhinoObj.Attributes.Duplicate();
             var surface = RhinoDoc.ActiveDoc.Objects.FindId(id).Geometry as Brep;
             Value = new List<Brep> { surface };
         }
