@@ -149,7 +149,7 @@ namespace Soltavex.Ape.UI
 
         public void SetProperties()
         {
-            ch = Binder.Value;
+            currentValue = Binder.Value;
             // The display properties read only the first brep; an empty Binder.Value throws here,
             // so the binder must hold at least one brep before the brick is built.
             tempBrepFaceCount = Binder.Value[0].Faces.Count().ToString();
@@ -166,7 +166,7 @@ namespace Soltavex.Ape.UI
         /// </summary>
         public EtoBrepBrick(List<Rhino.Geometry.Brep> breps, Guid ID)
         {
-            ch = breps;
+            currentValue = breps;
             RhinoObjID = ID;
             RhinoObj = Rhino.RhinoDoc.ActiveDoc.Objects.FindId(ID);
             // Value must hold at least one brep here, since the display properties read its first

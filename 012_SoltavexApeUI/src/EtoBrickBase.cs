@@ -29,7 +29,7 @@ namespace Soltavex.Ape.UI
     /// </summary>
     public class EtoBrickBase<T> : Panel, IEtoApeBrick, INotifyPropertyChanged
     {
-        protected T ch;
+        protected T currentValue;
         private bool tempExpanded;
         private List<string> tempListDataStore;
 
@@ -41,10 +41,10 @@ namespace Soltavex.Ape.UI
         }
         public T Value
         {
-            get { return this.ch; }
+            get { return this.currentValue; }
             set
             {
-                this.ch = value;
+                this.currentValue = value;
                 OnPropertyChanged();
             }
         }

@@ -154,7 +154,7 @@ namespace Soltavex.Ape.UI
         /// </summary>
         public EtoExtrusionTubeBrick(List<Extrusion> extrusions, Guid ID) : base(extrusions, ID)
         {
-            ch = extrusions;
+            currentValue = extrusions;
 
             RhinoObjID = ID;
             RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(ID);
@@ -342,7 +342,7 @@ namespace Soltavex.Ape.UI
         /// </summary>
         public EtoSphereBrick(List<Brep> breps,  Guid ID)
         {
-            ch = breps;
+            currentValue = breps;
 
             RhinoObjID = ID;
             RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(ID);

@@ -214,7 +214,7 @@ namespace Soltavex.Ape.UI
         /// </summary>
         public EtoCircleBrick(List<Circle> circles, Guid ID)
         {
-            ch = circles;
+            currentValue = circles;
             RhinoObjID = ID;
             RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(ID);
 
@@ -277,7 +277,7 @@ namespace Soltavex.Ape.UI
 
         public void SetProperties()
         {
-            ch = Binder.Value;
+            currentValue = Binder.Value;
             _circleOrigin = Binder.Value[0].Center;
             _originCoordinates = UIStringOperations.GetCoordinateString(Binder.Value[0].Center);
             _circleRadius = Math.Round(Binder.Value[0].Radius, UIStyles.etoPanelRounding);

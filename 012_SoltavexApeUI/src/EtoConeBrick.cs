@@ -20,7 +20,7 @@ namespace Soltavex.Ape.UI
     {
         public EtoConeBrick(List<Brep> breps, Guid ID)
         {
-            ch = breps;
+            currentValue = breps;
             RhinoObjID = ID;
             RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(ID);
             // The cone is read from the first surface only, so Value must hold at least one Brep
@@ -221,7 +221,7 @@ namespace Soltavex.Ape.UI
         private void RefreshProperties(List<Brep> newBrep)
         {
             SuspendUpdate = true;
-            ch = newBrep;
+            currentValue = newBrep;
             RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(RhinoObjID);
             Value[0].Surfaces[0].TryGetCone(out Cone cone);
             _coneBrep = cone;

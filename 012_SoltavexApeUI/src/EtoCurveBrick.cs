@@ -248,7 +248,7 @@ namespace Soltavex.Ape.UI
         {
             // Sets the backing field directly so no Value change fires here; the replace-object
             // handler is attached later, so construction never touches the document.
-            this.ch = curves;
+            this.currentValue = curves;
             this.RhinoObjID = ID;
             RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(ID);
             // Only the first curve is described; the caller must pass a non-empty list.
@@ -314,7 +314,7 @@ namespace Soltavex.Ape.UI
         /// </summary>
         public void SetProperties()
         {
-            this.ch = Binder.Value;
+            this.currentValue = Binder.Value;
             // Length is rounded to UIStyles.etoPanelRounding digits, for example 12.34567 with 2
             // digits shows as 12.35.
             this.tempLength = Math.Round(Binder.Value[0].GetLength(), UIStyles.etoPanelRounding).ToString();

@@ -56,7 +56,7 @@ namespace Soltavex.Ape.UI
 
         public EtoExtrusionBrick(List<Extrusion>extrusions, Guid ID)
         {
-            ch = extrusions;
+            currentValue = extrusions;
             RhinoObjID = ID;
             RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(ID);
             // Both fields are set directly rather than through their properties, so building the

@@ -26,7 +26,7 @@ namespace Soltavex.Ape.UI
             _capBottom = RhiObjVMSingleton.GetInstance().vanillaCylinder_CapBottom;
             _capTop = RhiObjVMSingleton.GetInstance().vanillaCylinder_CapTop;
 
-            ch = extrusions;
+            currentValue = extrusions;
             RhinoObjID = ID;
             RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(ID);
             _isClosed = Value[0].IsSolid.ToString();

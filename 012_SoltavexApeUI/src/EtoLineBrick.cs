@@ -209,7 +209,7 @@ namespace Soltavex.Ape.UI
         {
             //Simulate a Rhino instance of this line to edit its parameters.
             SuspendUpdate = true;
-            this.ch = lines;
+            this.currentValue = lines;
             RhinoObjID = ID;
             RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(ID);
             _startCoordinate = UIStringOperations.GetCoordinateString(Value[0].From);
@@ -260,7 +260,7 @@ namespace Soltavex.Ape.UI
 
         public void SetProperties()
         {
-            ch = Binder.Value;
+            currentValue = Binder.Value;
             _start = Binder.Value[0].From;
             _end = Binder.Value[0].To;
             _startCoordinate = UIStringOperations.GetCoordinateString(Binder.Value[0].From);

@@ -145,10 +145,10 @@ namespace Soltavex.Ape.UI
         /// </summary>
         public EtoMeshBrick(List<Mesh> meshes, Guid ID)
         {
-            this.ch = meshes;
+            this.currentValue = meshes;
             this.RhinoObjID = ID;
             RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(ID);
-            // Value returns the list just assigned to ch; an empty list throws here.
+            // Value returns the list just assigned to currentValue; an empty list throws here.
             this.tempMeshClosed = Value[0].IsClosed.ToString();
             this.tempMeshVertexCount = Value[0].Vertices.Count.ToString();
             this.tempMeshFaceCount = Value[0].Faces.Count.ToString();
@@ -198,7 +198,7 @@ namespace Soltavex.Ape.UI
         /// </summary>
         public void SetProperties()
         {
-            this.ch = Binder.Value;
+            this.currentValue = Binder.Value;
             this.tempMeshClosed = Binder.Value[0].IsClosed.ToString();
             this.tempMeshVertexCount = Binder.Value[0].Vertices.Count.ToString();
             this.tempMeshFaceCount = Binder.Value[0].Faces.Count.ToString();

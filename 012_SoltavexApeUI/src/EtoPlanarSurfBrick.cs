@@ -61,7 +61,7 @@ namespace Soltavex.Ape.UI
 
         public EtoPlanarSurfBrick(List<Brep> planarSurfs, Guid ID)
         {
-            ch = planarSurfs;
+            currentValue = planarSurfs;
             RhinoObjID = ID;
             RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(ID);
             // The area is rounded to the panel's display precision and stored as text. It is

@@ -100,7 +100,7 @@ namespace Soltavex.Ape.UI
 
         public void SetProperties()
         {
-            this.ch = Binder.Value;
+            this.currentValue = Binder.Value;
             this.planeOrigin = Binder.Value[0].Origin;
             this.planeNormal = Binder.Value[0].Normal;
             this.planeOriginCoordinates = UIStringOperations.GetCoordinateString(Binder.Value[0].Origin);

@@ -89,7 +89,7 @@ namespace Soltavex.Ape.UI
 		//Allows transforms
 		public EtoPointBrick(List<Point3d> points, Guid ID)
         { 
-			ch = points;
+			currentValue = points;
 			RhinoObjID = ID;
 			RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(ID);
 			// Value[0] is read here, so the quick-edit constructor needs a non-empty point list.
@@ -159,7 +159,7 @@ namespace Soltavex.Ape.UI
 
 		public void SetProperties() 
         {
-			ch = Binder.Value;
+			currentValue = Binder.Value;
 			// Only the first point feeds the single-coordinate text, so the binder value must hold
 			// at least one point.
 			tempCoordinate = UIStringOperations.GetCoordinateString(Binder.Value[0]);

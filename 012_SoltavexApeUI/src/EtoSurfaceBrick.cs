@@ -159,7 +159,7 @@ namespace Soltavex.Ape.UI
         /// </summary>
         public EtoSurfaceBrick(List<Brep> surfaces, Guid ID)
         {
-            ch = surfaces;
+            currentValue = surfaces;
             RhinoObjID = ID;
             RhinoObj = RhinoDoc.ActiveDoc.Objects.FindId(ID);
 
@@ -208,7 +208,7 @@ namespace Soltavex.Ape.UI
         {
             // Cached area and planarity come from the first Brep and its first face only, even
             // when several are picked.
-            ch = Binder.Value;
+            currentValue = Binder.Value;
             tempArea = Math.Round(AreaMassProperties.Compute(Binder.Value[0]).Area, UIStyles.etoPanelRounding).ToString();
             tempIsPlanar = Binder.Value[0].Faces[0].IsPlanar().ToString();
             ListDataStore = UIStringOperations.GetSurfaceListStrings(Binder.Value);
