@@ -163,12 +163,12 @@ namespace Soltavex.Ape.UI
             _extrusionHeight = Value[0].PathLineCurve().GetLength();
             // TryGetCircle returns false for a non-circular profile and leaves the default Circle,
             // so a non-round tube shows empty profiles.
-            Value[0].Profile3d(0,0).TryGetCircle(out var t0);
-            _outerProfile = t0;
-            _outerRadius = t0.Radius;
-            Value[0].Profile3d(1,0).TryGetCircle(out var t1);
-            _innerProfile = t1;
-            _innerRadius = t1.Radius;
+            Value[0].Profile3d(0,0).TryGetCircle(out var outerCircle);
+            _outerProfile = outerCircle;
+            _outerRadius = outerCircle.Radius;
+            Value[0].Profile3d(1,0).TryGetCircle(out var innerCircle);
+            _innerProfile = innerCircle;
+            _innerRadius = innerCircle.Radius;
             SuspendUpdate = false;
             Content = GetLayout();
 
@@ -278,10 +278,10 @@ namespace Soltavex.Ape.UI
             SuspendUpdate = true;
             _isClosed = Value[0].IsSolid.ToString();
             _extrusionHeight = Value[0].PathLineCurve().GetLength();
-            Value[0].Profile3d(0, 0).TryGetCircle(out var t0);
-            _outerProfile = t0;
-            Value[0].Profile3d(1, 0).TryGetCircle(out var t1);
-            _innerProfile = t1;
+            Value[0].Profile3d(0, 0).TryGetCircle(out var outerCircle);
+            _outerProfile = outerCircle;
+            Value[0].Profile3d(1, 0).TryGetCircle(out var innerCircle);
+            _innerProfile = innerCircle;
             SuspendUpdate = false;
         }
 
