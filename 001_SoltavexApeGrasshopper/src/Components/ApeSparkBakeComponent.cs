@@ -209,7 +209,7 @@ namespace Soltavex.Ape.Grasshopper.Components
             string result = ((ISparkComponent)this).Execute();
 
             // The deferred query runs here and makes fresh duplicates of the pre-transform
-            // geometry that was set back on line 302's swap. This works because line 302 replaces
+            // geometry that was in place before the swap above. This works because the swap replaces
             // the list rather than changing its items.
             _trigger.Geometry = initialGeometryList.ToList(); 
             
