@@ -37,15 +37,10 @@ namespace Soltavex.Acapulco
 
       if (acceptAgreement == false)
       {
-        // Sets the English culture while the creation date below is formatted as "dd, MMMM yyyy",
-        // so the month name is English, then puts the user's culture back.
-        CultureInfo previousCulture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("en-US");
-        string creationDate = updateManager.CreationDate.ToString("dd, MMMM yyyy");
-        CultureInfo.CurrentCulture = previousCulture;
-
+        // Formats the creation date as "dd, MMMM yyyy" with the en-US culture, so the month name
+        // is English.
         // Show License Agreement
-        var agreementDialog = new AgreementDialog(updateManager.CurrentVersion, creationDate) { Topmost = true };
+        var agreementDialog = new AgreementDialog(updateManager.CurrentVersion, updateManager.CreationDate.ToString("dd, MMMM yyyy", CultureInfo.GetCultureInfo("en-US"))) { Topmost = true };
         agreementDialog.ShowModal(RhinoEtoApp.MainWindow);
 
         if (agreementDialog.Result == Rhino.Commands.Result.Success)

@@ -30,20 +30,9 @@ namespace Soltavex.Acapulco.Commands
 
             string version = updateManager.CurrentVersion;
 
-            // Temporarily sets the thread culture to en-US so the month name in the build date is always
-            // English.
-            CultureInfo previousCulture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
-            // For example a build date of 5 March 2024 renders as "05, March 2024".
-            string creationDate;
-            try
-            {
-                creationDate = updateManager.CreationDate.ToString("dd, MMMM yyyy");
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = previousCulture;
-            }
+            // Formats with the en-US culture so the month name in the build date is always
+            // English. For example a build date of 5 March 2024 renders as "05, March 2024".
+            string creationDate = updateManager.CreationDate.ToString("dd, MMMM yyyy", CultureInfo.GetCultureInfo("en-US"));
 
             ShowLicenseTxt licenseWindow = new ShowLicenseTxt(version, creationDate);
             licenseWindow.ShowModal(RhinoEtoApp.MainWindow);
