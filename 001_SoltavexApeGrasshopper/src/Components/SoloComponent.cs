@@ -41,11 +41,7 @@ namespace Soltavex.Ape.Grasshopper.Components
             // Expiring after the solve lets the output components see the new results.
             var document = OnPingDocument();
             if (document is not null)
-                document.ScheduleSolution(1, doc =>
-                {
-                    foreach (var outputComponent in GetOutputComponentsInDoc(doc))
-                        outputComponent.ExpireSolution(false);
-                });
+                document.ScheduleSolution(1, doc => ExpireOutputComponents(doc, false));
         }
 
         private List<IGH_DocumentObject> GetOutputComponentsInDoc(GH_Document document)
@@ -57,13 +53,13 @@ namespace Soltavex.Ape.Grasshopper.Components
             return document.Objects.Where(x => x.ComponentGuid == GHElement.OutputComponentID).ToList() ?? null;
         }
 
-        private void ExpireOutputComponents(GH_Document document)
+        private void ExpireOutputComponents(GH_Document document, bool recompute = true)
         {
             var outputComponents = GetOutputComponentsInDoc(document);
 
             foreach (var outputComponent in outputComponents)
             {
-                outputComponent.ExpireSolution(true);
+                outputComponent.ExpireSolution(recompute);
             }
         }
     }
