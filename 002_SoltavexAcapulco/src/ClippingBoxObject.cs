@@ -336,8 +336,8 @@ namespace Soltavex.Acapulco
                 {
                 //show the clipping planes
                 List<ClippingPlaneObject> clippingPlanes = GetClippingPlanes(this.planesID, doc);
-                // GetClippingPlanes returns null when planesID is null, and contains a null item
-                // for any ID no longer in the document.
+                // GetClippingPlanes returns null when planesID is null, and leaves out any ID no
+                // longer in the document.
                 foreach (ClippingPlaneObject item in clippingPlanes)
                     {
                     // The second argument also shows objects that were hidden with the
@@ -360,8 +360,7 @@ namespace Soltavex.Acapulco
                 {
                 //hide the clipping planes
                 List<ClippingPlaneObject> clippingPlanes = GetClippingPlanes(this.planesID, doc);
-                // Same lookup as in Show, so any null entry from a deleted plane reaches Hide in
-                // the same way.
+                // Same lookup as in Show, so a deleted plane is left out here in the same way.
                 foreach (ClippingPlaneObject item in clippingPlanes)
                     {
                     doc.Objects.Hide(item, true);
@@ -486,8 +485,7 @@ namespace Soltavex.Acapulco
         /// </summary>
         public List<ClippingPlaneObject> GetClippingPlanes(List<Guid> clippingPlanes, RhinoDoc doc)
             {
-            // IDs are resolved at call time, so planes deleted since creation show up as null
-            // entries rather than being skipped.
+            // IDs are resolved at call time, and planes deleted since creation are skipped.
             List<ClippingPlaneObject> cplaneObjects = new List<ClippingPlaneObject>();
 
             if (clippingPlanes == null)
@@ -500,7 +498,10 @@ namespace Soltavex.Acapulco
             foreach (Guid planeId in clippingPlanes)
                 {
                 var cPobj = doc.Objects.FindId(planeId) as ClippingPlaneObject;
-                cplaneObjects.Add(cPobj);
+                if (cPobj != null)
+                    {
+                    cplaneObjects.Add(cPobj);
+                    }
                 }
 
             return cplaneObjects;

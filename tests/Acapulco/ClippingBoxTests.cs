@@ -65,6 +65,10 @@ namespace Soltavex.Tests.Acapulco
                 Assert.True(Box(doc, 1).Active);
                 Assert.All(Planes(doc, Box(doc, 1)), p => Assert.True(Clips(doc, p)));
                 Assert.All(Planes(doc, Box(doc, 2)), p => Assert.False(Clips(doc, p)));
+
+                Assert.True(doc.Objects.Delete(Planes(doc, Box(doc, 1))[0], true)); // a box with a plane deleted still switches off
+                Assert.Equal(Result.Success, s.Command("acClippingBoxFull", "Modify", Wireframe(doc, 1).Id.ToString(), ""));
+                Assert.False(Box(doc, 1).Active);
             }
         }
 
