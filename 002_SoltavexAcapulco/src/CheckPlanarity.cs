@@ -306,7 +306,8 @@ namespace Soltavex.Acapulco
                 for (int i = 0; i < faceDisplayObjects.Count; i++)
                 {
                     faceDisplayObjects[i].Enabled = true;
-                    if (currentAddTextDot)
+                    // A face without a dot (see CheckPlanarityFaces) leaves the dot list shorter.
+                    if (currentAddTextDot && i < textDotDisplayObjects.Count)
                     {
                         textDotDisplayObjects[i].Enabled = true;
                     }
@@ -340,7 +341,10 @@ namespace Soltavex.Acapulco
                     {
                         for (int i = 0; i < facesToCheck.Count; i++)
                         {
-                            textDotDisplayObjects[i].Enabled = false;
+                            if (i < textDotDisplayObjects.Count)
+                            {
+                                textDotDisplayObjects[i].Enabled = false;
+                            }
                             faceDisplayObjects[i].Enabled = false;
                         }
                     }
@@ -376,7 +380,7 @@ namespace Soltavex.Acapulco
                     for (int i = 0; i < faceDisplayObjects.Count; i++)
                     {
                         faceDisplayObjects[i].Enabled = true;
-                        if (currentAddTextDot)
+                        if (currentAddTextDot && i < textDotDisplayObjects.Count)
                         {
                             textDotDisplayObjects[i].Enabled = true;
                         }

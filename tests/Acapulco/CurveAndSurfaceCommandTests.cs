@@ -39,6 +39,21 @@ namespace Soltavex.Tests.Acapulco
             }
         }
 
+        /// <summary>A face with no area gets no dot; the other faces keep theirs, and cancelling ends the check.</summary>
+        [Fact]
+        public void CheckPlanarityOfAFaceWithoutAreaEndsOnCancel()
+        {
+            using (var s = AcapulcoStart.Accepted())
+            {
+                var doc = s.Host.Document;
+                var edge = new LineCurve(new Point3d(0, 0, 0), new Point3d(10, 0, 0));
+                var flat = doc.Objects.AddSurface(NurbsSurface.CreateRuledSurface(edge, edge)).ToString();
+                var plane = Make(s, "PlaneSrf", "20,0,0", "23,3,0");
+                Assert.Equal(Result.Cancel, s.Command("acCheckPlanarity", flat + " " + plane, "AddTextDots=On", "cancel"));
+                Assert.Equal(2, doc.Objects.Count());
+            }
+        }
+
         /// <summary>A twisted surface is non-planar at the model tolerance and planar at a looser one; each saved check gets the next layer.</summary>
         [Fact]
         public void PlanarityFollowsTheToleranceAndChecksAreNumbered()
