@@ -200,6 +200,28 @@ namespace Soltavex.Tests.ApeParts
         }
 
         [Fact]
+        public void BlocksWithGlobalInputsAddedTogetherAreAllKeptInTheTable()
+        {
+            using (var s = new PartsSession())
+            {
+                var definition = s.Define();
+                var element = (GHElement)ApeDefinitionTable.GetFromIDefIndex(definition.Index).ElementBase;
+                element.Inputs[0].GlobalParameter = true;
+                element.Load();
+                var onBase = s.Place(definition, 0); // on the definition's base plane: deleted and restored while the other is re-anchored
+                s.Place(definition, 10);
+                s.Type("");
+                Assert.NotNull(ApeObjectTable.GetFromBlockId(onBase.Id));
+
+                // The tables outlive this document in the test process: its blocks and definitions are taken out of them.
+                s.Type("Delete", "all", "");
+                foreach (var idef in s.Doc.InstanceDefinitions.ToList())
+                    s.Doc.InstanceDefinitions.Delete(idef.Index, true, true);
+                s.Type("");
+            }
+        }
+
+        [Fact]
         public void CustomCurveIsAddedAndCarriesItsGeometryAlongAMove()
         {
             using (var s = new PartsSession())
@@ -212,6 +234,14 @@ namespace Soltavex.Tests.ApeParts
                 Assert.Equal(new Point3d(0, 0, 200), ((Curve)curve.Geometry).PointAtStart);
                 curve = s.Doc.Objects.OfType<ApeCustomCurve>().Single();
                 Assert.Equal(new Point3d(0, 0, 100), ((Curve)curve.Geometry).PointAtStart);
+
+                var mesh = Mesh.CreateFromBox(new BoundingBox(Point3d.Origin, new Point3d(1, 1, 1)), 1, 1, 1);
+                var binder = new global::ApeCommon.Adapters.MeshPickerBinder("Mesh", "Inputs", new System.Collections.Generic.List<Mesh> { mesh }, false, 0, false, null, false, null, null);
+                var custom = new Soltavex.Ape.BlockEdit.CustomObjects.ApeCustomMesh(mesh, binder);
+                s.Doc.Objects.AddRhinoObject(custom);
+                s.Type("Move", custom.Id.ToString(), "0,0,0", "0,0,5");
+                Assert.Equal(0, custom.geomMesh.GetBoundingBox(true).Min.Z, 9); // the original keeps its own mesh
+                Assert.Equal(5, binder.Value.Single().GetBoundingBox(true).Min.Z, 9);
             }
         }
     }

@@ -483,6 +483,14 @@ namespace ApeCommon.Data.Tables {
                 // reverses both the add and the re-anchoring.
                 Instances.Doc.ClearUndoRecords(lastUndoRecord, true);
 
+                // The handlers stay detached while this method deletes, replaces and restores
+                // objects itself. Otherwise those changes would be queued again on the next idle
+                // pass and loop.
+                RhinoDoc.AddRhinoObject -= RhinoDoc_AddRhinoObject;
+                RhinoDoc.DeleteRhinoObject -= RhinoDoc_DeleteRhinoObject;
+                RhinoDoc.UndeleteRhinoObject -= RhinoDoc_UndeleteRhinoObject;
+                RhinoDoc.BeforeTransformObjects -= RhinoDoc_BeforeTransformObjects;
+
                 foreach (var item in BlocksWithAnchoredParams) {
                     Instances.Doc.Objects.Delete(item);
                 }
@@ -493,14 +501,6 @@ namespace ApeCommon.Data.Tables {
                     }
 
                 }
-
-                // The handlers stay detached while this method deletes, replaces and restores
-                // objects itself. Otherwise those changes would be queued again on the next idle
-                // pass and loop.
-                RhinoDoc.AddRhinoObject -= RhinoDoc_AddRhinoObject;
-                RhinoDoc.DeleteRhinoObject -= RhinoDoc_DeleteRhinoObject;
-                RhinoDoc.UndeleteRhinoObject -= RhinoDoc_UndeleteRhinoObject;
-                RhinoDoc.BeforeTransformObjects -= RhinoDoc_BeforeTransformObjects;
 
                 string undoRecordName = string.IsNullOrWhiteSpace(lastUndoRecordName) ? "ApeElementAdd" : lastUndoRecordName;
 
