@@ -114,6 +114,12 @@ namespace Soltavex.Tests.ApeCommon
 
             Assert.False(new ClearanceHole(Plane.WorldXY, 0, 10, false).IsValid);
             Assert.False(new CountersunkHole(Plane.WorldXY, 10, 5, 90, 10, false).IsValid);
+
+            var stepped = new SteppedHole(Plane.WorldXY, 5, 8, 2, 0, false); // no depth yet: no cutter
+            Assert.False(stepped.IsValid);
+            stepped.Depth = 10;
+            Assert.True(stepped.IsValid);
+            Assert.NotNull(stepped.CutterBrep);
         }
 
         [Fact]

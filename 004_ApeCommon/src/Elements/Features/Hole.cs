@@ -40,6 +40,7 @@ namespace ApeCommon.Elements.Features
             set
             {
                 depth = value;
+                CheckValidity();
                 CreateCutterBrep();
             }
         }
@@ -60,6 +61,7 @@ namespace ApeCommon.Elements.Features
             set
             {
                 throughAll = value;
+                CheckValidity();
                 CreateCutterBrep();
             }
         }
