@@ -42,9 +42,8 @@ namespace ApeCommon.MetaData
 
     public override void GetObjectData(SerializationInfo info, StreamingContext context)
     {
+      // The base writes "Key" along with the value.
       base.GetObjectData(info, context);
-      // The base already writes "Key" too; the same name is written again here.
-      info.AddValue("Key", _key);
     }
   }
 }
