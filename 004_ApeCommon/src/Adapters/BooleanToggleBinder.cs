@@ -18,7 +18,7 @@ namespace ApeCommon.Adapters
         /// <param name="concerningObject">The object which owns the parameter which you want to control. This allows for the attribute to be updated automatically upon UI changes.</param>
         /// <param name="pInfo">The PropertyInfo associated with the parameter you wish to control</param>
         /// <param name="owner">The Adapter which owns this parameter.</param>
-        public BooleanToggleBinder(string name, string controlGroup, bool value, int displayOrder, object concerningObject, bool isParent, PropertyInfo pInfo,  IUIAdapter owner) : base(name, controlGroup, value, displayOrder, ControlType.PickButton, concerningObject, isParent, pInfo, owner)
+        public BooleanToggleBinder(string name, string controlGroup, bool value, int displayOrder, object concerningObject, bool isParent, PropertyInfo pInfo,  IUIAdapter owner) : base(name, controlGroup, value, displayOrder, ControlType.CheckBox, concerningObject, isParent, pInfo, owner)
         {
         }
     }
