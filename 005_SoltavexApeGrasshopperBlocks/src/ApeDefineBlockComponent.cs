@@ -297,6 +297,7 @@ namespace Soltavex.Ape.Grasshopper.Blocks
             rhinoDoc.InstanceDefinitions.ModifyGeometry(this.instanceDefinition.Index, geometryBaseList, objectAttributesList);
           }
           File3dm file = File3dm.Read(fPath);
+          if (file == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "File " + fPath + " could not be read"); return; }
           // A definition missing from the file is written into it; in Linked mode the document
           // copy is then removed.
           if (file.AllInstanceDefinitions.FindName(name) == null)

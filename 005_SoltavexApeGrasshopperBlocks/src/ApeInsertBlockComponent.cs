@@ -206,6 +206,7 @@ namespace Soltavex.Ape.Grasshopper.Blocks
             {
                 if (!DA.GetData(2, ref fPath)) return;
                 File3dm file = File3dm.Read(fPath);
+                if (file == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "File '" + fPath + "' could not be read."); return; }
                 for (int i = 0; i < blockNames.Count; i++)
                 {
                     // create block geo object
