@@ -90,7 +90,8 @@ namespace Soltavex.Ape.Grasshopper.Blocks
             }
             
             //Plot Color
-            System.Drawing.Color plotcol = objAttribute.PlotColorSource == ObjectPlotColorSource.PlotColorFromObject ? objAttribute.PlotColor : System.Drawing.Color.Black;
+            System.Drawing.Color plotcol = objAttribute.PlotColorSource == ObjectPlotColorSource.PlotColorFromObject ? objAttribute.PlotColor
+                : objAttribute.PlotColorSource == ObjectPlotColorSource.PlotColorFromLayer ? layer.PlotColor : System.Drawing.Color.Black;
 
             //plot weight
             double plotweight = 0;

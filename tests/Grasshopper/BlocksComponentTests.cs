@@ -155,6 +155,9 @@ namespace Soltavex.Tests.Grasshopper
                 Assert.Equal(new Point3d(10, 0, 0), gh.Doc.Objects.OfType<InstanceObject>().Single().InsertionPoint);
                 gh.Place("Insert Block", "Gate");
                 Assert.Contains("Geometry: {1, 0, 0}", gh.Place("Deconstruct Block", "#3"));
+
+                gh.Command("GhMenu", "#3", "2"); // Linked: the blocks come from a file, here a folder that is none
+                Assert.Contains("Error: File '" + System.IO.Path.GetTempPath() + "' could not be read.", gh.Command("GhSet", "#3", "", "", System.IO.Path.GetTempPath()));
             }
         }
 
@@ -163,8 +166,11 @@ namespace Soltavex.Tests.Grasshopper
         {
             using (var gh = new GhStart())
             {
+                gh.Doc.Layers[0].PlotColor = System.Drawing.Color.Blue;
                 var line = gh.Doc.Objects.AddLine(new Line(Point3d.Origin, new Point3d(5, 0, 0)), new ObjectAttributes { Name = "Rail" });
-                Assert.Contains("Name: Rail", gh.Place("Explode Attributes", line.ToString()));
+                var parts = gh.Place("Explode Attributes", line.ToString());
+                Assert.Contains("Name: Rail", parts);
+                Assert.Contains("Plot Color: 0,0,255", parts); // the plot colour comes from the layer, as the object's does by default
             }
         }
 
