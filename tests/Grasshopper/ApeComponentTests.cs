@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using ApeCommon.ApeIO;
 using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
 using Soltavex.Ape.Core.Elements.Hopper.CustomData;
@@ -71,6 +73,21 @@ namespace Soltavex.Tests.Grasshopper
                 Assert.Equal(new Point3d(-9, 1, 1), Placed());
                 gh.Command("GhSet", "#3", "", "", "", "");
                 Assert.Equal(new Point3d(-9, 1, 1), Placed());
+            }
+        }
+
+        [Fact]
+        public void ApeObjectKeepsTheBranchesOfItsGeometryTree()
+        {
+            using (var gh = new GhStart())
+            {
+                gh.Place("Ape Object", "1,1,1");
+                var component = gh.Get<IGH_Component>(1);
+                var tree = new GH_Structure<IGH_GeometricGoo>();
+                tree.Append(new GH_Point(new Point3d(1, 1, 1)), new GH_Path(2, 5));
+                ((Param_Geometry)component.Params.Input[0]).SetPersistentData(tree);
+                gh.Command("GhSet", "#1", "", "");
+                Assert.Equal("{2;5}", component.Params.Output[0].VolatileData.Paths.Single().ToString());
             }
         }
 

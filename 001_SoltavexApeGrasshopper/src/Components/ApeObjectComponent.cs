@@ -98,9 +98,9 @@ namespace Soltavex.Ape.Grasshopper.Components
                         ApeGeometryObject apeObj = new ApeGeometryObject() { Attributes = attr, Geometry = geometry };
                         ApeGeometryObjectGoo apeCompObject = new ApeGeometryObjectGoo(apeObj);
                         // The output keeps the geometry tree's layout: the branch path is the
-                        // index i, and the item index is j. Items with a null value leave their
-                        // slot unset.
-                        gH_outputObjects.Insert(apeCompObject, new GH_Path(i), j);
+                        // geometry branch's own path, and the item index is j. Items with a null
+                        // value leave their slot unset.
+                        gH_outputObjects.Insert(apeCompObject, gH_Geometries.Paths[i], j);
                     }
                 }
             }
