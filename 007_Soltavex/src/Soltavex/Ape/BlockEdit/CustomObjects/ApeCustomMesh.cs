@@ -66,15 +66,15 @@ namespace Soltavex.Ape.BlockEdit.CustomObjects
         }
 
         /// <summary>
-        /// Copies share the mesh instance and the binder with the source, so a later transform of
-        /// either moves both.
+        /// Copies share the binder with the source and take their own copy of its mesh, so a later
+        /// transform of either leaves the other's mesh as it was.
         /// </summary>
         protected override void OnDuplicate(RhinoObject source)
         {
             if (source is ApeCustomMesh srcPtOb)
             {
                 ctrlBinder = srcPtOb.ctrlBinder;
-                geomMesh = srcPtOb.geomMesh;
+                geomMesh = srcPtOb.geomMesh?.DuplicateMesh();
             }
 
             base.OnDuplicate(source);
