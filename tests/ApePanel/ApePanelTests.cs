@@ -123,6 +123,8 @@ namespace Soltavex.Tests.ApePanel
                 TextUi.Input = new StringReader("cancel\n");
                 new ApeMetaDataPopUp(ApeObjectTable.GetFromBlockId(block.Id)).ShowModal();
                 Assert.Contains("0: Material | Steel", popUp.ToString());
+
+                Assert.NotNull(new Soltavex.Ape.UIStatic.Bricks.ApeMetaDataBrickNew(null).Content); // no block: an empty table
             }
         }
 

@@ -45,8 +45,8 @@ namespace Soltavex.Ape.UIStatic.Bricks
         Label datatypeHelper = new Label();
 
         /// <summary>
-        /// The view model may be null when the block has no matching object; the binding calls
-        /// below then run against a null source.
+        /// The view model may be null when the block has no matching object; the brick then shows
+        /// an empty grid and the binding calls below run against a null source.
         /// </summary>
         public ApeMetaDataBrickNew(InstanceObject selectedBlock)
         {
@@ -121,9 +121,9 @@ namespace Soltavex.Ape.UIStatic.Bricks
             removeSelected = new ApeEtoCustomButton(PromptMessages.brickMetaDataRemove);
 
             //Count label
-            countLabel = new ApeEtoCustomLabelExpanded($"Count: {viewmodel.InstanceMetaData.Count()}");
+            countLabel = new ApeEtoCustomLabelExpanded($"Count: {viewmodel?.InstanceMetaData.Count() ?? 0}");
             var createButton = createNew.Children.ToList()[0] as Button;
-            var entries = viewmodel.InstanceMetaData;
+            var entries = viewmodel?.InstanceMetaData;
             // Collapsing and re-expanding forces the expander to relayout so the added row shows.
             createButton.Click += ((object o, EventArgs e) => { Expander.EtoExpander.Expanded = false; Expander.EtoExpander.Expanded = true; });
 
@@ -183,7 +183,7 @@ namespace Soltavex.Ape.UIStatic.Bricks
 
             ContextMenu contextMenu = new ContextMenu();
 
-            ButtonMenuItem remove = new ButtonMenuItem { Text = "Remove", Command = VM.RemoveEntryCommand };
+            ButtonMenuItem remove = new ButtonMenuItem { Text = "Remove", Command = VM?.RemoveEntryCommand };
             remove.Bind(item => item.Enabled, VM, vm => vm.CanRemoveEntry, DualBindingMode.OneWay);
 
             contextMenu.Items.Add(remove);
