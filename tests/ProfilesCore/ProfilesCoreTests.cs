@@ -179,6 +179,14 @@ namespace Soltavex.Tests.ProfilesCore
             members.RemoveByLOD(LevelOfDetail.Full);
             Assert.Empty(members);
 
+            var raised = new Plane(new Point3d(0, 0, 5), Vector3d.ZAxis);
+            var outline = Rectangle(raised, 0, 0, 20, 10);
+            var hole = Circle(raised, 5, 5, 2);
+            var onRaised = new Profile2DMember(LevelOfDetail.Full, outline, new List<Curve> { hole }, raised);
+            Assert.Equal(0, onRaised.OutlineCurve.GetBoundingBox(true).Min.Z, 6); // the member's copy is moved to world XY
+            Assert.Equal(5, outline.GetBoundingBox(true).Min.Z, 6); // the caller's curves stay in their plane
+            Assert.Equal(5, hole.GetBoundingBox(true).Min.Z, 6);
+
             var tilted = new Plane(Point3d.Origin, new Vector3d(1, 0, 1));
             Assert.False(Profile2DCreator.CommonCurvePlane(0.001, new List<Curve> { Rectangle(Plane.WorldXY, 0, 0, 5, 5), Rectangle(tilted, 0, 0, 5, 5) }, out _, out var message));
             Assert.Equal("All curves must be coplanar", message);

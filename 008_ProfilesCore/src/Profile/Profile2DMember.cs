@@ -107,9 +107,8 @@ namespace Profiles.Core.Profile
                 return false;
             }
 
-            // This is the same instance, not a copy, so the caller's curve is transformed in
-            // place.
-            Curve outlineCurveClone = outlineCurve;
+            // A copy is transformed, so the caller's curve stays where it is.
+            Curve outlineCurveClone = outlineCurve.DuplicateCurve();
             Plane target = Plane.WorldXY; // force curve to be in XY plane
 
             if (!outlineCurveClone.Transform(Transform.PlaneToPlane(curvePlane, target)))
@@ -144,7 +143,7 @@ namespace Profiles.Core.Profile
 
             for (int i = 0; i < innerCurves.Count; i++)
             {
-                Curve curve = innerCurves[i];
+                Curve curve = innerCurves[i].DuplicateCurve();
 
                 if (!curve.IsClosed)
                 {
@@ -174,8 +173,7 @@ namespace Profiles.Core.Profile
                     break;
                 }
                 Plane target = Plane.WorldXY; // force curve to be in XY plane
-                // The caller's curve is moved to world XY in place, even if it is then rejected
-                // for intersecting.
+                // A copy of the caller's curve is moved to world XY.
                 curve.Transform(Transform.PlaneToPlane(curvePlane, target));
 
                 // Holes touching the outline or an existing hole are skipped and the loop
