@@ -555,6 +555,7 @@ namespace Profiles.Core.Profile
                     if (differenceResult != null && differenceResult.Length == 1)
                     {
                         result = differenceResult[0];
+                        newlyAddedCuts.Add(cutter.CutterBrep);
                     }
                     else
                     {
@@ -565,8 +566,7 @@ namespace Profiles.Core.Profile
             newFaces = new List<BrepFace>();
             FinalGeometry = result;
 
-            // newlyAddedCuts is never filled, so this loop adds nothing and the cut-face index
-            // list always comes out empty.
+            // The faces that each accepted cut made are recorded by their index.
             foreach (var cut in newlyAddedCuts)
             {
                 var intersections = Breps.GetNewlyCreatedCutFaces(FinalGeometry, cut, Instances.Doc.ModelAbsoluteTolerance);
