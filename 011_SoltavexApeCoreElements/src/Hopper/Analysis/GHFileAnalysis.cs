@@ -109,7 +109,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Analysis
                         if (component.RuntimeMessageLevel.ToString() == "Warning")
                         {
                             // HasInputs returns true only for an input component with no connected
-                            // "Input" parameter, so this fires for unconnected input components.
+                            // "Input" parameter, so this fires for connected input components.
                             if (component.ComponentGuid == GHElement.InputComponentID && !HasInputs(component))
                             {
                                 GHAnalysisFinding inputComponentWarningFinding = new GHAnalysisFinding(AnalysisFindingType.InputComponentsWithWarning, component.InstanceGuid.ToString());
@@ -344,7 +344,7 @@ namespace Soltavex.Ape.Core.Elements.Hopper.Analysis
         }
 
         /// <summary>
-        /// Returns true if input component has inputs defined
+        /// Returns true if input component has no source connected to its Input
         /// </summary>
         /// <param name="component"></param>
         /// <returns></returns>
