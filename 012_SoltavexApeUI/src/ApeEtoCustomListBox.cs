@@ -11,6 +11,8 @@ namespace Soltavex.Ape.UI
             ListBox newCheck = new ListBox();
 
             newCheck.DataStore = datastore;
+            // Value holds the items too, so the binding below keeps them in the DataStore.
+            Value = datastore;
 
             // The list is sized to four control rows tall.
             newCheck.Height = ControlHeight * 4;
