@@ -159,6 +159,13 @@ namespace Soltavex.Ape.UI
             ApeEtoCustomLabelExpanded axisLengthLabel = new ApeEtoCustomLabelExpanded(PromptMessages.profileTool_Properties_AxisLength);
             ApeEtoCustomNumericTBDouble axisLengthInput = new ApeEtoCustomNumericTBDouble(2320, false);
 
+            // The brick's angles and axis length start from their inputs and follow them both ways.
+            brick.Bind(b => b.MiterStartAngleX, miterStartAngleXInput, c => c.Value, DualBindingMode.TwoWay);
+            brick.Bind(b => b.MiterStartAngleY, miterStartAngleYInput, c => c.Value, DualBindingMode.TwoWay);
+            brick.Bind(b => b.MiterEndAngleX, miterEndAngleXInput, c => c.Value, DualBindingMode.TwoWay);
+            brick.Bind(b => b.MiterEndAngleY, miterEndAngleYInput, c => c.Value, DualBindingMode.TwoWay);
+            brick.Bind(b => b.AxisLength, axisLengthInput, c => c.Value, DualBindingMode.TwoWay);
+
             ApeEtoCustomButton sectionSelectBeamButton = new ApeEtoCustomButton(PromptMessages.profileTool_Properties_SectionButton);
             ApeEtoCustomButton axisSelectBeamButton = new ApeEtoCustomButton(PromptMessages.profileTool_Properties_AxisButton);
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using ApeCommon.Data;
 using ApeCommon.Data.Tables;
@@ -97,6 +98,14 @@ namespace Soltavex.Tests.ApeUI
 
             Show(new ApeEtoRGBTextbox(this, GetType().GetProperty(nameof(Red))), "1=300");
             Assert.Equal(255, Red);
+        }
+
+        [Fact]
+        public void InputsStartFromTheValuesTheyAreGiven()
+        {
+            var listBox = new ApeEtoCustomListBox(new List<string> { "0. Line", "1. Line" });
+            Assert.Equal(2, ((IEnumerable<object>)((ListBox)listBox.Content).DataStore).Count());
+            Assert.Equal(2320, new EtoProfileToolPropertiesBrick().AxisLength); // the axis length box's own value
         }
 
         [Fact]
