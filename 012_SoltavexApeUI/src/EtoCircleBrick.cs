@@ -151,7 +151,13 @@ namespace Soltavex.Ape.UI
         public ApeCustomCurve CustomCurve
         {
             get { return _customCurve; }
-            set { _customCurve = value; }
+            set
+            {
+                _customCurve = value;
+                // One-way binding: when the custom curve sets NeedsRefresh, Refresh changes, and
+                // OnBrickPropertyChanged reloads the circle from its geometry.
+                this.Bind<bool>(nameof(Refresh), _customCurve, nameof(_customCurve.NeedsRefresh), DualBindingMode.OneWay);
+            }
         }
 
         public CirclePickerBinder Binder
@@ -231,9 +237,6 @@ namespace Soltavex.Ape.UI
 
             Content = GetQuickEditLayout();
 
-            // One-way binding: when the custom curve sets NeedsRefresh, Refresh changes, and
-            // OnBrickPropertyChanged reloads the circle from its geometry.
-            this.Bind<bool>(nameof(Refresh), CustomCurve, nameof(CustomCurve.NeedsRefresh), DualBindingMode.OneWay);
             PropertyChanged += OnBrickPropertyChanged;
 
             ApplyBrickStyles(this);

@@ -89,5 +89,17 @@ namespace Soltavex.Tests.ApeUI
             Assert.Equal(new Point3d(2, 0, 0), circle.Center);
             Assert.Equal(3, circle.Radius, 6);
         }
+
+        [Fact]
+        public void QuickEditCircleBrickReloadsTheCircleWhenItsCustomCurveMoves()
+        {
+            var id = ApeCommonTests.Doc().Objects.AddCircle(new Circle(2));
+            var brick = new EtoCircleBrick(new List<Circle> { new Circle(2) }, id);
+            var curve = new Soltavex.Ape.RhinoUtils.ApeCustomCurve(new ArcCurve(new Circle(2)));
+            brick.CustomCurve = curve;
+            curve.Geometry = new ArcCurve(new Circle(new Plane(new Point3d(5, 0, 0), Vector3d.ZAxis), 2));
+            curve.NeedsRefresh = true;
+            Assert.Equal(new Point3d(5, 0, 0), brick.Value[0].Center);
+        }
     }
 }
