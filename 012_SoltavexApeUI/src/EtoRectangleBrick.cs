@@ -188,8 +188,7 @@ namespace Soltavex.Ape.UI
             };
         }
         /// <summary>
-        /// Invalid rectangles are dropped. If every pick is invalid, Value becomes an empty list,
-        /// and the Value handler then indexes its first entry.
+        /// Invalid rectangles are dropped. If every pick is invalid, Value is left as it was.
         /// </summary>
         private void MultiSelect(object sender, MouseEventArgs e)
         {
@@ -204,8 +203,15 @@ namespace Soltavex.Ape.UI
                         trueVals.Add(input);
                     }
                 }
-                Value = trueVals;
-                ListDataStore = UIStringOperations.GetRectangleListStrings(trueVals);
+                if (trueVals.Count > 0)
+                {
+                    Value = trueVals;
+                    ListDataStore = UIStringOperations.GetRectangleListStrings(trueVals);
+                }
+                else
+                {
+                    RhinoApp.WriteLine(PromptMessages.etoErrors_NoSelectionGetGeometry);
+                }
             }
             else
             {
