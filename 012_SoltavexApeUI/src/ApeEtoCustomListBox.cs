@@ -10,8 +10,7 @@ namespace Soltavex.Ape.UI
         {
             ListBox newCheck = new ListBox();
 
-            newCheck.DataStore = datastore;
-            // Value holds the items too, so the binding below keeps them in the DataStore.
+            // Value holds the items, and the binding below puts them in the DataStore.
             Value = datastore;
 
             // The list is sized to four control rows tall.
