@@ -121,6 +121,13 @@ namespace Soltavex.Tests.Acapulco
                 s.Command("acShortenCurves", circle, "ShortenClosedCurves=Yes", "AtStart=10", "AtEnd=10", "");
                 Assert.False(CurveOf(doc, circle).IsClosed);
                 Assert.Equal(2 * Math.PI * 10 - 20, CurveOf(doc, circle).GetLength(), 2);
+
+                // A circle turned the other way runs over a domain that ends, not starts, at 0.
+                var flipped = new ArcCurve(new Circle(new Point3d(0, 80, 0), 10));
+                flipped.Reverse();
+                var flippedId = doc.Objects.AddCurve(flipped).ToString();
+                s.Command("acShortenCurves", flippedId, "ShortenClosedCurves=Yes", "AtStart=10", "AtEnd=10", "");
+                Assert.Equal(2 * Math.PI * 10 - 20, CurveOf(doc, flippedId).GetLength(), 2);
             }
         }
 

@@ -798,7 +798,7 @@ namespace Soltavex.Acapulco.Commands
 
                     Target.LengthParameter(trimTo, out double endOfTrim);
 
-                    var trimDomain = new Interval(0, endOfTrim);
+                    var trimDomain = new Interval(Target.Domain.Min, endOfTrim);
 
                     Target = Target.Trim(trimDomain);
 
