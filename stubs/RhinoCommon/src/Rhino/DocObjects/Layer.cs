@@ -10,7 +10,7 @@ namespace Rhino.DocObjects
   public partial class Layer : CommonObject
   {
     public Layer() { }
-    internal Tables.LayerTable Table { get; set; }
+    [field: NonSerialized] internal Tables.LayerTable Table { get; set; }
     internal FileIO.File3dmLayerTable FileTable { get; set; }
     public string Name { get; set; } = "";
     public int Index { get; internal set; } = -1;
