@@ -165,6 +165,8 @@ namespace Soltavex.Ape.Grasshopper.Blocks
                     if (instanceDef == null)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Block '" + blockNames[i] + "' could not be found.");
+                        // Bake pairs each found definition with its own plane's transform.
+                        transforms.RemoveAt(instanceDefs.Count);
                     }
                     else
                     {
@@ -214,7 +216,7 @@ namespace Soltavex.Ape.Grasshopper.Blocks
                     attributes = new List<ObjectAttributes>();
 
                     InstanceDefinitionGeometry instance = file.AllInstanceDefinitions.FindName(blockNames[i]);
-                    if (instance == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Block '" + blockNames[i] + "' could not be found."); continue; }
+                    if (instance == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Block '" + blockNames[i] + "' could not be found."); transforms.RemoveAt(instanceDefs.Count); continue; }
 
                     Guid[] guids = instance.GetObjectIds();
 
