@@ -227,14 +227,19 @@ namespace Soltavex.Ape.Grasshopper.Blocks
                         geometries.Add(obj.Geometry);
                     }
 
+                    // The definition holds the file's geometry as it is (bake places it on the plane); one
+                    // already in the document under that name takes the file's geometry again.
+                    InstanceDefinition instanceDef = RhinoDoc.ActiveDoc.InstanceDefinitions.Find(blockNames[i]);
+                    if (instanceDef == null) RhinoDoc.ActiveDoc.InstanceDefinitions.Add(blockNames[i], "", Point3d.Origin, geometries, attributes);
+                    else RhinoDoc.ActiveDoc.InstanceDefinitions.ModifyGeometry(instanceDef.Index, geometries, attributes);
+                    instanceDef = RhinoDoc.ActiveDoc.InstanceDefinitions.Find(blockNames[i]);
+
                     //transform geometry based on plane
                     Transform transform = Transform.PlaneToPlane(Plane.WorldXY, planes[i]);
                     foreach (GeometryBase geo in geometries)
                     {
                         geo.Transform(transform);
                     }
-                    RhinoDoc.ActiveDoc.InstanceDefinitions.Add(blockNames[i], "", planes[i].Origin, geometries, attributes);
-                    InstanceDefinition instanceDef = RhinoDoc.ActiveDoc.InstanceDefinitions.Find(blockNames[i]);
                     instanceDefs.Add(instanceDef);
                     //add contents to objects
 

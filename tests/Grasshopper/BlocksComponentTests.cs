@@ -158,6 +158,27 @@ namespace Soltavex.Tests.Grasshopper
 
                 gh.Command("GhMenu", "#3", "2"); // Linked: the blocks come from a file, here a folder that is none
                 Assert.Contains("Error: File '" + System.IO.Path.GetTempPath() + "' could not be read.", gh.Command("GhSet", "#3", "", "", System.IO.Path.GetTempPath()));
+
+                // From a file: a name it lacks is skipped and the next block bakes on its own plane, turned once.
+                var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + ".3dm");
+                Point3d Point(InstanceDefinition definition) => ((Point)definition.GetObjects().Single().Geometry).Location;
+                void WriteDoor(double x)
+                {
+                    var file = new Rhino.FileIO.File3dm();
+                    file.AllLayers.Add(new Layer { Name = "Doors" });
+                    file.AllInstanceDefinitions.Add("Door", "", Point3d.Origin, new GeometryBase[] { new Point(new Point3d(x, 0, 0)) }, null);
+                    file.Write(path, 7);
+                }
+                WriteDoor(1);
+                gh.Command("GhSet", "#3", "Missing;Door", "0,0,0;10,0,0 10,1,0 9,0,0", path);
+                gh.Command("GhBake", "#3");
+                var door = gh.Doc.Objects.OfType<InstanceObject>().Single(o => o.InstanceDefinition.Name == "Door");
+                Assert.Equal(0, (door.InstanceXform * Point(door.InstanceDefinition)).DistanceTo(new Point3d(10, 1, 0)), 6);
+                // The file changed: solved again, the document's definition takes it.
+                WriteDoor(2);
+                gh.Command("GhSet", "#3", "", "", "");
+                Assert.Equal(new Point3d(2, 0, 0), Point(gh.Doc.InstanceDefinitions.Find("Door")));
+                System.IO.File.Delete(path);
             }
         }
 
