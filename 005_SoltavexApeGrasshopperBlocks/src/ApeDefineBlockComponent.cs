@@ -186,7 +186,8 @@ namespace Soltavex.Ape.Grasshopper.Blocks
       foreach (IGH_GeometricGoo ighGeometricGoo in geometryGoos)
       {
         GeometryBase geometryBase = GH_Convert.ToGeometryBase(ighGeometricGoo);
-        geometryBaseList.Add(geometryBase);
+        // A copy, as the base plane moves it below and the input's geometry stays upstream's.
+        geometryBaseList.Add(geometryBase.Duplicate());
       }
       #endregion
 
