@@ -173,6 +173,8 @@ namespace Soltavex.Tests.ProfilesCore
             Assert.Single(member.InnerCurves);
             Assert.False(member.SetInnerCurve(new LineCurve(new Point3d(12, 2, 0), new Point3d(15, 2, 0)), Plane.WorldXY));
             Assert.False(member.IsValid);
+            // Given to the section with its outline, a hole crossing it refuses the section.
+            Assert.Equal("Invalid inputs", Assert.Throws<ArgumentException>(() => Profile2D.Create(Rectangle(Plane.WorldXY, 0, 0, 20, 10), new List<Curve> { Circle(Plane.WorldXY, 20, 5, 2) }, Plane.WorldXY, LevelOfDetail.Full)).Message);
 
             var members = new Profile2DMemberCollection { new Profile2DMember(LevelOfDetail.Full, Rectangle(Plane.WorldXY, 0, 0, 4, 4), new List<Curve>(), Plane.WorldXY) };
             Assert.Throws<ArgumentException>(() => members.Add(new Profile2DMember(LevelOfDetail.Full, Rectangle(Plane.WorldXY, 0, 0, 2, 2), new List<Curve>(), Plane.WorldXY)));

@@ -32,7 +32,8 @@ namespace Profiles.Core.Profile
             // The outline must be set before holes, because each hole is tested against
             // OutlineCurve for intersection.
             SetOutlineCurve(outlineCurve, plane);
-            SetInnerCurve(innerCurves, plane);
+            // A hole that cannot stand in the outline leaves the member invalid, not without it.
+            if (!SetInnerCurve(innerCurves, plane)) IsValid = false;
         }
 
         public Profile2DMember(SerializationInfo info, StreamingContext context)
