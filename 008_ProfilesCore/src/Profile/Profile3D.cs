@@ -113,9 +113,13 @@ namespace Profiles.Core.Profile
             get => Math.Round(miterEndXAngle, 3);
             set
             {
-                // Unlike the start setters, the result is passed on unchecked; an unset plane
-                // reaches MiterEndPlane, which then marks the profile invalid.
-                MiterEndPlane = GetXAngledPlane(value, Axis.To);
+                // As at the start, only a valid result is applied, so planes that do not
+                // intersect leave the end miter unchanged.
+                Plane p = GetXAngledPlane(value, Axis.To);
+                if (p.IsValid)
+                {
+                    MiterEndPlane = p;
+                }
             }
         }
 
@@ -124,7 +128,11 @@ namespace Profiles.Core.Profile
             get => Math.Round(miterEndYAngle, 3);
             set
             {
-                MiterEndPlane = GetYAngledPlane(value, Axis.To);
+                Plane p = GetYAngledPlane(value, Axis.To);
+                if (p.IsValid)
+                {
+                    MiterEndPlane = p;
+                }
             }
         }
         public double AxisLength
