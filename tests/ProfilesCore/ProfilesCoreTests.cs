@@ -132,6 +132,12 @@ namespace Soltavex.Tests.ProfilesCore
             Assert.Equal(end.Origin, profile.MiterEndPlane.Origin);
             profile.MiterEndPlane = end;
             Assert.True(profile.IsValid);
+            // Each end angle set keeps the end miter's other one.
+            profile.MiterEndYAngle = 80;
+            profile.MiterEndXAngle = 70;
+            Assert.Equal(80, profile.MiterEndYAngle, 3);
+            Assert.Equal(70, profile.MiterEndXAngle, 3);
+            profile.MiterEndPlane = end;
 
             var rawFaces = profile.RawGeometry.Faces.Count;
             profile.AddFeature(new ClearanceHole(new Plane(new Point3d(10, 5, 40), Vector3d.YAxis), 4, 20, false));

@@ -430,9 +430,9 @@ namespace Profiles.Core.Profile
         private Plane GetXAngledPlane(double angleInDegrees, Point3d origin)
         {
             double angleInRadians = RhinoMath.ToRadians(angleInDegrees);
-            // Both the X and Y plane builders use the start miter's other angle, even when they
-            // build the end plane.
-            double yangleInRadians = RhinoMath.ToRadians(MiterStartYAngle);
+            // Both the X and Y plane builders keep the other angle of the miter they build: the
+            // end miter's when the origin is the axis end.
+            double yangleInRadians = RhinoMath.ToRadians(origin == Axis.To ? MiterEndYAngle : MiterStartYAngle);
             Plane plane1 = new Plane(origin, ProfileSection.BaseBlockPlane.Normal);
             plane1.Rotate(angleInRadians, Plane.WorldYZ.Normal, origin);
             Plane plane2 = new Plane(origin, ProfileSection.BaseBlockPlane.Normal);
@@ -450,7 +450,7 @@ namespace Profiles.Core.Profile
         private Plane GetYAngledPlane(double angleInDegrees, Point3d origin)
         {
             double angleInRadians = RhinoMath.ToRadians(angleInDegrees);
-            double xangleInRadians = RhinoMath.ToRadians(MiterStartXAngle);
+            double xangleInRadians = RhinoMath.ToRadians(origin == Axis.To ? MiterEndXAngle : MiterStartXAngle);
             Plane plane1 = new Plane(origin, ProfileSection.BaseBlockPlane.Normal);
             plane1.Rotate(angleInRadians, Plane.WorldZX.Normal, origin);
             Plane plane2 = new Plane(origin, ProfileSection.BaseBlockPlane.Normal);
