@@ -86,7 +86,9 @@ namespace Soltavex.Tests.ApeCommon
             var blockId = Guid.NewGuid();
             goo.ReferenceID = blockId;
             Assert.Equal("Referenced Clearance Hole " + blockId, goo.ToString());
-            Assert.Equal(blockId, ThroughArchive<FeatureGoo>(goo).ReferenceID);
+            var back = ThroughArchive<FeatureGoo>(goo);
+            Assert.Equal(blockId, back.ReferenceID);
+            Assert.Equal(5, Assert.IsType<ClearanceHole>(back.Value).Diameter); // the feature itself is saved and read back
             Assert.Equal("Invalid", new FeatureGoo(new ClearanceHole(Plane.WorldXY, 0, 10, false)).ToString());
         }
     }

@@ -4,6 +4,7 @@ using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;
+using Soltavex.Ape.CommonUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -206,6 +207,7 @@ namespace ApeCommon.Grasshopper.Goo
                 }
             }
             writer.SetDoubleArray("XForm", xFormArray);
+            writer.SetByteArray("Feature", General.ConvertToBytes(feature));
 
             return true;
         }
@@ -224,8 +226,10 @@ namespace ApeCommon.Grasshopper.Goo
                 int y = i % 4;
                 xForm[x, y] = xFormArray[i];
             }
-            // The feature is not stored by Write, so after Read the value is whatever feature this
-            // instance already held.
+            // A definition saved before the feature was written holds none; the value then stays
+            // whatever feature this instance already held.
+            if (reader.ItemExists("Feature"))
+                feature = General.CreateFromBytes<ApeFeature>(reader.GetByteArray("Feature"));
             m_value = feature;
             return true;
         }
