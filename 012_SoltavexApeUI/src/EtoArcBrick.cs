@@ -236,8 +236,8 @@ namespace Soltavex.Ape.UI
 
             ExpandLayout(TableLayoutFuncitons, itemsOnRow1, itemsOnRow2);
 
-            // The transform group gets the object found at construction. It therefore arrays the
-            // object as it was when the panel was built.
+            // The transform group gets the object found at construction and reads it again from
+            // the document when it arrays it.
             EtoCreateArrayGroup tableLayoutTransform = new EtoCreateArrayGroup(RhinoObjID, RhinoObj);
 
             stackLayout.Items.Add(GetTitledBrickBorderLayout(TableLayoutProperties, "Properties"));

@@ -19,6 +19,7 @@ namespace Soltavex.Ape.UI
         public event PropertyChangedEventHandler PropertyChanged;
 
         private Rhino.DocObjects.RhinoObject rhinoObject { get; set; }
+        private Guid rhinoObjectId { get; set; }
 
         public void OnPropertyChanged([CallerMemberName] string propertyName = "")
         {
@@ -147,6 +148,7 @@ namespace Soltavex.Ape.UI
         public EtoCreateArrayGroup(Guid ID, Rhino.DocObjects.RhinoObject rhiObject)
         {
             rhinoObject = rhiObject;
+            rhinoObjectId = ID;
             // The accurate bounding box sizes the default spacings so copies do not overlap.
             var bb = rhinoObject.Geometry.GetBoundingBox(true);
 
@@ -214,6 +216,9 @@ namespace Soltavex.Ape.UI
             // Every point added below goes into one undo record, so a single undo removes the
             // whole grid.
             uint record = Rhino.RhinoDoc.ActiveDoc.BeginUndoRecord("Create Array");
+            // The object is read again from the document, so an edit made since the panel was
+            // built is arrayed.
+            rhinoObject = Rhino.RhinoDoc.ActiveDoc.Objects.FindId(rhinoObjectId) ?? rhinoObject;
             Point3d locationXStart = (rhinoObject.Geometry as Rhino.Geometry.Point).Location;
             try
             {
@@ -288,6 +293,7 @@ namespace Soltavex.Ape.UI
         private void CreateArrayObject(object o, EventArgs e)
         {
             uint record = Rhino.RhinoDoc.ActiveDoc.BeginUndoRecord("Create Array");
+            rhinoObject = Rhino.RhinoDoc.ActiveDoc.Objects.FindId(rhinoObjectId) ?? rhinoObject;
             try
             {
                 if (NumX > 0 && NumY > 0 && NumZ > 0)

@@ -101,5 +101,17 @@ namespace Soltavex.Tests.ApeUI
             curve.NeedsRefresh = true;
             Assert.Equal(new Point3d(5, 0, 0), brick.Value[0].Center);
         }
+
+        [Fact]
+        public void CreateArrayCopiesTheObjectAsItsBrickLeftIt()
+        {
+            var doc = ApeCommonTests.Doc();
+            var id = doc.Objects.AddCircle(new Circle(2));
+            // The radius (4) typed 5, then Create Array (27): four in X, 10 apart.
+            ApeUITests.Show(new EtoCircleBrick(new List<Circle> { new Circle(2) }, id), "4=5", "27");
+            var circles = doc.Objects.Select(o => o.Geometry).OfType<ArcCurve>().ToList();
+            Assert.Equal(4, circles.Count);
+            Assert.All(circles, c => Assert.Equal(5, c.Radius, 6));
+        }
     }
 }
