@@ -66,9 +66,11 @@ namespace Soltavex.Tests.Acapulco
             using (var s = WithLineAndCircle())
             {
                 // The command cancelled at its object prompt; its panel shows when the command line waits.
-                s.Type("acNameObjectsNumeric", "cancel", "20", "all", "cancel", "Exit").Run();
+                // Then named again with a prefix of two words (3) and named objects not skipped (18).
+                s.Type("acNameObjectsNumeric", "cancel", "20", "all", "3=Wall Prefix", "18", "20", "all", "cancel", "Exit").Run();
                 Assert.Contains("== Acapulco Name Objects ==", s.Output.ToString());
-                Assert.Equal(new[] { "000000", "000001" }, CurveNames(s.Host.Document));
+                Assert.Equal(new[] { "000000", "000001" }, DotTexts(s.Host.Document).Take(2)); // the first naming's dots
+                Assert.Equal(new[] { "Wall Prefix000002", "Wall Prefix000003" }, CurveNames(s.Host.Document));
             }
         }
 

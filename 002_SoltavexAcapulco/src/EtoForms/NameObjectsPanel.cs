@@ -518,13 +518,14 @@ namespace Soltavex.Acapulco.EtoForms
             };
 
             // Check settings for command change/start
-            Func<string> numericCommand = () => "_-acNameObjectsNumeric " + ViewModelSingleton.Prefix + " " + ViewModelSingleton.Suffix + 
+            // Prefix and suffix are quoted, so text with spaces stays one script word.
+            Func<string> numericCommand = () => "_-acNameObjectsNumeric \"" + ViewModelSingleton.Prefix + "\" \"" + ViewModelSingleton.Suffix + "\"" + 
                                          " " + Convert.ToString(ViewModelSingleton.Lock) + " " + Convert.ToString(ViewModelSingleton.Hide) + " " + Convert.ToString(ViewModelSingleton.Dot) + " " + 
                                          Convert.ToString(ViewModelSingleton.Group) + " " + Convert.ToString(ViewModelSingleton.Overwrite) + " " + Convert.ToString(ViewModelSingleton.Append) + 
                                          " " + Convert.ToString(ViewModelSingleton.Ignore) + " " + Convert.ToString(ViewModelSingleton.NumStart) + " " + Convert.ToString(ViewModelSingleton.NumDigits) + " _Enter";
             // The argument order must match what the alphabetical command prompts for: prefix,
             // suffix, the seven flags, start name, character count, then the 0/1 numbering choice.
-            Func<string> alphabeticCommand = () => "_-acNameObjectsAlphabetical " + ViewModelSingleton.Prefix + " " + ViewModelSingleton.Suffix +
+            Func<string> alphabeticCommand = () => "_-acNameObjectsAlphabetical \"" + ViewModelSingleton.Prefix + "\" \"" + ViewModelSingleton.Suffix + "\"" +
                 " " + Convert.ToString(ViewModelSingleton.Lock) + " " + Convert.ToString(ViewModelSingleton.Hide) + " " + Convert.ToString(ViewModelSingleton.Dot) + " " +
                 Convert.ToString(ViewModelSingleton.Group) + " " + Convert.ToString(ViewModelSingleton.Overwrite) + " " + Convert.ToString(ViewModelSingleton.Append) +
                 " " + Convert.ToString(ViewModelSingleton.Ignore) + " " + Convert.ToString(ViewModelSingleton.AphStart) + " " + Convert.ToString(ViewModelSingleton.AphChar) + " " + Convert.ToString(ViewModelSingleton.AphNum) + " _Enter";
