@@ -775,7 +775,9 @@ namespace Soltavex.Ape.UI
 
                     }
 
-                    var startPt = pointInflections[0];
+                    // An outer boundary with no break leaves the list empty, and the loop below
+                    // then tries no plane.
+                    var startPt = pointInflections.FirstOrDefault();
                     Plane facePlane;
 
                     // Each candidate plane passes through a sliding window of three break points.
