@@ -71,6 +71,21 @@ namespace Soltavex.Tests.ApeCommon
         }
 
         [Fact]
+        public void ElementGooLetGoOfIsCollected()
+        {
+            ApeCommonTests.Doc();
+            var proxy = ApeCommonTests.HoleCutter();
+            WeakReference goo = null;
+            var solution = new System.Threading.Thread(() => goo = new WeakReference(new CutterGoo(proxy, Plane.WorldXY, false)));
+            solution.Start();
+            solution.Join();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            Assert.False(goo.IsAlive);
+        }
+
+        [Fact]
         public void FeatureGooTransformsACopyAndPreviewsTheCutter()
         {
             var hole = new ClearanceHole(Plane.WorldXY, 5, 10, false);

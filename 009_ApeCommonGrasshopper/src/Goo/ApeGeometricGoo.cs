@@ -123,8 +123,16 @@ namespace ApeCommon.Grasshopper.Goo
         // Event registration
         private void RegisterEvents()
         {
-            // Subscribes to a static event, so the table keeps a reference to every goo created.
-            ApeDefinitionTable.Modified += OnElementModified;
+            // The static event holds the goo only weakly, so goo that Grasshopper lets go of can be
+            // collected; the handler of a collected goo removes itself at the next modification.
+            var goo = new WeakReference<ApeGeometricGoo<T>>(this);
+            ApeDefinitionTable.OnModifyHandler handler = null;
+            handler = (sender, e) =>
+            {
+                if (goo.TryGetTarget(out var target)) target.OnElementModified(sender, e);
+                else ApeDefinitionTable.Modified -= handler;
+            };
+            ApeDefinitionTable.Modified += handler;
         }
 
         public override bool LoadGeometry()
