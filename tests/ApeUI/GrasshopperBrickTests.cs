@@ -107,9 +107,10 @@ namespace Soltavex.Tests.ApeUI
         {
             var doc = ApeCommonTests.Doc();
             var id = doc.Objects.AddCircle(new Circle(2));
+            var before = doc.Objects.Select(o => o.Id).Where(i => i != id).ToList();
             // The radius (4) typed 5, then Create Array (27): four in X, 10 apart.
             ApeUITests.Show(new EtoCircleBrick(new List<Circle> { new Circle(2) }, id), "4=5", "27");
-            var circles = doc.Objects.Select(o => o.Geometry).OfType<ArcCurve>().ToList();
+            var circles = doc.Objects.Where(o => !before.Contains(o.Id)).Select(o => o.Geometry).OfType<ArcCurve>().ToList();
             Assert.Equal(4, circles.Count);
             Assert.All(circles, c => Assert.Equal(5, c.Radius, 6));
         }
