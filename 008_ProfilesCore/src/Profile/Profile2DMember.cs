@@ -32,7 +32,7 @@ namespace Profiles.Core.Profile
             // The outline must be set before holes, because each hole is tested against
             // OutlineCurve for intersection.
             SetOutlineCurve(outlineCurve, plane);
-            // A hole that cannot stand in the outline leaves the member invalid, not without it.
+            // A hole crossing the outline or another hole makes the member invalid, not left out.
             if (!SetInnerCurve(innerCurves, plane)) IsValid = false;
         }
 
